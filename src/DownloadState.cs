@@ -1,0 +1,6 @@
+public enum DownloadState
+{
+    NotStarted,
+    Started,
+    Finished
+}

@@ -1,0 +1,441 @@
+// Stand-in for Daikon Forge GUI's dfControl: the base of every control. It keeps visibility,
+// enabled state, size, position and colour as plain values, finds its parent and child controls
+// through the Transform hierarchy, and raises its events both as C# events and, as Daikon Forge
+// does, as messages (OnClick(dfControl, dfMouseEventArgs), ...) to the scripts on its GameObject.
+// Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public class dfControl : MonoBehaviour
+{
+    [SerializeField] bool isVisible = true;
+    [SerializeField] bool isEnabled = true;
+    [SerializeField] Vector2 size = new Vector2(100f, 25f);
+    [SerializeField] Vector3 relativePosition;
+    [SerializeField] float opacity = 1f;
+    [SerializeField] Color32 color = new Color32(255, 255, 255, 255);
+    [SerializeField] int zOrder;
+    [SerializeField] int tabIndex;
+    [SerializeField] string tooltip;
+    [SerializeField] bool isLocalized;
+    [SerializeField] bool isInteractive = true;
+    [SerializeField] protected bool canFocus;
+
+    public event MouseEventHandler Click;
+    public event MouseEventHandler MouseDown;
+    public event MouseEventHandler MouseUp;
+    public event MouseEventHandler MouseEnter;
+    public event MouseEventHandler MouseLeave;
+    public event DragEventHandler DragStart;
+    public event DragEventHandler DragEnd;
+    public event FocusEventHandler GotFocus;
+    public event FocusEventHandler LostFocus;
+    public event PropertyChangedEventHandler<bool> IsVisibleChanged;
+    public event PropertyChangedEventHandler<bool> IsEnabledChanged;
+    public event PropertyChangedEventHandler<Vector2> SizeChanged;
+
+    public dfControl Parent
+    {
+        get
+        {
+            for (Transform t = transform.parent; t != null; t = t.parent)
+            {
+                var c = t.GetComponent<dfControl>();
+                if (c != null)
+                    return c;
+            }
+            return null;
+        }
+    }
+
+    public dfList<dfControl> Controls
+    {
+        get
+        {
+            var list = new dfList<dfControl>();
+            CollectChildren(transform, list);
+            return list;
+        }
+    }
+
+    static void CollectChildren(Transform t, List<dfControl> list)
+    {
+        foreach (Transform child in t)
+        {
+            var c = child.GetComponent<dfControl>();
+            if (c != null)
+                list.Add(c);
+            else
+                CollectChildren(child, list);
+        }
+    }
+
+    public bool IsVisible
+    {
+        get
+        {
+            if (!isVisible || gameObject == null || !gameObject.activeInHierarchy || !enabled)
+                return false;
+            var parent = Parent;
+            return parent == null || parent.IsVisible;
+        }
+        set
+        {
+            if (isVisible == value)
+                return;
+            bool was = IsVisible;
+            isVisible = value;
+            if (IsVisible != was)
+                OnIsVisibleChanged();
+        }
+    }
+
+    public bool IsEnabled
+    {
+        get
+        {
+            var parent = Parent;
+            return isEnabled && (parent == null || parent.IsEnabled);
+        }
+        set
+        {
+            if (isEnabled == value)
+                return;
+            isEnabled = value;
+            Signal("OnIsEnabledChanged", this, value);
+            if (IsEnabledChanged != null)
+                IsEnabledChanged(this, value);
+        }
+    }
+
+    public void Show()
+    {
+        IsVisible = true;
+    }
+
+    public void Hide()
+    {
+        IsVisible = false;
+    }
+
+    public void Enable()
+    {
+        IsEnabled = true;
+    }
+
+    public void Disable()
+    {
+        IsEnabled = false;
+    }
+
+    void OnIsVisibleChanged()
+    {
+        bool visible = IsVisible;
+        if (!visible && HasFocus)
+            dfGUIManager.SetFocus(null);
+        Signal("OnIsVisibleChanged", this, visible);
+        if (IsVisibleChanged != null)
+            IsVisibleChanged(this, visible);
+        foreach (var child in Controls)
+        {
+            if (child.isVisible)
+                child.OnIsVisibleChanged();
+        }
+    }
+
+    public Vector2 Size
+    {
+        get { return size; }
+        set
+        {
+            if (size == value)
+                return;
+            size = value;
+            Signal("OnSizeChanged", this, value);
+            if (SizeChanged != null)
+                SizeChanged(this, value);
+        }
+    }
+
+    public float Width
+    {
+        get { return size.x; }
+        set { Size = new Vector2(value, size.y); }
+    }
+
+    public float Height
+    {
+        get { return size.y; }
+        set { Size = new Vector2(size.x, value); }
+    }
+
+    public Vector3 RelativePosition
+    {
+        get { return relativePosition; }
+        set { relativePosition = value; }
+    }
+
+    public Vector3 Position
+    {
+        get { return new Vector3(relativePosition.x, -relativePosition.y); }
+        set { relativePosition = new Vector3(value.x, -value.y); }
+    }
+
+    public float Opacity
+    {
+        get { return opacity; }
+        set { opacity = Mathf.Clamp01(value); }
+    }
+
+    public Color32 Color
+    {
+        get { return color; }
+        set { color = value; }
+    }
+
+    public int ZOrder
+    {
+        get { return zOrder; }
+        set { zOrder = value; }
+    }
+
+    public int TabIndex
+    {
+        get { return tabIndex; }
+        set { tabIndex = value; }
+    }
+
+    public string Tooltip
+    {
+        get { return tooltip; }
+        set { tooltip = value; }
+    }
+
+    public bool IsLocalized
+    {
+        get { return isLocalized; }
+        set { isLocalized = value; }
+    }
+
+    public bool IsInteractive
+    {
+        get { return isInteractive; }
+        set { isInteractive = value; }
+    }
+
+    public bool CanFocus
+    {
+        get { return canFocus && isInteractive; }
+        set { canFocus = value; }
+    }
+
+    public void BringToFront()
+    {
+        var parent = Parent;
+        ZOrder = parent == null ? 0 : parent.Controls.Max(c => c.ZOrder) + 1;
+    }
+
+    public void SendToBack()
+    {
+        var parent = Parent;
+        ZOrder = parent == null ? 0 : parent.Controls.Min(c => c.ZOrder) - 1;
+    }
+
+    public void Invalidate()
+    {
+    }
+
+    public virtual void Localize()
+    {
+    }
+
+    public bool HasFocus
+    {
+        get { return dfGUIManager.GetFocusedControl() == this; }
+    }
+
+    public bool ContainsFocus
+    {
+        get
+        {
+            var focused = dfGUIManager.GetFocusedControl();
+            return focused != null && focused.transform.IsChildOf(transform);
+        }
+    }
+
+    public void Focus()
+    {
+        dfGUIManager.SetFocus(this);
+    }
+
+    public void Unfocus()
+    {
+        if (ContainsFocus)
+            dfGUIManager.SetFocus(null);
+    }
+
+    internal void RaiseFocus(dfControl gotFocus, dfControl lostFocus, bool got)
+    {
+        var args = new dfFocusEventArgs(this, gotFocus, lostFocus);
+        Signal(got ? "OnGotFocus" : "OnLostFocus", this, args);
+        var handler = got ? GotFocus : LostFocus;
+        if (handler != null)
+            handler(this, args);
+    }
+
+    public dfGUIManager GetManager()
+    {
+        return GetComponentInParent<dfGUIManager>();
+    }
+
+    public T Find<T>(string name) where T : dfControl
+    {
+        return GetComponentsInChildren<T>(true).FirstOrDefault(c => c.name == name && c != this);
+    }
+
+    public dfControl Find(string name)
+    {
+        return Find<dfControl>(name);
+    }
+
+    public T AddControl<T>() where T : dfControl
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.transform.parent = transform;
+        return go.AddComponent<T>();
+    }
+
+    public void AddControl(dfControl child)
+    {
+        child.transform.parent = transform;
+    }
+
+    public void RemoveControl(dfControl child)
+    {
+        if (child.transform.parent == transform)
+            child.transform.parent = null;
+    }
+
+    public dfControl AddPrefab(GameObject prefab)
+    {
+        var go = (GameObject)Instantiate(prefab);
+        go.transform.parent = transform;
+        return go.GetComponent<dfControl>();
+    }
+
+    // Raises a Daikon Forge event as a message: every script on this GameObject with a method of
+    // that name taking these arguments (or none) is called.
+    protected internal bool Signal(string eventName, params object[] args)
+    {
+        bool handled = false;
+        foreach (var target in GetComponents<MonoBehaviour>())
+        {
+            if (!target.enabled)
+                continue;
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                var method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == eventName && Matches(m.GetParameters(), args));
+                if (method == null)
+                    continue;
+                method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
+                handled = true;
+                break;
+            }
+        }
+        return handled;
+    }
+
+    static bool Matches(ParameterInfo[] parameters, object[] args)
+    {
+        if (parameters.Length == 0)
+            return true;
+        if (parameters.Length != args.Length)
+            return false;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == null ? parameters[i].ParameterType.IsValueType : !parameters[i].ParameterType.IsInstanceOfType(args[i]))
+                return false;
+        }
+        return true;
+    }
+
+    internal bool AcceptsInput
+    {
+        get
+        {
+            var allowed = dfInputManager.AllowedForEventControls;
+            return IsVisible && IsEnabled && (allowed == null || allowed.Count == 0 || allowed.Contains(this));
+        }
+    }
+
+    protected virtual void OnMouseDownHost(dfMouseEventArgs args)
+    {
+        if (!args.Used)
+        {
+            Signal("OnMouseDown", this, args);
+            if (MouseDown != null)
+                MouseDown(this, args);
+        }
+        var parent = Parent;
+        if (parent != null)
+            parent.OnMouseDownHost(args);
+    }
+
+    protected virtual void OnMouseUpHost(dfMouseEventArgs args)
+    {
+        if (!args.Used)
+        {
+            Signal("OnMouseUp", this, args);
+            if (MouseUp != null)
+                MouseUp(this, args);
+        }
+        var parent = Parent;
+        if (parent != null)
+            parent.OnMouseUpHost(args);
+    }
+
+    protected virtual void OnClickHost(dfMouseEventArgs args)
+    {
+        if (!args.Used)
+        {
+            Signal("OnClick", this, args);
+            if (Click != null)
+                Click(this, args);
+        }
+        var parent = Parent;
+        if (parent != null)
+            parent.OnClickHost(args);
+    }
+
+    // Host: the text this control shows ("" for controls without text).
+    public virtual string HostText
+    {
+        get { return ""; }
+    }
+
+    // Host: a left click as Daikon Forge delivers it: focus, MouseDown, MouseUp, Click, each also
+    // sent as a message to the scripts on the GameObject and bubbled to the parent controls.
+    public void HostClick()
+    {
+        if (!AcceptsInput)
+            return;
+        if (CanFocus)
+            Focus();
+        var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
+        OnMouseDownHost(args);
+        args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
+        OnMouseUpHost(args);
+        if (this)
+            OnClickHost(args);
+    }
+
+    // Host: every visible control in the scene.
+    public static IEnumerable<dfControl> HostVisibleControls()
+    {
+        return FindObjectsOfType<dfControl>().Where(c => c.IsVisible);
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for Daikon Forge GUI's dfTabstrip: its child controls are the tabs; a click on a tab
+// selects it and fires SelectedIndexChanged. Nothing is drawn.
+using UnityEngine;
+
+public class dfTabstrip : dfControl
+{
+    [SerializeField] int selectedIndex;
+
+    public event PropertyChangedEventHandler<int> SelectedIndexChanged;
+
+    public int SelectedIndex
+    {
+        get { return selectedIndex; }
+        set
+        {
+            if (selectedIndex == value)
+                return;
+            selectedIndex = value;
+            Signal("OnSelectedIndexChanged", this, value);
+            if (SelectedIndexChanged != null)
+                SelectedIndexChanged(this, value);
+        }
+    }
+}

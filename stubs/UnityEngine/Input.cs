@@ -1,0 +1,148 @@
+// Stand-in for UnityEngine.Input (Unity engine): fed by the host's key and mouse commands; a key
+// pressed with Press is down for one frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
+
+        public static Vector3 mousePosition { get; private set; }
+        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
+
+        public static Touch GetTouch(int index)
+        {
+            return touches[index];
+        }
+
+        public static string[] GetJoystickNames()
+        {
+            return new string[0];
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return held.Contains(key);
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return down.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return up.Contains(key);
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return GetKey(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return GetKeyDown(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return GetKeyUp(KeyCode.Mouse0 + button);
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            if (axisName == "Horizontal")
+                return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+            if (axisName == "Vertical")
+                return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
+            return 0f;
+        }
+
+        // ---- fed by the host ----
+
+        public static void SetMousePosition(float x, float y)
+        {
+            mousePosition = new Vector3(x, y, 0f);
+        }
+
+        public static void KeyDown(KeyCode key)
+        {
+            if (held.Add(key))
+                down.Add(key);
+        }
+
+        public static void KeyUp(KeyCode key)
+        {
+            if (held.Remove(key))
+                up.Add(key);
+        }
+
+        /// <summary>Down for the next frame, released after it.</summary>
+        public static void Press(KeyCode key)
+        {
+            KeyDown(key);
+            releaseAfterFrame.Add(key);
+        }
+
+        internal static void EndFrame()
+        {
+            down.Clear();
+            up.Clear();
+            foreach (var key in releaseAfterFrame)
+                KeyUp(key);
+            releaseAfterFrame.Clear();
+        }
+
+        internal static void Reset()
+        {
+            held.Clear();
+            down.Clear();
+            up.Clear();
+            releaseAfterFrame.Clear();
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position;
+        public Vector2 deltaPosition;
+        public TouchPhase phase;
+    }
+
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        F1 = 282,
+        LeftShift = 304,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325
+    }
+}
