@@ -2,6 +2,7 @@ using Assets._Manager;
 using Assets.game;
 using MatchmakingClient;
 using UnityEngine;
+using Assets._Client;
 using _GUI._Daikon.MobileInput;
 using _GUI._Daikon.Popup;
 using QuickgameData;

@@ -58,7 +58,7 @@ internal class CommanderSender : Assets._Network.Sender.BasicEntity.MoverSender,
         {
             // The new value is passed directly, so what is recorded does not depend on the
             // commander being updated first.
-            OnPropertyChanged(Codes.EntityProperty.TeamData, value, true);
+            OnPropertyChanged(Assets._Network.Codes.EntityProperty.TeamData, value, true);
             Commander.TeamData = value;
         }
     }

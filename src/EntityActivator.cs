@@ -1,6 +1,7 @@
 using System;
 using Assets._Controllable._StatPreferences;
 using UnityEngine;
+using Assets._Controllable.BasicEntity;
 
 /// <summary>
 /// Implementation of IEntityActivatorControllable.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Assets._Client;
 using Assets._Controllable._EntityPreferences;
 using Assets._Controllable.BasicEntity;
 using Assets._Controller;

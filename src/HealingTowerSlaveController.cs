@@ -1,4 +1,5 @@
 using Assets._Controllable.BasicEntity;
+using Assets._Client;
 using Assets._Controllable.HealingTower;
 using System.Collections.Generic;
 using UnityEngine;

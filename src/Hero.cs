@@ -635,7 +635,7 @@ public partial class Hero : Mover, IAttackerControllable, IHeroControllable, IHe
 		{
 			// A mismatched targeting type only logs; the skill is still recorded and the hero
 			// still enters Cast.
-			if (skill.TargetingType == Skill.TargetType.Position)
+			if (skill.TargetingType == Skill.TargetType.Pos)
             {
                 RotateOnSkillUsed(skill, position - Position);
                 if (onSkillUse != null) onSkillUse(this, skill);

@@ -142,7 +142,7 @@ internal class HeroSlaveController : MoverSlaveController {
                 // Teleport needs both POSITION and BY_POSITION in the table.
                 this.Hero.StartTeleport((Vector3)hashtable[(byte)Property.POSITION], (float)hashtable[(byte)Action.BY_POSITION]);
             } else if ((byte)hashtable[(byte)Action.KEY] == (byte)Action.ITEM) {
-                Dispatcher.SkillParams skillParams = GetSkillData(hashtable);
+                Assets._Controller.Dispatcher.SkillParams skillParams = GetSkillData(hashtable);
 
                 string id = (string)hashtable[(byte)Action.ID];
                 int slotNumber = (int)hashtable[(byte)Action.NUMBER];

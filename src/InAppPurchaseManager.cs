@@ -10,6 +10,7 @@ using Assets;
 using Assets._GUI;
 using Assets._Manager;
 using Assets._GUI._Daikon.Popup;
+using _GUI._Daikon.Popup;
 /// <summary>
 /// Persistent singleton for Google Play purchases. Server prices load first, then store prices; Buy
 /// asks the server before the store purchase, and the signed receipt goes back to the server

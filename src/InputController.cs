@@ -481,7 +481,7 @@ public abstract class InputController : MonoBehaviour, IInputController
     {
         if (Hero == null) return;
         
-        ConsumableInventory cInv = Hero.LocalEntity.ConsumableInventory;
+        ConsumableInventory cInv = (ConsumableInventory)Hero.ConsumableInventory;
         ItemSlot slot = cInv.GetSlot(index);
         _GUI._Daikon.Item.HUDPlayerEquipmentItem button = HUDConsumables.instance.consumablesList[index];
 
@@ -567,7 +567,7 @@ public abstract class InputController : MonoBehaviour, IInputController
 
         SkillParams skillParams = InputDispatcher.EmptySkillParams;
 
-        if (skill.TargetingType == Skill.TargetType.Point)
+        if (skill.TargetingType == Skill.TargetType.Pos)
         {
             skillParams.targetPosition = end;
         }

@@ -325,7 +325,7 @@ public class OutGameCharacterPreview : MonoBehaviour
         {
             SetColor(neutralHeroView);
         }
-        else if (hero.powerType == BasicEntity.AttackPowerType.Magic && hero.fightStyle == HeroFightStyle.Range)
+        else if (hero.powerType == Assets._Controllable.BasicEntity.AttackPowerType.Magic && hero.fightStyle == HeroFightStyle.Range)
         {
             SetColor(magicHeroView);
         }

@@ -155,7 +155,7 @@ public class PageChanger : MonoBehaviour
             {
                 // Low quality has no animation. The drag is ended at once, and the direction is
                 // read one frame later.
-                if (QualityManager.instance.GameQuality <= QualityLevel.Low)
+                if (QualityManager.instance.GameQuality <= Quality.Lo)
                 {
                     dragEvent.Use();
                     StartCoroutine(NextPageLowQuality());
@@ -216,7 +216,7 @@ public class PageChanger : MonoBehaviour
         {
             if (ProfileMenu.IsTherePreviousPage())
             {
-                if (QualityManager.instance.GameQuality <= QualityLevel.Low)
+                if (QualityManager.instance.GameQuality <= Quality.Lo)
                 {
                     dragEvent.Use();
                     StartCoroutine(PreviousPageLowQuality());
@@ -282,7 +282,7 @@ public class PageChanger : MonoBehaviour
     {
         if (ProfileMenu.NextPage(false))
         {
-            if (QualityManager.instance.GameQuality <= QualityLevel.Low)
+            if (QualityManager.instance.GameQuality <= Quality.Lo)
             {
                 SetChangePageButtons();
                 return;
@@ -329,7 +329,7 @@ public class PageChanger : MonoBehaviour
     {
         if (ProfileMenu.PreviousPage(false))
         {
-            if (QualityManager.instance.GameQuality <= QualityLevel.Low)
+            if (QualityManager.instance.GameQuality <= Quality.Lo)
             {
                 SetChangePageButtons();
                 return;

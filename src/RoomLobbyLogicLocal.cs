@@ -4,6 +4,9 @@ using Assets._Network;
 using Assets._Network.Codes;
 using Assets._Network.Photon;
 using Assets._Network.Photon.LoadbalancingApi;
+using Assets._Manager;
+using Assets.game;
+using Assets.maps;
 
 
 using Assets._Others;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,7 +92,7 @@ public partial class RoomLobbyLogic
 
     public static void SetHeroParams(string id)
     {
-        Assets._OutGame.Hero hero = PersistentSingleton<InitDataManager>.instance.OutGameHeroes.FirstOrDefault(_ => _.HeroDefId == id);
+        Hero hero = PersistentSingleton<InitDataManager>.instance.OutGameHeroes.FirstOrDefault(_ => _.HeroDefId == id);
 
         if (hero != null)
         {

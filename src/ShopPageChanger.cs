@@ -86,7 +86,7 @@ public class ShopPageChanger : MonoBehaviour
     /// </summary>
     private void BrakeOff(Action callback)
     {
-        if (Singleton<QualityManager>.instance.GameQuality<= QualityManager.Quality.DALIED)
+        if (Singleton<QualityManager>.instance.GameQuality<= Quality.Lo)
         {
             StartCoroutine(ShowSkinOnLow(callback));
             return;

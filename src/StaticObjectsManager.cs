@@ -106,7 +106,7 @@ public class StaticObjectsManager : MonoBehaviour
 			else
 			{
 				LayerMask layerMask = (1 << LayerMask.NameToLayer("Ground")) | (1 << LayerMask.NameToLayer("Water")) | (1 << LayerMask.NameToLayer("Heightmap"));
-				HeightMap.Rebuild(layerMask);
+				HeightMap.Rebuild(layerMask, maxHeight);
 			}
 
 

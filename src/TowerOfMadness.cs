@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets._Client;
 using Assets._Controllable._EntityPreferences;
 using Assets._Controllable.BasicEntity;
 using Assets._Controller;

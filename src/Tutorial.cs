@@ -12,7 +12,7 @@ using UnityEngine;
 /// Base for one tutorial hint. Subclasses override Init and call the Show methods. Only one
 /// tutorial owns the popup at a time.
 /// </summary>
-public class Tutorial: object
+public class Tutorial: Object
 {
     #region Properties
 
@@ -145,7 +145,7 @@ public class Tutorial: object
                 case TutorialMessageType.Auto:
                     return DialogType.NoneButtons;
                 case TutorialMessageType.HideNPermHide:
-                    return DialogType.BothButtons;
+                    return DialogType.NormalButtons;
                 case TutorialMessageType.PermHide:
                     return DialogType.OneOkButton;
                 default:

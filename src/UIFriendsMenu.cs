@@ -231,7 +231,7 @@ public class UIFriendsMenu : UIMenu
 
     private void OnBecomeFriendInvitationRecieved(XmppContact contact)
     {
-        if (_pendingInvitations.FirstOrDefault(item => item.Username == contact.Name) != null)
+        if (_pendingInvitations.FirstOrDefault(invitation => invitation.Username == contact.Name) != null)
             return;
 
         dfControl item = PendingInvitationsScrollPanel.AddPrefab(BecomeFriendInvitationListItemPrefab.gameObject);

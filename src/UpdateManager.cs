@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-public class UpdateManager : MonoBehaviour {
+public partial class UpdateManager : MonoBehaviour {
 	public const string WebDir = "Web/";
 	public const string AndroidDir = "Android/";
 	public const string IOSDir = "IOS/";

@@ -84,7 +84,7 @@ public class YarpensDwarf : MovingSpawn
     {
         // The bonus is 1.5 × Damage, captured at build time and lasting 1 second. For example,
         // Damage 40 gives +60 attack.
-        siegeBoost = new EntityBoost(1.5f * Damage, true, BoostType.Attack, 1.0f, SpawnOwner);
+        siegeBoost = new EntityBoost(1.5f * Damage, true, BoostType.Attack, 1.0f, (IAttackerControllable)SpawnOwner);
     }
 
     public void TakeThatDown(int targetId, float captureTime)
@@ -100,7 +100,7 @@ public class YarpensDwarf : MovingSpawn
     {
         // Stuns the target for 0.5 s. If the target is a hero, the same instance is marked
         // positive and also applied to the dwarf.
-        EntityBoost boost = new EntityBoost(1f, false, BoostType.Stunned, 0.5f, SpawnOwner);
+        EntityBoost boost = new EntityBoost(1f, false, BoostType.Stunned, 0.5f, (IAttackerControllable)SpawnOwner);
         target.Controller.HandleEntityBoost(boost);
 
         if (target.EntityType == Assets._Controllable.BasicEntity.EType.Hero)

@@ -18,23 +18,27 @@ public class dfControl : MonoBehaviour
     [SerializeField] float opacity = 1f;
     [SerializeField] Color32 color = new Color32(255, 255, 255, 255);
     [SerializeField] int zOrder;
-    [SerializeField] int tabIndex;
-    [SerializeField] string tooltip;
-    [SerializeField] bool isLocalized;
     [SerializeField] bool isInteractive = true;
     [SerializeField] protected bool canFocus;
+    [SerializeField] Vector2 maxSize;
+
+    // The tap sound this project's controls carry (set in the editor; the defaults play the
+    // action's own GUI sound).
+    public AudioEvent TapAudioEvent;
+    public GUIAudioEventCode TapAudioEventCode;
+    public GUIAudioEventType TapAudioEventType;
 
     public event MouseEventHandler Click;
     public event MouseEventHandler MouseDown;
     public event MouseEventHandler MouseUp;
-    public event MouseEventHandler MouseEnter;
-    public event MouseEventHandler MouseLeave;
     public event DragEventHandler DragStart;
     public event DragEventHandler DragEnd;
     public event FocusEventHandler GotFocus;
-    public event FocusEventHandler LostFocus;
     public event PropertyChangedEventHandler<bool> IsVisibleChanged;
-    public event PropertyChangedEventHandler<bool> IsEnabledChanged;
+    public event PropertyChangedEventHandler<bool> ControlShown;
+    public event PropertyChangedEventHandler<bool> ControlHidden;
+    // Raised when the language changes; nothing in the stand-in changes it, so it stays quiet.
+    public event PropertyChangedEventHandler<dfLanguageCode> Localized;
     public event PropertyChangedEventHandler<Vector2> SizeChanged;
 
     public dfControl Parent
@@ -55,9 +59,11 @@ public class dfControl : MonoBehaviour
     {
         get
         {
-            var list = new dfList<dfControl>();
+            var list = new List<dfControl>();
             CollectChildren(transform, list);
-            return list;
+            var ordered = new dfList<dfControl>();
+            ordered.AddRange(list.OrderBy(c => c.ZOrder));
+            return ordered;
         }
     }
 
@@ -86,10 +92,8 @@ public class dfControl : MonoBehaviour
         {
             if (isVisible == value)
                 return;
-            bool was = IsVisible;
             isVisible = value;
-            if (IsVisible != was)
-                OnIsVisibleChanged();
+            OnIsVisibleChanged();
         }
     }
 
@@ -106,8 +110,6 @@ public class dfControl : MonoBehaviour
                 return;
             isEnabled = value;
             Signal("OnIsEnabledChanged", this, value);
-            if (IsEnabledChanged != null)
-                IsEnabledChanged(this, value);
         }
     }
 
@@ -139,6 +141,10 @@ public class dfControl : MonoBehaviour
         Signal("OnIsVisibleChanged", this, visible);
         if (IsVisibleChanged != null)
             IsVisibleChanged(this, visible);
+        if (visible && ControlShown != null)
+            ControlShown(this, true);
+        if (!visible && ControlHidden != null)
+            ControlHidden(this, false);
         foreach (var child in Controls)
         {
             if (child.isVisible)
@@ -196,28 +202,27 @@ public class dfControl : MonoBehaviour
         set { color = value; }
     }
 
+    public Vector2 MaximumSize
+    {
+        get { return maxSize; }
+        set { maxSize = value; }
+    }
+
+    public int zindex
+    {
+        get { return ZOrder; }
+        set { ZOrder = value; }
+    }
+
+    public int RenderOrder
+    {
+        get { return ZOrder; }
+    }
+
     public int ZOrder
     {
         get { return zOrder; }
         set { zOrder = value; }
-    }
-
-    public int TabIndex
-    {
-        get { return tabIndex; }
-        set { tabIndex = value; }
-    }
-
-    public string Tooltip
-    {
-        get { return tooltip; }
-        set { tooltip = value; }
-    }
-
-    public bool IsLocalized
-    {
-        get { return isLocalized; }
-        set { isLocalized = value; }
     }
 
     public bool IsInteractive
@@ -226,33 +231,81 @@ public class dfControl : MonoBehaviour
         set { isInteractive = value; }
     }
 
-    public bool CanFocus
-    {
-        get { return canFocus && isInteractive; }
-        set { canFocus = value; }
-    }
-
     public void BringToFront()
     {
         var parent = Parent;
         ZOrder = parent == null ? 0 : parent.Controls.Max(c => c.ZOrder) + 1;
     }
 
-    public void SendToBack()
-    {
-        var parent = Parent;
-        ZOrder = parent == null ? 0 : parent.Controls.Min(c => c.ZOrder) - 1;
-    }
-
     public void Invalidate()
     {
     }
 
-    public virtual void Localize()
+    public void Invalidate(bool invalidateChildren)
     {
     }
 
-    public bool HasFocus
+    public void PerformLayout()
+    {
+    }
+
+    public void OnResolutionChanged(Vector2 previousResolution, Vector2 currentResolution)
+    {
+    }
+
+    public float PixelsToUnits()
+    {
+        var manager = GetManager();
+        return manager != null ? manager.PixelsToUnits() : 2f / Screen.height;
+    }
+
+    public bool ContainsMouse
+    {
+        get
+        {
+            var under = dfInputManager.ControlUnderMouse;
+            return under != null && under.transform.IsChildOf(transform);
+        }
+    }
+
+    public void OnParentChanged()
+    {
+    }
+
+    public dfGUIManager GUIManager
+    {
+        get { return GetManager(); }
+    }
+
+    public Rect GetScreenRect()
+    {
+        Vector3 p = GetAbsolutePosition();
+        return new Rect(p.x, p.y, size.x, size.y);
+    }
+
+    public Vector3 GetCenter()
+    {
+        return transform.position + new Vector3(size.x, -size.y) * 0.5f * PixelsToUnits();
+    }
+
+    Vector3 GetAbsolutePosition()
+    {
+        var parent = Parent;
+        return parent == null ? relativePosition : parent.GetAbsolutePosition() + relativePosition;
+    }
+
+    // Removes every child control (Galmetec's addition): detached at once, destroyed at the end
+    // of the frame.
+    public void Clear()
+    {
+        foreach (var child in Controls)
+        {
+            child.transform.parent = null;
+            Destroy(child.gameObject);
+        }
+    }
+
+    bool HasFocus
     {
         get { return dfGUIManager.GetFocusedControl() == this; }
     }
@@ -281,24 +334,13 @@ public class dfControl : MonoBehaviour
     {
         var args = new dfFocusEventArgs(this, gotFocus, lostFocus);
         Signal(got ? "OnGotFocus" : "OnLostFocus", this, args);
-        var handler = got ? GotFocus : LostFocus;
-        if (handler != null)
-            handler(this, args);
+        if (got && GotFocus != null)
+            GotFocus(this, args);
     }
 
     public dfGUIManager GetManager()
     {
         return GetComponentInParent<dfGUIManager>();
-    }
-
-    public T Find<T>(string name) where T : dfControl
-    {
-        return GetComponentsInChildren<T>(true).FirstOrDefault(c => c.name == name && c != this);
-    }
-
-    public dfControl Find(string name)
-    {
-        return Find<dfControl>(name);
     }
 
     public T AddControl<T>() where T : dfControl
@@ -319,6 +361,14 @@ public class dfControl : MonoBehaviour
             child.transform.parent = null;
     }
 
+    // Galmetec's addition: with destroy the removed control's GameObject is destroyed as well.
+    public void RemoveControl(dfControl child, bool destroy)
+    {
+        RemoveControl(child);
+        if (destroy)
+            Destroy(child.gameObject);
+    }
+
     public dfControl AddPrefab(GameObject prefab)
     {
         var go = (GameObject)Instantiate(prefab);
@@ -335,7 +385,7 @@ public class dfControl : MonoBehaviour
         {
             if (!target.enabled)
                 continue;
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = target.GetType(); t != null && t.Assembly != typeof(dfControl).Assembly; t = t.BaseType)
             {
                 var method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(m => m.Name == eventName && Matches(m.GetParameters(), args));
@@ -372,10 +422,32 @@ public class dfControl : MonoBehaviour
         }
     }
 
+    protected virtual void OnClicked(dfMouseEventArgs args)
+    {
+    }
+
+    protected virtual void OnPressed(bool pressed)
+    {
+    }
+
+    public void OnDragEnd(dfDragEventArgs args)
+    {
+        if (!args.Used)
+        {
+            Signal("OnDragEnd", this, args);
+            if (DragEnd != null)
+                DragEnd(this, args);
+        }
+        var parent = Parent;
+        if (parent != null)
+            parent.OnDragEnd(args);
+    }
+
     protected virtual void OnMouseDownHost(dfMouseEventArgs args)
     {
         if (!args.Used)
         {
+            OnPressed(true);
             Signal("OnMouseDown", this, args);
             if (MouseDown != null)
                 MouseDown(this, args);
@@ -389,6 +461,7 @@ public class dfControl : MonoBehaviour
     {
         if (!args.Used)
         {
+            OnPressed(false);
             Signal("OnMouseUp", this, args);
             if (MouseUp != null)
                 MouseUp(this, args);
@@ -405,6 +478,7 @@ public class dfControl : MonoBehaviour
             Signal("OnClick", this, args);
             if (Click != null)
                 Click(this, args);
+            OnClicked(args);
         }
         var parent = Parent;
         if (parent != null)
@@ -423,7 +497,8 @@ public class dfControl : MonoBehaviour
     {
         if (!AcceptsInput)
             return;
-        if (CanFocus)
+        dfInputManager.ControlUnderMouse = this;
+        if (canFocus && IsInteractive)
             Focus();
         var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
         OnMouseDownHost(args);

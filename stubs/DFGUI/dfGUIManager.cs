@@ -6,6 +6,34 @@ public class dfGUIManager : MonoBehaviour
 {
     static dfControl focused;
 
+    [SerializeField] Camera renderCamera;
+    [SerializeField] int fixedWidth = 1280;
+    [SerializeField] int fixedHeight = 720;
+
+    public int FixedWidth
+    {
+        get { return fixedWidth; }
+        set { fixedWidth = value; }
+    }
+
+    public int FixedHeight
+    {
+        get { return fixedHeight; }
+        set { fixedHeight = value; }
+    }
+
+    // The camera the GUI would be drawn with: the one on this GameObject or below it.
+    public Camera RenderCamera
+    {
+        get
+        {
+            if (renderCamera == null)
+                renderCamera = GetComponentInChildren<Camera>();
+            return renderCamera;
+        }
+        set { renderCamera = value; }
+    }
+
     public static dfControl GetFocusedControl()
     {
         return focused;
@@ -30,7 +58,17 @@ public class dfGUIManager : MonoBehaviour
 
     public float PixelsToUnits()
     {
-        return 2f / Screen.height;
+        return 2f / fixedHeight;
+    }
+
+    // Screen pixels (origin bottom left) to GUI pixels (origin top left).
+    public Vector2 ScreenToGui(Vector2 position)
+    {
+        return new Vector2(position.x, Screen.height - position.y);
+    }
+
+    public void Render()
+    {
     }
 
     public void SuspendRendering()

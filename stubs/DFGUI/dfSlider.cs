@@ -36,10 +36,17 @@ public class dfSlider : dfControl
                 ValueChanged(this, value);
         }
     }
+
+    // Galmetec's addition: sets the value without firing ValueChanged.
+    public void SetValue(float value)
+    {
+        rawValue = Mathf.Clamp(value, minValue, maxValue);
+    }
 }
 
 public class dfProgressBar : dfControl
 {
+    [SerializeField] Color32 progressColor = new Color32(255, 255, 255, 255);
     [SerializeField] float minValue;
     [SerializeField] float maxValue = 1f;
     [SerializeField] float rawValue;
@@ -60,5 +67,11 @@ public class dfProgressBar : dfControl
     {
         get { return rawValue; }
         set { rawValue = Mathf.Clamp(value, minValue, maxValue); }
+    }
+
+    public Color32 ProgressColor
+    {
+        get { return progressColor; }
+        set { progressColor = value; }
     }
 }

@@ -21,4 +21,14 @@ public class dfTabstrip : dfControl
                 SelectedIndexChanged(this, value);
         }
     }
+
+    protected override void OnClicked(dfMouseEventArgs args)
+    {
+        var tabs = Controls;
+        for (int i = 0; i < tabs.Count; i++)
+        {
+            if (args.Source != null && args.Source.transform.IsChildOf(tabs[i].transform))
+                SelectedIndex = i;
+        }
+    }
 }

@@ -4,6 +4,8 @@ using UnityEngine;
 public class dfTextbox : dfControl
 {
     [SerializeField] string text = "";
+    [SerializeField] int cursorIndex;
+    [SerializeField] Color32 selectionBackground = new Color32(0, 105, 210, 255);
 
     public dfTextbox()
     {
@@ -21,10 +23,23 @@ public class dfTextbox : dfControl
             if (text == value)
                 return;
             text = value;
+            cursorIndex = Mathf.Min(cursorIndex, text.Length);
             Signal("OnTextChanged", this, value);
             if (TextChanged != null)
                 TextChanged(this, value);
         }
+    }
+
+    public int CursorIndex
+    {
+        get { return cursorIndex; }
+        set { cursorIndex = Mathf.Clamp(value, 0, text.Length); }
+    }
+
+    public Color32 SelectionBackgroundColor
+    {
+        get { return selectionBackground; }
+        set { selectionBackground = value; }
     }
 
     public override string HostText

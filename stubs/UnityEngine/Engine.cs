@@ -566,6 +566,8 @@ namespace UnityEngine
         internal static void Log(LogType type, string message, string stackTrace)
         {
             Console.WriteLine((type == LogType.Log ? "" : type + ": ") + message);
+            if (type == LogType.Exception && stackTrace != null)
+                Console.WriteLine(stackTrace);
             if (LogMessage != null)
                 LogMessage(message, stackTrace, type);
             Application.RaiseLog(message, stackTrace, type);

@@ -40,6 +40,12 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            return Physics.CreatePrimitive(type);
+        }
 
         public bool activeInHierarchy
         {

@@ -135,6 +135,8 @@ namespace UnityEngine
         Escape = 27,
         Space = 32,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,

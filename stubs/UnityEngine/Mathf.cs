@@ -55,6 +55,28 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
+        public static float Min(params float[] values)
+        {
+            if (values.Length == 0)
+                return 0;
+            float m = values[0];
+            for (int i = 1; i < values.Length; i++)
+                if (values[i] < m)
+                    m = values[i];
+            return m;
+        }
+
+        public static float Max(params float[] values)
+        {
+            if (values.Length == 0)
+                return 0;
+            float m = values[0];
+            for (int i = 1; i < values.Length; i++)
+                if (values[i] > m)
+                    m = values[i];
+            return m;
+        }
+
         public static float Ceil(float f)
         {
             return (float)Math.Ceiling(f);

@@ -140,11 +140,16 @@ namespace UnityEngine
                     found.Add(go);
                 foreach (var c in go.components)
                 {
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled))
+                    if (type.IsInstanceOfType(c))
                         found.Add(c);
                 }
             }
-            return found.ToArray();
+            if (!typeof(Object).IsAssignableFrom(type))
+                return found.ToArray();
+            var typed = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++)
+                typed.SetValue(found[i], i);
+            return (Object[])typed;
         }
     }
 

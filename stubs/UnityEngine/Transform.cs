@@ -203,6 +203,11 @@ namespace UnityEngine
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
         }
 
+        public void Translate(float x, float y, float z)
+        {
+            Translate(new Vector3(x, y, z), Space.Self);
+        }
+
         public void Rotate(Vector3 eulerAngles)
         {
             Rotate(eulerAngles, Space.Self);
@@ -222,6 +227,20 @@ namespace UnityEngine
             Rotate(new Vector3(x, y, z));
         }
 
+        public void Rotate(Vector3 axis, float angle)
+        {
+            Rotate(axis, angle, Space.Self);
+        }
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            if (relativeTo == Space.Self)
+                localRotation = localRotation * q;
+            else
+                rotation = q * rotation;
+        }
+
         public void LookAt(Transform target)
         {
             LookAt(target.position);
@@ -229,9 +248,14 @@ namespace UnityEngine
 
         public void LookAt(Vector3 worldPosition)
         {
+            LookAt(worldPosition, Vector3.up);
+        }
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
             Vector3 dir = worldPosition - position;
             if (dir != Vector3.zero)
-                rotation = Quaternion.LookRotation(dir);
+                rotation = Quaternion.LookRotation(dir, worldUp);
         }
     }
 

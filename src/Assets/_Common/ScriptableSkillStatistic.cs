@@ -207,7 +207,7 @@ namespace Assets._Common
             // this point.
             var customization = skillData.customization.ToList();
 
-            Color32 color = defaultColor.HasValue ? defaultColor.Value : Color.white;
+            Color32 color = defaultColor.HasValue ? defaultColor.Value : (Color32)Color.white;
 
 			// Layout: close the caller's open span, add a white icon, then the name in the
 			// caller's colour, then open a span in the type's colour for the value. The value span

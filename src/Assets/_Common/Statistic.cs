@@ -25,7 +25,7 @@ namespace Assets._Common
         {
         }
 
-        public Statistic(StatisticType type, float value, bool unique, bool givesPercentage = false)
+        public Statistic(StatisticType type, float value, bool unique = false, bool givesPercentage = false)
         {
             Type = type;
             Value = value;

@@ -95,7 +95,7 @@ namespace Assets._Network
         /// Send invites to all friends in list.
         /// </summary>
         /// <param name="friends">List of my community members</param>
-        public bool Invite(List<string> friends, string mapName, _GUI._Daikon.Menu.Play.MatchmakingMode roomTag)
+        public bool Invite(List<string> friends, string mapName, global::_GUI._Daikon.Menu.Play.MatchmakingMode roomTag)
         {
             if (!CanInviteOrBeInvited) return false;
 
@@ -190,7 +190,7 @@ namespace Assets._Network
             var players = new List<PlayerData>() {player};
             players.AddRange(CurrentInvitation.Invited.Select(p => new PlayerData(){Name = p}));
             QuickGameClient.Instance.OnRequestReturn += QuickGameClient_OnRequestReturn;
-            MatchmakingClient.QuickGameClient.Instance.RequestRoom(player, players, CurrentInvitation.map, (CurrentInvitation.Mode== _GUI._Daikon.Menu.Play.MatchmakingMode.COOP)?RoomTag.PVPCoop : RoomTag.PVP, null);
+            MatchmakingClient.QuickGameClient.Instance.RequestRoom(player, players, CurrentInvitation.map, (CurrentInvitation.Mode== global::_GUI._Daikon.Menu.Play.MatchmakingMode.COOP)?RoomTag.PVPCoop : RoomTag.PVP, null);
         }
 
         void QuickGameClient_OnRequestReturn(QuickgameOperationCodes operation, QuickgameStatus code, string gameid, string serverAddress)
@@ -205,7 +205,7 @@ namespace Assets._Network
                 }
 
                 ResetAll(false);
-                _GUI._Daikon.Menu.Play.UIPlayMenu.instance.EnterMatchmaking(CurrentInvitation.Mode);
+                global::_GUI._Daikon.Menu.Play.UIPlayMenu.instance.EnterMatchmaking(CurrentInvitation.Mode);
             }
             else
             {
@@ -366,7 +366,7 @@ namespace Assets._Network
             
             QuickGameClient.Instance.JoinParty(PlayerManager.GetPlayerData(), token.Token, token.Server, null);
             ResetAll(false);
-            _GUI._Daikon.Menu.Play.UIPlayMenu.instance.EnterMatchmaking(CurrentInvitation.Mode);
+            global::_GUI._Daikon.Menu.Play.UIPlayMenu.instance.EnterMatchmaking(CurrentInvitation.Mode);
         }
 
         private MatchmakingFriend FindFriendOnList(string from)
@@ -390,7 +390,7 @@ namespace Assets._Network
             public string Inviter;
             public string[] Invited;
             public string map;
-            public _GUI._Daikon.Menu.Play.MatchmakingMode Mode;
+            public global::_GUI._Daikon.Menu.Play.MatchmakingMode Mode;
 
             public override string ToString()
             {

@@ -1013,14 +1013,14 @@ namespace Assets._OutGame {
             // Only one salvage can run at a time. _currentlySalvagedItem is cleared only in
             // OnSalvageItemRecieve.
             if (_currentlySalvagedItem != null) {
-                UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.LAST_SALVAGE_NOT_RECIEVED), DialogSize.Medium);
+                UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.LAST_SALVAGE_NOT_RECIEVED), DialogSize.Medium, null, DialogType.OneOkButton);
                 return false;
             }
             if (Control.GetScreenRect().Intersects(SalvageRibbon.GetScreenRect()) || force) {
                 // Until the player closes this popup with "don't show again", which sets the pref
                 // key, every salvage attempt shows it and is refused.
                 if (!GalmetecPrefs.HasKey(PrefsKeys.ArmorSalvagePopup, false)) {
-                    UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.POPUP_CANT_SALVAGE), DialogSize.Medium, OnCloseSalvagePopup);
+                    UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.POPUP_CANT_SALVAGE), DialogSize.Medium, OnCloseSalvagePopup, DialogType.OneOkButton);
                     return false;
                 }
                 Singleton<AudioManager>.instance.PlayGUI(GUIAudioEventCode.SALVAGE_ITEM);
@@ -1049,7 +1049,7 @@ namespace Assets._OutGame {
             // position, and a new salvage is allowed.
             if (obj == null) {
                 Debug.LogError("Couldn't salvage item");
-                UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.RECIEVED_BACK_LAST_ITEM), DialogSize.Medium);
+                UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.RECIEVED_BACK_LAST_ITEM), DialogSize.Medium, null, DialogType.OneOkButton);
                 // Если пришло сообщение что происходит ошибка в дессеммблировании предмета, то нужно вернуть предмет к изначальному своему положению
                 if (_currentlySalvagedItem != null) {
                     _currentlySalvagedItem.Show();

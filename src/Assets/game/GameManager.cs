@@ -298,7 +298,7 @@ namespace Assets.game {
             yield return new WaitForSeconds(time);
             // No loading screen is shown if the menu is already loading.
             if (GameStateManager.Current.Type != GameStateType.LoadingMenu) {
-                _GUI._Daikon.Screen.UILoadingScreen.instance.Show(_GUI._Daikon.Screen.UILoadingScreen.LoadingType.LoadingMenu);
+                global::_GUI._Daikon.Screen.UILoadingScreen.instance.Show(global::_GUI._Daikon.Screen.UILoadingScreen.LoadingType.LoadingMenu);
             }
         }
 
@@ -343,13 +343,13 @@ namespace Assets.game {
                 AchievementManager.instance.AddProgressToAchievement("1000_wins", 1);
 
                 // A hero that is neither Magic nor Physical gets no class-specific win progress.
-                if (PlayerManager.instance.LocalHero.PowerType == BasicEntity.AttackPowerType.Magic) {
+                if (PlayerManager.instance.LocalHero.PowerType == Assets._Controllable.BasicEntity.AttackPowerType.Magic) {
                     AchievementManager.instance.AddProgressToAchievement("100_wins_as_a_magic_char", 1);
                     AchievementManager.instance.AddProgressToAchievement("500_wins_as_a_magic_char", 1);
                     AchievementManager.instance.AddProgressToAchievement("1000_wins_as_a_magic_char", 1);
                 }
 
-                if (PlayerManager.instance.LocalHero.PowerType == BasicEntity.AttackPowerType.Physical) {
+                if (PlayerManager.instance.LocalHero.PowerType == Assets._Controllable.BasicEntity.AttackPowerType.Physical) {
                     AchievementManager.instance.AddProgressToAchievement("100_wins_as_a_physical_char", 1);
                     AchievementManager.instance.AddProgressToAchievement("500_wins_as_a_physical_char", 1);
                     AchievementManager.instance.AddProgressToAchievement("1000_wins_as_a_physical_char", 1);

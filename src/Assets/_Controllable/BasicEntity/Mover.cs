@@ -696,7 +696,7 @@ namespace Assets._Controllable.BasicEntity
 		{
 			base.UseSkill(skill, position);
 
-			if ((skill).TargetingType == Skill.TargetType.Point)
+			if ((skill).TargetingType == Skill.TargetType.Pos)
 				RotateTowardsNow(position - Position);
 		}
 

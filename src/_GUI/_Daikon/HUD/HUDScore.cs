@@ -32,7 +32,7 @@ public class HUDScore : HUDElement
 
 			AudioManager.instance.PlayAnnouncer(AnnouncerAudioEventCode.VICTORY);
 		}
-		else if(GameManager.instance.Winner != GameTeam.None)
+		else if(GameManager.instance.Winner != Assets._Client.Team.None)
 		{
 			victory.IsVisible = false;
 			defeat.IsVisible = true;

@@ -13,6 +13,7 @@ namespace _GUI._Daikon.Menu
     using Popup;
     using _GUI._Daikon.Menu.Champion;
     using _GUI._Daikon.Menu.Profile;
+    using Item = Galmetec.ServerEngine.Client.Model.Item;
 
     /// <summary>
     /// Main menu screen. It shows two news banners, the heroes in the free rotation, and the Play,

@@ -108,12 +108,12 @@ namespace _GUI._Daikon.Menu
                     int savedDpi = PlayerPrefs.GetInt("lastDpi");
                     // The slider holds the saved dpi as a fraction of native dpi: 240 on a 320 dpi
                     // screen gives 0.75. OnApply multiplies it back.
-                    screenSlider.Value = savedDpi/Screen.dpi;
+                    screenSlider.Value = savedDpi/UnityEngine.Screen.dpi;
                 }
                 else
                 {
                     float calculatedDpi = QualityManager.instance.GetCalculatedDpi();
-                    screenSlider.Value = calculatedDpi/Screen.dpi;
+                    screenSlider.Value = calculatedDpi/UnityEngine.Screen.dpi;
                 }
 
                 // Set proper quality level
@@ -191,7 +191,7 @@ namespace _GUI._Daikon.Menu
                 if (PlayerPrefs.HasKey("lastDpi"))
                 {
                     int savedDpi = PlayerPrefs.GetInt("lastDpi");
-                    screenSlider.Value = savedDpi/Screen.dpi;
+                    screenSlider.Value = savedDpi/UnityEngine.Screen.dpi;
                 }
 
                 RetrievePreviousQuality();
@@ -304,7 +304,7 @@ namespace _GUI._Daikon.Menu
             {
                 // Reverses the slider scaling: 0.75 on a 320 dpi screen gives 240. The result is
                 // truncated to an int.
-                int curentDpi = (int)(Screen.dpi * screenSlider.Value);
+                int curentDpi = (int)(UnityEngine.Screen.dpi * screenSlider.Value);
                 QualityManager.instance.SetDpi(curentDpi);
                 QualityManager.instance.SaveLastDpi(curentDpi);
 

@@ -85,7 +85,8 @@ namespace _GUI._Daikon.Popup
 
         private void OnDestroy()
         {
-            instance = null;
+            if (instance == this)
+                instance = null;
         }
 
         void ClearButtonDelegates()

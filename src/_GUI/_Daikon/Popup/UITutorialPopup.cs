@@ -107,7 +107,7 @@ namespace _GUI._Daikon.Popup
                     : "Lorem ipsum dolor sit amet enim. Etiam ullamcorper. Suspendisse a pellentesque dui, non felis. Maecenas malesuada elit lectus felis, malesuada ultricies. Curabitur et ligula. Ut molestie a, ultricies porta urna.", DialogSize.Small, (a) =>
                     {
                         Debug.Log("closed by time, dont show = " + a);
-                    }, DialogType.BothButtons, 3);
+                    }, DialogType.NormalButtons, 3);
             return "invoked";
         }
 

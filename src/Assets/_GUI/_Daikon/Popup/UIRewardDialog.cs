@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using _GUI._Daikon.Menu.Summary;
+using Assets._GUI._Daikon.Menu.Summary;
 using _GUI._Daikon.Popup;
 using _OutGame;
 using Assets._Manager;

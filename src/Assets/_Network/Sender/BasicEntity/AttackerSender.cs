@@ -48,13 +48,13 @@ namespace Assets._Network.Sender.BasicEntity
                 if (attacker.AttackTarget != value)
                 {
                     // -1 is sent when there is no target.
-                    OnPropertyChanged(EntityProperty.AttackTarget, value != null ? value.Id : -1, toSendRPC: true);
+                    OnPropertyChanged(EntityProperty.AttackTarget, value != null ? value.Id : -1, reliable: true);
                     // Each target change draws a fresh seed. The local generator is reseeded with
                     // the same value that is sent. Range excludes its upper bound, so
                     // Int32.MaxValue is never drawn.
                     int seed = UnityEngine.Random.Range(Int32.MinValue, Int32.MaxValue);
                     LocalEntity.RandomGenerator = new System.Random(seed);
-                    OnPropertyChanged(EntityProperty.Seed, seed, toSendRPC: true);
+                    OnPropertyChanged(EntityProperty.Seed, seed, reliable: true);
                 }
 
                 attacker.AttackTarget = value;
@@ -71,7 +71,7 @@ namespace Assets._Network.Sender.BasicEntity
                 // Setting the current mode again sends nothing.
                 if (attacker.AttackMode == value)
                     return;
-                OnPropertyChanged(EntityProperty.AttackMode, value, toSendRPC: true);
+                OnPropertyChanged(EntityProperty.AttackMode, value, reliable: true);
 
                 attacker.AttackMode = value;
             }
@@ -169,7 +169,7 @@ namespace Assets._Network.Sender.BasicEntity
                 if (attacker.LastCastedSkill == value)
                     return;
                 // -1 is sent when no skill is set.
-                OnPropertyChanged(EntityProperty.LastCastedSkill, value != null ? value.MyId : -1, toSendRPC: true);
+                OnPropertyChanged(EntityProperty.LastCastedSkillId, value != null ? value.MyId : -1, reliable: true);
 
                 attacker.LastCastedSkill = value;
             }

@@ -4,6 +4,7 @@ using Assets._Controllable._EntityPreferences;
 using Assets._Controllable.BasicEntity;
 using Assets._Controller;
 using Assets._Debug;
+using Assets._Network.Codes;
 using Assets._Tools;
 using ExitGames.Client.Photon;
 using UnityEngine;

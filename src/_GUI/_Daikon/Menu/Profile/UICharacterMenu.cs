@@ -135,7 +135,7 @@ namespace _GUI._Daikon.Menu.Profile {
 		/// Updates only the slot matching the item's type. A null item or any other type leaves
 		/// every sprite unchanged. A tier outside Tier0-Tier3 throws.
 		/// </summary>
-		public void SetUpEquippedItem(Item obj) {
+		public void SetUpEquippedItem(Galmetec.ServerEngine.Client.Model.Item obj) {
 			string weaponSlot = WeaponSlotNameSteel;
 			string armorSlot = ArmorSlotNameSteel;
 			var armor = obj == null
@@ -190,7 +190,7 @@ namespace _GUI._Daikon.Menu.Profile {
 		/// Resets the matching slot to the Steel sprite. Items other than armour or weapon change
 		/// nothing.
 		/// </summary>
-		public void SetUpRemovedItem(Item obj) {
+		public void SetUpRemovedItem(Galmetec.ServerEngine.Client.Model.Item obj) {
 			string weaponSlot = WeaponSlotNameSteel;
 			string armorSlot = ArmorSlotNameSteel;
 			var armor = obj == null
@@ -212,7 +212,7 @@ namespace _GUI._Daikon.Menu.Profile {
 		/// The parameter is unused. Only the first armour and first weapon found count. A missing
 		/// type leaves its sprite as it was rather than resetting it to Steel.
 		/// </summary>
-		public void SetUpItemSlots(Item obj) {
+		public void SetUpItemSlots(Galmetec.ServerEngine.Client.Model.Item obj) {
 			string weaponSlot = WeaponSlotNameSteel;
 			string armorSlot = ArmorSlotNameSteel;
 			if (hero.EquippedItems != null) {
@@ -418,7 +418,7 @@ namespace _GUI._Daikon.Menu.Profile {
 		/// </summary>
 		private void SetHeroView(HeroInitValues hero) {
 			GradientTexture.Show();
-			if (hero.powerType == BasicEntity.AttackPowerType.Magic && hero.fightStyle == HeroFightStyle.Range) {
+			if (hero.powerType == Assets._Controllable.BasicEntity.AttackPowerType.Magic && hero.fightStyle == HeroFightStyle.Range) {
 				SetViewSettings(magicHeroView);
 			} else if (hero.fightStyle == HeroFightStyle.Range) {
 				SetViewSettings(rangeHeroView);
@@ -549,7 +549,7 @@ namespace _GUI._Daikon.Menu.Profile {
 			RefreshStats();
 		}
 
-		private void OnEquipemntItemChange(Item obj) {
+		private void OnEquipemntItemChange(Galmetec.ServerEngine.Client.Model.Item obj) {
 			RefreshStats();
 		}
 

@@ -97,14 +97,14 @@ namespace Assets._GUI._Daikon.Menu.Shop.Page
             // still bound. The other button ends the purchase as failed.
             if(heroUserDatas == null)
             {
-                UIDialog.instance.Show(LanguageManager.GetLocalizedString(LocalizationKey.RESTORE_FAILED), UIDialog.DialogType.OK_RETRY, null, (UIDialog.OnButtonClick) (() =>
+                UIDialog.instance.Show(LanguageManager.GetLocalizedString(LocalizationKey.RESTORE_FAILED), UIDialog.DialogType.OK_RETRY, new UIDialog.OnButtonClick[] { (UIDialog.OnButtonClick) (() =>
                     {
                         UIDialog.instance.Show(LanguageManager.GetLocalizedString(LocalizationKey.SHOP_REFRESHING_HEROES), UIDialog.DialogType.LOADING);
                         ServiceManager.OutGameUserProfile.RefreshHeroes();
                     }), (UIDialog.OnButtonClick) (() =>
                     {
                         this.PurchasingEnded(false);
-                    }));
+                    }) }, null);
                 return;
             }
 

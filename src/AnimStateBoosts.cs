@@ -1,0 +1,7 @@
+public enum AnimStateBoosts
+{
+	None,
+	Slow,
+	SlowMove,
+	FastMove
+}

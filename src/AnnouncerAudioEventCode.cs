@@ -1,0 +1,7 @@
+public enum AnnouncerAudioEventCode
+{
+	VICTORY,
+	DEFEAT,
+	CONQUEST_LOCKED,
+	CONQUEST_UNLOCKED
+}

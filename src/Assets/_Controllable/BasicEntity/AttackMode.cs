@@ -1,0 +1,9 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public enum AttackMode
+	{
+		Normal,
+		Aggressive,
+		Defensive
+	}
+}

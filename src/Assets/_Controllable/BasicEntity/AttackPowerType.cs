@@ -1,0 +1,8 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public enum AttackPowerType
+	{
+		Physical,
+		Magic
+	}
+}

@@ -1,0 +1,10 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public enum EntitySkillEffect
+	{
+		None,
+		Push,
+		Slide,
+		Teleport
+	}
+}

@@ -1,0 +1,10 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public enum FowVisibilityState
+	{
+		Normal,
+		AlwaysVisible,
+		AlwaysRevealer,
+		Concealed
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public interface IAttackingSpawnControllable : ISpawnControllable, IAttackerControllable
+	{
+		Skill Skill { get; }
+		void UseSkill();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public interface IMovingSpawnControllable : ISpawnControllable, IMoverControllable
+	{
+		Skill Skill { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Assets._Controllable.BasicEntity
+{
+	public enum RewardKillState
+	{
+		Kill,
+		Assist,
+		Team
+	}
+}

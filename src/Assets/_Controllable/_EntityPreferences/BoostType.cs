@@ -1,0 +1,34 @@
+namespace Assets._Controllable._EntityPreferences
+{
+	public enum BoostType
+	{
+		None,
+		Life,
+		LifeRegen,
+		HPChange,
+		Mana,
+		ManaRegen,
+		Armor,
+		MagicResist,
+		Attack,
+		ASpeed,
+		AttackRange,
+		MSpeed,
+		AbilityPower,
+		CooldownReduction,
+		Vampirism,
+		Distortion,
+		Expertise,
+		ChanceToBeSeen,
+		Stunned,
+		Silenced,
+		Snare,
+		Blind,
+		Confusion,
+		Disarm,
+		WorldBane,
+		Bleeding,
+		Incineration,
+		Hypothermia
+	}
+}

@@ -1,0 +1,15 @@
+namespace Assets._Debug
+{
+    public enum DebugOption
+    {
+        attack,
+        avoid,
+        bots,
+        hiqlobby,
+        minimap,
+        network,
+        pathlog,
+        score,
+        testroom
+    }
+}

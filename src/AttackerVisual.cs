@@ -1,0 +1,6 @@
+/// <summary>
+/// Visual side of units that attack. The entity reads it as its AttackerVisual.
+/// </summary>
+public class AttackerVisual : EntityVisual
+{
+}

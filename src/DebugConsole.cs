@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Assets._Controller;
+using Assets._Manager;
+using UnityEngine;
+
+/// <summary>
+/// The developers' command console: commands are registered by name (case-insensitive) and run
+/// from a typed line, the first word naming the command and the whole split line passed as args.
+/// </summary>
+public class DebugConsole : Singleton<DebugConsole>
+{
+    public delegate object DebugCommand(params string[] args);
+
+    public delegate object DebugRemoteCommand(string[] args, HeroMasterController controller);
+
+    private static readonly Dictionary<string, DebugCommand> commands = new Dictionary<string, DebugCommand>(StringComparer.OrdinalIgnoreCase);
+    private static readonly Dictionary<string, string> commandHelp = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+    public static bool IsOpen { get; set; }
+
+    /// <summary>
+    /// A later registration under the same name replaces the earlier one.
+    /// </summary>
+    public static void RegisterCommand(string commandString, DebugCommand commandCallback, params string[] help)
+    {
+        commands[commandString] = commandCallback;
+        commandHelp[commandString] = help == null ? string.Empty : string.Join(" ", help);
+    }
+
+    /// <summary>
+    /// The command runs with the master controller of the local hero when this client has one,
+    /// otherwise with null (the command then forwards itself through DebugManager.RemoteCommand).
+    /// </summary>
+    public static void RegisterRemoteCommand(string commandString, DebugRemoteCommand commandCallback)
+    {
+        RegisterCommand(commandString, args => commandCallback(args, LocalMasterController()));
+    }
+
+    public static void UnRegisterCommand(string commandString)
+    {
+        commands.Remove(commandString);
+        commandHelp.Remove(commandString);
+    }
+
+    /// <summary>
+    /// Runs one typed line and logs the answer. Unknown commands answer "Unknown command"; an
+    /// exception from a command is logged and answered with its message.
+    /// </summary>
+    public static object RunCommand(string line)
+    {
+        if (string.IsNullOrEmpty(line) || line.Trim().Length == 0)
+        {
+            return null;
+        }
+        string[] args = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        DebugCommand command;
+        object answer;
+        if (!commands.TryGetValue(args[0], out command))
+        {
+            answer = "Unknown command: " + args[0];
+        }
+        else
+        {
+            try
+            {
+                answer = command(args);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                answer = e.Message;
+            }
+        }
+        Debug.Log("> " + line + "\n" + answer);
+        return answer;
+    }
+
+    private static HeroMasterController LocalMasterController()
+    {
+        if (PlayerManager.instance == null || PlayerManager.instance.LocalHero == null)
+        {
+            return null;
+        }
+        return PlayerManager.instance.LocalHero.Controller as HeroMasterController;
+    }
+}

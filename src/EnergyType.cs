@@ -1,0 +1,11 @@
+public enum EnergyType
+{
+	None,
+	Mana,
+	Energy,
+	Rage,
+	Focus,
+	Stamina,
+	Leadership,
+	Life
+}

@@ -1,0 +1,12 @@
+namespace Galmetec.ServerEngine.Client.Model
+{
+    /// <summary>
+    /// What a shop purchase buys; the server takes it by name.
+    /// </summary>
+    public enum ProductType
+    {
+        Hero,
+        Skin,
+        InventoryPage
+    }
+}

@@ -1,0 +1,5 @@
+public enum HeroFightStyle
+{
+	Melee,
+	Range
+}

@@ -1,0 +1,9 @@
+public enum HeroStyle
+{
+	Warrior,
+	Ranger,
+	Caster,
+	WarriorNRanger,
+	WarriorNCaster,
+	RangerNCaster
+}

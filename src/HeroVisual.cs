@@ -1,0 +1,6 @@
+/// <summary>
+/// Visual side of heroes.
+/// </summary>
+public class HeroVisual : MoverVisual
+{
+}

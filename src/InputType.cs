@@ -1,0 +1,6 @@
+public enum InputType
+{
+	Mouse,
+	Touch,
+	Pad
+}

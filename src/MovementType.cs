@@ -1,0 +1,5 @@
+public enum MovementType
+{
+	Tap,
+	Joystick
+}

@@ -1,0 +1,4 @@
+public enum MusicAudioEventCode
+{
+	MENU_THEME
+}

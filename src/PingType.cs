@@ -1,0 +1,7 @@
+public enum PingType
+{
+	Attack,
+	Defend,
+	Push,
+	Retreat
+}

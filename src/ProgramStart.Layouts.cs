@@ -1,0 +1,168 @@
+using _GUI._Daikon.Core;
+using _GUI._Daikon.HUD;
+using _GUI._Daikon.Layout;
+using _GUI._Daikon.Menu;
+using _GUI._Daikon.Menu.Champion;
+using _GUI._Daikon.Menu.Play;
+using _GUI._Daikon.Menu.Profile;
+using _GUI._Daikon.Menu.RoomLobby;
+using _GUI._Daikon.Popup;
+using _GUI._Daikon.Screen;
+using Assets._GUI._Daikon.Menu.Summary;
+using Assets._GUI._Daikon.Popup;
+using Assets._OutGame;
+using UnityEngine;
+
+/// <summary>
+/// The GUI layouts that LayoutManager creates from their prefabs: the common layout (loading
+/// screen, dialogs), the menu layout (a menu for each UIMenuType and the menus inside them) and
+/// the game layout (the HUD).
+/// </summary>
+public static partial class ProgramStart
+{
+    static readonly System.Type[] SharedViews = { typeof(UIHeader), typeof(UIMenuNavigation), typeof(UIGameLoadingScreen) };
+
+    // ---- CommonLayout ----
+
+    static GameObject CommonLayoutPrefab()
+    {
+        GameObject root = GuiRoot(LayoutManager.CommonLayoutPrefab);
+        root.AddComponent<UILayout>();
+        Child(root, "AudioEvents").AddComponent<AudioEvents>();
+
+        var loading = View<UILoadingScreen>(root, "LoadingScreen");
+        loading.gameLoadingScreen43 = View<UIGameLoadingScreen>(loading.gameObject, "GameLoadingScreen43");
+        loading.gameLoadingScreen169 = View<UIGameLoadingScreen>(loading.gameObject, "GameLoadingScreen169");
+
+        Dialog(root);
+        View<UITutorialDialog>(root, "TutorialDialog");
+        View<UITutorialPopup>(root, "TutorialPopup");
+        View<UIRewardDialog>(root, "RewardDialog");
+        View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
+        View<UIWaitForFriendActivity>(root, "WaitForFriendActivity");
+        FillControls(root, SharedViews);
+
+        Bind<UITutorialDialog>(root, "CloseButton", "OnCloseClick");
+        Bind<UITutorialDialog>(root, "CloseDontShowButton", "OnCloseDontShow");
+        return root;
+    }
+
+    // ---- MenuLayout ----
+
+    static GameObject MenuLayoutPrefab()
+    {
+        GameObject root = GuiRoot(LayoutManager.MenuLayoutPrefab);
+        var layout = root.AddComponent<UIMenuLayout>();
+        Child(root, "AudioEvents").AddComponent<AudioEvents>();
+
+        var container = View<UIMenu>(root, "MenuContainer");
+        layout.MenuContainer = container;
+        GameObject menus = container.gameObject;
+
+        var login = View<UILogin>(menus, "Login");
+
+        var mainMenu = View<UIMainMenu>(menus, "MainMenu");
+        GameObject main = mainMenu.gameObject;
+        mainMenu.Header = View<UIHeader>(main, "Header");
+        mainMenu.Navigation = View<UIMenuNavigation>(main, "Navigation");
+        mainMenu.Navigation.Menu = mainMenu;
+        var news = View<UINewsMenu>(main, "NewsMenu");
+        mainMenu.InitialChild = news;
+        View<NewsOverlay>(main, "NewsOverlay");
+
+        var playMenu = View<UIPlayMenu>(main, "PlayMenu");
+        View<UIPVPMenu>(playMenu.gameObject, "PVPMenu");
+        var coop = View<UICOOPMenu>(playMenu.gameObject, "COOPMenu");
+        var practice = View<UIOfflinePlay>(playMenu.gameObject, "OfflinePlay");
+        playMenu.menuOffline = practice;
+        View<UICreateGame>(playMenu.gameObject, "CreateGame");
+        View<UIJoinGame>(playMenu.gameObject, "JoinGame");
+        View<UITutorials>(playMenu.gameObject, "Tutorials");
+
+        var shop = View<UIShopMenu>(main, "ShopMenu");
+        var profile = View<UIProfileMenu>(main, "ProfileMenu");
+        var character = View<UICharacterMenu>(profile.gameObject, "CharacterMenu");
+        View<EquipmentMenu>(character.gameObject, "EquipmentMenu");
+        View<SkillsMenu>(character.gameObject, "SkillsMenu");
+        View<ProficienciesMenu>(character.gameObject, "ProficienciesMenu");
+        View<MutuationMenu>(character.gameObject, "MutuationMenu");
+        View<UISettingsMenu>(main, "SettingsMenu");
+        var friends = View<UIFriendsMenu>(main, "FriendsMenu");
+        View<UICredits>(main, "Credits");
+        View<UITutorial>(main, "Tutorial");
+        View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");
+
+        var roomLobby = View<UIRoomLobby>(menus, "RoomLobby");
+        var summary = View<UISummary>(menus, "Summary");
+
+        layout.menuItems = new[]
+        {
+            new UIMenuItem { Type = UIMenuType.Login, Menu = login },
+            new UIMenuItem { Type = UIMenuType.MainMenu, Menu = mainMenu },
+            new UIMenuItem { Type = UIMenuType.PlayMenu, Menu = playMenu },
+            new UIMenuItem { Type = UIMenuType.PracticeMenu, Menu = practice },
+            new UIMenuItem { Type = UIMenuType.COOPMenu, Menu = coop },
+            new UIMenuItem { Type = UIMenuType.ShopMenu, Menu = shop },
+            new UIMenuItem { Type = UIMenuType.Friends, Menu = friends },
+            new UIMenuItem { Type = UIMenuType.RoomLobby, Menu = roomLobby },
+            new UIMenuItem { Type = UIMenuType.MatchSummary, Menu = summary },
+        };
+        layout.MenuFonts = new System.Collections.Generic.List<dfFont>();
+        FillControls(root, SharedViews);
+
+        Bind<UILogin>(root, "EULAButton", "OnEULAClick");
+        Bind<UINewsMenu>(root, "TutorialButton", "OnTutorialClick");
+        Bind<UINewsMenu>(root, "FirstNewsButton", "OnFirstNewsClick");
+        Bind<UINewsMenu>(root, "SecondNewsButton", "OnSecondNewsClick");
+        Bind<UITutorial>(root, "beginnerButton", "OnTutorialClick");
+        Bind<UITutorial>(root, "veteranButton", "OnPlayClick");
+        Bind<UIJoinGame>(root, "joinButton", "OnJoinClick");
+        Bind<UIOfflinePlay>(root, "EasyBotsCheckbox", "OnEasyBotsCheckChanged", "CheckChanged");
+        Bind<UIOfflinePlay>(root, "MediumBotsCheckbox", "OnMediumBotsCheckChanged", "CheckChanged");
+        Bind<UIOfflinePlay>(root, "HardBotsCheckbox", "OnHardBotsCheckChanged", "CheckChanged");
+        Bind<UICharacterMenu>(root, "LeftPanelButton", "OnLeftPanelButtonClick");
+        Bind<EquipmentMenu>(root, "CraftRibbonButton", "OnCraftRibbonClick");
+        Bind<SkillsMenu>(root, "ResetButton", "OnResetButtonClick");
+        Bind<ProficienciesMenu>(root, "ResetButton", "OnResetButtonClick");
+        Bind<UISettingsMenu>(root, "EULAButton", "OnEULAClick");
+        Bind<UISettingsMenu>(root, "PrivacyPolicyButton", "OnPrivacyPolicyClick");
+        Bind<UISettingsMenu>(root, "GameCenterButton", "OnGameCenterClick");
+        Bind<UISettingsMenu>(root, "GameServicesButton", "OnGameServicesClick");
+        Bind<UISettingsMenu>(root, "qualitySlider", "OnQualityValueChanged", "ValueChanged");
+        Bind<UISettingsMenu>(root, "screenSlider", "OnScreenValueChanged", "ValueChanged");
+        Bind<UISettingsMenu>(root, "musicSlider", "OnMusicValueChanged", "ValueChanged");
+        Bind<UISettingsMenu>(root, "soundsSlider", "OnSoundValueChanged", "ValueChanged");
+        Bind<UISummary>(root, "exitButton", "OnExitButton");
+        return root;
+    }
+
+    // ---- GameLayout ----
+
+    static GameObject GameLayoutPrefab()
+    {
+        GameObject root = GuiRoot(LayoutManager.GameLayoutPrefab);
+        root.AddComponent<UIGameLayout>();
+        Child(root, "AudioEvents").AddComponent<AudioEvents>();
+
+        // The HUD parts the layout's fields name are made by FillControls; these are the others.
+        View<HUDMiniMap>(root, "HUDMiniMap");
+        View<HUDLogs>(root, "HUDLogs");
+        View<HUDPings>(root, "HUDPings");
+        View<HUDUnits>(root, "HUDUnits");
+        View<HUDResults>(root, "HUDResults");
+        View<HUDSkillTooltip>(root, "HUDSkillTooltip");
+        FillControls(root, SharedViews);
+
+        Bind<HUDMiniMap>(root, "SettingsButton", "OnSettingsClick");
+        Bind<HUDSkills>(root, "SkillButton", "OnSkillButtonClick");
+        Bind<HUDSkills>(root, "PlusButton", "OnPlusButtonClick");
+        Bind<HUDOptions>(root, "ReturnButton", "OnReturnClick");
+        Bind<HUDOptions>(root, "ToggleMusicButton", "OnToggleMusicClick");
+        Bind<HUDOptions>(root, "ToggleSoundButton", "OnToggleSoundClick");
+        Bind<HUDOptions>(root, "QuitButton", "OnQuitClick");
+        Bind<HUDPlayer>(root, "ShowStatsButton", "OnShowStatsClick");
+        Bind<HUDPlayer>(root, "avatar", "OnHeroAvatar");
+        Bind<HUDPlayer>(root, "StatsButton", "OnHeroStats");
+        return root;
+    }
+}

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using _GUI._Daikon.Core;
+using UnityEngine;
+
+/// <summary>
+/// The views' parts of the program's start: controls made for a component's fields, as the
+/// editor's prefabs hold them, and the event bindings the editor made between a control's event
+/// and a script's handler.
+/// </summary>
+public static partial class ProgramStart
+{
+    const int MaxFillDepth = 3;
+
+    /// <summary>
+    /// A child GameObject named name under parent, holding the control T.
+    /// </summary>
+    static T Control<T>(GameObject parent, string name) where T : Component
+    {
+        return Child(parent, name).AddComponent<T>();
+    }
+
+    /// <summary>
+    /// A view script T on its own child GameObject, on the control it wraps: a dfButton for
+    /// buttons, a dfPanel for the others.
+    /// </summary>
+    static T View<T>(GameObject parent, string name) where T : Component
+    {
+        return (T)View(parent, name, typeof(T));
+    }
+
+    static Component View(GameObject parent, string name, Type type)
+    {
+        GameObject go = Child(parent, name);
+        go.AddComponent(typeof(UIButton).IsAssignableFrom(type) ? typeof(dfButton) : typeof(dfPanel));
+        return go.AddComponent(type);
+    }
+
+    /// <summary>
+    /// The dialog UIPopup shows, with its three buttons, its text and its preloader.
+    /// </summary>
+    static _GUI._Daikon.Popup.UIDialog Dialog(GameObject parent)
+    {
+        var dialog = View<_GUI._Daikon.Popup.UIDialog>(parent, "Dialog");
+        dialog.buttonLeft = Control<dfButton>(dialog.gameObject, "ButtonLeft");
+        dialog.buttonCenter = Control<dfButton>(dialog.gameObject, "ButtonCenter");
+        dialog.buttonRight = Control<dfButton>(dialog.gameObject, "ButtonRight");
+        dialog.textMessage = Control<dfLabel>(dialog.gameObject, "TextMessage");
+        dialog.preloader = Control<dfPanel>(dialog.gameObject, "Preloader").gameObject;
+        dialog.FullScreenBackground = Control<dfPanel>(parent, "FullScreenBackground");
+        return dialog;
+    }
+
+    // ---- the controls for a component's fields ----
+
+    /// <summary>
+    /// For every script under root, each of its serialized fields still empty that holds a
+    /// control (df*), a view script (UIElement) or a GameObject gets a child named after the
+    /// field; a field of a menu type (a UIMenu kind) or of another type marked shared gets the one
+    /// under root, when there is one, and a field of the plain UIMenu type is left to the caller.
+    /// Arrays and lists of these start empty.
+    /// </summary>
+    static void FillControls(GameObject root, params Type[] shared)
+    {
+        foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(true).ToArray())
+            FillFields(root, script, shared, 0);
+    }
+
+    static void FillFields(GameObject root, Component script, Type[] shared, int depth)
+    {
+        for (Type t = script.GetType(); t != null && t.Assembly == typeof(ProgramStart).Assembly; t = t.BaseType)
+        {
+            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!Serialized(field))
+                    continue;
+                Type type = field.FieldType;
+                object value = field.GetValue(script);
+                if (type.IsArray && IsViewPart(type.GetElementType()))
+                {
+                    if (value == null)
+                        field.SetValue(script, Array.CreateInstance(type.GetElementType(), 0));
+                    continue;
+                }
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsViewPart(type.GetGenericArguments()[0]))
+                {
+                    if (value == null)
+                        field.SetValue(script, Activator.CreateInstance(type));
+                    continue;
+                }
+                if (!IsViewPart(type) || (value as UnityEngine.Object) != null)
+                    continue;
+                if (type == typeof(UIMenu))
+                    continue;
+                if (typeof(UIMenu).IsAssignableFrom(type) || shared.Contains(type))
+                {
+                    Component found = root.GetComponentsInChildren(type, true).FirstOrDefault();
+                    if (found != null)
+                    {
+                        field.SetValue(script, found);
+                        continue;
+                    }
+                }
+                if (depth >= MaxFillDepth)
+                    continue;
+                field.SetValue(script, FieldPart(root, script.gameObject, field.Name, type, shared, depth));
+            }
+        }
+    }
+
+    static object FieldPart(GameObject root, GameObject parent, string name, Type type, Type[] shared, int depth)
+    {
+        if (type == typeof(GameObject))
+            return Control<dfPanel>(parent, name).gameObject;
+        if (typeof(dfControl).IsAssignableFrom(type))
+            return Child(parent, name).AddComponent(type == typeof(dfControl) ? typeof(dfPanel) : type);
+        Component view = View(parent, name, type);
+        FillFields(root, view, shared, depth + 1);
+        return view;
+    }
+
+    static bool IsViewPart(Type type)
+    {
+        return type == typeof(GameObject)
+            || (typeof(dfControl).IsAssignableFrom(type) && !type.IsAbstract)
+            || (typeof(UIElement).IsAssignableFrom(type) && !type.IsAbstract);
+    }
+
+    static bool Serialized(FieldInfo field)
+    {
+        if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
+            return false;
+        return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
+    }
+
+    // ---- the event bindings ----
+
+    /// <summary>
+    /// Binds the event of the control named control, under the script T in root (made as a child
+    /// of the script when there is none), to the script's handler.
+    /// </summary>
+    static void Bind<T>(GameObject root, string control, string handler, string eventName = "Click") where T : Component
+    {
+        T target = root.GetComponentsInChildren<T>(true).FirstOrDefault();
+        if (target == null)
+        {
+            Debug.LogError("No " + typeof(T).Name + " to bind " + control + " to");
+            return;
+        }
+        Transform source = FindDeep(target.transform, control);
+        dfControl sourceControl = source != null ? source.GetComponent<dfControl>() : (dfControl)Child(target.gameObject, control).AddComponent(ControlFor(eventName));
+        EventBinding binding = sourceControl.gameObject.AddComponent<EventBinding>();
+        binding.DataSource = sourceControl;
+        binding.EventName = eventName;
+        binding.DataTarget = target;
+        binding.MethodName = handler;
+    }
+
+    /// <summary>
+    /// The control that raises the event: a checkbox, a slider or a button.
+    /// </summary>
+    static Type ControlFor(string eventName)
+    {
+        if (eventName == "CheckChanged")
+            return typeof(dfCheckbox);
+        if (eventName == "ValueChanged")
+            return typeof(dfSlider);
+        return typeof(dfButton);
+    }
+
+    static Transform FindDeep(Transform parent, string name)
+    {
+        foreach (Transform child in parent)
+        {
+            if (child.name == name)
+                return child;
+            Transform found = FindDeep(child, name);
+            if (found != null)
+                return found;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// An event binding as the editor makes it (Daikon Forge's dfEventBinding): while enabled, the
+    /// source control's event calls the target script's method, with the event's arguments or
+    /// with none.
+    /// </summary>
+    public class EventBinding : MonoBehaviour
+    {
+        public Component DataSource;
+        public string EventName;
+        public Component DataTarget;
+        public string MethodName;
+
+        EventInfo boundEvent;
+        Delegate handler;
+
+        void OnEnable()
+        {
+            if (DataSource == null || DataTarget == null || handler != null)
+                return;
+            boundEvent = DataSource.GetType().GetEvent(EventName);
+            MethodInfo method = DataTarget.GetType().GetMethod(MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (boundEvent == null || method == null)
+            {
+                Debug.LogError("Can't bind " + DataSource.name + "." + EventName + " to " + DataTarget.GetType().Name + "." + MethodName);
+                return;
+            }
+            handler = CreateHandler(boundEvent.EventHandlerType, DataTarget, method);
+            boundEvent.AddEventHandler(DataSource, handler);
+        }
+
+        void OnDisable()
+        {
+            if (handler != null && DataSource != null)
+                boundEvent.RemoveEventHandler(DataSource, handler);
+            handler = null;
+        }
+
+        static Delegate CreateHandler(Type handlerType, object target, MethodInfo method)
+        {
+            ParameterExpression[] args = handlerType.GetMethod("Invoke").GetParameters()
+                .Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+            ParameterInfo[] wanted = method.GetParameters();
+            IEnumerable<Expression> passed = wanted.Length == 0
+                ? Enumerable.Empty<Expression>()
+                : args.Take(wanted.Length).Select((a, i) => (Expression)Expression.Convert(a, wanted[i].ParameterType));
+            Expression call = Expression.Call(Expression.Constant(target), method, passed);
+            return Expression.Lambda(handlerType, call, args).Compile();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+public enum SkillAudioEventCode
+{
+	StartSkill,
+	BulletRelease,
+	BulletMove,
+	BulletHit,
+	Explosion,
+	AutoAttackHit,
+	HailstormColdExplosion,
+	SuccubAuraShoot,
+	TrollEarthquke,
+	WayOfAlchemy,
+	WayOfAlchemyEnhanced,
+	WayOfSign1,
+	WayOfSign1Enhanced,
+	WayOfSign2,
+	WayOfSign2Enhanced,
+	WayOfSwordDash,
+	WayOfSwordFinalDash
+}

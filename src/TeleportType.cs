@@ -1,0 +1,6 @@
+public enum TeleportType
+{
+	Default,
+	Closer,
+	Further
+}

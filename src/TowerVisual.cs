@@ -1,0 +1,6 @@
+/// <summary>
+/// Visual side of towers.
+/// </summary>
+public class TowerVisual : AttackerVisual
+{
+}

@@ -1,0 +1,8 @@
+namespace _GUI._Daikon.Menu.Play
+{
+    public enum MatchmakingMode
+    {
+        PVP,
+        COOP
+    }
+}

@@ -1,0 +1,8 @@
+namespace _GUI._Daikon.Menu
+{
+    public enum UIHeaderType
+    {
+        Player,
+        Matchmaking
+    }
+}
