@@ -49,7 +49,7 @@ namespace Host
                     {
                         var c = Find(rest, output);
                         if (c != null)
-                            c.HostClick();
+                            Safely(c.HostClick);
                         Engine.Step();
                         return true;
                     }
@@ -59,7 +59,7 @@ namespace Host
                         string path = split < 0 ? rest : rest.Substring(0, split);
                         var box = Find(path, output) as dfTextbox;
                         if (box != null)
-                            box.HostType(split < 0 ? "" : rest.Substring(split + 1));
+                            Safely(() => box.HostType(split < 0 ? "" : rest.Substring(split + 1)));
                         Engine.Step();
                         return true;
                     }
@@ -90,6 +90,19 @@ namespace Host
                 default:
                     output.WriteLine("unknown command: " + line);
                     return true;
+            }
+        }
+
+        /// <summary>What the game's handlers throw is logged, as Unity logs it, and the run goes on.</summary>
+        static void Safely(Action input)
+        {
+            try
+            {
+                input();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
 

@@ -37,7 +37,6 @@ public static partial class ProgramStart
         Dialog(root);
         View<UITutorialDialog>(root, "TutorialDialog");
         View<UITutorialPopup>(root, "TutorialPopup");
-        View<UIRewardDialog>(root, "RewardDialog");
         View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
         View<UIWaitForFriendActivity>(root, "WaitForFriendActivity");
         FillControls(root, SharedViews);
@@ -54,12 +53,15 @@ public static partial class ProgramStart
         GameObject root = GuiRoot(LayoutManager.MenuLayoutPrefab);
         var layout = root.AddComponent<UIMenuLayout>();
         Child(root, "AudioEvents").AddComponent<AudioEvents>();
+        { var am = UnityEngine.Object.FindObjectOfType<AudioManager>(); if (am != null && am.audioEvents.eventsMusic == null) { am.audioEvents.eventsMusic = new AudioEvents.MusicEvent[0]; am.audioEvents.eventsGUI = new AudioEvents.GUIEvent[0]; am.audioEvents.eventsAnnouncer = new AudioEvents.AnnouncerEvent[0]; } } // TEMP
+        { var tmpcam = Child(root, "TEMPCAM"); tmpcam.tag = "MainCamera"; tmpcam.AddComponent<Camera>(); } // TEMP
 
         var container = View<UIMenu>(root, "MenuContainer");
         layout.MenuContainer = container;
         GameObject menus = container.gameObject;
 
         var login = View<UILogin>(menus, "Login");
+        login.StateType = GameStateType.Login;
 
         var mainMenu = View<UIMainMenu>(menus, "MainMenu");
         GameObject main = mainMenu.gameObject;
@@ -71,18 +73,30 @@ public static partial class ProgramStart
         View<NewsOverlay>(main, "NewsOverlay");
 
         var playMenu = View<UIPlayMenu>(main, "PlayMenu");
-        View<UIPVPMenu>(playMenu.gameObject, "PVPMenu");
+        var pvp = View<UIPVPMenu>(playMenu.gameObject, "PVPMenu");
         var coop = View<UICOOPMenu>(playMenu.gameObject, "COOPMenu");
         var practice = View<UIOfflinePlay>(playMenu.gameObject, "OfflinePlay");
         playMenu.menuOffline = practice;
-        View<UICreateGame>(playMenu.gameObject, "CreateGame");
-        View<UIJoinGame>(playMenu.gameObject, "JoinGame");
+        // One map list (a singleton) serves the three menus that pick a map.
+        UIMapManager maps = MapsContainer(playMenu.gameObject);
+        pvp.MapsContainer = maps;
+        coop.MapsContainer = maps;
+        practice.MapsContainer = maps;
+        var createGame = View<UICreateGame>(playMenu.gameObject, "CreateGame");
+        createGame.mapListItemPrefab = Prefab<dfButton>("MapListItem", typeof(UIMapScrollListItem));
+        var joinGame = View<UIJoinGame>(playMenu.gameObject, "JoinGame");
+        joinGame.gameListItemPrefab = Prefab<dfButton>("GameListItem", typeof(UIGameScrollListItem));
         View<UITutorials>(playMenu.gameObject, "Tutorials");
 
         var shop = View<UIShopMenu>(main, "ShopMenu");
         var profile = View<UIProfileMenu>(main, "ProfileMenu");
+        profile.SectionNavigation = profile.gameObject.AddComponent<UIProfileMenuSectionNavigation>();
         var character = View<UICharacterMenu>(profile.gameObject, "CharacterMenu");
-        View<EquipmentMenu>(character.gameObject, "EquipmentMenu");
+        var equipment = View<EquipmentMenu>(character.gameObject, "EquipmentMenu");
+        View<CraftingMenu>(equipment.gameObject, "CraftingMenu");
+        equipment.InventoryItemPrefab = Prefab<dfTextureSprite>("InventoryItem", typeof(InventoryDragableItem), typeof(dfPropertyBinding));
+        equipment.InventoryRibbonPrefab = Prefab<dfCheckbox>("InventoryRibbon");
+        Control<dfLabel>(equipment.InventoryRibbonPrefab, "Label");
         View<SkillsMenu>(character.gameObject, "SkillsMenu");
         View<ProficienciesMenu>(character.gameObject, "ProficienciesMenu");
         View<MutuationMenu>(character.gameObject, "MutuationMenu");
@@ -94,6 +108,8 @@ public static partial class ProgramStart
 
         var roomLobby = View<UIRoomLobby>(menus, "RoomLobby");
         var summary = View<UISummary>(menus, "Summary");
+        summary.RewardDialog = View<UIRewardDialog>(summary.gameObject, "RewardDialog");
+        summary.RewardDialog.Summary = summary;
 
         layout.menuItems = new[]
         {
@@ -110,6 +126,7 @@ public static partial class ProgramStart
         layout.MenuFonts = new System.Collections.Generic.List<dfFont>();
         FillControls(root, SharedViews);
 
+        Bind<UILogin>(root, "buttonOK", "OnOK");
         Bind<UILogin>(root, "EULAButton", "OnEULAClick");
         Bind<UINewsMenu>(root, "TutorialButton", "OnTutorialClick");
         Bind<UINewsMenu>(root, "FirstNewsButton", "OnFirstNewsClick");
@@ -134,6 +151,22 @@ public static partial class ProgramStart
         Bind<UISettingsMenu>(root, "soundsSlider", "OnSoundValueChanged", "ValueChanged");
         Bind<UISummary>(root, "exitButton", "OnExitButton");
         return root;
+    }
+
+    /// <summary>
+    /// The scrolling list of map buttons, one for each of the maps, with its roller.
+    /// </summary>
+    static UIMapManager MapsContainer(GameObject parent)
+    {
+        GameObject go = Control<dfScrollPanel>(parent, "MapsContainer").gameObject;
+        go.AddComponent<Assets.DFGUI.Scripts.Controls.Galmetec.dfMapsMenuRoller>();
+        var maps = go.AddComponent<UIMapManager>();
+        maps.MapButtonPrefab = Prefab<dfButton>("MapButton", typeof(UIPlayMenuMapButton));
+        maps.MapDivider = Prefab<dfPanel>("MapDivider");
+        maps.AvailableMaps = new System.Collections.Generic.List<MapPrefab>();
+        foreach (Assets.maps.Map map in Maps)
+            maps.AvailableMaps.Add(new MapPrefab { MapName = map.mapName });
+        return maps;
     }
 
     // ---- GameLayout ----

@@ -34,9 +34,23 @@ public static partial class ProgramStart
 
     static Component View(GameObject parent, string name, Type type)
     {
-        GameObject go = Child(parent, name);
+        GameObject go = parent != null ? Child(parent, name) : new GameObject(name);
         go.AddComponent(typeof(UIButton).IsAssignableFrom(type) ? typeof(dfButton) : typeof(dfPanel));
         return go.AddComponent(type);
+    }
+
+    /// <summary>
+    /// A prefab that the code copies (Instantiate/AddPrefab): a root object, an asset while a
+    /// layout is built, holding the control TControl and the scripts, their fields filled.
+    /// </summary>
+    static GameObject Prefab<TControl>(string name, params Type[] scripts) where TControl : dfControl
+    {
+        var go = new GameObject(name);
+        go.AddComponent<TControl>();
+        foreach (Type script in scripts)
+            go.AddComponent(script);
+        FillControls(go);
+        return go;
     }
 
     /// <summary>
@@ -58,10 +72,11 @@ public static partial class ProgramStart
 
     /// <summary>
     /// For every script under root, each of its serialized fields still empty that holds a
-    /// control (df*), a view script (UIElement) or a GameObject gets a child named after the
+    /// control (df*), a view script (see IsViewPart) or a GameObject gets a child named after the
     /// field; a field of a menu type (a UIMenu kind) or of another type marked shared gets the one
-    /// under root, when there is one, and a field of the plain UIMenu type is left to the caller.
-    /// Arrays and lists of these start empty.
+    /// under root, when there is one; menus are made by the caller, and a field of the plain
+    /// UIMenu type is left to it.
+    /// Arrays and lists start empty, as Unity's serializer leaves them.
     /// </summary>
     static void FillControls(GameObject root, params Type[] shared)
     {
@@ -79,54 +94,100 @@ public static partial class ProgramStart
                     continue;
                 Type type = field.FieldType;
                 object value = field.GetValue(script);
-                if (type.IsArray && IsViewPart(type.GetElementType()))
+                if (type.IsArray)
                 {
                     if (value == null)
                         field.SetValue(script, Array.CreateInstance(type.GetElementType(), 0));
                     continue;
                 }
-                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsViewPart(type.GetGenericArguments()[0]))
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     if (value == null)
                         field.SetValue(script, Activator.CreateInstance(type));
                     continue;
                 }
+                if (Environment.GetEnvironmentVariable("VIEWDUMP") != null && !IsViewPart(type) && typeof(Component).IsAssignableFrom(type) && (value as UnityEngine.Object) == null)
+                    Console.WriteLine("DUMP " + root.name + " " + script.GetType().Name + "." + field.Name + " : " + type.FullName);
                 if (!IsViewPart(type) || (value as UnityEngine.Object) != null)
-                    continue;
-                if (type == typeof(UIMenu))
                     continue;
                 if (typeof(UIMenu).IsAssignableFrom(type) || shared.Contains(type))
                 {
-                    Component found = root.GetComponentsInChildren(type, true).FirstOrDefault();
+                    Component found = type == typeof(UIMenu) ? null : root.GetComponentsInChildren(type, true).FirstOrDefault();
                     if (found != null)
-                    {
                         field.SetValue(script, found);
+                    if (found != null || typeof(UIMenu).IsAssignableFrom(type))
                         continue;
-                    }
                 }
                 if (depth >= MaxFillDepth)
                     continue;
-                field.SetValue(script, FieldPart(root, script.gameObject, field.Name, type, shared, depth));
+
+                GameObject parent = IsPrefabField(field) ? null : script.gameObject;
+                field.SetValue(script, FieldPart(root, parent, field.Name, type, shared, depth));
             }
         }
     }
 
     static object FieldPart(GameObject root, GameObject parent, string name, Type type, Type[] shared, int depth)
     {
-        if (type == typeof(GameObject))
-            return Control<dfPanel>(parent, name).gameObject;
-        if (typeof(dfControl).IsAssignableFrom(type))
-            return Child(parent, name).AddComponent(type == typeof(dfControl) ? typeof(dfPanel) : type);
+        if (IsEngineComponent(type))
+        {
+            GameObject go = parent != null ? Child(parent, name) : new GameObject(name);
+            return type == typeof(Transform) ? go.transform : go.AddComponent(type);
+        }
+        if (type == typeof(GameObject) || typeof(dfControl).IsAssignableFrom(type))
+        {
+            GameObject go = parent != null ? Child(parent, name) : new GameObject(name);
+            Component control = go.AddComponent(type == typeof(GameObject) || type == typeof(dfControl) ? typeof(dfPanel) : type);
+            return type == typeof(GameObject) ? (object)go : control;
+        }
         Component view = View(parent, name, type);
         FillFields(root, view, shared, depth + 1);
         return view;
     }
 
+    /// <summary>
+    /// A GameObject, a control, or a script of the game or of Daikon Forge (a view script, a
+    /// tween, a layout); not an engine component (art), a manager (one of a kind) nor an entity
+    /// (a prefab that a view only points to).
+    /// </summary>
+    /// <summary>
+    /// A field named ...Prefab points to a prefab of its own, not to a child: made as a root
+    /// object (an asset while a prefab is built), copied by the code with Instantiate/AddPrefab.
+    /// </summary>
+    static bool IsPrefabField(FieldInfo field)
+    {
+        return field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase);
+    }
+
     static bool IsViewPart(Type type)
     {
-        return type == typeof(GameObject)
-            || (typeof(dfControl).IsAssignableFrom(type) && !type.IsAbstract)
-            || (typeof(UIElement).IsAssignableFrom(type) && !type.IsAbstract);
+        if (type == typeof(GameObject) || (typeof(dfControl).IsAssignableFrom(type) && !type.IsAbstract))
+            return true;
+        if (IsEngineComponent(type))
+            return true;
+        return typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract
+            && (type.Namespace == null || !type.Namespace.StartsWith("UnityEngine"))
+            && !IsManager(type) && !typeof(Assets._Controllable.BasicEntity.Entity).IsAssignableFrom(type);
+    }
+
+    /// <summary>
+    /// An engine component a view points to (a camera, a particle system, a light, a renderer, a
+    /// transform marking a place): a plain child holding it.
+    /// </summary>
+    static bool IsEngineComponent(Type type)
+    {
+        return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(MonoBehaviour).IsAssignableFrom(type)
+            && type.Namespace == "UnityEngine";
+    }
+
+    static bool IsManager(Type type)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(Singleton<>) || t.GetGenericTypeDefinition() == typeof(PersistentSingleton<>)))
+                return true;
+        }
+        return false;
     }
 
     static bool Serialized(FieldInfo field)

@@ -33,7 +33,7 @@ namespace GameServer
         public const string ErrorNotFound = "NOT_FOUND";
         public const string ErrorBadRequest = "BAD_REQUEST";
 
-        static BackendServer defaultServer = new BackendServer();
+        static BackendServer defaultServer = CreateDefault();
 
         /// <summary>The server the in-process transport talks to; tests may replace it.</summary>
         public static BackendServer Default

@@ -18,12 +18,17 @@ namespace _GUI._Daikon.Core
         public UIMenu CurrentChild { get; private set; }
 
         /// <summary>
-        /// The game state that is current when read (GameStateManager.Current); null before the
-        /// first state.
+        /// The game state this menu belongs to (None for most menus), set on the menu.
         /// </summary>
+        public GameStateType StateType;
+
         public GameState GameState
         {
-            get { return GameStateManager.Current != null ? GameStateManager.Current.State : null; }
+            get
+            {
+                GameStateItem item = GameStates.instance != null ? GameStates.instance.GetGameStateItem(StateType) : null;
+                return item != null ? item.State : null;
+            }
         }
 
         public UIMenu Parent

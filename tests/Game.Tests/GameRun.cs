@@ -1,0 +1,33 @@
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the program from its start in a process of its own (the host, as a player would start
+    /// it), feeding it host commands, and returns what it printed.
+    /// </summary>
+    public static class GameRun
+    {
+        public static string Play(params string[] commands)
+        {
+            string host = Path.Combine(Path.GetDirectoryName(typeof(GameRun).Assembly.Location), "Host.dll");
+            var info = new ProcessStartInfo("dotnet", "\"" + host + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            using (var process = Process.Start(info))
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                foreach (var command in commands)
+                    process.StandardInput.WriteLine(command);
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+                process.WaitForExit(120000);
+                return output.Result;
+            }
+        }
+    }
+}
