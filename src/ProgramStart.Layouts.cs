@@ -1,3 +1,4 @@
+using System.Linq;
 using _GUI._Daikon.Core;
 using _GUI._Daikon.HUD;
 using _GUI._Daikon.Layout;
@@ -37,9 +38,9 @@ public static partial class ProgramStart
         Dialog(root);
         View<UITutorialDialog>(root, "TutorialDialog");
         View<UITutorialPopup>(root, "TutorialPopup");
-        View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
-        View<UIWaitForFriendActivity>(root, "WaitForFriendActivity");
+        var friendsConnecting = View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
         FillControls(root, SharedViews);
+        StartHidden(friendsConnecting);
 
         Bind<UITutorialDialog>(root, "CloseButton", "OnCloseClick");
         Bind<UITutorialDialog>(root, "CloseDontShowButton", "OnCloseDontShow");
@@ -53,8 +54,6 @@ public static partial class ProgramStart
         GameObject root = GuiRoot(LayoutManager.MenuLayoutPrefab);
         var layout = root.AddComponent<UIMenuLayout>();
         Child(root, "AudioEvents").AddComponent<AudioEvents>();
-        { var am = UnityEngine.Object.FindObjectOfType<AudioManager>(); if (am != null && am.audioEvents.eventsMusic == null) { am.audioEvents.eventsMusic = new AudioEvents.MusicEvent[0]; am.audioEvents.eventsGUI = new AudioEvents.GUIEvent[0]; am.audioEvents.eventsAnnouncer = new AudioEvents.AnnouncerEvent[0]; } } // TEMP
-        { var tmpcam = Child(root, "TEMPCAM"); tmpcam.tag = "MainCamera"; tmpcam.AddComponent<Camera>(); } // TEMP
 
         var container = View<UIMenu>(root, "MenuContainer");
         layout.MenuContainer = container;
@@ -70,6 +69,7 @@ public static partial class ProgramStart
         mainMenu.Navigation.Menu = mainMenu;
         var news = View<UINewsMenu>(main, "NewsMenu");
         mainMenu.InitialChild = news;
+        news.LeaderboardsButton = Control<dfButton>(news.gameObject, "LeaderboardsButton");
         View<NewsOverlay>(main, "NewsOverlay");
 
         var playMenu = View<UIPlayMenu>(main, "PlayMenu");
@@ -89,8 +89,13 @@ public static partial class ProgramStart
         View<UITutorials>(playMenu.gameObject, "Tutorials");
 
         var shop = View<UIShopMenu>(main, "ShopMenu");
+        shop.ChampionButtonPrefab = Prefab<dfPanel>("ChampionButton", typeof(Assets._GUI._Daikon.Menu.Shop.UIShopButtonChampion));
+        shop.BundleButtonPrefab = Prefab<dfPanel>("BundleButton", typeof(Assets._GUI._Daikon.Menu.Shop.UIShopButtonBundle));
+        shop.SkinRibbonPrefab = Prefab<dfPanel>("SkinRibbon", typeof(Assets._GUI._Daikon.Menu.Shop.UIShopSkinRibbon));
         var profile = View<UIProfileMenu>(main, "ProfileMenu");
         profile.SectionNavigation = profile.gameObject.AddComponent<UIProfileMenuSectionNavigation>();
+        profile.profileCharacterListItem = Prefab<dfButton>("ProfileCharacterListItem", typeof(ProfileCharacterListItem));
+        profile.profileCharacterListPlaceholder = Prefab<dfPanel>("ProfileCharacterListPlaceholder", typeof(ProfileCharacterListPlaceholder));
         var character = View<UICharacterMenu>(profile.gameObject, "CharacterMenu");
         var equipment = View<EquipmentMenu>(character.gameObject, "EquipmentMenu");
         View<CraftingMenu>(equipment.gameObject, "CraftingMenu");
@@ -100,11 +105,21 @@ public static partial class ProgramStart
         View<SkillsMenu>(character.gameObject, "SkillsMenu");
         View<ProficienciesMenu>(character.gameObject, "ProficienciesMenu");
         View<MutuationMenu>(character.gameObject, "MutuationMenu");
-        View<UISettingsMenu>(main, "SettingsMenu");
+        var settings = View<UISettingsMenu>(main, "SettingsMenu");
+        settings.FlagItemPrefab = Prefab<dfButton>("FlagItem", typeof(SettingsFlagItem));
+        settings.screenSlider = Control<dfSlider>(settings.gameObject, "screenSlider");
+        settings.soundsSlider = Control<dfSlider>(settings.gameObject, "soundsSlider");
+        settings.screenSlider.gameObject.AddComponent<ControlNavigation>();
+        settings.soundsSlider.gameObject.AddComponent<ControlNavigation>();
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");
         View<UICredits>(main, "Credits");
         View<UITutorial>(main, "Tutorial");
         View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");
+
+        news.PlayButton = MenuButton<UIPlayMenuButton>(news.gameObject, "PlayButton", playMenu);
+        news.ProfileButton = MenuButton<UIMenuButton>(news.gameObject, "ProfileButton", profile);
+        news.ShopButton = MenuButton<UIMenuButton>(news.gameObject, "ShopButton", shop);
+        news.SettingsButton = MenuButton<UIMenuButton>(news.gameObject, "SettingsButton", settings);
 
         var roomLobby = View<UIRoomLobby>(menus, "RoomLobby");
         var summary = View<UISummary>(menus, "Summary");
@@ -125,6 +140,7 @@ public static partial class ProgramStart
         };
         layout.MenuFonts = new System.Collections.Generic.List<dfFont>();
         FillControls(root, SharedViews);
+        StartHidden(container.GetComponentsInChildren<UIMenu>(true).Where(menu => menu != container).ToArray());
 
         Bind<UILogin>(root, "buttonOK", "OnOK");
         Bind<UILogin>(root, "EULAButton", "OnEULAClick");
@@ -141,6 +157,7 @@ public static partial class ProgramStart
         Bind<EquipmentMenu>(root, "CraftRibbonButton", "OnCraftRibbonClick");
         Bind<SkillsMenu>(root, "ResetButton", "OnResetButtonClick");
         Bind<ProficienciesMenu>(root, "ResetButton", "OnResetButtonClick");
+        Bind<UISettingsMenu>(root, "ApplyButton", "OnApply");
         Bind<UISettingsMenu>(root, "EULAButton", "OnEULAClick");
         Bind<UISettingsMenu>(root, "PrivacyPolicyButton", "OnPrivacyPolicyClick");
         Bind<UISettingsMenu>(root, "GameCenterButton", "OnGameCenterClick");

@@ -16,6 +16,15 @@ public static partial class ProgramStart
     const int MaxFillDepth = 3;
 
     /// <summary>
+    /// Fields of a view that hold what the code picks at run time, empty in the editor's prefab.
+    /// </summary>
+    static readonly string[] LeftEmpty =
+    {
+        "UIShopMenu.CurrentChampionButton",
+        "UIShopMenu.CurrentSkinPanel",
+    };
+
+    /// <summary>
     /// A child GameObject named name under parent, holding the control T.
     /// </summary>
     static T Control<T>(GameObject parent, string name) where T : Component
@@ -54,6 +63,27 @@ public static partial class ProgramStart
     }
 
     /// <summary>
+    /// A button that brings in menu (a UIMenuButton kind on a dfButton), with its pad navigation.
+    /// </summary>
+    static dfButton MenuButton<T>(GameObject parent, string name, UIMenu menu) where T : UIMenuButton
+    {
+        var button = View<T>(parent, name);
+        button.Menu = menu;
+        button.gameObject.AddComponent<ControlNavigation>();
+        return button.GetComponent<dfButton>();
+    }
+
+    /// <summary>
+    /// The views hidden in the editor's prefab until the code shows them: their controls start
+    /// invisible.
+    /// </summary>
+    static void StartHidden(params Component[] views)
+    {
+        foreach (Component view in views)
+            view.GetComponent<dfControl>().IsVisible = false;
+    }
+
+    /// <summary>
     /// The dialog UIPopup shows, with its three buttons, its text and its preloader.
     /// </summary>
     static _GUI._Daikon.Popup.UIDialog Dialog(GameObject parent)
@@ -62,6 +92,12 @@ public static partial class ProgramStart
         dialog.buttonLeft = Control<dfButton>(dialog.gameObject, "ButtonLeft");
         dialog.buttonCenter = Control<dfButton>(dialog.gameObject, "ButtonCenter");
         dialog.buttonRight = Control<dfButton>(dialog.gameObject, "ButtonRight");
+        dialog.buttonLeft.gameObject.AddComponent<ControlNavigation>();
+        dialog.buttonCenter.gameObject.AddComponent<ControlNavigation>();
+        dialog.buttonRight.gameObject.AddComponent<ControlNavigation>();
+        // The code turns the right button's sprites between red and green by name.
+        dialog.buttonRight.BackgroundSprite = "button-red";
+        dialog.buttonRight.FocusSprite = "button-red-focus";
         dialog.textMessage = Control<dfLabel>(dialog.gameObject, "TextMessage");
         dialog.preloader = Control<dfPanel>(dialog.gameObject, "Preloader").gameObject;
         dialog.FullScreenBackground = Control<dfPanel>(parent, "FullScreenBackground");
@@ -86,11 +122,14 @@ public static partial class ProgramStart
 
     static void FillFields(GameObject root, Component script, Type[] shared, int depth)
     {
+        // Pad navigation's fields point at other controls, set by the code or left empty.
+        if (script is ControlNavigation)
+            return;
         for (Type t = script.GetType(); t != null && t.Assembly == typeof(ProgramStart).Assembly; t = t.BaseType)
         {
             foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (!Serialized(field))
+                if (!Serialized(field) || LeftEmpty.Contains(t.Name + "." + field.Name))
                     continue;
                 Type type = field.FieldType;
                 object value = field.GetValue(script);
@@ -106,8 +145,6 @@ public static partial class ProgramStart
                         field.SetValue(script, Activator.CreateInstance(type));
                     continue;
                 }
-                if (Environment.GetEnvironmentVariable("VIEWDUMP") != null && !IsViewPart(type) && typeof(Component).IsAssignableFrom(type) && (value as UnityEngine.Object) == null)
-                    Console.WriteLine("DUMP " + root.name + " " + script.GetType().Name + "." + field.Name + " : " + type.FullName);
                 if (!IsViewPart(type) || (value as UnityEngine.Object) != null)
                     continue;
                 if (typeof(UIMenu).IsAssignableFrom(type) || shared.Contains(type))
@@ -192,7 +229,7 @@ public static partial class ProgramStart
 
     static bool Serialized(FieldInfo field)
     {
-        if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
+        if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsDefined(typeof(HideInInspector), false))
             return false;
         return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
     }

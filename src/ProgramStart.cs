@@ -104,7 +104,6 @@ public static partial class ProgramStart
         new GameObject("PlayerManager").AddComponent<Assets._Manager.PlayerManager>();
         new GameObject("InitDataManager").AddComponent<InitDataManager>().LoadInitType = LoadInitDataType.JsonWWW;
         new GameObject("MapManager").AddComponent<MapManager>().maps = Maps;
-        new GameObject("UIMapManager").AddComponent<UIMapManager>();
         new GameObject("DataLoader").AddComponent<DataLoader>();
         new GameObject("TextureManager").AddComponent<TextureManager>();
         new GameObject("DataPackageManager").AddComponent<DataPackageManager>();
@@ -123,6 +122,7 @@ public static partial class ProgramStart
         var audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.trans = audio.transform;
         audio.audioEvents = Child(audio.gameObject, "AudioEvents").AddComponent<AudioEvents>();
+        FillControls(audio.gameObject);
 
         var effects = new GameObject("EffectManager").AddComponent<EffectManager>();
         effects.trans = effects.transform;
@@ -136,6 +136,11 @@ public static partial class ProgramStart
         preview.heroPedestal = Child(preview.gameObject, "HeroPedestal");
         preview.heroPedestalNews = Child(preview.gameObject, "HeroPedestalNews");
         preview.CurrentCharacterGameObjects = new System.Collections.Generic.List<GameObject>();
+        FillControls(preview.gameObject);
+
+        var menuCamera = new GameObject("Main Camera");
+        menuCamera.tag = "MainCamera";
+        menuCamera.AddComponent<Camera>();
 
         // Made last, as its Start moves the session to its first state.
         new GameObject("GameManager").AddComponent<Assets.game.GameManager>();

@@ -105,7 +105,6 @@ namespace _GUI._Daikon.Menu
             if (textFieldUsernameMobile.Text.IsEmptyOrNull())
                 return;
 
-            _loginState = this.GameState as LoginState; // TEMPHACK
             _loginState.SetPlayerName(textFieldUsernameMobile.Text);
 
         }
