@@ -125,9 +125,27 @@ namespace Host
             return c;
         }
 
+        /// <summary>
+        /// GameObject names joined by '/'; a later sibling of the same name gets '#2', '#3', ...
+        /// so that every path names one control.
+        /// </summary>
         public static string PathOf(Transform t)
         {
-            return t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
+            string name = t.gameObject.name;
+            if (t.parent != null)
+            {
+                int same = 0;
+                foreach (Transform sibling in t.parent)
+                {
+                    if (sibling == t)
+                        break;
+                    if (sibling.gameObject.name == name)
+                        same++;
+                }
+                if (same > 0)
+                    name += "#" + (same + 1);
+            }
+            return t.parent == null ? name : PathOf(t.parent) + "/" + name;
         }
     }
 }

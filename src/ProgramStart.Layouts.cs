@@ -109,6 +109,8 @@ public static partial class ProgramStart
         settings.FlagItemPrefab = Prefab<dfButton>("FlagItem", typeof(SettingsFlagItem));
         settings.screenSlider = Control<dfSlider>(settings.gameObject, "screenSlider");
         settings.soundsSlider = Control<dfSlider>(settings.gameObject, "soundsSlider");
+        settings.musicSlider = Control<dfSlider>(settings.gameObject, "musicSlider");
+        settings.soundsSlider.MaxValue = settings.musicSlider.MaxValue = 1f;
         settings.screenSlider.gameObject.AddComponent<ControlNavigation>();
         settings.soundsSlider.gameObject.AddComponent<ControlNavigation>();
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using Assets.maps;
 using UnityEngine;
@@ -61,7 +62,7 @@ public static partial class ProgramStart
         Child(managers, "FileDownloader").AddComponent<FileDownloader>();
         Child(managers, "FileUploader").AddComponent<FileUploader>();
 
-        new GameObject("LanguageManager").AddComponent<Assets._Manager.LanguageManager>();
+        new GameObject("LanguageManager").AddComponent<Assets._Manager.LanguageManager>().availableLanguages = new List<string> { "EN", "PL" };
 
         // The updater's GUI: the progress of the download and the dialog UIPopup shows.
         GameObject gui = GuiRoot("UpdaterGUI");

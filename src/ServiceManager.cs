@@ -333,7 +333,8 @@ public class ServiceManager : PersistentSingleton<ServiceManager>
         if (String.IsNullOrEmpty(OutGameUserProfile.Username))
             OutGameUserProfile.Username = User.Username;
         if (CharacterRotationService.CurrentRotation == null)
-            CharacterRotationService.CurrentRotation = ProfileArchive.RotationFromJson(PlayerPrefs.GetString(PrefsKeys.CharacterRotation, string.Empty));
+            CharacterRotationService.CurrentRotation = ProfileArchive.RotationFromJson(PlayerPrefs.GetString(PrefsKeys.CharacterRotation, string.Empty))
+                ?? new HeroRotation();
         RaiseUserProfileRecieve();
     }
 

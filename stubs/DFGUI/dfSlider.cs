@@ -1,5 +1,6 @@
 // Stand-in for Daikon Forge GUI's dfSlider and dfProgressBar: keep a value between MinValue and
 // MaxValue and fire ValueChanged; nothing is drawn.
+using System.Globalization;
 using UnityEngine;
 
 public class dfSlider : dfControl
@@ -35,6 +36,20 @@ public class dfSlider : dfControl
             if (ValueChanged != null)
                 ValueChanged(this, value);
         }
+    }
+
+    // A press sets the value under the pointer, across the slider's width.
+    protected override void OnMouseDownHost(dfMouseEventArgs args)
+    {
+        Rect r = GetScreenRect();
+        if (r.width > 0f)
+            Value = minValue + (maxValue - minValue) * Mathf.Clamp01((Input.mousePosition.x - r.x) / r.width);
+        base.OnMouseDownHost(args);
+    }
+
+    public override string HostText
+    {
+        get { return rawValue.ToString("0.##", CultureInfo.InvariantCulture); }
     }
 
     // Galmetec's addition: sets the value without firing ValueChanged.

@@ -21,8 +21,14 @@ namespace GameServer
     public partial class BackendServer
     {
         /// <summary>The default server: a new one holding the catalogue file's entries, when the file is there.</summary>
+        /// <summary>
+        /// The server of this run, or null when the setting PROGRAM_GAMESERVER is "down": then the
+        /// backend cannot be reached.
+        /// </summary>
         static BackendServer CreateDefault()
         {
+            if (Environment.GetEnvironmentVariable("PROGRAM_GAMESERVER") == "down")
+                return null;
             var server = new BackendServer();
             string path = CatalogueFile;
             if (path != null && File.Exists(path))

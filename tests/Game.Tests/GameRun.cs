@@ -11,6 +11,12 @@ namespace Game.Tests
     {
         public static string Play(params string[] commands)
         {
+            return PlayWith(null, commands);
+        }
+
+        /// <summary>As Play, with one setting (an environment variable, "NAME=value") for the run.</summary>
+        public static string PlayWith(string setting, params string[] commands)
+        {
             string host = Path.Combine(Path.GetDirectoryName(typeof(GameRun).Assembly.Location), "Host.dll");
             var info = new ProcessStartInfo("dotnet", "\"" + host + "\"")
             {
@@ -18,6 +24,8 @@ namespace Game.Tests
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
             };
+            if (setting != null)
+                info.Environment[setting.Substring(0, setting.IndexOf('='))] = setting.Substring(setting.IndexOf('=') + 1);
             using (var process = Process.Start(info))
             {
                 var output = process.StandardOutput.ReadToEndAsync();

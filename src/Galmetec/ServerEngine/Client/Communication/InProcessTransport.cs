@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace Galmetec.ServerEngine.Client.Communication
 {
@@ -9,7 +10,10 @@ namespace Galmetec.ServerEngine.Client.Communication
     {
         public Dictionary<string, object> Send(string service, string method, Dictionary<string, object> arguments)
         {
-            return GameServer.BackendServer.Default.Handle(service, method, arguments);
+            GameServer.BackendServer server = GameServer.BackendServer.Default;
+            if (server == null)
+                throw new IOException("The game server can't be reached.");
+            return server.Handle(service, method, arguments);
         }
     }
 }

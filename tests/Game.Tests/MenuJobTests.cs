@@ -1,0 +1,97 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The out-of-game jobs, from the program's start, as a player drives them.</summary>
+    public class MenuJobTests
+    {
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+
+        static string[] After(string[] first, params string[] then)
+        {
+            var all = new string[first.Length + then.Length];
+            first.CopyTo(all, 0);
+            then.CopyTo(all, first.Length);
+            return all;
+        }
+
+        [Fact]
+        public void ANewPlayerLogsInWithANameAndReachesTheMainMenuWithTheProfileInTheHeader()
+        {
+            string output = GameRun.Play(After(LogIn, "screen"));
+
+            Assert.Contains("Creating user..", output);
+            Assert.Contains("Login success", output);
+            Assert.Contains("Header/PlayerNameLabel dfLabel Gerald", output);
+            Assert.Contains("Header/PlayerLevelLabel dfLabel 1", output);
+            Assert.Contains("Header/resourceMain dfLabel 100", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ARefusedNameShowsItsMessageAndTheNextNameKeepsTheSameAccount()
+        {
+            string output = GameRun.Play("wait 30", "type Login/textFieldUsernameMobile ab", "click Login/buttonOK", "wait 5", "screen",
+                "click Dialog/ButtonCenter", "wait 2", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "screen");
+
+            Assert.Contains("Dialog/TextMessage dfLabel The name is too short.", output);
+            Assert.Contains("Header/PlayerNameLabel dfLabel Gerald", output);
+            Assert.Equal(1, Count(output, "Creating user.."));
+        }
+
+        [Fact]
+        public void MenusOpenAndBackAndEscapeReturnAlongTheStack()
+        {
+            string output = GameRun.Play(After(LogIn, "click NewsMenu/ProfileButton", "wait 1", "screen", "click Navigation/BackButton", "wait 1",
+                "click NewsMenu/SettingsButton", "wait 1", "screen", "key Escape", "wait 1", "screen"));
+
+            string[] screens = output.Split(new[] { "OutGameCharacterPreview" }, System.StringSplitOptions.None);
+            Assert.Contains(screens, s => s.Contains("MainMenu/ProfileMenu dfPanel") && !s.Contains("NewsMenu/PlayButton"));
+            Assert.Contains(screens, s => s.Contains("MainMenu/SettingsMenu dfPanel"));
+            Assert.Contains("NewsMenu/PlayButton dfButton", screens[screens.Length - 1]);
+            Assert.DoesNotContain("MainMenu/SettingsMenu dfPanel", screens[screens.Length - 1]);
+        }
+
+        [Fact]
+        public void TheQuitPopupsButtonsRunTheirHandlers()
+        {
+            string output = GameRun.Play(After(LogIn, "key Escape", "wait 1", "screen", "click Dialog/ButtonRight", "wait 1", "screen",
+                "key Escape", "wait 1", "click Dialog/ButtonLeft", "wait 1", "screen"));
+
+            Assert.Contains("Dialog/TextMessage dfLabel Do you want to quit?", output);
+            Assert.Contains("Application.Quit", output);
+            Assert.Equal(1, Count(output, "Application.Quit"));
+        }
+
+        [Fact]
+        public void TheSettingsMenuChangesTheMusicVolumeAndTheLanguage()
+        {
+            string output = GameRun.Play(After(LogIn, "click NewsMenu/SettingsButton", "wait 1", "mouse 25 0", "click SettingsMenu/musicSlider",
+                "click FlagItem(Clone)#2", "click SettingsMenu/ApplyButton", "wait 3", "key Escape", "wait 1",
+                "click NewsMenu/SettingsButton", "wait 1", "screen", "key Escape", "wait 1", "key Escape", "wait 1", "screen"));
+
+            Assert.Contains("Language PL loaded", output);
+            Assert.Contains("SettingsMenu/musicSlider dfSlider 0.25", output);
+            Assert.Contains("Dialog/TextMessage dfLabel Czy chcesz wyjść?", output);
+        }
+
+        [Fact]
+        public void WithTheBackendDownTheGameOffersOfflineModeAndReachesTheMainMenu()
+        {
+            string output = GameRun.PlayWith("PROGRAM_GAMESERVER=down", "wait 30", "screen", "click Dialog/ButtonCenter", "wait 10", "screen");
+
+            Assert.Contains("Dialog/TextMessage dfLabel No connection. The game starts in offline mode.", output);
+            Assert.Contains("NewsMenu/PlayButton dfButton", output);
+            Assert.DoesNotContain("Login success", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        static int Count(string text, string part)
+        {
+            int count = 0;
+            for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + part.Length))
+                count++;
+            return count;
+        }
+    }
+}
