@@ -9,6 +9,9 @@ using _GUI._Daikon.Menu.Profile;
 using _GUI._Daikon.Menu.RoomLobby;
 using _GUI._Daikon.Popup;
 using _GUI._Daikon.Screen;
+using Assets._GUI._Daikon.Menu.Shop;
+using Assets._GUI._Daikon.Menu.Shop.Page;
+using Assets._GUI._Daikon.Menu.Shop.Panel;
 using Assets._GUI._Daikon.Menu.Summary;
 using Assets._GUI._Daikon.Popup;
 using Assets._OutGame;
@@ -34,6 +37,8 @@ public static partial class ProgramStart
         var loading = View<UILoadingScreen>(root, "LoadingScreen");
         loading.gameLoadingScreen43 = View<UIGameLoadingScreen>(loading.gameObject, "GameLoadingScreen43");
         loading.gameLoadingScreen169 = View<UIGameLoadingScreen>(loading.gameObject, "GameLoadingScreen169");
+        LoadingScreenSlots(loading.gameLoadingScreen43);
+        LoadingScreenSlots(loading.gameLoadingScreen169);
 
         Dialog(root);
         View<UITutorialDialog>(root, "TutorialDialog");
@@ -82,16 +87,14 @@ public static partial class ProgramStart
         pvp.MapsContainer = maps;
         coop.MapsContainer = maps;
         practice.MapsContainer = maps;
+        PlayMenuModes(playMenu, pvp, coop, practice);
         var createGame = View<UICreateGame>(playMenu.gameObject, "CreateGame");
         createGame.mapListItemPrefab = Prefab<dfButton>("MapListItem", typeof(UIMapScrollListItem));
         var joinGame = View<UIJoinGame>(playMenu.gameObject, "JoinGame");
         joinGame.gameListItemPrefab = Prefab<dfButton>("GameListItem", typeof(UIGameScrollListItem));
         View<UITutorials>(playMenu.gameObject, "Tutorials");
 
-        var shop = View<UIShopMenu>(main, "ShopMenu");
-        shop.ChampionButtonPrefab = Prefab<dfPanel>("ChampionButton", typeof(Assets._GUI._Daikon.Menu.Shop.UIShopButtonChampion));
-        shop.BundleButtonPrefab = Prefab<dfPanel>("BundleButton", typeof(Assets._GUI._Daikon.Menu.Shop.UIShopButtonBundle));
-        shop.SkinRibbonPrefab = Prefab<dfPanel>("SkinRibbon", typeof(Assets._GUI._Daikon.Menu.Shop.UIShopSkinRibbon));
+        var shop = ShopMenu(main);
         var profile = View<UIProfileMenu>(main, "ProfileMenu");
         profile.SectionNavigation = profile.gameObject.AddComponent<UIProfileMenuSectionNavigation>();
         profile.profileCharacterListItem = Prefab<dfButton>("ProfileCharacterListItem", typeof(ProfileCharacterListItem));
@@ -120,10 +123,12 @@ public static partial class ProgramStart
 
         news.PlayButton = MenuButton<UIPlayMenuButton>(news.gameObject, "PlayButton", playMenu);
         news.ProfileButton = MenuButton<UIMenuButton>(news.gameObject, "ProfileButton", profile);
-        news.ShopButton = MenuButton<UIMenuButton>(news.gameObject, "ShopButton", shop);
+        news.ShopButton = Control<dfButton>(news.gameObject, "ShopButton");
+        news.ShopButton.gameObject.AddComponent<ControlNavigation>();
         news.SettingsButton = MenuButton<UIMenuButton>(news.gameObject, "SettingsButton", settings);
 
         var roomLobby = View<UIRoomLobby>(menus, "RoomLobby");
+        RoomLobbyView(roomLobby);
         var summary = View<UISummary>(menus, "Summary");
         summary.RewardDialog = View<UIRewardDialog>(summary.gameObject, "RewardDialog");
         summary.RewardDialog.Summary = summary;
@@ -149,6 +154,8 @@ public static partial class ProgramStart
         Bind<UINewsMenu>(root, "TutorialButton", "OnTutorialClick");
         Bind<UINewsMenu>(root, "FirstNewsButton", "OnFirstNewsClick");
         Bind<UINewsMenu>(root, "SecondNewsButton", "OnSecondNewsClick");
+        Bind<UINewsMenu>(root, "ShopButton", "OnShopClick");
+        BindShop(shop);
         Bind<UITutorial>(root, "beginnerButton", "OnTutorialClick");
         Bind<UITutorial>(root, "veteranButton", "OnPlayClick");
         Bind<UIJoinGame>(root, "joinButton", "OnJoinClick");
@@ -169,6 +176,7 @@ public static partial class ProgramStart
         Bind<UISettingsMenu>(root, "musicSlider", "OnMusicValueChanged", "ValueChanged");
         Bind<UISettingsMenu>(root, "soundsSlider", "OnSoundValueChanged", "ValueChanged");
         Bind<UISummary>(root, "exitButton", "OnExitButton");
+        RoomLobbyBindings(root);
         return root;
     }
 
@@ -186,6 +194,95 @@ public static partial class ProgramStart
         foreach (Assets.maps.Map map in Maps)
             maps.AvailableMaps.Add(new MapPrefab { MapName = map.mapName });
         return maps;
+    }
+
+    /// <summary>
+    /// The shop: the hero list in a frame of its own (the code hides and shows the list's
+    /// parent), the tab strip and, beside it, its pages in the same order (the code opens the
+    /// heroes at tab 1 and the armors at tab 2), each page a panel holding its shop page, and the
+    /// two hero ribbons the hero panel takes.
+    /// </summary>
+    static UIShopMenu ShopMenu(GameObject parent)
+    {
+        var shop = View<UIShopMenu>(parent, "ShopMenu");
+        GameObject go = shop.gameObject;
+        shop.ChampionButtonPrefab = Prefab<dfPanel>("ChampionButton", typeof(UIShopButtonChampion));
+        shop.BundleButtonPrefab = Prefab<dfPanel>("BundleButton", typeof(UIShopButtonBundle));
+        shop.SkinRibbonPrefab = SkinRibbon(null, "SkinRibbon").gameObject;
+
+        var list = Control<dfPanel>(go, "ChampionList");
+        shop.ChampionScrollPanel = Control<dfScrollPanel>(list.gameObject, "ChampionScrollPanel");
+        shop.CharacterButtonsSection = shop.ChampionScrollPanel.gameObject.AddComponent<UIShopSection>();
+
+        shop.TabStrip = Control<dfTabstrip>(go, "TabStrip");
+        foreach (string tab in new[] { "InventoryTab", "HeroesTab", "ArmorsTab", "WeaponsTab", "RestoreTab", "RedeemTab" })
+            Control<dfButton>(shop.TabStrip.gameObject, tab);
+        shop.TabStrip.TabPages = Control<dfTabContainer>(go, "TabPages");
+        GameObject pages = shop.TabStrip.TabPages.gameObject;
+
+        shop.PanelInventory = View<PanelInventory>(pages, "PanelInventory");
+        shop.ShopPageInventoryExpander = BuyPage<PageBuyInventory>(shop.PanelInventory.gameObject, "PageBuyInventory");
+        var heroes = View<PanelHeroOwnership>(pages, "PanelHeroOwnership");
+        heroes.SkinPage = BuyPage<PageBuyHeroOwnership>(heroes.gameObject, "SkinPage");
+        var armors = View<PanelHeroArmors>(pages, "PanelHeroArmors");
+        armors.SkinPage = BuyPage<PageBuyHeroItemArmor>(armors.gameObject, "SkinPage");
+        var weapons = View<PanelHeroWeapons>(pages, "PanelHeroWeapons");
+        weapons.SkinPage = BuyPage<PageBuyHeroItemWeapon>(weapons.gameObject, "SkinPage");
+        shop.PanelRestore = View<PanelRestore>(pages, "PanelRestore");
+        View<PageBuyRestore>(shop.PanelRestore.gameObject, "PageBuyRestore");
+        shop.PanelReedem = View<PanelReedem>(pages, "PanelReedem");
+        View<PageReedemCode>(shop.PanelReedem.gameObject, "PageReedemCode");
+        shop.SkinsPanels = new System.Collections.Generic.List<PanelHero> { heroes, armors, weapons };
+        StartHidden(heroes, armors, weapons, shop.PanelRestore, shop.PanelReedem);
+        // Shown by the code when no more pages can be bought.
+        shop.ShopPageInventoryExpander.MaxLimit = Control<dfPanel>(shop.ShopPageInventoryExpander.gameObject, "MaxLimit");
+        StartHidden(shop.ShopPageInventoryExpander.MaxLimit);
+
+        shop.HeroRibbons = new System.Collections.Generic.List<UIShopSkinRibbon> { SkinRibbon(go, "HeroRibbon"), SkinRibbon(go, "HeroRibbon") };
+        StartHidden(shop.HeroRibbons.ToArray());
+        return shop;
+    }
+
+    /// <summary>
+    /// A shop page with its two pay buttons, each showing its price in a label.
+    /// </summary>
+    static T BuyPage<T>(GameObject parent, string name) where T : PageBuy
+    {
+        var page = View<T>(parent, name);
+        page.PayCash = Control<dfButton>(page.gameObject, "PayCash");
+        Control<dfLabel>(page.PayCash.gameObject, "Label");
+        page.PayGame = Control<dfButton>(page.gameObject, "PayGame");
+        Control<dfLabel>(page.PayGame.gameObject, "Label");
+        return page;
+    }
+
+    /// <summary>
+    /// A ribbon of a shop panel's list: a click on it picks its item.
+    /// </summary>
+    static UIShopSkinRibbon SkinRibbon(GameObject parent, string name)
+    {
+        var ribbon = View<UIShopSkinRibbon>(parent, name);
+        FillControls(ribbon.gameObject);
+        Bind(ribbon.GetComponent<dfControl>(), ribbon, "Click");
+        return ribbon;
+    }
+
+    static void BindShop(UIShopMenu shop)
+    {
+        var champion = shop.ChampionButtonPrefab.GetComponent<UIShopButtonChampion>();
+        Bind(champion.AvatarButon, champion, "Select");
+        var bundle = shop.BundleButtonPrefab.GetComponent<UIShopButtonBundle>();
+        Bind(bundle.Buton, bundle, "Select");
+        foreach (PageBuy page in shop.GetComponentsInChildren<PageBuy>(true))
+        {
+            Bind(page.PayCash, page, "FirstButton_Click");
+            Bind(page.PayGame, page, "SecondButton_Click");
+        }
+        GameObject root = shop.gameObject;
+        Bind<PageBuyRestore>(root, "RestoreButton", "FirstButton_Click");
+        Bind<PageReedemCode>(root, "Reedem", "FirstButton_Click");
+        Bind<PageReedemCode>(root, "Textbox", "OnTextChanged", "TextChanged");
+        Bind<PageReedemCode>(root, "Textbox", "OnEnterFocusTextbox", "GotFocus");
     }
 
     // ---- GameLayout ----

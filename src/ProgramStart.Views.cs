@@ -22,6 +22,7 @@ public static partial class ProgramStart
     {
         "UIShopMenu.CurrentChampionButton",
         "UIShopMenu.CurrentSkinPanel",
+        "UISection.selectedChild",
     };
 
     /// <summary>
@@ -250,8 +251,16 @@ public static partial class ProgramStart
         }
         Transform source = FindDeep(target.transform, control);
         dfControl sourceControl = source != null ? source.GetComponent<dfControl>() : (dfControl)Child(target.gameObject, control).AddComponent(ControlFor(eventName));
-        EventBinding binding = sourceControl.gameObject.AddComponent<EventBinding>();
-        binding.DataSource = sourceControl;
+        Bind(sourceControl, target, handler, eventName);
+    }
+
+    /// <summary>
+    /// Binds the event of the control source to the handler of the script target.
+    /// </summary>
+    static void Bind(dfControl source, Component target, string handler, string eventName = "Click")
+    {
+        EventBinding binding = source.gameObject.AddComponent<EventBinding>();
+        binding.DataSource = source;
         binding.EventName = eventName;
         binding.DataTarget = target;
         binding.MethodName = handler;
@@ -302,7 +311,7 @@ public static partial class ProgramStart
             if (DataSource == null || DataTarget == null || handler != null)
                 return;
             boundEvent = DataSource.GetType().GetEvent(EventName);
-            MethodInfo method = DataTarget.GetType().GetMethod(MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            MethodInfo method = boundEvent == null ? null : FindHandler(DataTarget.GetType(), MethodName, boundEvent.EventHandlerType);
             if (boundEvent == null || method == null)
             {
                 Debug.LogError("Can't bind " + DataSource.name + "." + EventName + " to " + DataTarget.GetType().Name + "." + MethodName);
@@ -317,6 +326,33 @@ public static partial class ProgramStart
             if (handler != null && DataSource != null)
                 boundEvent.RemoveEventHandler(DataSource, handler);
             handler = null;
+        }
+
+        /// <summary>
+        /// The target's method of that name: of its overloads, the one taking the event's
+        /// arguments, else the one taking none, else the only one.
+        /// </summary>
+        static MethodInfo FindHandler(Type type, string name, Type handlerType)
+        {
+            ParameterInfo[] args = handlerType.GetMethod("Invoke").GetParameters();
+            MethodInfo[] methods = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(m => m.Name == name).ToArray();
+            return methods.FirstOrDefault(m => Takes(m.GetParameters(), args))
+                ?? methods.FirstOrDefault(m => m.GetParameters().Length == 0)
+                ?? (methods.Length == 1 ? methods[0] : null);
+        }
+
+        static bool Takes(ParameterInfo[] wanted, ParameterInfo[] args)
+        {
+            if (wanted.Length == 0 || wanted.Length > args.Length)
+                return false;
+            for (int i = 0; i < wanted.Length; i++)
+            {
+                Type a = args[i].ParameterType, w = wanted[i].ParameterType;
+                if (!w.IsAssignableFrom(a) && !a.IsAssignableFrom(w))
+                    return false;
+            }
+            return true;
         }
 
         static Delegate CreateHandler(Type handlerType, object target, MethodInfo method)

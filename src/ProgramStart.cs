@@ -119,6 +119,8 @@ public static partial class ProgramStart
         new GameObject("TutorialParticlesContainer").AddComponent<TutorialParticlesContainer>();
         new GameObject("UIColors").AddComponent<UIColors>();
         new GameObject("SkillManager").AddComponent<SkillManager>();
+        // Lives on through the games: the game layout made before a map loads listens to it.
+        new GameObject("EntityManager").AddComponent<EntityManager>();
 
         var audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.trans = audio.transform;
@@ -216,7 +218,6 @@ public static partial class ProgramStart
         statics.prefabsInScenes = new string[0];
 
         new GameObject("_workers");
-        new GameObject("EntityManager").AddComponent<EntityManager>();
         new GameObject("SpawnManager").AddComponent<SpawnManager>();
         new GameObject("MinionManager").AddComponent<MinionManager>();
         new GameObject("SelectionManager").AddComponent<SelectionManager>();
@@ -231,7 +232,16 @@ public static partial class ProgramStart
 
         var minimap = new GameObject("MinimapScreener").AddComponent<MinimapScreener>();
         minimap.fullViewMapPlane = Child(minimap.gameObject, "FullViewMapPlane").transform;
+        minimap.fullViewMapPlane.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        minimap.fogDrawer = Child(minimap.gameObject, "FogDrawer").AddComponent<MeshRenderer>();
+        minimap.fogDrawer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+        minimap.pawnDrawer = minimap.gameObject.AddComponent<PawnDrawer>();
+        minimap.effectDrawer = minimap.gameObject.AddComponent<MinimapEffectDrawer>();
+        minimap.mapLeftBot = MapLeftBot;
+        minimap.mapSize = MapSize;
         Child(minimap.gameObject, "Selector").tag = "Selector";
+
+        MapPlacements(sceneName);
 
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";

@@ -1,5 +1,5 @@
 // Stand-in for the game's backend server: its catalogue (starting heroes, the rotation pool, the
-// price list and the item kinds it hands out), read from a JSON data file, by default
+// price list, the item kinds it hands out and the redeem codes it accepts), read from a JSON data file, by default
 // data/gameserver/catalogue.json beside Program.sln (or the file the environment variable
 // PROGRAM_GAMESERVER_CATALOGUE names).
 using System;
@@ -16,6 +16,7 @@ namespace GameServer
         public int RotationSize = 3;
         public List<ProductDefinition> Products = new List<ProductDefinition>();
         public List<ItemDefinition> ItemDefinitions = new List<ItemDefinition>();
+        public List<RedeemCode> RedeemCodes = new List<RedeemCode>();
     }
 
     public partial class BackendServer
@@ -55,7 +56,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>Adds the catalogue's heroes, products and item kinds to what the server holds.</summary>
+        /// <summary>Adds the catalogue's heroes, products, item kinds and redeem codes to what the server holds.</summary>
         public void LoadCatalogue(string json)
         {
             Catalogue catalogue = JsonConvert.DeserializeObject<Catalogue>(json) ?? new Catalogue();
@@ -69,6 +70,8 @@ namespace GameServer
                 AddProduct(product);
             foreach (var definition in catalogue.ItemDefinitions)
                 AddItemDefinition(definition);
+            foreach (var code in catalogue.RedeemCodes)
+                AddRedeemCode(code);
         }
     }
 }

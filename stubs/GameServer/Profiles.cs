@@ -143,6 +143,12 @@ namespace GameServer
                 p.Reagents[type] = StartingReagents;
             foreach (var hero in StartingHeroes)
                 p.Heroes.Add(new HeroRecord { DefId = hero, IsUnlocked = true });
+            // Every other hero on sale is listed too, locked until bought.
+            foreach (var product in products.Where(x => x.ProductType == "Hero"))
+            {
+                if (FindHero(p, product.GameId) == null)
+                    p.Heroes.Add(new HeroRecord { DefId = product.GameId, IsUnlocked = false });
+            }
             profiles[userId] = p;
             return p;
         }

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal bool keepOnLoad;
         internal bool isPrefab;
         internal bool activeSelfFlag = true;
+        internal bool destroying;
 
         public GameObject() : this("New Game Object")
         {
@@ -255,16 +256,48 @@ namespace UnityEngine
             return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
+        /// <summary>
+        /// As in Unity, the whole tree's OnDisable and OnDestroy run first, while every object of
+        /// the tree is still there; then the tree is gone.
+        /// </summary>
         internal override void DestroyNow()
         {
-            if (destroyed)
+            if (destroyed || destroying)
                 return;
+            var tree = new List<GameObject>();
+            CollectTree(tree);
+            foreach (var go in tree)
+                go.destroying = true;
+            foreach (var go in tree)
+            {
+                foreach (var c in go.components.ToArray())
+                {
+                    if (!(c is Transform) && !c.destroyed)
+                        Engine.DestroyComponent(c);
+                }
+            }
+            for (int i = tree.Count - 1; i >= 0; i--)
+                tree[i].Remove();
+        }
+
+        void CollectTree(List<GameObject> tree)
+        {
+            if (destroyed || destroying)
+                return;
+            tree.Add(this);
             foreach (Transform child in transform.Cast<Transform>().ToArray())
-                child.gameObject.DestroyNow();
+                child.gameObject.CollectTree(tree);
+        }
+
+        void Remove()
+        {
             foreach (var c in components.ToArray())
             {
                 if (!(c is Transform))
-                    c.DestroyNow();
+                {
+                    c.destroyed = true;
+                    components.Remove(c);
+                }
             }
             if (transform.parent != null)
                 transform.parent.children.Remove(transform);

@@ -183,7 +183,7 @@ namespace Assets.maps
 
             Debug.Log("Loading map: " + levelName + " Game Mode: " + lastLoadedMap.gameMode);
 
-            // This coroutine only loads bundles. The scene itself is loaded through LoadLevel.
+            // The bundles load first, then the map's scene through LoadLevel.
             StartCoroutine(LoadAllBundlesAndMap(levelName));
         }
 
@@ -224,6 +224,8 @@ namespace Assets.maps
             {
                 yield return 0;
             }
+
+            yield return StartCoroutine(LoadLevel(levelName));
         }
 
         public static string GetMapBaseFolder(string levelName)
