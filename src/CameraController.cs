@@ -62,16 +62,6 @@ public class CameraController : Singleton<CameraController>
 		set { limitCamera = value; }
 	}
 
-	public Vector3 LookPoint
-	{
-		get { return lookPoint; }
-	}
-
-	public float ZoomProgress
-	{
-		get { return zoomProgress; }
-	}
-
 	public void RegisterEvents(InputType inputType)
 	{
 		registeredInput = inputType;

@@ -43,39 +43,6 @@ public class DebugConsole : Singleton<DebugConsole>
         commandHelp.Remove(commandString);
     }
 
-    /// <summary>
-    /// Runs one typed line and logs the answer. Unknown commands answer "Unknown command"; an
-    /// exception from a command is logged and answered with its message.
-    /// </summary>
-    public static object RunCommand(string line)
-    {
-        if (string.IsNullOrEmpty(line) || line.Trim().Length == 0)
-        {
-            return null;
-        }
-        string[] args = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        DebugCommand command;
-        object answer;
-        if (!commands.TryGetValue(args[0], out command))
-        {
-            answer = "Unknown command: " + args[0];
-        }
-        else
-        {
-            try
-            {
-                answer = command(args);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-                answer = e.Message;
-            }
-        }
-        Debug.Log("> " + line + "\n" + answer);
-        return answer;
-    }
-
     private static HeroMasterController LocalMasterController()
     {
         if (PlayerManager.instance == null || PlayerManager.instance.LocalHero == null)

@@ -30,11 +30,6 @@ public abstract class EntityMasterController : MonoBehaviour, IEntityController
 		get { return false; }
 	}
 
-	public bool IsInitialized
-	{
-		get { return isInitialized; }
-	}
-
 	/// <summary>
 	/// The controller sits on the entity or on one of its children.
 	/// </summary>

@@ -218,12 +218,6 @@ public abstract class EntitySlaveController : MonoBehaviour, IEntityController
 	{
 	}
 
-	protected void FireOnHandleKill(IEntityControllable victim, KillState killState)
-	{
-		if (onHandleKill != null)
-			onHandleKill(victim, killState);
-	}
-
 	public virtual void HandleSupport(float heal, IAttackerControllable supporter, Skill skill)
 	{
 		if (heal >= 0 && onHandleSupport != null)

@@ -17,11 +17,6 @@ public class GUISelectiveShadowRenderer : MonoBehaviour
         get { return renderTex; }
     }
 
-    public List<dfTextureSprite> SelectedSprites
-    {
-        get { return selectedSprites; }
-    }
-
     /// <summary>
     /// selected may be null (the shadow then covers the whole GUI).
     /// </summary>

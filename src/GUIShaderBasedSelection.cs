@@ -12,11 +12,6 @@ public class GUIShaderBasedSelection : MonoBehaviour
 
     public Camera GUICamera { get; private set; }
 
-    public List<dfTextureSprite> SelectedSprites
-    {
-        get { return selectedSprites; }
-    }
-
     public static GUIShaderBasedSelection CreateGUISelection(List<dfTextureSprite> selected, Camera guiCamera)
     {
         GameObject go = new GameObject("GUIShaderBasedSelection");

@@ -24,11 +24,6 @@ public class HeroMasterController : MoverMasterController
 			this.owner = owner;
 		}
 
-		public float Interval
-		{
-			get { return owner.Hero != null ? owner.Hero.RespawnInterval : 0f; }
-		}
-
 		public void SetInterval(float seconds)
 		{
 			if (owner.Hero != null)

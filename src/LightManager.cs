@@ -10,11 +10,6 @@ public class LightManager : MonoBehaviour
 
 	private readonly List<Renderer> renderersAffectedByLight = new List<Renderer>();
 
-	public List<Renderer> RenderersAffectedByLight
-	{
-		get { return renderersAffectedByLight; }
-	}
-
 	void Awake()
 	{
 		instance = this;

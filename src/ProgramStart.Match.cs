@@ -60,6 +60,36 @@ public static partial class ProgramStart
         }
     }
 
+    // ---- the entities' prefabs ----
+
+    const string HeroPrefabName = "Hero";
+
+    /// <summary>
+    /// The hero that PlayerManager and BotManager copy for each player: the hero and both its
+    /// controllers, the one that runs it on the game master and the one that follows it elsewhere.
+    /// </summary>
+    static GameObject HeroPrefab()
+    {
+        var hero = new GameObject(HeroPrefabName);
+        hero.AddComponent<Hero>();
+        hero.AddComponent<HeroMasterController>();
+        hero.AddComponent<HeroSlaveController>();
+        MainRendererOf(hero);
+        return hero;
+    }
+
+    /// <summary>
+    /// The renderer an entity colours and hides: a blank mesh renderer under it.
+    /// </summary>
+    static MainRenderer MainRendererOf(GameObject entity)
+    {
+        GameObject body = Child(entity, "Body");
+        var main = body.AddComponent<MainRenderer>();
+        main.mainRenderer = body.AddComponent<MeshRenderer>();
+        main.mainRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+        return main;
+    }
+
     // ---- the maps' placements: a square arena, West at the bottom, East at the top ----
 
     static readonly Vector2 MapLeftBot = new Vector2(-50f, -50f);

@@ -30,6 +30,7 @@ public static partial class ProgramStart
         Engine.RegisterPrefab(LayoutManager.CommonLayoutPrefab, CommonLayoutPrefab);
         Engine.RegisterPrefab(LayoutManager.MenuLayoutPrefab, MenuLayoutPrefab);
         Engine.RegisterPrefab(LayoutManager.GameLayoutPrefab, GameLayoutPrefab);
+        Engine.RegisterPrefab(HeroPrefabName, HeroPrefab);
 
         Engine.RegisterScene("updater", Updater);
         Engine.RegisterScene("main", MainScene);
@@ -102,7 +103,7 @@ public static partial class ProgramStart
         new GameObject("DebugConsole").AddComponent<DebugConsole>();
         new GameObject("NetworkManager").AddComponent<NetworkManager>();
         new GameObject("ServiceManager").AddComponent<ServiceManager>();
-        new GameObject("PlayerManager").AddComponent<Assets._Manager.PlayerManager>();
+        new GameObject("PlayerManager").AddComponent<Assets._Manager.PlayerManager>().prefab = ((GameObject)Resources.Load(HeroPrefabName)).GetComponent<Hero>();
         new GameObject("InitDataManager").AddComponent<InitDataManager>().LoadInitType = LoadInitDataType.JsonWWW;
         new GameObject("MapManager").AddComponent<MapManager>().maps = Maps;
         new GameObject("DataLoader").AddComponent<DataLoader>();

@@ -13,16 +13,6 @@ public class SiegeViewfinder : MonoBehaviour
 	private Action<Vector3> onTargetChosen;
 	private Siege siege;
 
-	public bool IsTargeting
-	{
-		get { return onTargetChosen != null; }
-	}
-
-	public Siege CurrentSiege
-	{
-		get { return siege; }
-	}
-
 	void Awake()
 	{
 		instance = this;

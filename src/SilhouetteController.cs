@@ -10,11 +10,6 @@ public class SilhouetteController : MonoBehaviour
 
 	private readonly Dictionary<MainRenderer, Color> silhouettes = new Dictionary<MainRenderer, Color>();
 
-	public Dictionary<MainRenderer, Color> Silhouettes
-	{
-		get { return silhouettes; }
-	}
-
 	void Awake()
 	{
 		instance = this;

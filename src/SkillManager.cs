@@ -64,13 +64,4 @@ public class SkillManager : Singleton<SkillManager>
 	{
 		skillsByGlobalId[globalId] = skill;
 	}
-
-	/// <summary>
-	/// The skill registered under the id, or null.
-	/// </summary>
-	public Skill GetSkillByGlobalId(int globalId)
-	{
-		Skill skill;
-		return skillsByGlobalId.TryGetValue(globalId, out skill) ? skill : null;
-	}
 }

@@ -29,11 +29,6 @@ namespace Logging
             Application.logMessageReceived += OnLog;
         }
 
-        public static IList<string> Logs
-        {
-            get { return logs; }
-        }
-
         public static void ClearLogs()
         {
             lock (logs)

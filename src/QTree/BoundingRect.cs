@@ -28,10 +28,5 @@ namespace QTree
 		{
 			return x <= other.xMax && other.x <= xMax && y <= other.yMax && other.y <= yMax;
 		}
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= x && point.x <= xMax && point.y >= y && point.y <= yMax;
-		}
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for Daikon Forge GUI's dfSlider and dfProgressBar: keep a value between MinValue and
-// MaxValue and fire ValueChanged; nothing is drawn.
+// Stand-in for Daikon Forge GUI's dfSlider and dfProgressBar: keep a value between a minimum and
+// a maximum and fire ValueChanged; nothing is drawn.
 using System.Globalization;
 using UnityEngine;
 
@@ -10,12 +10,6 @@ public class dfSlider : dfControl
     [SerializeField] float rawValue;
 
     public event PropertyChangedEventHandler<float> ValueChanged;
-
-    public float MinValue
-    {
-        get { return minValue; }
-        set { minValue = value; }
-    }
 
     public float MaxValue
     {
@@ -65,18 +59,6 @@ public class dfProgressBar : dfControl
     [SerializeField] float minValue;
     [SerializeField] float maxValue = 1f;
     [SerializeField] float rawValue;
-
-    public float MinValue
-    {
-        get { return minValue; }
-        set { minValue = value; }
-    }
-
-    public float MaxValue
-    {
-        get { return maxValue; }
-        set { maxValue = value; }
-    }
 
     public float Value
     {

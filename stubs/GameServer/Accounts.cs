@@ -45,8 +45,6 @@ namespace GameServer
         int nextUserId = 1;
         int nextSession = 1;
 
-        public IList<Account> Accounts { get { return accounts; } }
-
         Account FindAccount(int userId)
         {
             return accounts.FirstOrDefault(a => a.UserId == userId);

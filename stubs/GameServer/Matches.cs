@@ -45,8 +45,6 @@ namespace GameServer
         readonly List<MatchRecord> matches = new List<MatchRecord>();
         int nextMatchId = 1;
 
-        public IList<MatchRecord> Matches { get { return matches; } }
-
         MatchRecord FindMatch(int id)
         {
             return matches.FirstOrDefault(m => m.Id == id);

@@ -131,8 +131,6 @@ namespace GameServer
                 itemDefinitions[definition.DefId] = definition;
         }
 
-        public IEnumerable<ItemDefinition> ItemDefinitions { get { return itemDefinitions.Values; } }
-
         Profile EnsureProfile(int userId)
         {
             Profile p = GetProfile(userId);

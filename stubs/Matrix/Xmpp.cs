@@ -248,11 +248,6 @@ namespace Matrix.Xmpp.Register
 
     public class RegisterEventArgs : EventArgs
     {
-        public RegisterEventArgs(Register register)
-        {
-            Register = register;
-        }
-
         public Register Register { get; private set; }
     }
 }
@@ -268,11 +263,6 @@ namespace Matrix.Xmpp.RosterItemExchange
 
     public class RosterExchangeEventArgs : EventArgs
     {
-        public RosterExchangeEventArgs(Exchange exchange)
-        {
-            Exchange = exchange;
-        }
-
         public Exchange Exchange { get; private set; }
     }
 }
@@ -281,6 +271,5 @@ namespace Matrix.Xmpp.Sasl
 {
     public class SaslEventArgs : EventArgs
     {
-        public string Failure { get; set; }
     }
 }

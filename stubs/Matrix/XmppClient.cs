@@ -11,41 +11,21 @@ namespace Matrix.Xmpp.Client
 {
     public class IqEventArgs : EventArgs
     {
-        public IqEventArgs(Iq iq)
-        {
-            Iq = iq;
-        }
-
         public Iq Iq { get; private set; }
     }
 
     public class MessageEventArgs : EventArgs
     {
-        public MessageEventArgs(Message message)
-        {
-            Message = message;
-        }
-
         public Message Message { get; private set; }
     }
 
     public class PresenceEventArgs : EventArgs
     {
-        public PresenceEventArgs(Presence presence)
-        {
-            Presence = presence;
-        }
-
         public Presence Presence { get; private set; }
     }
 
     public class RosterEventArgs : EventArgs
     {
-        public RosterEventArgs(RosterItem rosterItem)
-        {
-            RosterItem = rosterItem;
-        }
-
         public RosterItem RosterItem { get; private set; }
     }
 

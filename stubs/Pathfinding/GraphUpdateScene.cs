@@ -26,16 +26,6 @@ namespace Pathfinding
             }
         }
 
-        public void Apply()
-        {
-            if (AstarPath.active == null)
-            {
-                Debug.LogError("There is no AstarPath object in the scene");
-                return;
-            }
-            Apply(AstarPath.active);
-        }
-
         public void Apply(AstarPath active)
         {
             Vector3[] world = WorldPoints();

@@ -1,4 +1,4 @@
-// Stand-in for the Photon client library's enums and listener interface (StatusCode, DebugLevel, ConnectionProtocol, PeerStateValue, IPhotonPeerListener, SendOptions).
+// Stand-in for the Photon client library's enums and listener interface (StatusCode, DebugLevel, ConnectionProtocol, PeerStateValue, IPhotonPeerListener).
 namespace ExitGames.Client.Photon
 {
     public enum StatusCode
@@ -46,30 +46,6 @@ namespace ExitGames.Client.Photon
         Connected = 3,
         Disconnecting = 4,
         InitializingApplication = 10
-    }
-
-    public enum DeliveryMode
-    {
-        Unreliable = 0,
-        Reliable = 1,
-        UnreliableUnsequenced = 2,
-        ReliableUnsequenced = 3
-    }
-
-    public struct SendOptions
-    {
-        public DeliveryMode DeliveryMode;
-        public bool Encrypt;
-        public byte Channel;
-
-        public bool Reliability
-        {
-            get { return DeliveryMode == DeliveryMode.Reliable; }
-            set { DeliveryMode = value ? DeliveryMode.Reliable : DeliveryMode.Unreliable; }
-        }
-
-        public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
-        public static readonly SendOptions SendUnreliable = new SendOptions { Reliability = false };
     }
 
     public interface IPhotonPeerListener

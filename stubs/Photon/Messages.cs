@@ -42,11 +42,6 @@ namespace ExitGames.Client.Photon
         {
             return string.Format("OperationResponse {0}: ReturnCode: {1}.", OperationCode, ReturnCode);
         }
-
-        public string ToStringFull()
-        {
-            return string.Format("OperationResponse {0}: ReturnCode: {1} ({2}). Parameters: {3}", OperationCode, ReturnCode, DebugMessage, SupportClass.DictionaryToString(Parameters));
-        }
     }
 
     public class EventData
@@ -79,11 +74,6 @@ namespace ExitGames.Client.Photon
         public override string ToString()
         {
             return string.Format("Event {0}.", Code);
-        }
-
-        public string ToStringFull()
-        {
-            return string.Format("Event {0}: {1}", Code, SupportClass.DictionaryToString(Parameters));
         }
     }
 }

@@ -50,19 +50,9 @@ namespace ExitGames.Client.Photon
 
         public byte ChannelCount { get; set; }
 
-        public bool IsEncryptionAvailable
-        {
-            get { return false; }
-        }
-
         public int RoundTripTime { get; private set; }
 
         public int RoundTripTimeVariance { get; private set; }
-
-        public int LocalTimeInMilliSeconds
-        {
-            get { return RoomServer.Clock(); }
-        }
 
         /// <summary>
         /// The room server's clock while connected; after a disconnect, the last value read.
@@ -77,16 +67,6 @@ namespace ExitGames.Client.Photon
                 }
                 return lastServerTime;
             }
-        }
-
-        public int QueuedIncomingCommands
-        {
-            get { lock (incoming) { return incoming.Count; } }
-        }
-
-        public int QueuedOutgoingCommands
-        {
-            get { return outgoing.Count; }
         }
 
         public static bool RegisterType(Type customType, byte code, SerializeMethod serializeMethod, DeserializeMethod constructor)
@@ -136,11 +116,6 @@ namespace ExitGames.Client.Photon
             }
             CloseConnection();
             EnqueueIncoming(StatusCode.Disconnect);
-        }
-
-        public virtual void StopThread()
-        {
-            Disconnect();
         }
 
         public virtual void FetchServerTimestamp()
@@ -267,11 +242,6 @@ namespace ExitGames.Client.Photon
             }
             outgoing.Enqueue(new OperationRequest { OperationCode = operationRequest.OperationCode, Parameters = parameters });
             return true;
-        }
-
-        public virtual bool SendOperation(byte operationCode, Dictionary<byte, object> operationParameters, SendOptions sendOptions)
-        {
-            return OpCustom(operationCode, operationParameters, sendOptions.Reliability, sendOptions.Channel, sendOptions.Encrypt);
         }
 
         internal void EnqueueIncoming(object item)

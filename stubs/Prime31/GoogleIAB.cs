@@ -65,14 +65,6 @@ public static class GoogleIABManager
         }
     }
 
-    internal static void OnBillingNotSupported(string error)
-    {
-        if (billingNotSupportedEvent != null)
-        {
-            billingNotSupportedEvent(error);
-        }
-    }
-
     internal static void OnQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
     {
         if (queryInventorySucceededEvent != null)

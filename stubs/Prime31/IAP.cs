@@ -76,11 +76,6 @@ public static class IAP
         GoogleIAB.queryInventory(androidProductIdentifiers);
     }
 
-    public static void purchaseConsumableProduct(string productId, Action<bool, string> completionHandler)
-    {
-        Purchase(productId, completionHandler);
-    }
-
     public static void purchaseNonconsumableProduct(string productId, Action<bool, string> completionHandler)
     {
         Purchase(productId, completionHandler);

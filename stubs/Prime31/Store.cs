@@ -22,13 +22,6 @@ namespace Prime31
         /// <summary>The application's package name written into purchases.</summary>
         public static string PackageName = string.Empty;
 
-        /// <summary>Lists a product in the store, as the store's console would.</summary>
-        public static void AddProduct(GoogleSkuInfo product)
-        {
-            catalogue.RemoveAll(p => p.productId == product.productId);
-            catalogue.Add(product);
-        }
-
         /// <summary>For tests only: the next purchase of productId gets paid.</summary>
         public static void PayForNextPurchase(string productId)
         {

@@ -12,7 +12,6 @@ namespace React
 
         IEnumerator<NodeResult> task;
         float nextTick;
-        readonly Dictionary<string, KeyValuePair<Component, MethodInfo>> methods = new Dictionary<string, KeyValuePair<Component, MethodInfo>>();
 
         void OnDisable()
         {
@@ -43,35 +42,6 @@ namespace React
             if (result != NodeResult.Continue)
                 task = null;
             return result;
-        }
-
-        /// <summary>
-        /// Calls the parameterless method of that name on the first component of this GameObject
-        /// that has it; null when none has.
-        /// </summary>
-        public object CallMethod(string methodName)
-        {
-            KeyValuePair<Component, MethodInfo> target;
-            if (!methods.TryGetValue(methodName, out target) || target.Key == null)
-            {
-                target = default(KeyValuePair<Component, MethodInfo>);
-                foreach (MonoBehaviour component in GetComponents<MonoBehaviour>())
-                {
-                    MethodInfo method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
-                    if (method != null)
-                    {
-                        target = new KeyValuePair<Component, MethodInfo>(component, method);
-                        break;
-                    }
-                }
-                if (target.Key == null)
-                {
-                    Debug.LogWarning("[Reactor] No method " + methodName + " on " + name);
-                    return null;
-                }
-                methods[methodName] = target;
-            }
-            return target.Value.Invoke(target.Key, null);
         }
     }
 }

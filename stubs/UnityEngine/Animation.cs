@@ -13,18 +13,6 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
-        public WrapMode wrapMode { get; set; }
-    }
-
-    public enum WrapMode
-    {
-        Default = 0,
-        Once = 1,
-        Clamp = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
     }
 
     public enum PlayMode
@@ -39,20 +27,8 @@ namespace UnityEngine
         internal float time;
 
         public float normalizedTime { get { return time; } }
-        public int nameHash { get { return Animator.StringToHash(stateName ?? ""); } }
-        public int shortNameHash { get { return nameHash; } }
         public float length { get { return 0f; } }
         public bool loop { get { return false; } }
-
-        public bool IsName(string name)
-        {
-            return name == stateName;
-        }
-
-        public bool IsTag(string tag)
-        {
-            return false;
-        }
     }
 
     public class Animator : Behaviour
@@ -60,7 +36,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly Dictionary<string, float> layerWeights = new Dictionary<string, float>();
         string stateName;
         float normalizedTime;
 
@@ -68,21 +43,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         [field: SerializeField]
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        [field: SerializeField]
-        public bool applyRootMotion { get; set; }
-        public int layerCount { get { return 1; } }
-
-        public static int StringToHash(string name)
-        {
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                    crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
-            }
-            return (int)(crc ^ 0xFFFFFFFFu);
-        }
 
         public void SetFloat(string name, float value)
         {
@@ -111,20 +71,9 @@ namespace UnityEngine
             bools[name] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            bool v;
-            return bools.TryGetValue(name, out v) && v;
-        }
-
         public void SetTrigger(string name)
         {
             bools[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            bools[name] = false;
         }
 
         public void Play(string stateName)
@@ -143,16 +92,6 @@ namespace UnityEngine
             this.normalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
         }
 
-        public void CrossFade(string stateName, float transitionDuration)
-        {
-            Play(stateName, -1, 0f);
-        }
-
-        public void CrossFade(string stateName, float transitionDuration, int layer)
-        {
-            Play(stateName, layer, 0f);
-        }
-
         public void ForceStateNormalizedTime(float normalizedTime)
         {
             this.normalizedTime = normalizedTime;
@@ -161,28 +100,6 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return new AnimatorStateInfo { stateName = stateName, time = normalizedTime };
-        }
-
-        public bool IsInTransition(int layerIndex)
-        {
-            return false;
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            float w;
-            return layerWeights.TryGetValue(layerIndex.ToString(), out w) ? w : (layerIndex == 0 ? 1f : 0f);
-        }
-
-        public void SetLayerWeight(int layerIndex, float weight)
-        {
-            layerWeights[layerIndex.ToString()] = weight;
-        }
-
-        public void Rebind()
-        {
-            stateName = null;
-            normalizedTime = 0f;
         }
     }
 
@@ -199,7 +116,6 @@ namespace UnityEngine
         public float normalizedTime { get; set; }
         public float weight { get; set; }
         public bool enabled { get; set; }
-        public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
         public AnimationClip clip { get; internal set; }
     }
@@ -211,11 +127,6 @@ namespace UnityEngine
 
         [field: SerializeField]
         public AnimationClip clip { get; set; }
-        [field: SerializeField]
-        public bool playAutomatically { get; set; } = true;
-        [field: SerializeField]
-        public WrapMode wrapMode { get; set; }
-        public bool isPlaying { get { return playing != null; } }
 
         // Clips are art and are not loaded: a state is made for any name asked for.
         public AnimationState this[string name]
@@ -230,11 +141,6 @@ namespace UnityEngine
                 }
                 return s;
             }
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            this[newName].clip = clip;
         }
 
         public bool Play()
@@ -255,17 +161,7 @@ namespace UnityEngine
             return Play(animation);
         }
 
-        public void CrossFade(string animation)
-        {
-            Start(animation);
-        }
-
         public void CrossFade(string animation, float fadeLength)
-        {
-            Start(animation);
-        }
-
-        public void CrossFade(string animation, float fadeLength, PlayMode mode)
         {
             Start(animation);
         }
@@ -280,25 +176,6 @@ namespace UnityEngine
             s.normalizedTime = 0f;
             s.weight = 1f;
             playing = animation;
-        }
-
-        public void Stop()
-        {
-            foreach (var s in states.Values)
-                s.enabled = false;
-            playing = null;
-        }
-
-        public void Stop(string name)
-        {
-            this[name].enabled = false;
-            if (playing == name)
-                playing = null;
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return playing == name;
         }
 
         public IEnumerator GetEnumerator()

@@ -42,18 +42,6 @@ namespace UnityEngine
             Engine.RequestLoad(Engine.SceneName(index), false, null);
         }
 
-        public static void LoadLevelAdditive(string name)
-        {
-            Engine.RequestLoad(name, true, null);
-        }
-
-        public static AsyncOperation LoadLevelAsync(string name)
-        {
-            var op = new AsyncOperation();
-            Engine.RequestLoad(name, false, op);
-            return op;
-        }
-
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
             var op = new AsyncOperation();
@@ -70,11 +58,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL " + url);
-        }
-
-        public static void RegisterLogCallback(LogCallback handler)
-        {
-            registeredCallback = handler;
         }
 
         internal static void RaiseLog(string message, string stackTrace, LogType type)

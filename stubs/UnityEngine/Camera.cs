@@ -31,11 +31,6 @@ namespace UnityEngine
             get { return AllEnabled().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera")); }
         }
 
-        public static Camera[] allCameras
-        {
-            get { return AllEnabled().ToArray(); }
-        }
-
         static System.Collections.Generic.IEnumerable<Camera> AllEnabled()
         {
             return Engine.SceneObjects()
@@ -54,11 +49,6 @@ namespace UnityEngine
         {
             get { return explicitAspect > 0f ? explicitAspect : (pixelHeight > 0f ? pixelWidth / pixelHeight : 1f); }
             set { explicitAspect = value; }
-        }
-
-        public void ResetAspect()
-        {
-            explicitAspect = -1f;
         }
 
         float TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
@@ -96,20 +86,10 @@ namespace UnityEngine
         {
         }
 
-        public void RenderWithShader(Shader shader, string replacementTag)
-        {
-        }
-
         public void SetReplacementShader(Shader shader, string replacementTag)
         {
             replacementShader = shader;
             this.replacementTag = replacementTag;
-        }
-
-        public void ResetReplacementShader()
-        {
-            replacementShader = null;
-            replacementTag = null;
         }
 
         static Quaternion Conjugate(Quaternion q)
@@ -155,11 +135,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
 
         public Ray ViewportPointToRay(Vector3 position)

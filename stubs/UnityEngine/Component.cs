@@ -16,11 +16,6 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
 
-        public bool CompareTag(string tag)
-        {
-            return gameObjectRef.tag == tag;
-        }
-
         public T GetComponent<T>()
         {
             return gameObjectRef.GetComponent<T>();
@@ -31,29 +26,14 @@ namespace UnityEngine
             return gameObjectRef.GetComponent(type);
         }
 
-        public Component GetComponent(string type)
-        {
-            return gameObjectRef.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return gameObjectRef.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return gameObjectRef.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return gameObjectRef.GetComponentInChildren<T>();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return gameObjectRef.GetComponentInChildren(type);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -66,29 +46,14 @@ namespace UnityEngine
             return gameObjectRef.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return gameObjectRef.GetComponentsInChildren(type, includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return gameObjectRef.GetComponentInParent<T>();
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return gameObjectRef.GetComponentsInParent<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             gameObjectRef.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            gameObjectRef.BroadcastMessage(methodName, parameter, options);
         }
 
         internal override void DestroyNow()

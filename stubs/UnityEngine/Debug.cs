@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message)
         {
             Engine.Log(LogType.Log, Convert.ToString(message), Environment.StackTrace);

@@ -1,4 +1,4 @@
-// Stand-ins for the Unity engine's inspector attributes (Header, Range, Multiline, Tooltip,
+// Stand-ins for the Unity engine's inspector attributes (Header, Range, Multiline,
 // ContextMenuItem, ...): they only carry their arguments.
 using System;
 
@@ -44,17 +44,6 @@ namespace UnityEngine
         public MultilineAttribute(int lines)
         {
             this.lines = lines;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-
-        public TooltipAttribute(string tooltip)
-        {
-            this.tooltip = tooltip;
         }
     }
 

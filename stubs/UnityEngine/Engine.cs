@@ -67,11 +67,6 @@ namespace UnityEngine
             };
         }
 
-        public static void RegisterResource(string name, Func<Object> load)
-        {
-            resources[name] = load;
-        }
-
         internal static Object LoadResource(string name)
         {
             Object o;
@@ -83,11 +78,6 @@ namespace UnityEngine
             o = load();
             loadedResources[name] = o;
             return o;
-        }
-
-        internal static bool HasScene(string name)
-        {
-            return scenes.ContainsKey(name);
         }
 
         internal static string SceneName(int index)
@@ -284,6 +274,25 @@ namespace UnityEngine
         /// <summary>One frame of FrameTime seconds of game time, in Unity's order.</summary>
         public static void Step()
         {
+            inFrame = true;
+            try
+            {
+                StepFrame();
+            }
+            finally
+            {
+                inFrame = false;
+            }
+        }
+
+        /// <summary>
+        /// True while a frame runs; what the host's input starts between frames belongs to the
+        /// next frame, as Unity handles input in a frame's Update.
+        /// </summary>
+        static bool inFrame;
+
+        static void StepFrame()
+        {
             Time.Advance(FrameTime);
             RunStarts();
             ForEachBehaviour("FixedUpdate");
@@ -434,7 +443,7 @@ namespace UnityEngine
 
         static void Advance(Coroutine co)
         {
-            co.resumeAt = Time.frameCount;
+            co.resumeAt = inFrame ? Time.frameCount : Time.frameCount + 1;
             bool more;
             try
             {
@@ -529,16 +538,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
         {
             invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == owner && (method == null || i.method == method));
         }
 
         static void RunInvokes()

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.Scale(Vector3.one);
         public static Color color { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
 
         public static void SetNextControlName(string name)
         {
@@ -25,16 +24,7 @@ namespace UnityEngine
             focusedControl = name ?? "";
         }
 
-        public static string GetNameOfFocusedControl()
-        {
-            return focusedControl;
-        }
-
         public static void DragWindow()
-        {
-        }
-
-        public static void DragWindow(Rect position)
         {
         }
 
@@ -127,19 +117,11 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawRay(Vector3 from, Vector3 direction)
-        {
-        }
-
         public static void DrawSphere(Vector3 center, float radius)
         {
         }
 
         public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
-
-        public static void DrawCube(Vector3 center, Vector3 size)
         {
         }
 

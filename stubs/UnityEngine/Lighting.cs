@@ -40,12 +40,6 @@ namespace UnityEngine
             set { coefficientValues = value == null ? new float[0] : (float[])value.Clone(); }
         }
 
-        public Vector3[] positions
-        {
-            get { return (Vector3[])positionValues.Clone(); }
-            set { positionValues = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-        }
-
         public int count { get { return positionValues.Length; } }
     }
 
@@ -57,9 +51,5 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; }
-        public static Material skybox { get; set; }
     }
 }

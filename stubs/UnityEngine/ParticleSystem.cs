@@ -34,11 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isPlaying { get { return playing && !paused && (loop || time < duration); } }
-        public bool isPaused { get { return paused; } }
-        public bool isStopped { get { return !playing; } }
-        public int particleCount { get { return 0; } }
-
         public float time
         {
             get
@@ -84,49 +79,6 @@ namespace UnityEngine
             timeValue = 0f;
             if (withChildren)
                 ForChildren(p => p.Stop(false));
-        }
-
-        public void Pause()
-        {
-            Pause(true);
-        }
-
-        public void Pause(bool withChildren)
-        {
-            if (playing && !paused)
-            {
-                timeValue = time;
-                paused = true;
-            }
-            if (withChildren)
-                ForChildren(p => p.Pause(false));
-        }
-
-        public void Clear()
-        {
-            Clear(true);
-        }
-
-        public void Clear(bool withChildren)
-        {
-        }
-
-        public void Simulate(float t)
-        {
-            timeValue = t;
-            startedAt = Time.time;
-            paused = true;
-            playing = true;
-        }
-
-        public bool IsAlive()
-        {
-            return IsAlive(true);
-        }
-
-        public bool IsAlive(bool withChildren)
-        {
-            return isPlaying;
         }
 
         void ForChildren(System.Action<ParticleSystem> action)

@@ -13,12 +13,6 @@ namespace UnityEngine
 
         [field: SerializeField]
         public bool enabled { get; set; } = true;
-        [field: SerializeField]
-        public bool castShadows { get; set; }
-        [field: SerializeField]
-        public bool receiveShadows { get; set; }
-        [field: SerializeField]
-        public int sortingOrder { get; set; }
         public bool isVisible { get { return false; } }
 
         public Bounds bounds
@@ -96,10 +90,6 @@ namespace UnityEngine
     {
         [field: SerializeField]
         public Mesh sharedMesh { get; set; }
-        [field: SerializeField]
-        public Transform[] bones { get; set; }
-        [field: SerializeField]
-        public Transform rootBone { get; set; }
 
         public void BakeMesh(Mesh mesh)
         {
@@ -119,10 +109,6 @@ namespace UnityEngine
     {
         [field: SerializeField]
         public float time { get; set; } = 5f;
-        [field: SerializeField]
-        public float startWidth { get; set; } = 1f;
-        [field: SerializeField]
-        public float endWidth { get; set; } = 1f;
     }
 
     public class ParticleSystemRenderer : Renderer
@@ -165,18 +151,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
         T Get<T>(string key, T fallback)
         {
             object v;
@@ -208,11 +182,6 @@ namespace UnityEngine
         public void SetFloat(string propertyName, float value)
         {
             Set(propertyName, value);
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            return Get(propertyName, 0f);
         }
 
         public void SetVector(string propertyName, Vector4 value)
@@ -252,21 +221,6 @@ namespace UnityEngine
             Set(propertyName + "#offset", offset);
         }
 
-        public Vector2 GetTextureOffset(string propertyName)
-        {
-            return Get(propertyName + "#offset", Vector2.zero);
-        }
-
-        public void SetTextureScale(string propertyName, Vector2 scale)
-        {
-            Set(propertyName + "#scale", scale);
-        }
-
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            return Get(propertyName + "#scale", Vector2.one);
-        }
-
         sealed class TextureSlot
         {
             public Texture texture;
@@ -278,11 +232,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
         static readonly Dictionary<string, float> globalFloats = new Dictionary<string, float>();
         static readonly Dictionary<string, Vector4> globalVectors = new Dictionary<string, Vector4>();
-        static readonly Dictionary<string, Color> globalColors = new Dictionary<string, Color>();
         static readonly Dictionary<string, Texture> globalTextures = new Dictionary<string, Texture>();
-        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-
-        public bool isSupported { get { return true; } }
 
         // Shaders are named placeholders: asking for a name gives the same shader every time.
         public static Shader Find(string name)
@@ -296,26 +246,9 @@ namespace UnityEngine
             return s;
         }
 
-        public static int PropertyToID(string name)
-        {
-            int id;
-            if (!ids.TryGetValue(name, out id))
-            {
-                id = ids.Count + 1;
-                ids[name] = id;
-            }
-            return id;
-        }
-
         public static void SetGlobalFloat(string propertyName, float value)
         {
             globalFloats[propertyName] = value;
-        }
-
-        public static float GetGlobalFloat(string propertyName)
-        {
-            float f;
-            return globalFloats.TryGetValue(propertyName, out f) ? f : 0f;
         }
 
         public static void SetGlobalVector(string propertyName, Vector4 value)
@@ -323,26 +256,9 @@ namespace UnityEngine
             globalVectors[propertyName] = value;
         }
 
-        public static Vector4 GetGlobalVector(string propertyName)
-        {
-            Vector4 v;
-            return globalVectors.TryGetValue(propertyName, out v) ? v : new Vector4(0f, 0f, 0f, 0f);
-        }
-
-        public static void SetGlobalColor(string propertyName, Color value)
-        {
-            globalColors[propertyName] = value;
-        }
-
         public static void SetGlobalTexture(string propertyName, Texture value)
         {
             globalTextures[propertyName] = value;
-        }
-
-        public static Texture GetGlobalTexture(string propertyName)
-        {
-            Texture t;
-            return globalTextures.TryGetValue(propertyName, out t) ? t : null;
         }
     }
 
@@ -390,8 +306,6 @@ namespace UnityEngine
             set { colorValues = value == null ? new Color[0] : (Color[])value.Clone(); }
         }
 
-        public int vertexCount { get { return vertexValues.Length; } }
-
         public Bounds bounds { get; set; }
 
         public void Clear()
@@ -401,26 +315,6 @@ namespace UnityEngine
             normalValues = new Vector3[0];
             uvValues = new Vector2[0];
             colorValues = new Color[0];
-        }
-
-        public void RecalculateBounds()
-        {
-            if (vertexValues.Length == 0)
-            {
-                bounds = new Bounds(Vector3.zero, Vector3.zero);
-                return;
-            }
-            Vector3 min = vertexValues[0], max = vertexValues[0];
-            foreach (var v in vertexValues)
-            {
-                min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
-                max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
-            }
-            bounds = new Bounds((min + max) * 0.5f, max - min);
-        }
-
-        public void RecalculateNormals()
-        {
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources (Unity engine): hands out what the program registered under
-// the name (Engine.RegisterPrefab / RegisterResource).
+// the name (Engine.RegisterPrefab).
 using System;
 
 namespace UnityEngine

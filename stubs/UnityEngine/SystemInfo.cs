@@ -5,7 +5,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string graphicsDeviceVersion { get { return "OpenGL 2.1 (stand-in, draws nothing)"; } }
-        public static string graphicsDeviceName { get { return "Stand-in graphics device"; } }
     }
 
     public static class QualitySettings
@@ -13,11 +12,6 @@ namespace UnityEngine
         static int level = 3;
 
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-
-        public static int GetQualityLevel()
-        {
-            return level;
-        }
 
         public static void SetQualityLevel(int index)
         {

@@ -13,9 +13,6 @@ namespace UnityEngine
 
         public virtual int width { get { return texWidth; } set { texWidth = value; } }
         public virtual int height { get { return texHeight; } set { texHeight = value; } }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public class Texture2D : Texture
@@ -79,41 +76,12 @@ namespace UnityEngine
             return Color.Lerp(bottom, top, ty);
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])pixels.Clone();
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            OwnPixels();
-            Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        }
-
         public void Apply()
         {
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        public bool Resize(int width, int height)
-        {
-            texWidth = width;
-            texHeight = height;
-            pixels = new Color[Math.Max(0, width * height)];
-            pixelsOwner = this;
-            return true;
-        }
-
         // No JPEG encoder here: the pixels are handed out losslessly in the PNG format.
         public byte[] EncodeToJPG()
-        {
-            return EncodeToPNG();
-        }
-
-        public byte[] EncodeToJPG(int quality)
         {
             return EncodeToPNG();
         }
@@ -206,11 +174,6 @@ namespace UnityEngine
             this.depth = depth;
         }
 
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
-        {
-            this.format = format;
-        }
-
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         bool created;
@@ -224,11 +187,6 @@ namespace UnityEngine
         public void Release()
         {
             created = false;
-        }
-
-        public bool IsCreated()
-        {
-            return created;
         }
     }
 
@@ -252,18 +210,5 @@ namespace UnityEngine
         Depth = 1,
         ARGBHalf = 2,
         Default = 7
-    }
-
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1
     }
 }

@@ -20,11 +20,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
-        }
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (parentRef == newParent)
@@ -69,13 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public Transform Find(string name)
         {
             Transform t = this;
@@ -110,12 +98,6 @@ namespace UnityEngine
                     return true;
             }
             return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in children.ToArray())
-                c.parent = null;
         }
 
         public IEnumerator GetEnumerator()
@@ -186,11 +168,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 direction)
         {
             return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Inverse(rotation) * direction;
         }
 
         public void Translate(Vector3 translation)

@@ -82,11 +82,6 @@ namespace UnityEngine
             return zero;
         }
 
-        public static float Dot(Vector3 lhs, Vector3 rhs)
-        {
-            return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
-        }
-
         public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
         {
             return new Vector3(

@@ -42,16 +42,6 @@ namespace UnityEngine
             return !(lhs == rhs);
         }
 
-        public static implicit operator Vector4(Vector3 v)
-        {
-            return new Vector4(v.x, v.y, v.z, 0f);
-        }
-
-        public static implicit operator Vector3(Vector4 v)
-        {
-            return new Vector3(v.x, v.y, v.z);
-        }
-
         public override bool Equals(object other)
         {
             if (!(other is Vector4))

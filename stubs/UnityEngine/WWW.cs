@@ -41,9 +41,7 @@ namespace UnityEngine
         public bool isDone { get { return Time.frameCount > requestFrame; } }
         public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? failure : null; } }
-        public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
         public string text { get { return isDone && data != null ? Encoding.UTF8.GetString(data) : ""; } }
-        public int bytesDownloaded { get { return bytes.Length; } }
 
         public AssetBundle assetBundle
         {
@@ -107,11 +105,6 @@ namespace UnityEngine
             Append(fieldName + "=" + Uri.EscapeDataString(value ?? ""));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             Append(fieldName + "=");
@@ -130,8 +123,6 @@ namespace UnityEngine
     /// <summary>A downloaded bundle hands out the objects the program registered under their names.</summary>
     public class AssetBundle : Object
     {
-        public Object mainAsset { get { return Engine.LoadResource(name); } }
-
         public Object Load(string name)
         {
             return Engine.LoadResource(name);

@@ -24,11 +24,6 @@ namespace Assets._OutGame
         private int[][] upgrades;
         private int currentSkill;
 
-        public int CurrentSkill
-        {
-            get { return currentSkill; }
-        }
-
         protected override void Awake()
         {
             base.Awake();
@@ -139,11 +134,6 @@ namespace Assets._OutGame
                 for (int row = 0; row < upgrades[skill].Length && row < hero.SkillUpgrades[skill].Values.Count(); row++)
                     hero.SkillUpgrades[skill].Values[row] = upgrades[skill][row];
             }
-        }
-
-        public int GetUpgradeValue(int skill, int row)
-        {
-            return upgrades[skill][row];
         }
 
         private void RefreshSliders()

@@ -71,18 +71,6 @@ namespace ExitGames.Client.Photon.Loopback
         private int serialMatchIndex;
         private int roomCounter;
 
-        /// <summary>Names of the rooms now open on the game server, oldest first.</summary>
-        public List<string> RoomNames
-        {
-            get
-            {
-                lock (sync)
-                {
-                    return rooms.Select(r => r.Name).ToList();
-                }
-            }
-        }
-
         /// <summary>Ends every connection (the peers get DisconnectByServer) and drops all rooms.</summary>
         public void Reset()
         {

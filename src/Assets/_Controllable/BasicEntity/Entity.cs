@@ -73,7 +73,6 @@ namespace Assets._Controllable.BasicEntity
 		protected IEntityController controller;
 		protected EntityVisual entityVisual;
 		public IAnimationController animationController;
-		protected Transform cachedAnimationControllerTransform;
 		protected Transform trans;
 		protected EntityState state = EntityState.Idle;
 		protected EntityState lastState = EntityState.Idle;
@@ -372,13 +371,6 @@ namespace Assets._Controllable.BasicEntity
 				animationController.SetState(stateId, speed);
 		}
 
-		public void FireOnDyingProgressChange(float progress)
-		{
-			dyingProgress = progress;
-			if (onDyingProgressChange != null)
-				onDyingProgressChange(this, progress);
-		}
-
 		public void FireOnRespawn()
 		{
 			if (onRespawn != null)
@@ -389,15 +381,6 @@ namespace Assets._Controllable.BasicEntity
 		{
 			if (onDeath != null)
 				onDeath(this);
-		}
-
-		public void FireOnVisibleChange(bool visible)
-		{
-			isVisible = visible;
-			if (onRenderVisibleChange != null)
-				onRenderVisibleChange(this, visible);
-			if (onVisibleChange != null)
-				onVisibleChange(this, visible);
 		}
 
 		/// <summary>

@@ -23,21 +23,5 @@ namespace Assets._Controller.Dispatcher
 		{
 			this.targetEntity = targetEntity;
 		}
-
-		public SkillParams(Vector3 targetPosition)
-		{
-			this.targetPosition = targetPosition;
-		}
-
-		public SkillParams(Vector3 startPosition, Vector3 endPosition)
-		{
-			this.startPosition = startPosition;
-			this.endPosition = endPosition;
-		}
-
-		public SkillParams(Vector3[] points)
-		{
-			this.points = points;
-		}
 	}
 }

@@ -12,11 +12,6 @@ namespace _GUI._Daikon.HUD
 
         private readonly List<IEntityControllable> visibleUnits = new List<IEntityControllable>();
 
-        public IList<IEntityControllable> VisibleUnits
-        {
-            get { return visibleUnits; }
-        }
-
         protected override void Awake()
         {
             base.Awake();

@@ -65,11 +65,6 @@ namespace Assets._Network.Photon.LoadbalancingApi
             }
         }
 
-        public new int MaxPlayers
-        {
-            get { return maxPlayers; }
-        }
-
         /// <summary>
         /// Caches the given custom properties and sends them to the server, which passes them on to
         /// the other players.

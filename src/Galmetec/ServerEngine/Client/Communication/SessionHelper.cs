@@ -52,12 +52,6 @@ namespace Galmetec.ServerEngine.Client.Communication
                 sessionError = true;
         }
 
-        /// <summary>True when a session error is flagged and not yet raised.</summary>
-        public static bool HasSessionError
-        {
-            get { lock (sync) return sessionError; }
-        }
-
         /// <summary>
         /// Raises OnSessionErrorAction when a session error was flagged since the last check, and
         /// clears the flag. Returns true when it raised.

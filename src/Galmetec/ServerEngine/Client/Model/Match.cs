@@ -35,11 +35,6 @@ namespace Galmetec.ServerEngine.Client.Model
         /// <summary>Kills by user id, sent when a match is finished.</summary>
         public Dictionary<int, int> Kills { get; set; }
 
-        public bool IsFinished
-        {
-            get { return FinishedAt.Year < 3000; }
-        }
-
         internal static Match FromWire(Dictionary<string, object> d)
         {
             if (d == null)

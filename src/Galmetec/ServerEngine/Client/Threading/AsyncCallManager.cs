@@ -34,12 +34,6 @@ namespace Galmetec.ServerEngine.Client.Threading
             Current = this;
         }
 
-        /// <summary>Tasks added and not yet handed back through RunNextCallback.</summary>
-        public int PendingCount
-        {
-            get { lock (sync) return waitingForCallback.Count; }
-        }
-
         public void AddTask(AsyncTask task)
         {
             if (task == null)
