@@ -301,6 +301,7 @@ public static partial class ProgramStart
         View<HUDResults>(root, "HUDResults");
         View<HUDSkillTooltip>(root, "HUDSkillTooltip");
         FillControls(root, SharedViews);
+        GameLayoutRows(root);
 
         Bind<HUDMiniMap>(root, "SettingsButton", "OnSettingsClick");
         Bind<HUDSkills>(root, "SkillButton", "OnSkillButtonClick");

@@ -60,6 +60,21 @@ public static partial class ProgramStart
         }
     }
 
+    /// <summary>
+    /// The game layout's rows made for each player: the summary's three rows of each team.
+    /// </summary>
+    static void GameLayoutRows(GameObject root)
+    {
+        var summary = root.GetComponentsInChildren<_GUI._Daikon.HUD.HUDSummary>(true).First();
+        for (int slot = 0; slot < 3; slot++)
+        {
+            summary.westTeam.Add(View<_GUI._Daikon.Item.HUDSummaryPlayerItem>(summary.westTeamPanel.gameObject, "WestPlayer" + slot));
+            summary.eastTeam.Add(View<_GUI._Daikon.Item.HUDSummaryPlayerItem>(summary.eastTeamPanel.gameObject, "EastPlayer" + slot));
+        }
+        foreach (var row in summary.westTeam.Concat(summary.eastTeam))
+            FillControls(row.gameObject);
+    }
+
     // ---- the entities' prefabs ----
 
     const string HeroPrefabName = "Hero";
@@ -74,6 +89,8 @@ public static partial class ProgramStart
         hero.AddComponent<Hero>();
         hero.AddComponent<HeroMasterController>();
         hero.AddComponent<HeroSlaveController>();
+        hero.AddComponent<Assets._Controller.Dispatcher.HeroInputLocalDispatcher>();
+        hero.AddComponent<Assets._Controller.Dispatcher.HeroInputNetworkDispatcher>();
         MainRendererOf(hero);
         return hero;
     }
@@ -88,6 +105,16 @@ public static partial class ProgramStart
         main.mainRenderer = body.AddComponent<MeshRenderer>();
         main.mainRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
         return main;
+    }
+
+    /// <summary>
+    /// The circle a skill shows its range with.
+    /// </summary>
+    static GameObject ExplosionRangePrefab()
+    {
+        var circle = new GameObject("ExplosionRange");
+        circle.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        return circle;
     }
 
     // ---- the maps' placements: a square arena, West at the bottom, East at the top ----

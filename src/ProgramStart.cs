@@ -31,6 +31,7 @@ public static partial class ProgramStart
         Engine.RegisterPrefab(LayoutManager.MenuLayoutPrefab, MenuLayoutPrefab);
         Engine.RegisterPrefab(LayoutManager.GameLayoutPrefab, GameLayoutPrefab);
         Engine.RegisterPrefab(HeroPrefabName, HeroPrefab);
+        Engine.RegisterPrefab("ExplosionRange", ExplosionRangePrefab);
 
         Engine.RegisterScene("updater", Updater);
         Engine.RegisterScene("main", MainScene);
@@ -133,18 +134,7 @@ public static partial class ProgramStart
 
         InputManagerObject();
 
-        var preview = new GameObject("OutGameCharacterPreview").AddComponent<OutGameCharacterPreview>();
-        preview.camera = Child(preview.gameObject, "PreviewCamera").AddComponent<Camera>();
-        preview.heroPosition = Child(preview.gameObject, "HeroPosition").transform;
-        preview.LookAtPosition = Child(preview.gameObject, "LookAtPosition").transform;
-        preview.heroPedestal = Child(preview.gameObject, "HeroPedestal");
-        preview.heroPedestalNews = Child(preview.gameObject, "HeroPedestalNews");
-        preview.CurrentCharacterGameObjects = new System.Collections.Generic.List<GameObject>();
-        FillControls(preview.gameObject);
-
-        var menuCamera = new GameObject("Main Camera");
-        menuCamera.tag = "MainCamera";
-        menuCamera.AddComponent<Camera>();
+        MenuScenery();
 
         // Made last, as its Start moves the session to its first state.
         new GameObject("GameManager").AddComponent<Assets.game.GameManager>();
@@ -206,8 +196,29 @@ public static partial class ProgramStart
 
     static void GoToMain()
     {
-        // The managers, the states and the layouts live on from main; this scene holds only the
-        // menus' scenery, which is art.
+        // The managers, the states and the layouts live on from main; this scene holds the
+        // menus' scenery again: art, and the character preview and camera the menus use.
+        MenuScenery();
+    }
+
+    /// <summary>
+    /// What the menus show besides their GUI: the character preview and the menu camera, scene
+    /// objects that a map's loading drops.
+    /// </summary>
+    static void MenuScenery()
+    {
+        var preview = new GameObject("OutGameCharacterPreview").AddComponent<OutGameCharacterPreview>();
+        preview.camera = Child(preview.gameObject, "PreviewCamera").AddComponent<Camera>();
+        preview.heroPosition = Child(preview.gameObject, "HeroPosition").transform;
+        preview.LookAtPosition = Child(preview.gameObject, "LookAtPosition").transform;
+        preview.heroPedestal = Child(preview.gameObject, "HeroPedestal");
+        preview.heroPedestalNews = Child(preview.gameObject, "HeroPedestalNews");
+        preview.CurrentCharacterGameObjects = new System.Collections.Generic.List<GameObject>();
+        FillControls(preview.gameObject);
+
+        var menuCamera = new GameObject("Main Camera");
+        menuCamera.tag = "MainCamera";
+        menuCamera.AddComponent<Camera>();
     }
 
     // ---- the maps: the in-game managers; the scenery (terrain, static objects) is art ----
@@ -217,6 +228,8 @@ public static partial class ProgramStart
         var statics = new GameObject("StaticObjectsManager").AddComponent<StaticObjectsManager>();
         statics.staticObjects = new GameObject[0];
         statics.prefabsInScenes = new string[0];
+        // A flat ground: the height map's texture, one pixel a HeightMap.step of the map.
+        statics.sceneHeightMap = new Texture2D((int)(MapSize.x / HeightMap.step) + 1, (int)(MapSize.y / HeightMap.step) + 1);
 
         new GameObject("_workers");
         new GameObject("SpawnManager").AddComponent<SpawnManager>();

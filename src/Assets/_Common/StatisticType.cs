@@ -1,28 +1,27 @@
 namespace Assets._Common
 {
+    /// <summary>
+    /// The stats of an entity. Hero.StatsGetter is indexed by these values, so the order is its
+    /// order.
+    /// </summary>
     public enum StatisticType
     {
-        None,
-        Health,
-        HealthRegen,
-        Mana,
-        ManaRegen,
         Damage,
-        AttackDamage,
+        Health,
         AttackSpeed,
-        AttackRange,
-        AbilityPower,
+        MovementSpeed,
         Armor,
         MagicResist,
-        MagicResistance,
-        MovementSpeed,
-        MovingSpeed,
-        VisibilityRange,
-        ChanceToBeSeen,
-        CooldownReduction,
+        Mana,
+        HealthRegen,
+        ManaRegen,
         Vampirism,
-        Distortion,
+        AttackRange,
+        AbilityPower,
         Expertise,
-        SkillExpertise
+        CooldownReduction,
+        ChanceToBeSeen,
+        Distortion,
+        VisibilityRange
     }
 }

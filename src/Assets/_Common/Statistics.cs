@@ -26,8 +26,6 @@ namespace Assets._Common
         {
             foreach (StatisticType type in Enum.GetValues(typeof(StatisticType)))
             {
-                if (type == StatisticType.None)
-                    continue;
                 if (Find(type) == null)
                     stats.Add(new Statistic(type, 0f, false));
             }
