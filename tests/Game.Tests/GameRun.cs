@@ -37,5 +37,23 @@ namespace Game.Tests
                 return output.Result;
             }
         }
+
+        /// <summary>The commands of a start, then more.</summary>
+        public static string[] After(string[] first, params string[] then)
+        {
+            var all = new string[first.Length + then.Length];
+            first.CopyTo(all, 0);
+            then.CopyTo(all, first.Length);
+            return all;
+        }
+
+        /// <summary>How often part stands in text.</summary>
+        public static int Count(string text, string part)
+        {
+            int count = 0;
+            for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + part.Length))
+                count++;
+            return count;
+        }
     }
 }

@@ -9,18 +9,10 @@ namespace Game.Tests
             "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2", "click OfflinePlay/playGameButton", "wait 3",
             "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1" };
 
-        static string[] After(string[] first, params string[] then)
-        {
-            var all = new string[first.Length + then.Length];
-            first.CopyTo(all, 0);
-            then.CopyTo(all, first.Length);
-            return all;
-        }
-
         [Fact]
         public void APracticeGameOpensTheRoomLobbyWhereAHeroIsChosen()
         {
-            string output = GameRun.Play(After(ToLobby, "screen"));
+            string output = GameRun.Play(GameRun.After(ToLobby, "screen"));
 
             Assert.Contains("Creating Solo Match: 3x3_arena_pvp_cp_10", output);
             Assert.Contains("RoomLobby/ChampionCardsScrollList/Succubus dfButton", output);
@@ -31,7 +23,7 @@ namespace Game.Tests
         [Fact]
         public void StartingFromTheLobbyLoadsTheMapAndPlaysWithTheHeroOnTheHud()
         {
-            string output = GameRun.Play(After(ToLobby, "click RoomLobby/startButton", "wait 10", "screen"));
+            string output = GameRun.Play(GameRun.After(ToLobby, "click RoomLobby/startButton", "wait 10", "screen"));
 
             Assert.Contains("Loading level 3x3_arena_pvp_cp_10", output);
             Assert.Contains("SpawnHeroForPlayer(Gerald)", output);
@@ -43,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void QuittingFromTheHudReturnsToTheMainMenu()
         {
-            string output = GameRun.Play(After(ToLobby, "click RoomLobby/startButton", "wait 10", "click HUDMiniMap/SettingsButton", "wait 1",
+            string output = GameRun.Play(GameRun.After(ToLobby, "click RoomLobby/startButton", "wait 10", "click HUDMiniMap/SettingsButton", "wait 1",
                 "click HUDOptions/QuitButton", "wait 1", "click Dialog/ButtonLeft", "wait 5", "screen"));
 
             string afterQuit = output.Substring(output.IndexOf("Loading level goToMain"));

@@ -7,18 +7,10 @@ namespace Game.Tests
     {
         static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
 
-        static string[] After(string[] first, params string[] then)
-        {
-            var all = new string[first.Length + then.Length];
-            first.CopyTo(all, 0);
-            then.CopyTo(all, first.Length);
-            return all;
-        }
-
         [Fact]
         public void ANewPlayerLogsInWithANameAndReachesTheMainMenuWithTheProfileInTheHeader()
         {
-            string output = GameRun.Play(After(LogIn, "screen"));
+            string output = GameRun.Play(GameRun.After(LogIn, "screen"));
 
             Assert.Contains("Creating user..", output);
             Assert.Contains("Login success", output);
@@ -36,13 +28,13 @@ namespace Game.Tests
 
             Assert.Contains("Dialog/TextMessage dfLabel The name is too short.", output);
             Assert.Contains("Header/PlayerNameLabel dfLabel Gerald", output);
-            Assert.Equal(1, Count(output, "Creating user.."));
+            Assert.Equal(1, GameRun.Count(output, "Creating user.."));
         }
 
         [Fact]
         public void MenusOpenAndBackAndEscapeReturnAlongTheStack()
         {
-            string output = GameRun.Play(After(LogIn, "click NewsMenu/ProfileButton", "wait 1", "screen", "click Navigation/BackButton", "wait 1",
+            string output = GameRun.Play(GameRun.After(LogIn, "click NewsMenu/ProfileButton", "wait 1", "screen", "click Navigation/BackButton", "wait 1",
                 "click NewsMenu/SettingsButton", "wait 1", "screen", "key Escape", "wait 1", "screen"));
 
             string[] screens = output.Split(new[] { "OutGameCharacterPreview" }, System.StringSplitOptions.None);
@@ -55,18 +47,18 @@ namespace Game.Tests
         [Fact]
         public void TheQuitPopupsButtonsRunTheirHandlers()
         {
-            string output = GameRun.Play(After(LogIn, "key Escape", "wait 1", "screen", "click Dialog/ButtonRight", "wait 1", "screen",
+            string output = GameRun.Play(GameRun.After(LogIn, "key Escape", "wait 1", "screen", "click Dialog/ButtonRight", "wait 1", "screen",
                 "key Escape", "wait 1", "click Dialog/ButtonLeft", "wait 1", "screen"));
 
             Assert.Contains("Dialog/TextMessage dfLabel Do you want to quit?", output);
             Assert.Contains("Application.Quit", output);
-            Assert.Equal(1, Count(output, "Application.Quit"));
+            Assert.Equal(1, GameRun.Count(output, "Application.Quit"));
         }
 
         [Fact]
         public void TheSettingsMenuChangesTheMusicVolumeAndTheLanguage()
         {
-            string output = GameRun.Play(After(LogIn, "click NewsMenu/SettingsButton", "wait 1", "mouse 25 0", "click SettingsMenu/musicSlider",
+            string output = GameRun.Play(GameRun.After(LogIn, "click NewsMenu/SettingsButton", "wait 1", "mouse 25 0", "click SettingsMenu/musicSlider",
                 "click FlagItem(Clone)#2", "click SettingsMenu/ApplyButton", "wait 3", "key Escape", "wait 1",
                 "click NewsMenu/SettingsButton", "wait 1", "screen", "key Escape", "wait 1", "key Escape", "wait 1", "screen"));
 
@@ -86,12 +78,5 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
-        static int Count(string text, string part)
-        {
-            int count = 0;
-            for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + part.Length))
-                count++;
-            return count;
-        }
     }
 }

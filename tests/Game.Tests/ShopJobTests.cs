@@ -8,18 +8,10 @@ namespace Game.Tests
         static readonly string[] LogInAndOpenTheShop = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10",
             "click NewsMenu/ShopButton", "wait 2" };
 
-        static string[] After(string[] first, params string[] then)
-        {
-            var all = new string[first.Length + then.Length];
-            first.CopyTo(all, 0);
-            then.CopyTo(all, first.Length);
-            return all;
-        }
-
         [Fact]
         public void TheShopButtonOpensTheShopAtTheHeroesTabWithAButtonForEachAvailableHero()
         {
-            string output = GameRun.Play(After(LogInAndOpenTheShop, "screen"));
+            string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "screen"));
 
             Assert.Contains("ShopMenu/TabPages/PanelHeroOwnership/SkinPage/Title dfLabel Letho of Gulet", output);
             Assert.Contains("ChampionScrollPanel/Geralt of Rivia/AvatarButon dfButton", output);
@@ -31,7 +23,7 @@ namespace Game.Tests
         [Fact]
         public void BuyingAHeroForReagentsTakesTheReagentsOnTheServerAndUnlocksTheHero()
         {
-            string output = GameRun.Play(After(LogInAndOpenTheShop, "click Succubus/AvatarButon", "wait 1", "screen",
+            string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "click Succubus/AvatarButon", "wait 1", "screen",
                 "click SkinPage/PayGame", "wait 1", "click Dialog/ButtonRight", "wait 5", "screen", "click Dialog/ButtonCenter",
                 // A code's reagents come on top of what the server holds, so the header then shows the server's count.
                 "click TabStrip/RedeemTab", "wait 1", "type PageReedemCode/Textbox WELCOME2WITCHERS", "click PageReedemCode/Reedem", "wait 5", "screen"));
@@ -46,7 +38,7 @@ namespace Game.Tests
         [Fact]
         public void ACodeIsRedeemedOnceAndAnsweredAsUsedTheSecondTime()
         {
-            string output = GameRun.Play(After(LogInAndOpenTheShop, "click TabStrip/RedeemTab", "wait 1",
+            string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "click TabStrip/RedeemTab", "wait 1",
                 "type PageReedemCode/Textbox welcome2witchers", "click PageReedemCode/Reedem", "wait 5", "screen", "click Dialog/ButtonCenter",
                 "type PageReedemCode/Textbox WELC-OME2-WITC-HERS", "click PageReedemCode/Reedem", "wait 5", "screen"));
 
