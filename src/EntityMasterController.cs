@@ -10,15 +10,13 @@ using UnityEngine;
 /// Runs the rules for one entity on the game master: takes hits and support, applies boosts,
 /// hands out the rewards of a death and brings the entity back on respawn.
 /// </summary>
-public abstract class EntityMasterController : MonoBehaviour, IEntityController
+public abstract class EntityMasterController : EntityController, IEntityController
 {
 	protected bool isInitialized;
 
 	public virtual event Action<float, IAttackerControllable, Skill> onHandleHit;
 	public event Action<float, IAttackerControllable, Skill> onHandleSupport;
 	public virtual event OnHandleKill onHandleKill;
-
-	public abstract IEntityControllable Entity { get; }
 
 	public bool IsEntityMaster
 	{
@@ -158,38 +156,12 @@ public abstract class EntityMasterController : MonoBehaviour, IEntityController
 	{
 	}
 
-	public virtual void HandleEntityBoost(EntityBoost boost)
+	public override void HandleEntityBoost(EntityBoost boost)
 	{
 		if (boost == null || !Entity.IsAlive)
 			return;
 		boost.Restart();
 		Entity.OnBoostRecieve(boost);
-	}
-
-	public void HandleEntityBoosts(IEnumerable<EntityBoost> boosts)
-	{
-		if (boosts == null)
-			return;
-		foreach (EntityBoost boost in boosts)
-			HandleEntityBoost(new EntityBoost(boost));
-	}
-
-	public virtual void HandleRemoveEntityBoost(EntityBoost boost)
-	{
-		if (boost != null)
-			Entity.OnBoostRemove(boost);
-	}
-
-	public virtual void SlideToPosition(Vector3 pos, float slideTime = 0.5f)
-	{
-	}
-
-	public virtual void BindToPos(Vector3 pos, float range, float slideSpeed, float time)
-	{
-	}
-
-	public virtual void FlyOverGround(float yOffset, float time)
-	{
 	}
 
 	/// <summary>
@@ -204,14 +176,4 @@ public abstract class EntityMasterController : MonoBehaviour, IEntityController
 		Entity.LocalEntity.FireOnRespawn();
 	}
 
-	public void SetLostEntityLife(float lostLife)
-	{
-		Entity.LostLife = Mathf.Clamp(lostLife, 0, Entity.MaxLife);
-	}
-
-	public void AddDamageRedirection(DamageRedirectInfo info)
-	{
-		if (info != null)
-			Entity.DamageRedirectList.Add(info);
-	}
 }

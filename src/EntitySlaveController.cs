@@ -11,7 +11,7 @@ using UnityEngine;
 /// Client copy of an entity: it applies the properties and actions the game master sends, and
 /// predicts regeneration between two updates. Damage and deaths are decided by the master.
 /// </summary>
-public abstract class EntitySlaveController : MonoBehaviour, IEntityController
+public abstract class EntitySlaveController : EntityController, IEntityController
 {
 	/// <summary>
 	/// Keys of the properties in an entity update.
@@ -87,8 +87,6 @@ public abstract class EntitySlaveController : MonoBehaviour, IEntityController
 	public virtual event Action<float, IAttackerControllable, Skill> onHandleHit;
 	public event Action<float, IAttackerControllable, Skill> onHandleSupport;
 	public virtual event OnHandleKill onHandleKill;
-
-	public abstract IEntityControllable Entity { get; }
 
 	public bool IsEntityMaster
 	{
@@ -224,36 +222,10 @@ public abstract class EntitySlaveController : MonoBehaviour, IEntityController
 			onHandleSupport(heal, supporter, skill);
 	}
 
-	public virtual void HandleEntityBoost(EntityBoost boost)
+	public override void HandleEntityBoost(EntityBoost boost)
 	{
 		if (boost != null && Entity.IsAlive)
 			Entity.OnBoostRecieve(boost);
-	}
-
-	public void HandleEntityBoosts(IEnumerable<EntityBoost> boosts)
-	{
-		if (boosts == null)
-			return;
-		foreach (EntityBoost boost in boosts)
-			HandleEntityBoost(new EntityBoost(boost));
-	}
-
-	public virtual void HandleRemoveEntityBoost(EntityBoost boost)
-	{
-		if (boost != null)
-			Entity.OnBoostRemove(boost);
-	}
-
-	public virtual void SlideToPosition(Vector3 pos, float slideTime = 0.5f)
-	{
-	}
-
-	public virtual void BindToPos(Vector3 pos, float range, float slideSpeed, float time)
-	{
-	}
-
-	public virtual void FlyOverGround(float yOffset, float time)
-	{
 	}
 
 	public virtual void Respawn(Vector3 pos)
@@ -265,14 +237,4 @@ public abstract class EntitySlaveController : MonoBehaviour, IEntityController
 		Entity.LocalEntity.FireOnRespawn();
 	}
 
-	public void SetLostEntityLife(float lostLife)
-	{
-		Entity.LostLife = Mathf.Clamp(lostLife, 0, Entity.MaxLife);
-	}
-
-	public void AddDamageRedirection(DamageRedirectInfo info)
-	{
-		if (info != null)
-			Entity.DamageRedirectList.Add(info);
-	}
 }
