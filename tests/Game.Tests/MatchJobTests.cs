@@ -16,7 +16,7 @@ namespace Game.Tests
 
             Assert.Contains("Creating Solo Match: 3x3_arena_pvp_cp_10", output);
             Assert.Contains("RoomLobby/ChampionCardsScrollList/Succubus dfButton", output);
-            Assert.Contains("RoomLobby/selectedHeroLabel dfLabel Geralt of Rivia", output);
+            Assert.Contains("RoomLobby/selectedHeroLabel dfLabel Geralt", output);
             Assert.DoesNotContain("Exception", output);
         }
 

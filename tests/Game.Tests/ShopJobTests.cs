@@ -14,7 +14,7 @@ namespace Game.Tests
             string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "screen"));
 
             Assert.Contains("ShopMenu/TabPages/PanelHeroOwnership/SkinPage/Title dfLabel Letho of Gulet", output);
-            Assert.Contains("ChampionScrollPanel/Geralt of Rivia/AvatarButon dfButton", output);
+            Assert.Contains("ChampionScrollPanel/Geralt/AvatarButon dfButton", output);
             Assert.Contains("ChampionScrollPanel/Succubus/AvatarButon dfButton", output);
             Assert.DoesNotContain("NewsMenu/PlayButton", output);
             Assert.DoesNotContain("Exception", output);
@@ -26,7 +26,7 @@ namespace Game.Tests
             string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "click Succubus/AvatarButon", "wait 1", "screen",
                 "click SkinPage/PayGame", "wait 1", "click Dialog/ButtonRight", "wait 5", "screen", "click Dialog/ButtonCenter",
                 // A code's reagents come on top of what the server holds, so the header then shows the server's count.
-                "click TabStrip/RedeemTab", "wait 1", "type PageReedemCode/Textbox WELCOME2WITCHERS", "click PageReedemCode/Reedem", "wait 5", "screen"));
+                "click TabStrip/RedeemTab", "wait 1", "type PageReedemCode/Textbox FREEREAGENTS2026", "click PageReedemCode/Reedem", "wait 5", "screen"));
 
             Assert.Contains("PanelHeroOwnership/SkinPage/PayGame/Label dfLabel 50 ", output);
             Assert.Contains("Dialog/TextMessage dfLabel Transaction successful.", output);
@@ -39,10 +39,10 @@ namespace Game.Tests
         public void ACodeIsRedeemedOnceAndAnsweredAsUsedTheSecondTime()
         {
             string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "click TabStrip/RedeemTab", "wait 1",
-                "type PageReedemCode/Textbox welcome2witchers", "click PageReedemCode/Reedem", "wait 5", "screen", "click Dialog/ButtonCenter",
-                "type PageReedemCode/Textbox WELC-OME2-WITC-HERS", "click PageReedemCode/Reedem", "wait 5", "screen"));
+                "type PageReedemCode/Textbox freereagents2026", "click PageReedemCode/Reedem", "wait 5", "screen", "click Dialog/ButtonCenter",
+                "type PageReedemCode/Textbox FREE-REAG-ENTS-2026", "click PageReedemCode/Reedem", "wait 5", "screen"));
 
-            Assert.Contains("PageReedemCode/Textbox dfTextbox WELC-OME2-WITC-HERS", output);
+            Assert.Contains("PageReedemCode/Textbox dfTextbox FREE-REAG-ENTS-2026", output);
             Assert.Contains("Dialog/TextMessage dfLabel The code has been redeemed.", output);
             Assert.Contains("Header/resourceMain dfLabel 125", output);
             Assert.Contains("The code has already been used.", output);
