@@ -85,6 +85,10 @@ namespace Host
                 case "mouseup":
                     Input.KeyUp(KeyCode.Mouse0 + int.Parse(rest));
                     return true;
+                case "objects":
+                    foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.Contains(rest)))
+                        output.WriteLine(PathOf(go.transform) + " " + go.transform.position);
+                    return true;
                 case "quit":
                     return false;
                 default:

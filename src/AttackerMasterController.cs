@@ -23,8 +23,25 @@ public abstract class AttackerMasterController : EntityMasterController
 		if (!isInitialized || Attacker == null || !Attacker.Inited || !Attacker.IsAlive)
 			return;
 
+		UpdateCast();
 		UpdateTarget();
 		UpdateAttack();
+	}
+
+	/// <summary>
+	/// A cast lasts its skill's cast time; then the unit stands, and keeps its target only when
+	/// the skill sends it back to the target it fought.
+	/// </summary>
+	protected virtual void UpdateCast()
+	{
+		if (Attacker.State != EntityState.Cast)
+			return;
+		Skill skill = Attacker.LastCastedSkill;
+		if (skill != null && Time.time - Attacker.LastStateChangeTime < skill.CastTime)
+			return;
+		if (skill == null || skill.AfterCastBehaviour != BehaviourAfterCast.BackToLastTarget)
+			Attacker.AttackTarget = null;
+		Attacker.State = EntityState.Idle;
 	}
 
 	/// <summary>

@@ -18,7 +18,8 @@ public class EntityManager : Singleton<EntityManager>
 	private static readonly List<Entity> registered = new List<Entity>();
 
 	/// <summary>
-	/// Spawn points of each team and entity type, filled by the map.
+	/// Spawn points of each team (the named ones and the death match's) and entity type, filled by
+	/// the map.
 	/// </summary>
 	public Dictionary<Team, Dictionary<EType, List<Vector3>>> spawn = CreateSpawnTable();
 
@@ -28,10 +29,9 @@ public class EntityManager : Singleton<EntityManager>
 	private static Dictionary<Team, Dictionary<EType, List<Vector3>>> CreateSpawnTable()
 	{
 		var table = new Dictionary<Team, Dictionary<EType, List<Vector3>>>();
-		foreach (Team team in Enum.GetValues(typeof(Team)))
+		for (int teamValue = 0; teamValue < TeamExtensions.TeamCount; teamValue++)
 		{
-			if (table.ContainsKey(team))
-				continue;
+			Team team = (Team)teamValue;
 			var byType = new Dictionary<EType, List<Vector3>>();
 			foreach (EType type in Enum.GetValues(typeof(EType)))
 			{

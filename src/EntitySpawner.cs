@@ -153,7 +153,8 @@ internal class EntitySpawner : MonoBehaviour, ITestable
 				StartCoroutine(SpawnWave(childlist));
 			}
 
-			WaveSpawnCallback();
+			if (WaveSpawnCallback != null)
+				WaveSpawnCallback();
 
 			trigger.runCount++;
 			// Infinite triggers never leave this loop.

@@ -79,8 +79,32 @@ public class HeroMasterController : MoverMasterController
 		if (heroAI == null)
 			heroAI = GetEntityComponent<HeroAI>() ?? hero.gameObject.AddComponent<HeroAI>();
 		heroAI.Initialize(this);
+		onHandleKill += CountScore;
 
 		base.Initialize();
+	}
+
+	/// <summary>
+	/// A hero's kill or assist of an enemy hero counts in its score.
+	/// </summary>
+	private void CountScore(IEntityControllable victim, KillState killState)
+	{
+		if (victim.EntityType != EType.Hero)
+			return;
+		if (killState == KillState.Killer)
+			Hero.Score.Kills++;
+		else if (killState == KillState.Assist)
+			Hero.Score.Assists++;
+		else
+			return;
+		EntityManager.instance.FireScoreChange(Hero);
+	}
+
+	protected override void HandleDeath(IAttackerControllable attacker)
+	{
+		Hero.Score.Deaths++;
+		base.HandleDeath(attacker);
+		EntityManager.instance.FireScoreChange(Hero);
 	}
 
 	public void RunAI()

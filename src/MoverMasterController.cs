@@ -32,16 +32,11 @@ public abstract class MoverMasterController : AttackerMasterController
 	}
 
 	/// <summary>
-	/// Movers look for enemies as far as they see, but only while they stand.
+	/// Movers look for enemies as far as they see.
 	/// </summary>
 	protected override float AutoTargetRange
 	{
 		get { return Mover.VisibilityRange; }
-	}
-
-	protected override bool CanAutoTarget()
-	{
-		return Mover.State == EntityState.Idle || Mover.State == EntityState.Attack;
 	}
 
 	protected override void UpdateAttack()

@@ -39,7 +39,6 @@ public class NetworkManager : Singleton<NetworkManager>
     {
         { MapType.Map3x3, 6 },
         { MapType.Map5x5, 10 },
-        { MapType.Map3x, 3 },
         { MapType.Map3xEnv, 3 }
     };
 

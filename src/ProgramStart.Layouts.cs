@@ -295,7 +295,7 @@ public static partial class ProgramStart
 
         // The HUD parts the layout's fields name are made by FillControls; these are the others.
         View<HUDMiniMap>(root, "HUDMiniMap");
-        View<HUDLogs>(root, "HUDLogs");
+        HUDLogsView(root);
         View<HUDPings>(root, "HUDPings");
         View<HUDUnits>(root, "HUDUnits");
         View<HUDResults>(root, "HUDResults");

@@ -75,6 +75,57 @@ public static partial class ProgramStart
             FillControls(row.gameObject);
     }
 
+    /// <summary>
+    /// The kill log: a scroll panel adding a row for each hero's death, from one of three rows
+    /// holding the killer's and the victim's icons.
+    /// </summary>
+    static void HUDLogsView(GameObject root)
+    {
+        GameObject logs = Child(root, "HUDLogs");
+        logs.AddComponent<dfScrollPanel>();
+        var hudLogs = logs.AddComponent<_GUI._Daikon.HUD.HUDLogs>();
+        hudLogs.blueKillLogPrefab = Prefab<dfPanel>("BlueKillLog", typeof(_GUI._Daikon.HUD.Item.LogHUDItem));
+        hudLogs.redKillLogPrefab = Prefab<dfPanel>("RedKillLog", typeof(_GUI._Daikon.HUD.Item.LogHUDItem));
+        hudLogs.neutralKillLogPrefab = Prefab<dfPanel>("NeutralKillLog", typeof(_GUI._Daikon.HUD.Item.LogHUDItem));
+    }
+
+    // ---- the bots ----
+
+    /// <summary>
+    /// The bots' manager, with its tick durations and the behaviour tree of every game mode.
+    /// </summary>
+    static void BotManagerObject()
+    {
+        var bots = new GameObject("BotManager").AddComponent<BotManager>();
+        bots.easiestBotTickDuration = 1f;
+        bots.hardestBotTickDuratoin = 0.25f;
+        bots.modesAI = System.Enum.GetValues(typeof(GameMode)).Cast<GameMode>()
+            .Select(mode => new CustomReactsInMode { gameMode = mode, defaultReact = BotTree() })
+            .ToArray();
+    }
+
+    /// <summary>
+    /// A bot's tree: learn the skills, go home when low on life, fight an enemy in sight, or walk
+    /// the lane (HeroActions).
+    /// </summary>
+    static Reactable BotTree()
+    {
+        var tree = new React.Selector();
+        tree.children.Add(new React.Action { functionName = "LearnSkills" });
+        tree.children.Add(BotStep("IsLowOnLife", "GoHome"));
+        tree.children.Add(BotStep("SeesEnemy", "Fight"));
+        tree.children.Add(new React.Action { functionName = "WalkLane" });
+        return new Reactable { root = tree };
+    }
+
+    static React.Sequence BotStep(string condition, string action)
+    {
+        var step = new React.Sequence();
+        step.children.Add(new React.Condition { functionName = condition });
+        step.children.Add(new React.Action { functionName = action });
+        return step;
+    }
+
     // ---- the entities' prefabs ----
 
     const string HeroPrefabName = "Hero";
@@ -115,28 +166,5 @@ public static partial class ProgramStart
         var circle = new GameObject("ExplosionRange");
         circle.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
         return circle;
-    }
-
-    // ---- the maps' placements: a square arena, West at the bottom, East at the top ----
-
-    static readonly Vector2 MapLeftBot = new Vector2(-50f, -50f);
-    static readonly Vector2 MapSize = new Vector2(100f, 100f);
-
-    /// <summary>
-    /// The places a map holds: the heroes' spawn points of each team, one a slot.
-    /// </summary>
-    static void MapPlacements(string sceneName)
-    {
-        var spawn = EntityManager.instance.spawn;
-        foreach (var byType in spawn.Values)
-        {
-            foreach (var points in byType.Values)
-                points.Clear();
-        }
-        for (int slot = 0; slot < 3; slot++)
-        {
-            spawn[Team.West][EType.Hero].Add(new Vector3(-4f + 4f * slot, 0f, -40f));
-            spawn[Team.East][EType.Hero].Add(new Vector3(-4f + 4f * slot, 0f, 40f));
-        }
     }
 }

@@ -32,6 +32,7 @@ public static partial class ProgramStart
         Engine.RegisterPrefab(LayoutManager.GameLayoutPrefab, GameLayoutPrefab);
         Engine.RegisterPrefab(HeroPrefabName, HeroPrefab);
         Engine.RegisterPrefab("ExplosionRange", ExplosionRangePrefab);
+        RegisterUnitPrefabs();
 
         Engine.RegisterScene("updater", Updater);
         Engine.RegisterScene("main", MainScene);
@@ -111,7 +112,7 @@ public static partial class ProgramStart
         new GameObject("TextureManager").AddComponent<TextureManager>();
         new GameObject("DataPackageManager").AddComponent<DataPackageManager>();
         new GameObject("PoolForEnTities").AddComponent<PoolForEnTities>();
-        new GameObject("BotManager").AddComponent<BotManager>();
+        BotManagerObject();
         new GameObject("SocialManager").AddComponent<SocialManager>();
         new GameObject("XmppClient").AddComponent<XmppClient>();
         new GameObject("InAppPurchaseManager").AddComponent<InAppPurchaseManager>();

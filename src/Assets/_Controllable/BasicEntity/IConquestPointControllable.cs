@@ -4,11 +4,11 @@ namespace Assets._Controllable.BasicEntity
 {
 	public interface IConquestPointControllable : IAttackerControllable
 	{
-		float CaptureProgress { get; }
-		Team CurrentTeamColor { get; }
-		Team CapturingTeam { get; }
-		Team LastCaptureTeam { get; }
-		float LastCaptureTime { get; }
+		float CaptureProgress { get; set; }
+		Team CurrentTeamColor { get; set; }
+		Team CapturingTeam { get; set; }
+		Team LastCaptureTeam { get; set; }
+		float LastCaptureTime { get; set; }
 		float CaptureWaitTime { get; }
 		float LockTime { get; }
 		bool CaptureNeuralTeamOnUnlock { get; }

@@ -53,8 +53,16 @@ namespace Assets._Controller.Minion
 			}
 		}
 
+		/// <summary>
+		/// A dead minion goes back to its pool once its body has been hidden.
+		/// </summary>
 		protected override void Update()
 		{
+			if (isInitialized && Minion != null && Minion.State == EntityState.Dead && Time.time - Minion.LastStateChangeTime > Minion.deadHidingEnd)
+			{
+				PersistentSingleton<PoolForEnTities>.instance.PutBack(Minion);
+				return;
+			}
 			base.Update();
 			if (!isInitialized || Minion == null || !Minion.IsAlive || Minion.AttackTarget != null)
 				return;

@@ -1,40 +1,57 @@
 using System.Linq;
-using Assets._Controllable.BasicEntity;
+using Assets._AI.Actions;
+using Assets._Client;
+using Assets._Manager;
+using React;
 using UnityEngine;
 
 namespace Assets._AI.Controller.BasicEntity
 {
 	/// <summary>
-	/// Drives a bot hero: it fights the nearest enemy it sees and otherwise walks toward the nearest
-	/// enemy on the map. The reactor is the component whose enabled flag switches the AI on and off.
+	/// A bot hero's mind on the game master: a React reactor stepping the behaviour tree that
+	/// BotManager holds for the game mode (the hero's own one when it has one) over the hero's
+	/// actions, one step each tick of its difficulty. The reactor's enabled flag switches it on and
+	/// off.
 	/// </summary>
 	public class HeroAI : MonoBehaviour
 	{
 		public BotDifficulty Difficulty = new BotDifficulty();
 
-		private HeroMasterController controller;
-		private HeroAIReactor reactor;
+		private Reactor reactor;
+		private string characterName;
 
 		public Behaviour AIReactor
 		{
 			get { return reactor; }
 		}
 
+		/// <summary>
+		/// A bot takes the difficulty of the level it was given in the room.
+		/// </summary>
 		public void Initialize(HeroMasterController controller)
 		{
-			this.controller = controller;
 			if (reactor == null)
 			{
-				reactor = gameObject.GetComponent<HeroAIReactor>() ?? gameObject.AddComponent<HeroAIReactor>();
+				reactor = gameObject.AddComponent<Reactor>();
 				reactor.enabled = false;
 			}
-			reactor.ai = this;
+			HeroActions actions = GetComponent<HeroActions>() ?? gameObject.AddComponent<HeroActions>();
+			actions.Initialize(controller.Hero);
+
+			IPlayer player = PlayerManager.instance.PlayersInRoomOnStart == null ? null
+				: PlayerManager.instance.PlayersInRoomOnStart.FirstOrDefault(p => p.HeroID == controller.Hero.Id);
+			if (player == null)
+				return;
+			characterName = player.CharacterName;
+			if (player.IsBot)
+				Difficulty.DifficultyLevel = BotDifficulty.FromLevel(player.Level);
 		}
 
 		public void RunAI()
 		{
-			if (reactor != null)
-				reactor.enabled = true;
+			CustomReact custom = BotManager.instance.customAI.FirstOrDefault(c => c.characterName == characterName);
+			reactor.reactable = custom != null ? custom.react : BotManager.instance.defaultAI;
+			reactor.enabled = true;
 		}
 
 		public void StopAI()
@@ -43,62 +60,10 @@ namespace Assets._AI.Controller.BasicEntity
 				reactor.enabled = false;
 		}
 
-		/// <summary>
-		/// One decision of the bot, made every tick of the reactor.
-		/// </summary>
-		public void Tick()
-		{
-			if (controller == null || controller.Hero == null || !controller.Hero.Inited)
-				return;
-
-			IHeroControllable hero = controller.Hero;
-			if (!hero.IsAlive || hero.State == EntityState.Cast || hero.State == EntityState.Teleport)
-				return;
-
-			if (hero.AttackTarget != null && hero.AttackTarget.IsAlive && hero.CanTargetEnemy(hero.AttackTarget))
-				return;
-
-			IEntityControllable nearest = null;
-			float best = float.MaxValue;
-			if (EntityManager.instance != null)
-			{
-				foreach (Entity e in EntityManager.instance.GetAllEntities())
-				{
-					if (e == null || !e.Inited || !hero.CanTargetEnemy(e))
-						continue;
-					float d = (e.Position - hero.Position).sqrMagnitude;
-					if (d < best)
-					{
-						best = d;
-						nearest = e;
-					}
-				}
-			}
-
-			if (nearest == null)
-				return;
-
-			if (hero.HasInVisibilityRange(nearest))
-				hero.AttackTarget = nearest;
-			else
-				hero.MoveTargetPosition = nearest.Position;
-		}
-	}
-
-	/// <summary>
-	/// Ticks the bot's decisions; the tick is shorter for harder bots.
-	/// </summary>
-	public class HeroAIReactor : MonoBehaviour
-	{
-		public HeroAI ai;
-		private float nextTick;
-
 		private void Update()
 		{
-			if (ai == null || Time.time < nextTick)
-				return;
-			nextTick = Time.time + ai.Difficulty.TickDuration;
-			ai.Tick();
+			if (reactor != null)
+				reactor.tickDuration = Difficulty.TickDuration;
 		}
 	}
 }

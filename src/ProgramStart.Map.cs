@@ -1,0 +1,277 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets._Client;
+using Assets._Controllable.BasicEntity;
+using Assets._Controllable.HealingTower;
+using Assets._Controllable.Tower;
+using Assets._Controller.Minion;
+using Assets._Maps;
+using Assets._Pathfinding;
+using UnityEngine;
+
+/// <summary>
+/// The maps' parts of the program's start: what a map's code looks up, placed plainly on a square
+/// arena, West at the bottom and East at the top, and the prefabs of the units the maps spawn.
+/// Terrain, props and art are not built.
+/// </summary>
+public static partial class ProgramStart
+{
+    static readonly Vector2 MapLeftBot = new Vector2(-50f, -50f);
+    static readonly Vector2 MapSize = new Vector2(100f, 100f);
+
+    /// <summary>
+    /// Each team's side of the map: -1 for West (the bottom, negative z), +1 for East.
+    /// </summary>
+    static float Side(Team team)
+    {
+        return team == Team.West ? -1f : 1f;
+    }
+
+    static void MapPlacements(string sceneName)
+    {
+        GameMode mode = Maps.First(map => map.mapSceneName == sceneName).gameMode;
+
+        new GameObject("AstarPath").AddComponent<AstarPath>();
+        new GameObject("PreInitializer").AddComponent<PreInitializer>();
+        // The ground the pointer and the height map raycast against.
+        new GameObject("Ground").AddComponent<BoxCollider>().size = new Vector3(MapSize.x, 0f, MapSize.y);
+
+        var spawn = EntityManager.instance.spawn;
+        foreach (var byType in spawn.Values)
+        {
+            foreach (var points in byType.Values)
+                points.Clear();
+        }
+
+        if (mode == GameMode.DeathMatch)
+        {
+            DeathMatchPlacements(spawn);
+            return;
+        }
+
+        foreach (Team team in new[] { Team.West, Team.East })
+        {
+            for (int slot = 0; slot < 3; slot++)
+                spawn[team][EType.Hero].Add(new Vector3(-4f + 4f * slot, 0f, 40f * Side(team)));
+        }
+
+        var lanes = new Dictionary<Team, Waypoints>();
+        foreach (Team team in new[] { Team.West, Team.East })
+        {
+            MapEntity<Assets._Controllable.Base.Base>("Base" + team, team, new Vector3(0f, 0f, 46f * Side(team)), typeof(BaseMasterController));
+            Tower outer = TowerEntity("TowerOuter" + team, team, new Vector3(0f, 0f, 20f * Side(team)));
+            Tower inner = TowerEntity("TowerInner" + team, team, new Vector3(0f, 0f, 32f * Side(team)));
+            inner.previousTower = new[] { outer };
+
+            var healing = MapEntity<HealingTower>("HealingTower" + team, team, new Vector3(10f, 0f, 42f * Side(team)), typeof(HealingTowerSlaveController));
+            healing.skillAuraName = "HealingAura";
+
+            var vendor = MapEntity<VendorEntity>("Vendor" + team, team, new Vector3(-10f, 0f, 42f * Side(team)), typeof(VendorMasterController), typeof(VendorSlaveController));
+            vendor.ShopType = Assets._Shop.ShopType.Base;
+            vendor.isIntelHolder = true;
+
+            lanes[team] = Lane("Lane" + team, team);
+        }
+
+        EntitySpawnerOf(lanes);
+
+        if (mode == GameMode.Classic)
+            ConquestPoints();
+
+        Monsters();
+    }
+
+    /// <summary>
+    /// In the death match each player is a team of its own (teams 5 to 12), spawned in a ring.
+    /// </summary>
+    static void DeathMatchPlacements(Dictionary<Team, Dictionary<EType, List<Vector3>>> spawn)
+    {
+        for (int team = 5; team < TeamExtensions.TeamCount; team++)
+        {
+            float angle = (team - 5) * Mathf.PI * 2f / 8f;
+            for (int slot = 0; slot < 3; slot++)
+                spawn[(Team)team][EType.Hero].Add(new Vector3(Mathf.Sin(angle) * 35f, 0f, Mathf.Cos(angle) * 35f) + new Vector3(2f * slot, 0f, 0f));
+        }
+        ConquestPoints();
+        Monsters();
+    }
+
+    /// <summary>
+    /// An entity of the map: its component, its team, its body and the controllers it carries.
+    /// </summary>
+    static T MapEntity<T>(string name, Team team, Vector3 position, params System.Type[] controllers) where T : Entity
+    {
+        var go = new GameObject(name);
+        go.transform.position = position;
+        T entity = go.AddComponent<T>();
+        entity.awakeTeam = team;
+        MainRendererOf(go);
+        foreach (System.Type controller in controllers)
+            go.AddComponent(controller);
+        return entity;
+    }
+
+    static Tower TowerEntity(string name, Team team, Vector3 position)
+    {
+        Tower tower = MapEntity<Tower>(name, team, position, typeof(TowerMasterController), typeof(TowerSlaveController));
+        // The scene's model until the bundle's one replaces it.
+        Child(tower.gameObject, "Skin");
+        tower.explosionPrefab = Art("TowerExplosion");
+        tower.burningPrefab = Art("TowerBurning");
+        tower.previousTower = new Tower[0];
+        return tower;
+    }
+
+    /// <summary>
+    /// The middle lane a team's minions walk, from their base to the enemy's.
+    /// </summary>
+    static Waypoints Lane(string name, Team team)
+    {
+        var lane = new GameObject(name).AddComponent<Waypoints>();
+        lane.points = new[] { -36f, -20f, 0f, 20f, 32f, 46f }
+            .Select((z, i) => { Transform point = Child(lane.gameObject, "Waypoint" + i).transform; point.position = new Vector3(0f, 0f, -z * Side(team)); return point; })
+            .ToArray();
+        return lane;
+    }
+
+    /// <summary>
+    /// One trigger that sends a wave down each team's lane every 30 seconds after the warmup: two
+    /// melee minions and a ranged one.
+    /// </summary>
+    static void EntitySpawnerOf(Dictionary<Team, Waypoints> lanes)
+    {
+        var spawner = new GameObject("EntitySpawner").AddComponent<EntitySpawner>();
+        var waves = new List<EntityWave>();
+        foreach (var lane in lanes)
+        {
+            var wave = Child(spawner.gameObject, "Wave" + lane.Key).AddComponent<EntityWave>();
+            var point = new EntityWave.SpawnPoint { point = lane.Value.points[0], lane = Assets._Maps.Lane.Middle, waypoints = lane.Value };
+            wave.entities = new[]
+            {
+                new EntityWave.Prefabs { prefab = MinionPrefab(false, lane.Key), count = 2, spawnPoints = new[] { point } },
+                new EntityWave.Prefabs { prefab = MinionPrefab(true, lane.Key), count = 1, spawnPoints = new[] { point } },
+            };
+            waves.Add(wave);
+        }
+        spawner.waveTriggers = new[]
+        {
+            new EntitySpawner.WaveTrigger { triggerName = "Minions", timer = 30f, waves = waves.ToArray(), ignoreFirstTriggerTimer = true },
+        };
+    }
+
+    /// <summary>
+    /// A conquest point on each side of the middle; capture unlocks a minute into the game.
+    /// </summary>
+    static void ConquestPoints()
+    {
+        foreach (float x in new[] { -25f, 25f })
+        {
+            var point = MapEntity<ConquestPoint>("ConquestPoint" + (x < 0 ? "Left" : "Right"), Team.Neutral, new Vector3(x, 0f, 0f), typeof(ConquestPointMasterController));
+            point.conquestType = ConquestPointType.ConquestPoint;
+            point.maxCaptureTime = 10f;
+            point.captureLockTime = 30f;
+            point.startCaptureTime = 60f;
+            point.skillBoostName = "ConquestBoost";
+        }
+    }
+
+    /// <summary>
+    /// A neutral monster between the lanes on each side, leaving a drop when it dies.
+    /// </summary>
+    static void Monsters()
+    {
+        foreach (float x in new[] { -30f, 30f })
+        {
+            var monster = MapEntity<Monster>("Monster" + (x < 0 ? "Left" : "Right"), Team.Neutral, new Vector3(x, 0f, 15f), typeof(MonsterMasterController), typeof(MonsterSlaveController));
+            monster.baseName = "Wolf";
+            var drops = monster.gameObject.AddComponent<Drops>();
+            drops.itemName = "GreenHealingPotionNormal";
+            drops.chestPrefab = ((GameObject)Resources.Load(DropPrefabName)).GetComponent<Drop>();
+        }
+    }
+
+    // ---- the prefabs of the units the maps spawn ----
+
+    const string DropPrefabName = "Drop";
+
+    static string MinionPrefabName(bool ranged, Team team)
+    {
+        return "Minion" + (ranged ? "Range" : "Melee") + team;
+    }
+
+    static Minion MinionPrefab(bool ranged, Team team)
+    {
+        return ((GameObject)Resources.Load(MinionPrefabName(ranged, team))).GetComponent<Minion>();
+    }
+
+    static void RegisterUnitPrefabs()
+    {
+        foreach (Team team in new[] { Team.West, Team.East })
+        {
+            foreach (bool ranged in new[] { false, true })
+            {
+                bool isRanged = ranged;
+                Team minionTeam = team;
+                Engine.RegisterPrefab(MinionPrefabName(ranged, team), () =>
+                {
+                    var go = new GameObject(MinionPrefabName(isRanged, minionTeam));
+                    Minion minion = go.AddComponent<Minion>();
+                    minion.awakeTeam = minionTeam;
+                    minion.SkinType = isRanged
+                        ? (minionTeam == Team.West ? SkinType.MinionRangeWest : SkinType.MinionRangeEast)
+                        : (minionTeam == Team.West ? SkinType.MinionMeeleWest : SkinType.MinionMeeleEast);
+                    go.AddComponent<MinionMasterController>();
+                    go.AddComponent<MinionSlaveController>();
+                    MainRendererOf(go);
+                    return go;
+                });
+            }
+        }
+        Engine.RegisterPrefab(DropPrefabName, () =>
+        {
+            var go = new GameObject(DropPrefabName);
+            go.AddComponent<Drop>();
+            go.AddComponent<DropMasterController>();
+            MainRendererOf(go);
+            return go;
+        });
+        foreach (string skin in new[] { "SkinTower", "SkinTowerDestroyed" })
+            Art(skin);
+        Engine.RegisterPrefab("Bullet", () => new GameObject("Bullet").AddComponent<BulletEffect>().gameObject);
+        foreach (string package in UnitPackages)
+        {
+            string packageName = package;
+            Engine.RegisterPrefab(packageName, () =>
+            {
+                var pack = new GameObject(packageName).AddComponent<EntityDataPackage>();
+                pack.icon = new Texture2D(1, 1);
+                pack.bullet = ((GameObject)Resources.Load("Bullet")).GetComponent<BulletEffect>();
+                return pack.gameObject;
+            });
+        }
+    }
+
+    /// <summary>
+    /// The art packages of the units, loaded by the init data's dataPackage names: a blank icon and
+    /// a blank bullet.
+    /// </summary>
+    static readonly string[] UnitPackages =
+    {
+        "Geralt", "Succubus", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege",
+    };
+
+    /// <summary>
+    /// Art that is not here, loaded by name: a blank model that draws nothing.
+    /// </summary>
+    static Transform Art(string name)
+    {
+        Engine.RegisterPrefab(name, () =>
+        {
+            var go = new GameObject(name);
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+            go.AddComponent<ClickableObject>();
+            return go;
+        });
+        return ((GameObject)Resources.Load(name)).transform;
+    }
+}
