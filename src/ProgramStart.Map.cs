@@ -56,12 +56,15 @@ public static partial class ProgramStart
         }
 
         var lanes = new Dictionary<Team, Waypoints>();
+        var chests = new List<Chest>();
+        var towers = new Dictionary<Team, Tower>();
         foreach (Team team in new[] { Team.West, Team.East })
         {
             MapEntity<Assets._Controllable.Base.Base>("Base" + team, team, new Vector3(0f, 0f, 46f * Side(team)), typeof(BaseMasterController));
             Tower outer = TowerEntity("TowerOuter" + team, team, new Vector3(0f, 0f, 20f * Side(team)));
             Tower inner = TowerEntity("TowerInner" + team, team, new Vector3(0f, 0f, 32f * Side(team)));
             inner.previousTower = new[] { outer };
+            towers[team] = inner;
 
             var healing = MapEntity<HealingTower>("HealingTower" + team, team, new Vector3(10f, 0f, 42f * Side(team)), typeof(HealingTowerSlaveController));
             healing.skillAuraName = "HealingAura";
@@ -70,13 +73,20 @@ public static partial class ProgramStart
             vendor.ShopType = Assets._Shop.ShopType.Base;
             vendor.isIntelHolder = true;
 
+            var chest = MapEntity<Chest>("Chest" + team, team, new Vector3(-16f, 0f, 40f * Side(team)), typeof(ChestMasterController));
+            chest.SkinType = SkinType.Chest;
+            chests.Add(chest);
+            MapEntity<ChestVendor>("ChestVendor" + team, team, new Vector3(16f, 0f, 40f * Side(team)), typeof(ChestVendorMasterController));
+
             lanes[team] = Lane("Lane" + team, team);
         }
 
-        EntitySpawnerOf(lanes);
+        EntitySpawnerOf(lanes, chests);
 
         if (mode == GameMode.Classic)
             ConquestPoints();
+        if (mode == GameMode.CaptureTheFlag)
+            TestArenaPlacements(towers);
 
         Monsters();
     }
@@ -138,7 +148,7 @@ public static partial class ProgramStart
     /// One trigger that sends a wave down each team's lane every 30 seconds after the warmup: two
     /// melee minions and a ranged one.
     /// </summary>
-    static void EntitySpawnerOf(Dictionary<Team, Waypoints> lanes)
+    static void EntitySpawnerOf(Dictionary<Team, Waypoints> lanes, List<Chest> chests)
     {
         var spawner = new GameObject("EntitySpawner").AddComponent<EntitySpawner>();
         var waves = new List<EntityWave>();
@@ -153,10 +163,64 @@ public static partial class ProgramStart
             };
             waves.Add(wave);
         }
+        // The chests of intel come back when they have stood dead (or untouched) for five minutes.
+        var chestWave = Child(spawner.gameObject, "WaveChests").AddComponent<EntityWave>();
+        chestWave.entities = chests
+            .Select(chest => new EntityWave.Prefabs { prefab = chest, count = 1, spawnPoints = new[] { new EntityWave.SpawnPoint { point = chest.transform, gameObject = chest.gameObject } } })
+            .ToArray();
         spawner.waveTriggers = new[]
         {
             new EntitySpawner.WaveTrigger { triggerName = "Minions", timer = 30f, waves = waves.ToArray(), ignoreFirstTriggerTimer = true },
+            new EntitySpawner.WaveTrigger { triggerName = "Chests", timer = 60f, waves = new[] { chestWave } },
         };
+    }
+
+    /// <summary>
+    /// The test arena's own pieces: the tickets of capture the flag, each team's commander behind
+    /// its inner tower, its siege engine with the workers that serve it, and a bridge on the lane
+    /// held up by two supports.
+    /// </summary>
+    static void TestArenaPlacements(Dictionary<Team, Tower> towers)
+    {
+        new GameObject("TicketCaptureQuest").AddComponent<TicketCaptureQuest>();
+        var spawner = Object.FindObjectOfType<EntitySpawner>();
+        var workerWaves = new List<EntityWave>();
+        foreach (Team team in new[] { Team.West, Team.East })
+        {
+            var commander = MapEntity<Commander>("Commander" + team, team, new Vector3(6f, 0f, 44f * Side(team)), typeof(CommanderMasterController));
+            commander.previousTower = new Entity[] { towers[team] };
+
+            var siege = MapEntity<Siege>("Siege" + team, team, new Vector3(-24f, 0f, 30f * Side(team)), typeof(SiegeMasterController), typeof(SiegeSlaveController));
+            siege.siegeSkillName = "SiegeShot";
+            siege.destroyedMesh = Child(siege.gameObject, "Destroyed");
+            siege.destroyedMesh.SetActive(false);
+            siege.animationController = Child(siege.gameObject, "Skin").AddComponent<SiegeAnimationController>();
+            var station = siege.gameObject.AddComponent<WorkStation>();
+
+            var wave = Child(spawner.gameObject, "WaveWorkers" + team).AddComponent<EntityWave>();
+            Transform point = Child(wave.gameObject, "WorkerSpawn").transform;
+            point.position = new Vector3(-20f, 0f, 40f * Side(team));
+            wave.entities = new[] { new EntityWave.Prefabs { prefab = WorkerPrefab(team), count = 1, spawnPoints = new[] { new EntityWave.SpawnPoint { point = point, workplace = station } } } };
+            workerWaves.Add(wave);
+        }
+        spawner.waveTriggers = spawner.waveTriggers
+            .Concat(new[] { new EntitySpawner.WaveTrigger { triggerName = "Workers", timer = 45f, waves = workerWaves.ToArray(), ignoreFirstTriggerTimer = true } })
+            .ToArray();
+
+        var bridge = new GameObject("BreakableBridge").AddComponent<BreakableBridge>();
+        bridge.astar = AstarPath.active ?? Object.FindObjectOfType<AstarPath>();
+        bridge.BridgeObjectName = "Bridge";
+        Child(bridge.gameObject, "Bridge").AddComponent<Animator>();
+        bridge.updateGraphObject = Child(bridge.gameObject, "BridgeArea").AddComponent<Pathfinding.GraphUpdateScene>();
+        bridge.updateGraphObject.useWorldSpace = true;
+        bridge.updateGraphObject.modifyWalkability = true;
+        bridge.updateGraphObject.points = new[] { new Vector3(-4f, 0f, -3f), new Vector3(4f, 0f, -3f), new Vector3(4f, 0f, 3f), new Vector3(-4f, 0f, 3f) };
+        bridge.supports = new[] { -5f, 5f }.Select(x =>
+        {
+            var support = MapEntity<BridgeSupport>("BridgeSupport" + (x < 0 ? "Left" : "Right"), Team.Neutral, new Vector3(x, 0f, 0f), typeof(BridgeSupportMasterController));
+            support.initData = new EntityInitValues { entityName = "Bridge Support", codeName = "BridgeSupport", maxLife = 800f, armor = 0.2f, visibilityRange = 6f, goldValues = new GoldInitValues(), expValues = new ExpInitValues() };
+            return support;
+        }).ToArray();
     }
 
     /// <summary>
@@ -199,6 +263,11 @@ public static partial class ProgramStart
         return "Minion" + (ranged ? "Range" : "Melee") + team;
     }
 
+    static Worker WorkerPrefab(Team team)
+    {
+        return ((GameObject)Resources.Load("Worker" + team)).GetComponent<Worker>();
+    }
+
     static Minion MinionPrefab(bool ranged, Team team)
     {
         return ((GameObject)Resources.Load(MinionPrefabName(ranged, team))).GetComponent<Minion>();
@@ -226,6 +295,21 @@ public static partial class ProgramStart
                     return go;
                 });
             }
+        }
+        foreach (Team team in new[] { Team.West, Team.East })
+        {
+            Team workerTeam = team;
+            Engine.RegisterPrefab("Worker" + team, () =>
+            {
+                var go = new GameObject("Worker" + workerTeam);
+                Worker worker = go.AddComponent<Worker>();
+                worker.awakeTeam = workerTeam;
+                worker.SkinType = SkinType.Worker;
+                go.AddComponent<WorkerMasterController>();
+                go.AddComponent<WorkerSlaveController>();
+                MainRendererOf(go);
+                return go;
+            });
         }
         Engine.RegisterPrefab(DropPrefabName, () =>
         {
@@ -257,7 +341,7 @@ public static partial class ProgramStart
     /// </summary>
     static readonly string[] UnitPackages =
     {
-        "Geralt", "Succubus", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege",
+        "Geralt", "Succubus", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege", "CommanderWest", "CommanderEast",
     };
 
     /// <summary>

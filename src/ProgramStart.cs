@@ -21,7 +21,7 @@ public static partial class ProgramStart
     {
         new Map { mapName = "3x3_arena_pvp_cp_10", mapSceneName = "3x3_arena_pvp_cp_10", mapType = MapType.Map3x3, gameMode = GameMode.Classic, localizationKey = "3x3_arena_pvp_cp_10", isMatchMakingMap = true },
         new Map { mapName = "3x3_arena_pvp_dm_10", mapSceneName = "3x3_arena_pvp_dm_10", mapType = MapType.Map3x3, gameMode = GameMode.DeathMatch, localizationKey = "3x3_arena_pvp_dm_10", isMatchMakingMap = true },
-        new Map { mapName = "3x3_arena_test", mapSceneName = "3x3_arena_test", mapType = MapType.Map3x3, gameMode = GameMode.Classic, localizationKey = "3x3_arena_test", isMatchMakingMap = false },
+        new Map { mapName = "3x3_arena_test", mapSceneName = "3x3_arena_test", mapType = MapType.Map3x3, gameMode = GameMode.CaptureTheFlag, localizationKey = "3x3_arena_test", isMatchMakingMap = false },
     };
 
     public static void Register()

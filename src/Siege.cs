@@ -44,6 +44,19 @@ public class Siege : Attacker, IAttackerControllable, ISiegeControllable {
         siegeSkill.Level = 1;
     }
 
+    /// <summary>
+    /// The siege skill is the engine's one skill, in the first slot, as its actions send it.
+    /// </summary>
+    public override int FindSkillId(Skill skill)
+    {
+        return skill == siegeSkill ? 0 : -1;
+    }
+
+    public override Skill GetSkill(int id)
+    {
+        return id == 0 ? siegeSkill : null;
+    }
+
     public Skill SiegeSkill
     {
         get { return siegeSkill; }
