@@ -44,6 +44,7 @@ public static partial class ProgramStart
         View<UITutorialDialog>(root, "TutorialDialog");
         View<UITutorialPopup>(root, "TutorialPopup");
         var friendsConnecting = View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
+        FriendsConnectingDialogView(friendsConnecting);
         FillControls(root, SharedViews);
         StartHidden(friendsConnecting);
 
@@ -117,6 +118,7 @@ public static partial class ProgramStart
         settings.screenSlider.gameObject.AddComponent<ControlNavigation>();
         settings.soundsSlider.gameObject.AddComponent<ControlNavigation>();
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");
+        FriendsMenus(main, friends);
         View<UICredits>(main, "Credits");
         View<UITutorial>(main, "Tutorial");
         View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");

@@ -513,7 +513,7 @@ public class XmppClient : PersistentSingleton<XmppClient>, IMessageClient
         presenceManager.OnUnavailablePresence += presenceUnavailableDelegate;
 
         xmppClient.OnRosterStart += xmppClient_OnRosterStart;
-        xmppClient.OnRosterStart += xmppClient_OnRosterEnd;
+        xmppClient.OnRosterEnd += xmppClient_OnRosterEnd;
         xmppClient.OnRosterItem += xmppClient_OnRosterItem;
 
         presenceDelagate = (sender, e) => presenceManager_OnPresence(sender, e, XmppEventType.presence);

@@ -310,7 +310,7 @@ namespace GameServer
             {
                 string prefix = Str(a, "Prefix") ?? "";
                 int perPage = Math.Max(1, Int(a, "ItemsOnPage", 10));
-                int page = Math.Max(0, Int(a, "Page", 0));
+                int page = Math.Max(1, Int(a, "Page", 1));
                 var found = accounts.Where(acc => acc.Username != null && GetProfile(acc.UserId) != null &&
                                                   acc.Username.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                     .OrderBy(acc => acc.Username, StringComparer.OrdinalIgnoreCase).ToList();
@@ -318,7 +318,7 @@ namespace GameServer
                 d["TotalCount"] = found.Count;
                 d["Page"] = page;
                 d["ItemsOnPage"] = perPage;
-                d["UserProfileDtos"] = found.Skip(page * perPage).Take(perPage)
+                d["UserProfileDtos"] = found.Skip((page - 1) * perPage).Take(perPage)
                     .Select(acc => (object)ProfileDtoToWire(GetProfile(acc.UserId))).ToList();
                 return d;
             });

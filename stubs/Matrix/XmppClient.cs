@@ -1,5 +1,8 @@
 // Stand-in for Matrix.Xmpp.Client.XmppClient and its helpers (MatriX XMPP): the client checks the licence on Open(); no key is accepted, so every connection is refused with OnError then OnClose.
+// Behind that refusal a test plays the XMPP server: its own calls (ServerLogin, ServerSends) raise the events that the server's answers raise, and Sent holds what the client sent.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Matrix.License;
 using Matrix.Xml;
 using Matrix.Xmpp.Register;
@@ -11,21 +14,41 @@ namespace Matrix.Xmpp.Client
 {
     public class IqEventArgs : EventArgs
     {
+        internal IqEventArgs(Iq iq)
+        {
+            Iq = iq;
+        }
+
         public Iq Iq { get; private set; }
     }
 
     public class MessageEventArgs : EventArgs
     {
+        internal MessageEventArgs(Message message)
+        {
+            Message = message;
+        }
+
         public Message Message { get; private set; }
     }
 
     public class PresenceEventArgs : EventArgs
     {
+        internal PresenceEventArgs(Presence presence)
+        {
+            Presence = presence;
+        }
+
         public Presence Presence { get; private set; }
     }
 
     public class RosterEventArgs : EventArgs
     {
+        internal RosterEventArgs(RosterItem rosterItem)
+        {
+            RosterItem = rosterItem;
+        }
+
         public RosterItem RosterItem { get; private set; }
     }
 
@@ -47,12 +70,16 @@ namespace Matrix.Xmpp.Client
 
     public class XmppClient
     {
-        private bool connected;
+        private static volatile XmppClient last;
+        private volatile bool connected;
+        private volatile bool refused;
 
         public XmppClient()
         {
             IqFilter = new IqFilter(this);
             Show = Show.NONE;
+            Sent = new List<XmppXElement>();
+            last = this;
         }
 
         public string Username { get; set; }
@@ -117,6 +144,7 @@ namespace Matrix.Xmpp.Client
                 {
                     close(this, new Matrix.EventArgs());
                 }
+                refused = true;
             }
         }
 
@@ -138,6 +166,86 @@ namespace Matrix.Xmpp.Client
         /// <summary>Sends a stanza; without a connection nothing is sent.</summary>
         public void Send(XmppXElement element)
         {
+            if (!connected)
+            {
+                return;
+            }
+            lock (Sent)
+            {
+                Sent.Add(element);
+            }
+        }
+
+        // ---- the XMPP server's side, played by a test's own calls ----
+
+        /// <summary>
+        /// Test-only: the client the application listens to once its connection was refused: the
+        /// last one made, refused, with its login handler still set (null while there is none).
+        /// </summary>
+        public static XmppClient Refused
+        {
+            get
+            {
+                XmppClient client = last;
+                return client != null && client.refused && client.OnLogin != null ? client : null;
+            }
+        }
+
+        /// <summary>Test-only: what the client sent since the login, in order.</summary>
+        public List<XmppXElement> Sent { get; private set; }
+
+        /// <summary>Test-only: the server accepts the login; stanzas are sent from now on.</summary>
+        public void ServerLogin()
+        {
+            connected = true;
+            Raise(OnLogin, new Matrix.EventArgs());
+        }
+
+        /// <summary>
+        /// Test-only: a stanza from the server, raised as the client raises it: a message, a
+        /// presence, the roster (a roster result: its start, each item and its end; a roster push:
+        /// each item) or another iq.
+        /// </summary>
+        public void ServerSends(XmppXElement stanza)
+        {
+            if (stanza is Message)
+            {
+                Raise(OnMessage, new MessageEventArgs((Message)stanza));
+                return;
+            }
+            if (stanza is Presence)
+            {
+                Raise(OnPresence, new PresenceEventArgs((Presence)stanza));
+                return;
+            }
+            Iq iq = (Iq)stanza;
+            XmppXElement query = iq.Query;
+            if (query == null || query.Name.NamespaceName != "jabber:iq:roster")
+            {
+                Raise(OnIq, new IqEventArgs(iq));
+                return;
+            }
+            bool whole = iq.Type == IqType.result;
+            if (whole)
+            {
+                Raise(OnRosterStart, new Matrix.EventArgs());
+            }
+            foreach (RosterItem item in query.Elements().OfType<RosterItem>())
+            {
+                Raise(OnRosterItem, new RosterEventArgs(item));
+            }
+            if (whole)
+            {
+                Raise(OnRosterEnd, new Matrix.EventArgs());
+            }
+        }
+
+        private void Raise<T>(EventHandler<T> handler, T args)
+        {
+            if (handler != null)
+            {
+                handler(this, args);
+            }
         }
 
         public void SendPresence(Show show)
@@ -157,6 +265,7 @@ namespace Matrix.Xmpp.Client
         public PresenceManager(XmppClient client)
         {
             this.client = client;
+            client.OnPresence += OnPresence;
         }
 
         public event EventHandler<PresenceEventArgs> OnSubscribe;
@@ -175,6 +284,17 @@ namespace Matrix.Xmpp.Client
         public void DenySubscriptionRequest(Jid to)
         {
             SendPresence(to, PresenceType.unsubscribed);
+        }
+
+        /// <summary>A subscription request and a contact going offline get events of their own.</summary>
+        private void OnPresence(object sender, PresenceEventArgs e)
+        {
+            EventHandler<PresenceEventArgs> handler = e.Presence.Type == PresenceType.subscribe ? OnSubscribe
+                : e.Presence.Type == PresenceType.unavailable ? OnUnavailablePresence : null;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
         }
 
         private void SendPresence(Jid to, PresenceType type)

@@ -51,7 +51,7 @@ namespace Galmetec.ServerEngine.Client.Service
             return UserProfileDTO.ListFromWire(result);
         }
 
-        /// <summary>One page (from 0) of the players whose name starts with the prefix.</summary>
+        /// <summary>One page (from 1) of the players whose name starts with the prefix.</summary>
         public PagginatedUserProfilesDTO FindUserProfilesByUsernamePrefix(string prefix, int itemsOnPage, int page)
         {
             Dictionary<string, object> d = Call("FindUserProfilesByUsernamePrefix",
