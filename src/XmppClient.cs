@@ -982,7 +982,7 @@ public class XmppClient : PersistentSingleton<XmppClient>, IMessageClient
 
         XmppContact contact;
         
-        if (invitations.TryGetValue(user.ToLowerMemOpti(), out contact))
+        if (invitations.TryGetValue(user, out contact))
         {
             AcceptInvitation(contact);
             return;

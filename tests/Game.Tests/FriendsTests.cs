@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Matrix.Xml;
@@ -14,12 +16,27 @@ using Server = Matrix.Xmpp.Client.XmppClient;
 namespace Game.Tests
 {
     /// <summary>
-    /// The friends jobs, from the program's start. The licence refuses every XMPP connection; behind
-    /// that refusal the test plays the XMPP server through the MatriX stand-in's client.
+    /// The friends jobs and their rules, from the program's start. The licence refuses every XMPP
+    /// connection; behind that refusal the test plays the XMPP server through the MatriX stand-in's
+    /// client.
     /// </summary>
-    public class FriendsJobTests
+    public class FriendsTests
     {
         static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+
+        [Fact]
+        public void FromTheStartTheRefusedConnectionLeavesTheFriendsListsEmptyWithoutAnException()
+        {
+            string output = GameRun.Play(GameRun.After(LogIn, "click MiniFriendsMenu/ShowMiniFriendsButton", "wait 1", "screen",
+                "click ShowFriendsMenuButton", "wait 30", "screen"));
+
+            Assert.Contains("Error: [XMPP] MatriX: connection refused. The licence key is not valid.", output);
+            Assert.Contains("MiniFriendsMenuContainer/NoFriendsAvilable dfLabel No friends online.", output);
+            Assert.Contains("FriendsMenu/ContactsPanel/ContactsScrollPanel dfScrollPanel", output);
+            Assert.DoesNotContain("FriendsActivityListPrefab(Clone)", output);
+            Assert.InRange(GameRun.Count(output, "connection refused"), 1, 10);
+            Assert.DoesNotContain("Exception", output);
+        }
 
         [Fact]
         public void TheRosterFillsTheFriendsListsWithEachFriendsPresence()
@@ -27,8 +44,7 @@ namespace Game.Tests
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            run.Play(LogIn);
-            Server server = Connect();
+            Server server = LogInWith(run, "Anna");
             server.ServerSends(Roster(IqType.result, Friend("Anna", Subscription.both), Friend("Bruno", Subscription.both), Friend("Cora", Subscription.both)));
             server.ServerSends(Presence("Anna", Show.chat));
             server.ServerSends(Presence("Bruno", Show.dnd));
@@ -36,7 +52,7 @@ namespace Game.Tests
             server.ServerSends(LastActivity("Cora", 7200));
             string online = run.Play("wait 1", "click MiniFriendsMenu/ShowMiniFriendsButton", "wait 1", "screen");
             string inGame = run.Play("click TabStrip/InGameTab", "wait 1", "screen");
-            string list = run.Play("click ShowFriendsMenuButton", "wait 1", "screen");
+            string list = run.Play("click ShowFriendsMenuButton", "wait 10", "screen");
 
             Assert.Contains("MiniFriendsMenu/FriendsCount dfLabel 2", online);
             Assert.Contains("OnlineFriendsScrollPanel/MiniFriendStatusPrefab(Clone)/FriendNameLabel dfLabel Anna", online);
@@ -44,6 +60,7 @@ namespace Game.Tests
             Assert.DoesNotContain("Cora", online + inGame);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Anna", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/StatusLabel dfLabel Online", list);
+            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/Level dfLabel 1", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#2/StatusLabel dfLabel Playing", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#3/NameLabel dfLabel Cora", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#3/StatusLabel dfLabel Offline", list);
@@ -57,9 +74,7 @@ namespace Game.Tests
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            run.Play(LogIn);
-            Player("Bella");
-            Server server = Connect();
+            Server server = LogInWith(run, "Bella");
             server.ServerSends(Roster(IqType.result));
             string found = run.Play("click MiniFriendsMenu/ShowMiniFriendsButton", "click ShowFriendsMenuButton", "wait 1", "click FriendsMenu/SearchFriendCategoryButton",
                 "type SearchUsernameLabel Bel", "click SearchForFriend", "wait 1", "screen");
@@ -82,30 +97,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InvitationsReceivedShowInTheListAndAreAcceptedOrRejected()
+        public void InvitationsReceivedShowInTheListAndAreAcceptedRejectedOrAnsweredByInvitingBack()
         {
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            run.Play(LogIn);
-            Server server = Connect();
+            Server server = LogInWith(run, "Emil");
             server.ServerSends(Roster(IqType.result));
-            server.ServerSends(Presence("Carl", Show.NONE, PresenceType.subscribe));
-            server.ServerSends(Presence("Dora", Show.NONE, PresenceType.subscribe));
+            foreach (string name in new[] { "Carl", "Dora", "Emil" })
+                server.ServerSends(Presence(name, Show.NONE, PresenceType.subscribe));
             string received = run.Play("wait 1", "click MiniFriendsMenu/ShowMiniFriendsButton", "click ShowFriendsMenuButton", "wait 1",
                 "click FriendsMenu/PendingInvitesCategoryButton", "wait 1", "screen");
-            string answered = run.Play("click PendingInvitationsScrollPanel/BecomeFriendInvitationListItemPrefab(Clone)/AcceptButton",
-                "click PendingInvitationsScrollPanel/BecomeFriendInvitationListItemPrefab(Clone)/DeclineButton", "wait 1", "screen");
+            run.Play("click PendingInvitationsScrollPanel/BecomeFriendInvitationListItemPrefab(Clone)/AcceptButton",
+                "click PendingInvitationsScrollPanel/BecomeFriendInvitationListItemPrefab(Clone)/DeclineButton", "wait 1",
+                "click FriendsMenu/SearchFriendCategoryButton", "type SearchUsernameLabel Emi", "click SearchForFriend", "wait 1",
+                "click InviteFriendScrollPanel/FriendSearchAcceptListPrefab(Clone)/InviteButton", "wait 1");
+            string answered = run.Play("click FriendsMenu/PendingInvitesCategoryButton", "wait 1", "screen");
             server.ServerSends(Roster(IqType.set, Friend("Carl", Subscription.from)));
             server.ServerSends(Roster(IqType.set, Friend("Carl", Subscription.from, Ask.subscribe)));
             string friends = run.Play("wait 1", "click FriendsMenu/ContactsCategoryButton", "wait 1", "screen");
 
             Assert.Contains("MiniFriendsMenu/InvitationIcon", received);
-            Assert.Contains("PendingInvitationsScrollPanel/BecomeFriendInvitationListItemPrefab(Clone)/UsernameLabel dfLabel Carl", received);
-            Assert.Contains("PendingInvitationsScrollPanel/BecomeFriendInvitationListItemPrefab(Clone)#2/UsernameLabel dfLabel Dora", received);
+            Assert.Contains("BecomeFriendInvitationListItemPrefab(Clone)/UsernameLabel dfLabel Carl", received);
+            Assert.Contains("BecomeFriendInvitationListItemPrefab(Clone)#2/UsernameLabel dfLabel Dora", received);
+            Assert.Contains("BecomeFriendInvitationListItemPrefab(Clone)#3/UsernameLabel dfLabel Emil", received);
             Assert.DoesNotContain("BecomeFriendInvitationListItemPrefab", answered);
             Assert.DoesNotContain("MiniFriendsMenu/InvitationIcon", answered);
-            Assert.Equal(new[] { "carl" }, Presences(server, PresenceType.subscribed));
+            Assert.Equal(new[] { "carl", "emil" }, Presences(server, PresenceType.subscribed));
             Assert.Equal(new[] { "dora" }, Presences(server, PresenceType.unsubscribed));
             Assert.Equal(new[] { "Carl" }, Presences(server, PresenceType.subscribe));
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Carl", friends);
@@ -118,8 +136,7 @@ namespace Game.Tests
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            run.Play(LogIn);
-            Server server = Connect();
+            Server server = LogInWith(run);
             server.ServerSends(Roster(IqType.result, Friend("Anna", Subscription.both), Friend("Bruno", Subscription.both)));
             server.ServerSends(Presence("Anna", Show.chat));
             string before = run.Play("wait 1", "click MiniFriendsMenu/ShowMiniFriendsButton", "click ShowFriendsMenuButton", "wait 1", "screen");
@@ -144,8 +161,7 @@ namespace Game.Tests
 
         static Server OnlineWithAnnaAndBruno(InProcessRun run)
         {
-            run.Play(LogIn);
-            Server server = Connect();
+            Server server = LogInWith(run);
             server.ServerSends(Roster(IqType.result, Friend("Anna", Subscription.both), Friend("Bruno", Subscription.both)));
             server.ServerSends(Presence("Anna", Show.chat));
             server.ServerSends(Presence("Bruno", Show.chat));
@@ -209,11 +225,106 @@ namespace Game.Tests
             Assert.False(global::XmppClient.instance.HasFriendsInPartyLocal);
         }
 
+        // ---- rules ----
+
+        [Fact]
+        public void PresencesMapToOnlinePlayingOrOfflineAndThePlayersOwnFollowsTheGame()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            Server server = LogInWith(run);
+            string[] names = { "Anna", "Bruno", "Cora", "Dan", "Emil" };
+            server.ServerSends(Roster(IqType.result, names.Select(name => Friend(name, Subscription.both)).ToArray()));
+            Show[] shows = { Show.chat, Show.dnd, Show.away, Show.xa, Show.chat };
+            for (int i = 0; i < names.Length; i++)
+                server.ServerSends(Presence(names[i], shows[i]));
+            run.Play("wait 1");
+            server.ServerSends(Presence("Emil", Show.NONE, PresenceType.unavailable));
+            run.Play("wait 1", "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2", "click OfflinePlay/playGameButton", "wait 3",
+                "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 10");
+            Show[] inGame = OwnPresences(server);
+            run.Play("click HUDMiniMap/SettingsButton", "wait 1", "click HUDOptions/QuitButton", "wait 1", "click Dialog/ButtonLeft", "wait 5");
+
+            Assert.Equal(new[] { XmppStatus.Online, XmppStatus.Playing, XmppStatus.Offline, XmppStatus.Offline, XmppStatus.Offline },
+                names.Select(name => global::XmppClient.instance.GetFriendFromList(name).Status));
+            Assert.Equal(Show.chat, server.Show);
+            Assert.Equal(new[] { Show.dnd }, inGame);
+            Assert.Equal(new[] { Show.dnd, Show.chat }, OwnPresences(server));
+        }
+
+        [Fact]
+        public void TheXmppPasswordIsTheHashOfTheLowerCasedNameAndTheSalt()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            Server server = LogInWith(new InProcessRun());
+
+            Assert.Equal("Gerald", server.Username);
+            Assert.Equal(Convert.ToBase64String(SHA1.HashData(Encoding.UTF8.GetBytes("gerald" + "SALT_PLACEHOLDER"))), server.Password);
+        }
+
+        [Fact]
+        public void GameMessagesAreReadByTheirKindAndTheTokenIsTakenFromTheInviterOnly()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            Server server = OnlineWithAnnaAndBruno(run);
+            string map = "3x3_arena_pvp_cp_10";
+            string id = "1@Anna";
+            server.ServerSends(Chat("Anna", "hello"));
+            server.ServerSends(Chat("Anna", "<matchmaking>Invitation{\"Id\":\"" + id + "\",\"Inviter\":\"Anna\",\"Invited\":[\"Gerald\",\"Bruno\"],\"map\":\"" + map + "\",\"Mode\":\"COOP\"}"));
+            string invited = run.Play("wait 1", "screen");
+            server.ServerSends(Chat("Bruno", "<matchmaking>Invitation{\"Id\":\"2@Bruno\",\"Inviter\":\"Bruno\",\"Invited\":[\"Gerald\"],\"map\":\"" + map + "\",\"Mode\":\"PVP\"}"));
+            string accepted = run.Play("click InvitationPanel/AcceptInvitationButton", "wait 1", "screen");
+            server.ServerSends(Chat("Anna", "<matchmaking>InvitationAnswer{\"Id\":\"2@Bruno\",\"From\":\"bruno\",\"Answer\":true}"));
+            server.ServerSends(Chat("Anna", "<matchmaking>InvitationAnswer{\"Id\":\"" + id + "\",\"From\":\"bruno\",\"Answer\":true}"));
+            string allAccepted = run.Play("wait 1", "screen");
+            var anna = Matchmaking.MatchmakingServer.Get(MatchmakingClient.QuickGameClient.Instance.Address).Connect();
+            anna.RequestRoom(new Matchmaking.MatchmakingServer.PlayerEntry { Name = "Anna", UserId = 2 },
+                new[] { new Matchmaking.MatchmakingServer.PlayerEntry { Name = "Gerald", UserId = 1 }, new Matchmaking.MatchmakingServer.PlayerEntry { Name = "Bruno", UserId = 3 } },
+                map, "PVPCoop", false);
+            Matchmaking.MatchmakingServer.Message party;
+            Assert.True(anna.TryReceive(out party));
+            string token = "<matchmaking>TokenMsg{\"Id\":\"" + id + "\",\"Token\":\"" + party.GameId + "\",\"Server\":\"" + party.ServerAddress + "\"}";
+            server.ServerSends(Chat("Bruno", token));
+            string notFromTheInviter = run.Play("wait 1", "screen");
+            server.ServerSends(Chat("Anna", token));
+            string joined = run.Play("wait 1", "screen");
+
+            Assert.Contains("message is out of system, from: Anna  msg: hello", run.Log);
+            Assert.Contains("FriendsConnectingDialog/InvitationPanel/InvitingPlayerName dfLabel Anna", invited);
+            Assert.Equal(new[] { "<matchmaking>InvitationAnswer{\"Id\":\"" + id + "\",\"From\":\"gerald\",\"Answer\":true}" }, MessagesTo(server, "Anna"));
+            Assert.Empty(MessagesTo(server, "Bruno"));
+            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)/ActiveControl", accepted);
+            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)/PlayerName dfLabel Anna", accepted);
+            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)#2/PlayerName dfLabel Bruno", accepted);
+            Assert.DoesNotContain("InvitationPanel", accepted);
+            Assert.Contains("answer from wrong invite", run.Log);
+            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)#2/ActiveControl", allAccepted);
+            Assert.Contains("token not matching current invitation, from: Bruno", run.Log);
+            Assert.DoesNotContain("Header/panelMatchmaking", notFromTheInviter);
+            Assert.Contains("[MM] RequestReturn: Success", run.Log);
+            Assert.Contains("Header/panelMatchmaking", joined);
+        }
+
         // ---- the XMPP server's side ----
 
-        /// <summary>The client that the game listens to once the licence refused it, logged in by the server.</summary>
-        static Server Connect()
+        /// <summary>
+        /// Logs in from the start, the backend knowing the players as their own copies of the game
+        /// made them; then the server logs in the client that the game listens to once the licence
+        /// refused it.
+        /// </summary>
+        static Server LogInWith(InProcessRun run, params string[] players)
         {
+            run.Play(LogIn);
+            var backend = GameServer.BackendServer.Default;
+            foreach (string name in players)
+            {
+                var user = (Dictionary<string, object>)backend.Handle("User", "AddUser", new Dictionary<string, object> { { "User", new Dictionary<string, object> { { "Username", name } } } })["Result"];
+                backend.Handle("UserProfile", "AddUserProfile", new Dictionary<string, object> { { "UserId", user["UserId"] } });
+            }
             Stopwatch waited = Stopwatch.StartNew();
             Server client;
             while ((client = Server.Refused) == null)
@@ -266,14 +377,6 @@ namespace Game.Tests
             return server.Sent.OfType<Presence>().Where(p => p.Type == type).Select(p => p.To.User).ToArray();
         }
 
-        /// <summary>A player the backend knows, with a profile, as their own copy of the game made them.</summary>
-        static void Player(string name)
-        {
-            var backend = GameServer.BackendServer.Default;
-            var user = (Dictionary<string, object>)backend.Handle("User", "AddUser", new Dictionary<string, object> { { "User", new Dictionary<string, object> { { "Username", name } } } })["Result"];
-            backend.Handle("UserProfile", "AddUserProfile", new Dictionary<string, object> { { "UserId", user["UserId"] } });
-        }
-
         /// <summary>The bodies of the messages the client sent to the user, in order.</summary>
         static string[] MessagesTo(Server server, string user)
         {
@@ -284,6 +387,12 @@ namespace Game.Tests
         static string Field(string body, string name)
         {
             return Regex.Match(body, "\"" + name + "\":\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        /// <summary>The shows of the presences the client sent to all, its own, in order.</summary>
+        static Show[] OwnPresences(Server server)
+        {
+            return server.Sent.OfType<Presence>().Where(p => p.To == null).Select(p => p.Show).ToArray();
         }
 
         static Message Chat(string from, string body)
