@@ -150,7 +150,6 @@ namespace Game.Tests
             Assert.DoesNotContain("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Anna", after);
             Assert.DoesNotContain("MiniFriendsMenu/FriendsCount", after);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Bruno", after);
-            Assert.DoesNotContain("MiniFriendsMenu/FriendsCount", after);
         }
 
         static readonly string[] InviteAnnaAndBruno =
@@ -209,7 +208,7 @@ namespace Game.Tests
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            Server server = OnlineWithAnnaAndBruno(run);
+            OnlineWithAnnaAndBruno(run);
             run.Play(InviteAnnaAndBruno);
             Stopwatch waited = Stopwatch.StartNew();
             string screen = "";
@@ -234,6 +233,7 @@ namespace Game.Tests
                 return;
             var run = new InProcessRun();
             Server server = LogInWith(run);
+            Show connected = server.Show;
             string[] names = { "Anna", "Bruno", "Cora", "Dan", "Emil" };
             server.ServerSends(Roster(IqType.result, names.Select(name => Friend(name, Subscription.both)).ToArray()));
             Show[] shows = { Show.chat, Show.dnd, Show.away, Show.xa, Show.chat };
@@ -248,7 +248,7 @@ namespace Game.Tests
 
             Assert.Equal(new[] { XmppStatus.Online, XmppStatus.Playing, XmppStatus.Offline, XmppStatus.Offline, XmppStatus.Offline },
                 names.Select(name => global::XmppClient.instance.GetFriendFromList(name).Status));
-            Assert.Equal(Show.chat, server.Show);
+            Assert.Equal(Show.chat, connected);
             Assert.Equal(new[] { Show.dnd }, inGame);
             Assert.Equal(new[] { Show.dnd, Show.chat }, OwnPresences(server));
         }
