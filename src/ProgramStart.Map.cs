@@ -236,6 +236,12 @@ public static partial class ProgramStart
             point.captureLockTime = 30f;
             point.startCaptureTime = 60f;
             point.skillBoostName = "ConquestBoost";
+            point.gameObject.AddComponent<AudioEntityEmpty>();
+            var effects = Child(point.gameObject, "ConquestVFX").AddComponent<ConquestVFX>();
+            effects.westPrefabOnCapture = Art("ConquestWestOnCapture");
+            effects.eastPrefabOnCapture = Art("ConquestEastOnCapture");
+            effects.westPrefabCaptured = Art("ConquestWestCaptured");
+            effects.eastPrefabCaptured = Art("ConquestEastCaptured");
         }
     }
 

@@ -56,7 +56,11 @@ namespace Game.Tests
             Engine.LogMessage += (message, stackTrace, type) =>
             {
                 lock (log)
+                {
                     log.WriteLine((type == LogType.Log ? "" : type + ": ") + message);
+                    if (type == LogType.Exception)
+                        log.WriteLine(stackTrace);
+                }
             };
             ProgramStart.Register();
             Engine.LoadFirstScene(ProgramStart.FirstScene);

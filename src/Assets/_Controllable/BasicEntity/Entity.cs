@@ -290,11 +290,23 @@ namespace Assets._Controllable.BasicEntity
 		}
 
 		/// <summary>
-		/// Hook for units that summon their allies when attacked; by default a unit does not.
+		/// An attacked unit calls to its help the allies that see it; on the game master each one's
+		/// controller answers by its own rules. Units that call nobody override it.
 		/// </summary>
 		protected virtual void CallForHelp()
 		{
+			foreach (Entity ally in QuadTreeFinder.FindCircle(QuadTreePosition, HelpCallRange))
+			{
+				EntityMasterController master = ally.Controller as EntityMasterController;
+				if (ally != this && master != null && ally.EntityTeam == EntityTeam && ally.IsAlive && ally.HasInVisibilityRange(this))
+					master.AnswerHelpCall(IEntity);
+			}
 		}
+
+		/// <summary>
+		/// How far a call for help is heard at most: an ally answers only when it sees the caller.
+		/// </summary>
+		private const float HelpCallRange = 20f;
 
 		public virtual void ReactOnClick(Vector3 pos)
 		{

@@ -1,0 +1,210 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using _GUI._Daikon.HUD;
+using Assets._AI.Controller.BasicEntity;
+using Assets._Client;
+using Assets._Controllable.BasicEntity;
+using Assets._Controllable.Tower;
+using Assets._Manager;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The map's world in a practice match with bots, from the program's start: minion waves,
+    /// towers, conquest points, kill rewards and the bots, and the rules they rest on.
+    /// </summary>
+    public class MapTests
+    {
+        static string[] Practice(string difficulty, string map = null)
+        {
+            var commands = new List<string> { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10",
+                "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2" };
+            if (map != null)
+                commands.AddRange(new[] { "click MapsContainer/" + map + "/Button", "wait 1" });
+            commands.AddRange(new[] { "click OfflinePlay/" + difficulty + "BotsCheckbox", "click OfflinePlay/playGameButton", "wait 3",
+                "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 1" });
+            return commands.ToArray();
+        }
+
+        static T[] All<T>() where T : Object
+        {
+            return Object.FindObjectsOfType<T>();
+        }
+
+        static T Named<T>(string name) where T : Component
+        {
+            return All<T>().First(c => c.name == name);
+        }
+
+        /// <summary>
+        /// The local hero and one enemy bot, the other bots taken off the map and the AI stopped.
+        /// </summary>
+        static Hero[] Duel()
+        {
+            BotManager.Commands.DisableBots();
+            Hero me = (Hero)PlayerManager.instance.LocalHero, foe = All<Hero>().First(hero => hero.EntityTeam != me.EntityTeam);
+            foreach (Hero bot in All<Hero>().Where(hero => hero != me && hero != foe))
+                bot.Active = false;
+            return new[] { me, foe };
+        }
+
+        static List<Vector3> Minions(string objects)
+        {
+            return Regex.Matches(objects, @"Minion(Melee|Range)(West|East)\(Clone\) \((.*), (.*), (.*)\)").Cast<Match>()
+                .Select(m => new Vector3(float.Parse(m.Groups[3].Value), float.Parse(m.Groups[4].Value), float.Parse(m.Groups[5].Value)))
+                .ToList();
+        }
+
+        [Fact]
+        public void InAPracticeMatchWithBotsMinionsWalkTheLanesTowersShootAndKillsPayGold()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Medium"));
+            int towerShots = 0;
+            foreach (Tower tower in All<Tower>())
+                tower.onAttackFired += shooter => towerShots++;
+            float goldForKills = 0;
+            foreach (Hero hero in All<Hero>())
+                hero.onGetGoldFromEnemy += (victim, gold, killer) => goldForKills += gold;
+
+            List<Vector3> early = Minions(run.Play("wait 35", "objects Minion"));
+            List<Vector3> late = Minions(run.Play("wait 60", "objects Minion"));
+            run.Play("wait 120");
+
+            Assert.Equal(6, All<Hero>().Length);
+            Assert.Equal(3, All<Hero>().Count(hero => hero.EntityTeam == Team.West));
+            Assert.Equal(6, early.Count);
+            Assert.Contains(early, position => Mathf.Abs(position.z) < 30f);
+            Assert.NotEmpty(late);
+            Assert.NotEqual(early, late);
+            Assert.True(towerShots > 0);
+            Assert.True(goldForKills > 0);
+        }
+
+        [Fact]
+        public void TheSpawnerWaitsOutItsWarmupThenSendsAWaveDownEachLaneEveryThirtySeconds()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+
+            List<Vector3> beforeWarmup = Minions(run.Play("wait 28", "objects Minion"));
+            List<Vector3> firstWave = Minions(run.Play("wait 3", "objects Minion"));
+            List<Vector3> secondWave = Minions(run.Play("wait 30", "objects Minion"));
+
+            Assert.Empty(beforeWarmup);
+            Assert.Equal(6, firstWave.Count);
+            Assert.Equal(3, firstWave.Count(position => position.z < -30f));
+            Assert.Equal(3, firstWave.Count(position => position.z > 30f));
+            Assert.Equal(6, secondWave.Count(position => Mathf.Abs(position.z) > 30f));
+        }
+
+        [Fact]
+        public void ATowerIsOpenToAttackOnceItsPrerequisiteFallsAndTurnsOnAHeroThatHitsAnAllyHero()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero[] duel = Duel();
+            Hero me = duel[0], foe = duel[1];
+            Tower outer = Named<Tower>("TowerOuter" + me.EntityTeam), inner = Named<Tower>("TowerInner" + me.EntityTeam);
+
+            Assert.True(outer.IsTargetable);
+            Assert.False(inner.IsTargetable);
+            Assert.False(foe.CanTargetEnemy(inner));
+
+            outer.Controller.HandleHit(outer.MaxLife * 10f, foe, null);
+            Assert.Equal(EntityState.Dead, outer.State);
+            Assert.True(inner.IsTargetable);
+
+            me.FixedPosition = inner.Position + new Vector3(3f, 0f, 0f);
+            foe.FixedPosition = inner.Position + new Vector3(-3f, 0f, 0f);
+            Assert.Null(inner.AttackTarget);
+            me.Controller.HandleHit(1f, foe, null);
+            Assert.Equal(foe.Id, inner.AttackTarget.Id);
+        }
+
+        [Fact]
+        public void AConquestPointIsCapturedOnlyOnceUnlockedByOneTeamAloneAndIsLockedAfterwards()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero[] duel = Duel();
+            Hero me = duel[0], foe = duel[1];
+            ConquestPoint point = Named<ConquestPoint>("ConquestPointLeft");
+            me.FixedPosition = point.Position;
+            run.Play("wait 20");
+
+            Assert.True(point.IsLocked);
+            Assert.Equal(0f, point.CaptureProgress);
+
+            run.Play("wait 45");
+            Assert.True(point.IsUnlocked);
+            Assert.InRange(point.CaptureProgress, 0.1f, 0.9f);
+            Assert.Equal(me.EntityTeam, point.CapturingTeam);
+            Assert.True(All<HUDConquest>().Single().IsVisible);
+
+            foe.FixedPosition = point.Position;
+            float contested = point.CaptureProgress;
+            run.Play("wait 3");
+            Assert.Equal(contested, point.CaptureProgress);
+
+            foe.FixedPosition = foe.SpawnPoint;
+            me.FixedPosition = point.Position;
+            run.Play("wait 12");
+            Assert.Equal(me.EntityTeam, point.LastCaptureTeam);
+            Assert.True(point.IsLocked);
+            Assert.Equal(0f, point.CaptureProgress);
+        }
+
+        [Fact]
+        public void AHeroKillPaysItsKillerAndTheSameVictimWithinFiveSecondsPaysNothing()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero ally = All<Hero>().First(hero => hero.EntityTeam == PlayerManager.instance.LocalHeroTeam && hero.Id != PlayerManager.instance.LocalHero.Id);
+            Hero[] duel = Duel();
+            Hero me = duel[0], foe = duel[1];
+            float cash = me.Wallet.Cash, allyCash = ally.Wallet.Cash;
+
+            Assert.Equal(KillState.Killer, me.UpdateEntityDeath(foe, me));
+            float firstKill = me.Wallet.Cash - cash;
+            Assert.Equal(KillState.None, me.UpdateEntityDeath(foe, me));
+            Assert.Equal(firstKill, me.Wallet.Cash - cash);
+            Assert.Equal(KillState.None, me.UpdateEntityDeath(ally, foe));
+            Assert.Equal(allyCash, ally.Wallet.Cash);
+            Assert.True(firstKill >= InventorySettings.currentInstance.perFirstBlood);
+
+            run.Play("wait 6");
+            Assert.Equal(KillState.Killer, me.UpdateEntityDeath(foe, me));
+        }
+
+        [Fact]
+        public void TheDifficultyChosenForPracticeSetsTheBotsTickAndTheBotsFillBothTeams()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Hard"));
+            HeroAI[] bots = All<HeroMasterController>().Where(c => c.heroAI.AIReactor.enabled).Select(c => c.heroAI).ToArray();
+
+            Assert.Equal(5, bots.Length);
+            Assert.All(bots, bot => Assert.Equal(BotDifficulty.DiffLvl.Hard, bot.Difficulty.DifficultyLevel));
+            Assert.All(bots, bot => Assert.Equal(BotManager.instance.hardestBotTickDuratoin, bot.Difficulty.TickDuration));
+            Assert.Equal(BotDifficulty.DiffLvl.Easy, BotDifficulty.FromLevel(0f));
+            Assert.Equal(BotDifficulty.DiffLvl.Medium, BotDifficulty.FromLevel(0.5f));
+            Assert.Equal(3, All<Hero>().Count(hero => hero.EntityTeam == Team.East));
+        }
+    }
+}
