@@ -63,6 +63,14 @@ namespace Host
                         Engine.Step();
                         return true;
                     }
+                case "drag":
+                    {
+                        dfControl from, to;
+                        if (FindPair(rest, output, out from, out to))
+                            Safely(() => Drag(from, to));
+                        Engine.Step();
+                        return true;
+                    }
                 case "key":
                     Input.Press(Key(rest));
                     Engine.Step();
@@ -110,6 +118,51 @@ namespace Host
         {
             for (int i = 0; i < count && !Engine.QuitRequested; i++)
                 Engine.Step();
+        }
+
+        /// <summary>
+        /// A mouse drag from one control to another: the button goes down over from, the pointer
+        /// moves over to (a frame runs at each place, so what follows the pointer moves), and the
+        /// button comes up there.
+        /// </summary>
+        static void Drag(dfControl from, dfControl to)
+        {
+            PointAt(from);
+            Input.KeyDown(KeyCode.Mouse0);
+            try
+            {
+                dfDragEventArgs drag = from.HostDragStart();
+                Engine.Step();
+                PointAt(to);
+                Engine.Step();
+                from.HostDrop(to, drag);
+            }
+            finally
+            {
+                Input.KeyUp(KeyCode.Mouse0);
+            }
+        }
+
+        /// <summary>The pointer over the middle of the control.</summary>
+        static void PointAt(dfControl c)
+        {
+            Rect r = c.GetScreenRect();
+            Input.SetMousePosition(r.x + r.width / 2f, Screen.height - (r.y + r.height / 2f));
+        }
+
+        /// <summary>Two paths, split at the space where both name a visible control (names may hold spaces).</summary>
+        static bool FindPair(string paths, TextWriter output, out dfControl from, out dfControl to)
+        {
+            for (int i = paths.IndexOf(' '); i > 0; i = paths.IndexOf(' ', i + 1))
+            {
+                from = Find(paths.Substring(0, i), TextWriter.Null);
+                to = Find(paths.Substring(i + 1), TextWriter.Null);
+                if (from != null && to != null)
+                    return true;
+            }
+            from = to = null;
+            output.WriteLine("no visible controls " + paths);
+            return false;
         }
 
         static KeyCode Key(string name)

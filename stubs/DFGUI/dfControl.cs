@@ -33,6 +33,7 @@ public class dfControl : MonoBehaviour
     public event MouseEventHandler MouseUp;
     public event DragEventHandler DragStart;
     public event DragEventHandler DragEnd;
+    public event DragEventHandler DragDrop;
     public event FocusEventHandler GotFocus;
     public event PropertyChangedEventHandler<bool> IsVisibleChanged;
     public event PropertyChangedEventHandler<bool> ControlShown;
@@ -350,15 +351,21 @@ public class dfControl : MonoBehaviour
         return go.AddComponent<T>();
     }
 
+    // A control moved to another parent keeps its place on the screen, as a reparented
+    // GameObject keeps its place in the world: its relative position is taken anew.
     public void AddControl(dfControl child)
     {
+        Vector3 at = child.GetAbsolutePosition();
         child.transform.parent = transform;
+        child.relativePosition = at - GetAbsolutePosition();
     }
 
     public void RemoveControl(dfControl child)
     {
-        if (child.transform.parent == transform)
-            child.transform.parent = null;
+        if (child.transform.parent != transform)
+            return;
+        child.relativePosition = child.GetAbsolutePosition();
+        child.transform.parent = null;
     }
 
     // Galmetec's addition: with destroy the removed control's GameObject is destroyed as well.
@@ -443,6 +450,32 @@ public class dfControl : MonoBehaviour
             parent.OnDragEnd(args);
     }
 
+    void OnDragStartHost(dfDragEventArgs args)
+    {
+        if (!args.Used)
+        {
+            Signal("OnDragStart", this, args);
+            if (DragStart != null)
+                DragStart(this, args);
+        }
+        var parent = Parent;
+        if (parent != null)
+            parent.OnDragStartHost(args);
+    }
+
+    void OnDragDropHost(dfDragEventArgs args)
+    {
+        if (!args.Used)
+        {
+            Signal("OnDragDrop", this, args);
+            if (DragDrop != null)
+                DragDrop(this, args);
+        }
+        var parent = Parent;
+        if (parent != null)
+            parent.OnDragDropHost(args);
+    }
+
     protected virtual void OnMouseDownHost(dfMouseEventArgs args)
     {
         if (!args.Used)
@@ -506,6 +539,30 @@ public class dfControl : MonoBehaviour
         OnMouseUpHost(args);
         if (this)
             OnClickHost(args);
+    }
+
+    // Host: a mouse drag begins on this control: DragStart, also sent as a message and bubbled to
+    // the parent controls. A handler that takes the drag sets the state to Dragging.
+    public dfDragEventArgs HostDragStart()
+    {
+        var args = new dfDragEventArgs(this) { Position = Input.mousePosition };
+        if (AcceptsInput)
+            OnDragStartHost(args);
+        return args;
+    }
+
+    // Host: the drag begun on this control is dropped on target: DragDrop there (a handler that
+    // takes the drop sets the state to Dropped), then DragEnd here.
+    public void HostDrop(dfControl target, dfDragEventArgs started)
+    {
+        if (started.State != dfDragDropState.Dragging)
+            return;
+        var drop = new dfDragEventArgs(this) { State = dfDragDropState.Dragging, Data = started.Data, Target = target, Position = Input.mousePosition };
+        target.OnDragDropHost(drop);
+        var end = new dfDragEventArgs(this) { Data = started.Data, Target = target, Position = Input.mousePosition };
+        end.State = drop.State == dfDragDropState.Dragging ? dfDragDropState.Cancelled : drop.State;
+        if (this)
+            OnDragEnd(end);
     }
 
     // Host: every visible control in the scene.
