@@ -41,8 +41,8 @@ public static partial class ProgramStart
         LoadingScreenSlots(loading.gameLoadingScreen169);
 
         Dialog(root);
-        View<UITutorialDialog>(root, "TutorialDialog");
-        View<UITutorialPopup>(root, "TutorialPopup");
+        // The popup shows its message in the tutorial dialog.
+        View<UITutorialPopup>(root, "TutorialPopup").Dialog = View<UITutorialDialog>(root, "TutorialDialog");
         var friendsConnecting = View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
         FillControls(root, SharedViews);
         StartHidden(friendsConnecting);
@@ -95,19 +95,7 @@ public static partial class ProgramStart
         View<UITutorials>(playMenu.gameObject, "Tutorials");
 
         var shop = ShopMenu(main);
-        var profile = View<UIProfileMenu>(main, "ProfileMenu");
-        profile.SectionNavigation = profile.gameObject.AddComponent<UIProfileMenuSectionNavigation>();
-        profile.profileCharacterListItem = Prefab<dfButton>("ProfileCharacterListItem", typeof(ProfileCharacterListItem));
-        profile.profileCharacterListPlaceholder = Prefab<dfPanel>("ProfileCharacterListPlaceholder", typeof(ProfileCharacterListPlaceholder));
-        var character = View<UICharacterMenu>(profile.gameObject, "CharacterMenu");
-        var equipment = View<EquipmentMenu>(character.gameObject, "EquipmentMenu");
-        View<CraftingMenu>(equipment.gameObject, "CraftingMenu");
-        equipment.InventoryItemPrefab = Prefab<dfTextureSprite>("InventoryItem", typeof(InventoryDragableItem), typeof(dfPropertyBinding));
-        equipment.InventoryRibbonPrefab = Prefab<dfCheckbox>("InventoryRibbon");
-        Control<dfLabel>(equipment.InventoryRibbonPrefab, "Label");
-        View<SkillsMenu>(character.gameObject, "SkillsMenu");
-        View<ProficienciesMenu>(character.gameObject, "ProficienciesMenu");
-        View<MutuationMenu>(character.gameObject, "MutuationMenu");
+        var profile = ProfileMenu(main);
         var settings = View<UISettingsMenu>(main, "SettingsMenu");
         settings.FlagItemPrefab = Prefab<dfButton>("FlagItem", typeof(SettingsFlagItem));
         settings.screenSlider = Control<dfSlider>(settings.gameObject, "screenSlider");
@@ -162,10 +150,7 @@ public static partial class ProgramStart
         Bind<UIOfflinePlay>(root, "EasyBotsCheckbox", "OnEasyBotsCheckChanged", "CheckChanged");
         Bind<UIOfflinePlay>(root, "MediumBotsCheckbox", "OnMediumBotsCheckChanged", "CheckChanged");
         Bind<UIOfflinePlay>(root, "HardBotsCheckbox", "OnHardBotsCheckChanged", "CheckChanged");
-        Bind<UICharacterMenu>(root, "LeftPanelButton", "OnLeftPanelButtonClick");
-        Bind<EquipmentMenu>(root, "CraftRibbonButton", "OnCraftRibbonClick");
-        Bind<SkillsMenu>(root, "ResetButton", "OnResetButtonClick");
-        Bind<ProficienciesMenu>(root, "ResetButton", "OnResetButtonClick");
+        FinishProfile(root);
         Bind<UISettingsMenu>(root, "ApplyButton", "OnApply");
         Bind<UISettingsMenu>(root, "EULAButton", "OnEULAClick");
         Bind<UISettingsMenu>(root, "PrivacyPolicyButton", "OnPrivacyPolicyClick");

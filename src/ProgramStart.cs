@@ -214,6 +214,10 @@ public static partial class ProgramStart
         preview.heroPedestal = Child(preview.gameObject, "HeroPedestal");
         preview.heroPedestalNews = Child(preview.gameObject, "HeroPedestalNews");
         preview.CurrentCharacterGameObjects = new System.Collections.Generic.List<GameObject>();
+        preview.neutralHeroView = new _GUI._Daikon.Menu.Profile.UICharacterViewSettings();
+        preview.magicHeroView = new _GUI._Daikon.Menu.Profile.UICharacterViewSettings();
+        preview.rangeHeroView = new _GUI._Daikon.Menu.Profile.UICharacterViewSettings();
+        preview.meleeHeroView = new _GUI._Daikon.Menu.Profile.UICharacterViewSettings();
         FillControls(preview.gameObject);
 
         var menuCamera = new GameObject("Main Camera");

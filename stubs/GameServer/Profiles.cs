@@ -1,6 +1,6 @@
 // Stand-in for the game's backend server: player profiles (account level, reagents, owned heroes
-// with their levels and proficiencies, match statistics) and the inventory pages and items, held
-// in memory.
+// with their levels and proficiencies, match statistics) and the inventory pages and items (and
+// the items each hero wears), held in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,8 @@ namespace GameServer
         public int PosX;
         public int PosY;
         public bool IsInOverflow;
+        /// <summary>The hero wearing the item; null while it lies in the inventory.</summary>
+        public string EquippedBy;
 
         public Dictionary<string, object> ToWire()
         {
@@ -51,6 +53,7 @@ namespace GameServer
             d["PosX"] = PosX;
             d["PosY"] = PosY;
             d["IsInOverflow"] = IsInOverflow;
+            d["EquippedBy"] = EquippedBy;
             return d;
         }
     }
@@ -209,8 +212,9 @@ namespace GameServer
         {
             var d = new Dictionary<string, object>();
             d["PagesCount"] = p.PagesCount;
-            d["Items"] = p.Items.Where(i => !i.IsInOverflow).Select(i => (object)i.ToWire()).ToList();
+            d["Items"] = p.Items.Where(i => !i.IsInOverflow && i.EquippedBy == null).Select(i => (object)i.ToWire()).ToList();
             d["OverflowItems"] = p.Items.Where(i => i.IsInOverflow).Select(i => (object)i.ToWire()).ToList();
+            d["EquippedItems"] = p.Items.Where(i => i.EquippedBy != null).Select(i => (object)i.ToWire()).ToList();
             return d;
         }
 
@@ -220,7 +224,7 @@ namespace GameServer
                 return false;
             foreach (var other in p.Items)
             {
-                if (other == skip || other.IsInOverflow || other.PageNo != page)
+                if (other == skip || other.IsInOverflow || other.EquippedBy != null || other.PageNo != page)
                     continue;
                 if (x < other.PosX + other.Definition.SizeX && other.PosX < x + sx &&
                     y < other.PosY + other.Definition.SizeY && other.PosY < y + sy)
@@ -360,30 +364,38 @@ namespace GameServer
             {
                 var p = SessionProfile(a);
                 var moves = Arg(a, "Items") as List<object> ?? new List<object>();
-                // All moves are checked first; one bad place rejects the whole save.
-                var planned = new List<KeyValuePair<ItemRecord, int[]>>();
+                // All moves are checked first; one bad place rejects the whole save. A move with
+                // EquippedBy puts the item on that hero instead of a page.
+                var planned = new List<KeyValuePair<ItemRecord, Dictionary<string, object>>>();
                 foreach (Dictionary<string, object> move in moves.OfType<Dictionary<string, object>>())
                 {
                     var item = p.Items.FirstOrDefault(i => i.Id == Int(move, "Id"));
                     if (item == null)
                         throw new BackendError(ErrorNotFound);
-                    planned.Add(new KeyValuePair<ItemRecord, int[]>(item, new[] { Int(move, "PageNo"), Int(move, "PosX"), Int(move, "PosY") }));
+                    planned.Add(new KeyValuePair<ItemRecord, Dictionary<string, object>>(item, move));
                 }
-                var saved = planned.Select(m => new { m.Key, Old = new[] { m.Key.PageNo, m.Key.PosX, m.Key.PosY, m.Key.IsInOverflow ? 1 : 0 } }).ToList();
+                var saved = planned.Select(m => new { m.Key, Old = new[] { m.Key.PageNo, m.Key.PosX, m.Key.PosY, m.Key.IsInOverflow ? 1 : 0 }, m.Key.EquippedBy }).ToList();
                 foreach (var m in planned)
+                {
                     m.Key.IsInOverflow = true; // lifted while the new places are checked
+                    m.Key.EquippedBy = null;
+                }
                 bool ok = true;
                 foreach (var m in planned)
                 {
-                    if (!Fits(p, m.Key, m.Value[0], m.Value[1], m.Value[2], m.Key.Definition.SizeX, m.Key.Definition.SizeY))
-                    {
-                        ok = false;
+                    string hero = Str(m.Value, "EquippedBy");
+                    var def = m.Key.Definition;
+                    // A hero wears one item of each type, and no item made for another hero.
+                    ok = string.IsNullOrEmpty(hero)
+                        ? Fits(p, m.Key, Int(m.Value, "PageNo"), Int(m.Value, "PosX"), Int(m.Value, "PosY"), def.SizeX, def.SizeY)
+                        : (string.IsNullOrEmpty(def.HeroDefId) || def.HeroDefId == hero) && !p.Items.Any(i => i.EquippedBy == hero && i.Definition.ItemType == def.ItemType);
+                    if (!ok)
                         break;
-                    }
-                    m.Key.PageNo = m.Value[0];
-                    m.Key.PosX = m.Value[1];
-                    m.Key.PosY = m.Value[2];
+                    m.Key.PageNo = Int(m.Value, "PageNo");
+                    m.Key.PosX = Int(m.Value, "PosX");
+                    m.Key.PosY = Int(m.Value, "PosY");
                     m.Key.IsInOverflow = false;
+                    m.Key.EquippedBy = string.IsNullOrEmpty(hero) ? null : hero;
                 }
                 if (!ok)
                 {
@@ -393,6 +405,7 @@ namespace GameServer
                         s.Key.PosX = s.Old[1];
                         s.Key.PosY = s.Old[2];
                         s.Key.IsInOverflow = s.Old[3] == 1;
+                        s.Key.EquippedBy = s.EquippedBy;
                     }
                     throw new BackendError("ITEMS_OVERLAP");
                 }

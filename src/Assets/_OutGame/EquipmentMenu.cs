@@ -1020,7 +1020,7 @@ namespace Assets._OutGame {
                 // Until the player closes this popup with "don't show again", which sets the pref
                 // key, every salvage attempt shows it and is refused.
                 if (!GalmetecPrefs.HasKey(PrefsKeys.ArmorSalvagePopup, false)) {
-                    UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.POPUP_CANT_SALVAGE), DialogSize.Medium, OnCloseSalvagePopup, DialogType.OneOkButton);
+                    UITutorialPopup.instance.ShowPopupProportional(LanguageManager.GetLocalizedString(LocalizationKey.POPUP_CANT_SALVAGE), DialogSize.Medium, OnCloseSalvagePopup, DialogType.NormalButtons);
                     return false;
                 }
                 Singleton<AudioManager>.instance.PlayGUI(GUIAudioEventCode.SALVAGE_ITEM);

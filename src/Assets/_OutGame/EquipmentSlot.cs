@@ -1,12 +1,13 @@
 using System;
+using System.Linq;
 using Galmetec.ServerEngine.Client.Model;
 
 namespace Assets._OutGame
 {
     /// <summary>
-    /// A place in the equipment menu that takes items of one type: the slot control that holds
-    /// them (one child per inventory page), and the mark shown while it is empty. Equipment slots
-    /// (IsEquipped) hold what the hero wears; the others are inventory pages (ItemType None).
+    /// A place in the equipment menu that takes items of one type: the slot control (for the
+    /// inventory, ItemType None, the control holding one child per page) and the mark shown while
+    /// it is empty. An item the hero wears lies beside the slot, in the slot's parent.
     /// </summary>
     [Serializable]
     public class EquipmentSlot
@@ -14,6 +15,11 @@ namespace Assets._OutGame
         public EquipmentItemType ItemType;
         public dfControl Slot;
         public dfControl Mark;
-        public bool IsEquipped;
+
+        /// <summary>True while an item the hero wears lies in this slot.</summary>
+        public bool IsEquipped
+        {
+            get { return Slot != null && Slot.Parent != null && Slot.Parent.GetComponentsInChildren<InventoryDragableItem>().Any(item => item.equippedSlot == this); }
+        }
     }
 }

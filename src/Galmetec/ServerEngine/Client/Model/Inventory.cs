@@ -85,12 +85,23 @@ namespace Galmetec.ServerEngine.Client.Model
             SaveIfQueued();
         }
 
+        /// <summary>The server's inventory; each hero gets the items it wears there.</summary>
         internal void Apply(InventoryContent content)
         {
             PagesCount = Math.Max(1, content.PagesCount);
             Items = content.Items;
             OverflowItems = content.OverflowItems;
             GeneratePages(Items);
+            foreach (Hero hero in Heroes)
+            {
+                List<Item> worn;
+                hero.EquippedItems = content.EquippedItems.TryGetValue(hero.HeroDefId ?? "", out worn) ? worn : null;
+            }
+        }
+
+        static IEnumerable<Hero> Heroes
+        {
+            get { return InitDataManager.instance != null ? InitDataManager.instance.OutGameHeroes : Enumerable.Empty<Hero>(); }
         }
 
         void RaiseItemsReceived()
@@ -121,10 +132,11 @@ namespace Galmetec.ServerEngine.Client.Model
             GeneratePages(Items);
         }
 
+        /// <summary>One more page (bought); listeners get the items again.</summary>
         public void AddNewPage()
         {
             PagesCount++;
-            GeneratePages(Items);
+            RefreshInventory(true);
         }
 
         public void RemoveItem(Item item)
@@ -160,8 +172,8 @@ namespace Galmetec.ServerEngine.Client.Model
         }
 
         /// <summary>
-        /// Sends the places of all items on the pages. While blocked, the save is only queued.
-        /// The server's answer replaces the local items.
+        /// Sends the places of all items on the pages and the items the heroes wear. While
+        /// blocked, the save is only queued. The server's answer replaces the local items.
         /// </summary>
         public void SaveItemsPosition()
         {
@@ -173,7 +185,8 @@ namespace Galmetec.ServerEngine.Client.Model
             SaveItemsPositionQueued = false;
             IsEquipmentBlocked = true;
             List<Item> toSave = Items.Where(i => i != null && !i.IsInOverflow && i.ItemType != EquipmentItemType.None).ToList();
-            AsyncCallManager.Run(delegate() { return service.SaveItemsPosition(toSave); }, OnSaveItemsPosition);
+            List<Hero> heroes = Heroes.ToList();
+            AsyncCallManager.Run(delegate() { return service.SaveItemsPosition(toSave, heroes); }, OnSaveItemsPosition);
         }
 
         void OnSaveItemsPosition(object obj, AsyncTask task)

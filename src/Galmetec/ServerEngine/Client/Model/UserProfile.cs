@@ -73,13 +73,14 @@ namespace Galmetec.ServerEngine.Client.Model
             return Characters != null && Characters.Any(h => h.DefId == heroDefId && h.IsUnlocked);
         }
 
-        /// <summary>True when an item of this kind is in the inventory or its overflow.</summary>
+        /// <summary>True when an item of this kind is in the inventory, its overflow or on a hero.</summary>
         public bool IsItemInUserProfile(string itemDefId)
         {
             if (Inventory == null)
                 return false;
             return (Inventory.Items != null && Inventory.Items.Any(i => i.DefId == itemDefId))
-                || (Inventory.OverflowItems != null && Inventory.OverflowItems.Any(i => i.DefId == itemDefId));
+                || (Inventory.OverflowItems != null && Inventory.OverflowItems.Any(i => i.DefId == itemDefId))
+                || InitDataManager.instance.OutGameHeroes.Any(h => h.EquippedItems.Any(i => i.DefId == itemDefId));
         }
 
         /// <summary>Adds reagents (spoils, salvage) to the kinds held, adding missing kinds.</summary>

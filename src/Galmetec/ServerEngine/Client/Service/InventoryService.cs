@@ -27,14 +27,20 @@ namespace Galmetec.ServerEngine.Client.Service
         }
 
         /// <summary>
-        /// Sends the places of the given items; the server refuses the whole save when two items
-        /// would overlap. Returns the inventory as saved.
+        /// Sends the places of the given items and the items the heroes wear; the server refuses
+        /// the whole save when two items would overlap or a hero can't wear an item. Returns the
+        /// inventory as saved.
         /// </summary>
-        public InventoryContent SaveItemsPosition(List<Item> items)
+        public InventoryContent SaveItemsPosition(List<Item> items, List<Hero> heroes)
         {
             List<object> moves = new List<object>();
             foreach (Item item in items)
                 moves.Add(Args("Id", item.Id, "PageNo", item.PageNo, "PosX", item.PosX, "PosY", item.PosY));
+            foreach (Hero hero in heroes)
+            {
+                foreach (Item item in hero.EquippedItems)
+                    moves.Add(Args("Id", item.Id, "PageNo", item.PageNo, "PosX", item.PosX, "PosY", item.PosY, "EquippedBy", hero.HeroDefId));
+            }
             return InventoryContent.FromWire(Call("SaveItemsPosition", Args("Items", moves)) as Dictionary<string, object>);
         }
 

@@ -388,6 +388,8 @@ namespace _GUI._Daikon.Menu.Profile {
 		/// </summary>
 		private void OnLoadSkin(GameObject skin, GameObject weapon, object objInfo) {
 			preloader.SetActive(false);
+			// The preview's object that holds the hero, which ToggleHeroModel shows or hides.
+			_currentCharacterGameObject = OutGameCharacterPreview.instance.CurrentCharacterGameObjects.FirstOrDefault();
 			if (currentView != LeftPanelView.Model) {
 				OutGameCharacterPreview.instance.DisableCamera(false);
 				GradientTexture.Hide();
