@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The turning page of the book menus (PageChanger, ShopPageChanger). Progress runs from 0 (page
 /// flat at startRot) to 1 (turned over to endRot); the page's local rotation follows it. ChangePage
-/// turns the page over by itself in turnTime seconds. AutoFollowFinger makes Progress follow the
+/// shows the page and turns it over by itself in turnTime seconds. AutoFollowFinger makes Progress follow the
 /// pointer's sideways move from SetFingerPos, half the screen width being a whole turn, in the
 /// direction of pageSize.x (positive: right to left). FinishNextPage and FinishPreviousPage end a
 /// finger turn: past half way the page completes the turn, else it falls back to 0; the callback
@@ -65,6 +65,7 @@ public class PageTurnController : MonoBehaviour
 
     public void ChangePage(Action onEnd)
     {
+        gameObject.SetActive(true);
         followFinger = false;
         AnimateTo(1f, onEnd);
     }

@@ -191,6 +191,7 @@ public static partial class ProgramStart
     {
         var shop = View<UIShopMenu>(parent, "ShopMenu");
         GameObject go = shop.gameObject;
+        ShopNavigation(go);
         shop.ChampionButtonPrefab = Prefab<dfPanel>("ChampionButton", typeof(UIShopButtonChampion));
         shop.BundleButtonPrefab = Prefab<dfPanel>("BundleButton", typeof(UIShopButtonBundle));
         shop.SkinRibbonPrefab = SkinRibbon(null, "SkinRibbon").gameObject;

@@ -120,6 +120,18 @@ public static partial class ProgramStart
         return skills;
     }
 
+    /// <summary>
+    /// The shop's pad navigation and its page turning, which grabs two camera views (the page and
+    /// the hero's preview) for the turning page.
+    /// </summary>
+    static void ShopNavigation(GameObject shop)
+    {
+        shop.AddComponent<UIShopSectionNavigation>();
+        var pages = View<ShopPageChanger>(shop, "ShopPageChanger");
+        pages.screenGrabber = View<CameraScreenGrabber>(pages.gameObject, "screenGrabber");
+        pages.screenGrabber.camsToGrab = new List<Camera> { Control<Camera>(pages.screenGrabber.gameObject, "PageCamera"), Control<Camera>(pages.screenGrabber.gameObject, "PreviewCamera") };
+    }
+
     /// <summary>The material the item icons are tinted with: its shader's texture and mask (UIColors).</summary>
     static Material TintMaterial()
     {

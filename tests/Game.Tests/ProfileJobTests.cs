@@ -8,8 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The profile's jobs, from the program's start, as a player drives them. Each session is
-    /// played once and read by the tests of the jobs it runs through.
+    /// The profile's jobs and the shop's other pages, from the program's start, as a player drives
+    /// them. Each session is played once and read by the tests of the jobs it runs through.
     /// </summary>
     public class ProfileJobTests
     {
@@ -111,6 +111,42 @@ namespace Game.Tests
             Assert.DoesNotContain("Small Bomb dfTextureSprite", screens[2]);
             Assert.Contains("Header/resourceMain dfLabel 105", screens[2]);
             Assert.DoesNotContain("Exception", output);
+        }
+
+        /// <summary>
+        /// The shop: Geralt's armour and sword bought for reagents, then a page of the inventory
+        /// for money (the store is not paid), then the restore of purchases.
+        /// </summary>
+        static readonly Lazy<string[]> ShopScreens = new Lazy<string[]>(() => Screens(GameRun.Play(GameRun.After(LogIn,
+            "click NewsMenu/ShopButton", "wait 2", "click Geralt/AvatarButon", "wait 1",
+            "click TabStrip/ArmorsTab", "wait 2", "click SkinPage/PayGame", "wait 1", "click Dialog/ButtonRight", "wait 5", "click Dialog/ButtonCenter",
+            "click TabStrip/WeaponsTab", "wait 2", "click PanelHeroWeapons/SkinPage/PayGame", "wait 1", "click Dialog/ButtonRight", "wait 5", "screen",
+            "click Dialog/ButtonCenter", "click TabStrip/ArmorsTab", "wait 2", "screen",
+            "click TabStrip/InventoryTab", "wait 2", "click PageBuyInventory/PayCash", "wait 1", "click Dialog/ButtonRight", "wait 5", "screen",
+            "click Dialog/ButtonCenter", "click TabStrip/RestoreTab", "wait 1", "click PageBuyRestore/RestoreButton", "wait 5", "screen"))));
+
+        [Fact]
+        public void AnArmourAndASwordBoughtForReagentsAreOwned()
+        {
+            string[] screens = ShopScreens.Value;
+
+            Assert.Contains("Dialog/TextMessage dfLabel Transaction successful.", screens[1]);
+            Assert.Contains("PanelHeroWeapons/SkinPage/Owned dfPanel", screens[1]);
+            Assert.Contains("Header/resourceMain dfLabel 65", screens[1]);
+            Assert.Contains("PanelHeroArmors/SkinPage/Title dfLabel Padded Armor", screens[2]);
+            Assert.Contains("PanelHeroArmors/SkinPage/Owned dfPanel", screens[2]);
+            Assert.DoesNotContain("PanelHeroArmors/SkinPage/PayGame dfButton", screens[2]);
+            Assert.DoesNotContain("Exception", string.Concat(screens));
+        }
+
+        [Fact]
+        public void APurchaseForMoneyIsRefusedAsTheStoreIsNotPaidAndTheRestoreFindsNothing()
+        {
+            string[] screens = ShopScreens.Value;
+
+            Assert.Contains("Dialog/TextMessage dfLabel Transaction failed. User canceled", screens[3]);
+            Assert.Contains("Header/resourceMain dfLabel 65", screens[3]);
+            Assert.Contains("Dialog/TextMessage dfLabel Purchases restored.", screens[4]);
         }
 
         /// <summary>

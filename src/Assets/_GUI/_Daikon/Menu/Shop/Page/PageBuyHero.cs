@@ -141,7 +141,7 @@ namespace Assets._GUI._Daikon.Menu.Shop.Page
 
         private bool HaveChampion(System.Action<string, string> callback)
         {
-            if (!ServiceManager.OutGameUserProfile.OwnsHero(CurrentProduct.GameID))
+            if (!ServiceManager.OutGameUserProfile.OwnsHero(((IOutGameShopItem)CurrentProduct.Product).GetHeroDefId()))
             {
                 // First throws if no OutGameHeroes entry matches the item's hero.
                 var heroDefId = PersistentSingleton<InitDataManager>.instance.OutGameHeroes.First(a => a.HeroDefId == ((IOutGameShopItem)CurrentProduct.Product).GetHeroDefId()).HeroDefId;
