@@ -44,6 +44,7 @@ public static partial class ProgramStart
         // The popup shows its message in the tutorial dialog.
         View<UITutorialPopup>(root, "TutorialPopup").Dialog = View<UITutorialDialog>(root, "TutorialDialog");
         var friendsConnecting = View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
+        FriendsConnectingDialogView(friendsConnecting);
         FillControls(root, SharedViews);
         StartHidden(friendsConnecting);
 
@@ -105,6 +106,7 @@ public static partial class ProgramStart
         settings.screenSlider.gameObject.AddComponent<ControlNavigation>();
         settings.soundsSlider.gameObject.AddComponent<ControlNavigation>();
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");
+        FriendsMenus(main, friends);
         View<UICredits>(main, "Credits");
         View<UITutorial>(main, "Tutorial");
         View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");
