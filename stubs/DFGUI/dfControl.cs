@@ -450,30 +450,19 @@ public class dfControl : MonoBehaviour
             parent.OnDragEnd(args);
     }
 
-    void OnDragStartHost(dfDragEventArgs args)
+    // A drag start (or, with drop, a drag drop) raised here and bubbled to the parent controls.
+    void OnDragHost(dfDragEventArgs args, bool drop)
     {
         if (!args.Used)
         {
-            Signal("OnDragStart", this, args);
-            if (DragStart != null)
-                DragStart(this, args);
+            Signal(drop ? "OnDragDrop" : "OnDragStart", this, args);
+            DragEventHandler handler = drop ? DragDrop : DragStart;
+            if (handler != null)
+                handler(this, args);
         }
         var parent = Parent;
         if (parent != null)
-            parent.OnDragStartHost(args);
-    }
-
-    void OnDragDropHost(dfDragEventArgs args)
-    {
-        if (!args.Used)
-        {
-            Signal("OnDragDrop", this, args);
-            if (DragDrop != null)
-                DragDrop(this, args);
-        }
-        var parent = Parent;
-        if (parent != null)
-            parent.OnDragDropHost(args);
+            parent.OnDragHost(args, drop);
     }
 
     protected virtual void OnMouseDownHost(dfMouseEventArgs args)
@@ -547,7 +536,7 @@ public class dfControl : MonoBehaviour
     {
         var args = new dfDragEventArgs(this) { Position = Input.mousePosition };
         if (AcceptsInput)
-            OnDragStartHost(args);
+            OnDragHost(args, false);
         return args;
     }
 
@@ -558,7 +547,7 @@ public class dfControl : MonoBehaviour
         if (started.State != dfDragDropState.Dragging)
             return;
         var drop = new dfDragEventArgs(this) { State = dfDragDropState.Dragging, Data = started.Data, Target = target, Position = Input.mousePosition };
-        target.OnDragDropHost(drop);
+        target.OnDragHost(drop, true);
         var end = new dfDragEventArgs(this) { Data = started.Data, Target = target, Position = Input.mousePosition };
         end.State = drop.State == dfDragDropState.Dragging ? dfDragDropState.Cancelled : drop.State;
         if (this)

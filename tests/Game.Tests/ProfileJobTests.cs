@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -156,23 +154,21 @@ namespace Game.Tests
         [Fact]
         public void ItemsDraggedOntoTheHeroAndThroughTheRibbonKeepTheirPlacesAfterLoggingInAgain()
         {
-            var output = new StringWriter();
-            Engine.Reset();
-            ProgramStart.Register();
-            Engine.LoadFirstScene(ProgramStart.FirstScene);
-            Run(output, Steps(LogIn, RedeemStarterItems, new[] {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var game = new InProcessRun();
+            game.Play(Steps(LogIn, RedeemStarterItems, new[] {
                 "click TabStrip/InventoryTab", "wait 2", "click PageBuyInventory/PayGame", "click Dialog/ButtonRight", "wait 5", "click Dialog/ButtonCenter",
                 "key Escape", "wait 1" }));
-            Run(output, GameRun.After(OpenGeraltsPage, "click filterPanel/rightFilter", "wait 1",
+            string output = game.Play(GameRun.After(OpenGeraltsPage, "click filterPanel/rightFilter", "wait 1",
                 "drag Grid1/Long Sword WeaponSlot/Slot", "wait 1", "drag Grid1/Leather Boots EquipmentMenu/defaultSlot", "wait 1",
                 "drag Grid1/Green Healing Potion InventoryRibbon(Clone)#2", "wait 1", "click Grid1/Small Bomb", "wait 1", "screen",
                 "click Navigation/BackButton", "wait 3"));
             // The session ends on the backend, as after a long pause: the next request is refused.
             GameServer.BackendServer.Default.Clock = () => DateTime.UtcNow.AddHours(1);
-            Run(output, GameRun.After(OpenGeraltsPage, "click proficiencyItem/zippersContainer", "wait 2", "screen", "click Dialog/ButtonCenter", "wait 10"));
-            Run(output, GameRun.After(OpenGeraltsPage, "click filterPanel/rightFilter", "wait 1", "screen", "click InventoryRibbon(Clone)#2", "wait 1", "screen"));
-            string[] screens = Screens(output.ToString());
-            Engine.Reset();
+            output += game.Play(GameRun.After(OpenGeraltsPage, "click proficiencyItem/zippersContainer", "wait 2", "screen", "click Dialog/ButtonCenter", "wait 10"));
+            output += game.Play(GameRun.After(OpenGeraltsPage, "click filterPanel/rightFilter", "wait 1", "screen", "click InventoryRibbon(Clone)#2", "wait 1", "screen"));
+            string[] screens = Screens(output);
 
             Assert.Contains("InventoryDrag/InventoryItemTooltip/labelName dfLabel Small Bomb", screens[1]);
             Assert.Contains("InventoryItemTooltip/description dfRichTextLabel  <p><span style=\"color:#FFFFFF\">A bomb that hurts enemies where it lands.", screens[1]);
@@ -212,12 +208,6 @@ namespace Game.Tests
                 screens[screens.Count - 1].Add(line);
             }
             return screens.Select(screen => string.Join("\n", screen)).ToArray();
-        }
-
-        static void Run(TextWriter output, params string[] commands)
-        {
-            foreach (string command in commands)
-                Host.Program.Run(command, output);
         }
     }
 }
