@@ -112,11 +112,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The shop: Geralt's armour and sword bought for reagents, then a page of the inventory
-        /// for money (the store is not paid), then the restore of purchases.
+        /// The shop: Geralt's skills on his statistics ribbon, his armour and sword bought for
+        /// reagents, then a page of the inventory for money (the store is not paid), then the
+        /// restore of purchases.
         /// </summary>
         static readonly Lazy<string[]> ShopScreens = new Lazy<string[]>(() => Screens(GameRun.Play(GameRun.After(LogIn,
-            "click NewsMenu/ShopButton", "wait 2", "click Geralt/AvatarButon", "wait 1",
+            "click NewsMenu/ShopButton", "wait 2", "click Geralt/AvatarButon", "wait 1", "click RibbonsScrollPanel/HeroRibbon#2", "wait 2", "screen",
             "click TabStrip/ArmorsTab", "wait 2", "click SkinPage/PayGame", "wait 1", "click Dialog/ButtonRight", "wait 5", "click Dialog/ButtonCenter",
             "click TabStrip/WeaponsTab", "wait 2", "click PanelHeroWeapons/SkinPage/PayGame", "wait 1", "click Dialog/ButtonRight", "wait 5", "screen",
             "click Dialog/ButtonCenter", "click TabStrip/ArmorsTab", "wait 2", "screen",
@@ -124,9 +125,20 @@ namespace Game.Tests
             "click Dialog/ButtonCenter", "click TabStrip/RestoreTab", "wait 1", "click PageBuyRestore/RestoreButton", "wait 5", "screen"))));
 
         [Fact]
+        public void TheShopsStatisticsRibbonShowsTheHerosSkills()
+        {
+            string screen = ShopScreens.Value[1];
+
+            Assert.Contains("PanelHeroOwnership/StatsPage/Title dfLabel Geralt - Skills", screen);
+            Assert.Contains("PanelHeroOwnership/StatsPage/Skill1Description dfRichTextLabel Dash forward and slash; the third use finishes the combo.", screen);
+            Assert.Contains("PanelHeroOwnership/StatsPage/Skill4Title dfLabel Passive - ArmorTraining", screen);
+            Assert.DoesNotContain("PanelHeroOwnership/SkinPage dfPanel", screen);
+        }
+
+        [Fact]
         public void AnArmourAndASwordBoughtForReagentsAreOwned()
         {
-            string[] screens = ShopScreens.Value;
+            string[] screens = ShopScreens.Value.Skip(1).ToArray();
 
             Assert.Contains("Dialog/TextMessage dfLabel Transaction successful.", screens[1]);
             Assert.Contains("PanelHeroWeapons/SkinPage/Owned dfPanel", screens[1]);
@@ -140,7 +152,7 @@ namespace Game.Tests
         [Fact]
         public void APurchaseForMoneyIsRefusedAsTheStoreIsNotPaidAndTheRestoreFindsNothing()
         {
-            string[] screens = ShopScreens.Value;
+            string[] screens = ShopScreens.Value.Skip(1).ToArray();
 
             Assert.Contains("Dialog/TextMessage dfLabel Transaction failed. User canceled", screens[3]);
             Assert.Contains("Header/resourceMain dfLabel 65", screens[3]);
