@@ -1,6 +1,9 @@
 // The host: plays Unity's part. It registers the program's scenes, loads the first one and runs
 // frames of 1/30 s of game time, reading commands from standard input or from the file named as
-// its argument (see README.md for the commands).
+// its argument (see README.md for the commands). Started with "headless" first, it runs the
+// headless master, the rest of its arguments being the master's, and reads standard input. When
+// copies share the stand-in servers (PROGRAM_SERVERS), frames run at the pace of real time, the
+// servers' clock.
 using System;
 using System.Globalization;
 using System.IO;
@@ -13,7 +16,8 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            ProgramStart.Headless = args.Length > 0 && args[0] == "headless";
+            TextReader input = args.Length > 0 && !ProgramStart.Headless ? new StreamReader(args[0]) : Console.In;
             ProgramStart.Register();
             Engine.LoadFirstScene(ProgramStart.FirstScene);
             string line;
@@ -120,8 +124,14 @@ namespace Host
 
         static void Frames(int count)
         {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
             for (int i = 0; i < count && !Engine.QuitRequested; i++)
+            {
                 Engine.Step();
+                int ahead = (int)((i + 1) * Engine.FrameTime * 1000f - watch.ElapsedMilliseconds);
+                if (ahead > 0 && ServerLink.Link.Enabled)
+                    System.Threading.Thread.Sleep(ahead);
+            }
         }
 
         /// <summary>

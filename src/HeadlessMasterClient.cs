@@ -40,6 +40,36 @@ public class HeadlessMasterClient : MonoBehaviour {
         randomTimeExpiration = UnityEngine.Random.Range(86400, 92800);
     }
 
+    /// <summary>
+    /// Runs the program as the headless master: it reads its arguments, logs to its files, and
+    /// each time the menus are reached (at the start and after each match) creates a room and
+    /// waits there for its players as the room's game master.
+    /// </summary>
+    void Start()
+    {
+        instance = this;
+        IsRunning = true;
+        DontDestroyOnLoad(gameObject);
+        InitLogs();
+        ParseArguments(Environment.GetCommandLineArgs());
+        Singleton<Assets.game.GameManager>.instance.onGameStartEvent += OnStartGameCallback;
+        Singleton<Assets.game.GameManager>.instance.onGameEndEvent += OnEndGameCallback;
+        PersistentSingleton<GameStateManager>.instance.onStateChanged += OnStateChange;
+        PersistentSingleton<GameStateManager>.instance.onStateChanged += state =>
+        {
+            if (state == GameStateType.Login || state == GameStateType.MainMenu)
+            {
+                StartCoroutine(CreateRoomNextFrame());
+            }
+        };
+    }
+
+    IEnumerator CreateRoomNextFrame()
+    {
+        yield return null;
+        CreateRoom();
+    }
+
     void OnStateChange(GameStateType obj)
     {
         if(obj == GameStateType.LoadingGame)

@@ -223,8 +223,8 @@ public class NetworkManager : Singleton<NetworkManager>
     #region Room
 
     /// <summary>
-    /// The room this client is in: read from the server's room online, a local room in a solo
-    /// game, null online outside a room.
+    /// The room this client is in: read from the server's room online (a room of default values
+    /// outside a room, as Room reads a missing one), a local room in a solo game.
     /// </summary>
     public Room CurrentRoom
     {
@@ -232,9 +232,7 @@ public class NetworkManager : Singleton<NetworkManager>
         {
             if (!isMultiplayer)
                 return soloRoom;
-            if (photonInstance == null || photonInstance.currentPhotonRoom == null)
-                return null;
-            return new Room(photonInstance.currentPhotonRoom);
+            return new Room(photonInstance == null ? null : photonInstance.currentPhotonRoom);
         }
     }
 
@@ -249,8 +247,8 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// The players in the room. Without includeLocal the local player is left out (the headless
-    /// game master counts only the others).
+    /// The players in the room; spectators (the headless game master is one) watch and don't
+    /// play, so they are left out. Without includeLocal the local player is left out too.
     /// </summary>
     public List<PlayerInfo> GetPlayersInRoom(bool includeLocal = true)
     {
@@ -263,7 +261,7 @@ public class NetworkManager : Singleton<NetworkManager>
         }
         return photonInstance.currentPhotonRoom.Players.Values
             .OfType<Player>()
-            .Where(p => includeLocal || !p.IsLocal)
+            .Where(p => (includeLocal || !p.IsLocal) && !p.IsSpectator)
             .OrderBy(p => p.ID)
             .Select(p => p.playerinfo)
             .ToList();

@@ -23,6 +23,7 @@ public static partial class ProgramStart
         "UIShopMenu.CurrentChampionButton",
         "UIShopMenu.CurrentSkinPanel",
         "UISection.selectedChild",
+        "UIPlayMenu.selectedMapButton",
     };
 
     /// <summary>

@@ -103,6 +103,8 @@ public static partial class ProgramStart
         new GameObject("FileDownloader").AddComponent<FileDownloader>();
         new GameObject("FileUploader").AddComponent<FileUploader>();
         new GameObject("DebugConsole").AddComponent<DebugConsole>();
+        // Started before the network, which it sets up as the headless master.
+        HeadlessMaster();
         new GameObject("NetworkManager").AddComponent<NetworkManager>();
         new GameObject("ServiceManager").AddComponent<ServiceManager>();
         new GameObject("PlayerManager").AddComponent<Assets._Manager.PlayerManager>().prefab = ((GameObject)Resources.Load(HeroPrefabName)).GetComponent<Hero>();

@@ -508,6 +508,7 @@ public partial class RoomLobbyLogic
 
         var propsToSet = new Hashtable() { { Codes.ENUMERABLE_AVAILABLE_PLAYERS_KEY, fullListOfIplayers.ToArray() } };
         PlayerManager.instance.PlayersInRoomOnStart = fullListOfIplayers;
+        Singleton<NetworkManager>.instance.SendPlayerAndBotData(propsToSet);
     }
 
     private bool BotsEnabled

@@ -1,4 +1,4 @@
-// Stand-in for the game's matchmaking server: it queues match requests by map and room tag, forms a room once enough players wait, and keeps party tokens for friends who search together. Everything is in memory.
+// Stand-in for the game's matchmaking server: it queues match requests by map and room tag, forms a room once enough players wait (handing them the room of a game master waiting on the room server), and keeps party tokens for friends who search together. Everything is in memory. When PROGRAM_SERVERS names the stand-in server program (stubs/Servers), a session's calls and answers go to the server held there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,12 +9,13 @@ namespace Matchmaking
     /// One server per address. Requests come in through a Session; answers go back to the
     /// sessions' queues as Messages (a status name, a wait time, room data or a party token).
     /// </summary>
-    public class MatchmakingServer
+    public partial class MatchmakingServer
     {
         private static readonly Dictionary<string, MatchmakingServer> servers = new Dictionary<string, MatchmakingServer>();
 
         /// <summary>
-        /// Players a room needs, by room tag name. Tags not listed need DefaultRoomSize.
+        /// Players a room needs, by room tag name. Tags not listed need DefaultRoomSize. A PvP room
+        /// takes a player for each team; its game master fills the teams with bots.
         /// </summary>
         public readonly Dictionary<string, int> RoomSizes = new Dictionary<string, int>
         {
@@ -22,6 +23,7 @@ namespace Matchmaking
             { "INSTANT_COOP_BOT_MEDIUM", 1 },
             { "INSTANT_COOP_BOT_HARD", 1 },
             { "Tutorial", 1 },
+            { "PVP", 2 },
             { "PVPCoop", 3 },
             { "CoopBoss", 3 },
             { "CoopBossYellow", 3 },
@@ -42,7 +44,7 @@ namespace Matchmaking
         private readonly object sync = new object();
         private readonly List<Request> queue = new List<Request>();
         private readonly Dictionary<string, Request> parties = new Dictionary<string, Request>();
-        private int roomCounter;
+        private readonly HashSet<string> roomsHandedOut = new HashSet<string>();
 
         private MatchmakingServer(string address)
         {
@@ -65,7 +67,7 @@ namespace Matchmaking
 
         public Session Connect()
         {
-            return new Session(this);
+            return ServerLink.Link.Enabled ? ConnectRemote() : new Session(this);
         }
 
         /// <summary>A player taking part in a request.</summary>
@@ -109,7 +111,7 @@ namespace Matchmaking
         }
 
         /// <summary>A client's connection to the server.</summary>
-        public class Session
+        public partial class Session
         {
             private readonly MatchmakingServer server;
             private readonly Queue<Message> incoming = new Queue<Message>();
@@ -127,24 +129,36 @@ namespace Matchmaking
             /// </summary>
             public void RequestRoom(PlayerEntry player, PlayerEntry[] friends, string map, string tag, bool dev)
             {
-                server.HandleRequest(this, player, friends, map, tag, dev);
+                if (remote)
+                    Call("RequestRoom", Entry(player), friends == null ? null : friends.Select(f => (object)Entry(f)).ToList(), map, tag, dev);
+                else
+                    server.HandleRequest(this, player, friends, map, tag, dev);
             }
 
             public void JoinParty(PlayerEntry player, string token)
             {
-                server.HandleJoinParty(this, player, token);
+                if (remote)
+                    Call("JoinParty", Entry(player), token);
+                else
+                    server.HandleJoinParty(this, player, token);
             }
 
             public void Cancel()
             {
-                server.HandleCancel(this);
+                if (remote)
+                    Call("Cancel");
+                else
+                    server.HandleCancel(this);
             }
 
             public void Close()
             {
                 if (Closed)
                     return;
-                server.HandleCancel(this);
+                if (link != null)
+                    link.Close();
+                else if (!remote)
+                    server.HandleCancel(this);
                 Closed = true;
             }
 
@@ -166,6 +180,11 @@ namespace Matchmaking
             {
                 if (Closed)
                     return;
+                if (forward != null)
+                {
+                    forward(message);
+                    return;
+                }
                 lock (incoming)
                 {
                     incoming.Enqueue(message);
@@ -293,7 +312,11 @@ namespace Matchmaking
                 team.AddRange(request.Players.Select(p => p.UserId));
             }
             Request any = requests[0];
-            string roomName = "mm-" + (++roomCounter) + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // The room of a game master waiting on the room server, handed out once; none when no
+            // master waits.
+            string roomName = ExitGames.Client.Photon.Loopback.RoomServer.Instance.RoomsWaitingForPlayers().FirstOrDefault(name => !roomsHandedOut.Contains(name));
+            if (roomName != null)
+                roomsHandedOut.Add(roomName);
             foreach (Session session in requests.SelectMany(r => r.PartySessions))
             {
                 session.Send(new Message { Kind = "StatusUpdate", Status = "QUICKGAME_BEGIN", WaitTimeInSeconds = 0 });

@@ -1,11 +1,11 @@
-// Stand-in for ExitGames.Client.Photon.PhotonPeer (Photon client library): queues operations and hands them to the in-process room server (Loopback/RoomServer.cs); answers and events come back through Service().
+// Stand-in for ExitGames.Client.Photon.PhotonPeer (Photon client library): queues operations and hands them to the in-process room server (Loopback/RoomServer.cs), or to the one in the stand-in server program when PROGRAM_SERVERS names it (Loopback/RemoteRoom.cs); answers and events come back through Service().
 using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon.Loopback;
 
 namespace ExitGames.Client.Photon
 {
-    public class PhotonPeer
+    public partial class PhotonPeer
     {
         private readonly Queue<object> incoming = new Queue<object>();
         private readonly Queue<OperationRequest> outgoing = new Queue<OperationRequest>();
@@ -63,7 +63,7 @@ namespace ExitGames.Client.Photon
             {
                 if (PeerState == PeerStateValue.Connected)
                 {
-                    lastServerTime = RoomServer.Clock();
+                    lastServerTime = Clock();
                 }
                 return lastServerTime;
             }
@@ -97,6 +97,11 @@ namespace ExitGames.Client.Photon
                 incoming.Clear();
             }
             outgoing.Clear();
+            if (ServerLink.Link.Enabled)
+            {
+                OpenRemote(serverAddress, applicationName);
+                return true;
+            }
             connection = RoomServer.Instance.Accept(this, serverAddress, applicationName);
             EnqueueIncoming(StatusCode.Connect);
             return true;
@@ -120,7 +125,7 @@ namespace ExitGames.Client.Photon
 
         public virtual void FetchServerTimestamp()
         {
-            lastServerTime = RoomServer.Clock();
+            lastServerTime = Clock();
         }
 
         public virtual void Service()
@@ -136,20 +141,27 @@ namespace ExitGames.Client.Photon
         /// <summary>Sends every queued operation to the room server. False when nothing is left.</summary>
         public virtual bool SendOutgoingCommands()
         {
-            if (PeerState != PeerStateValue.Connected || connection == null)
+            if (PeerState != PeerStateValue.Connected || (connection == null && remote == null))
             {
                 return false;
             }
             bool sent = false;
-            while (outgoing.Count > 0 && connection != null)
+            while (outgoing.Count > 0 && (connection != null || remote != null))
             {
                 OperationRequest request = outgoing.Dequeue();
-                connection.Receive(request);
+                if (remote != null)
+                {
+                    SendRemote(request);
+                }
+                else
+                {
+                    connection.Receive(request);
+                }
                 sent = true;
             }
             if (sent)
             {
-                lastSendTime = RoomServer.Clock();
+                lastSendTime = Clock();
             }
             return false;
         }
@@ -179,6 +191,7 @@ namespace ExitGames.Client.Photon
                 {
                     PeerState = PeerStateValue.Disconnected;
                     connection = null;
+                    remote = null;
                 }
                 Listener.OnStatusChanged(status);
             }
@@ -244,7 +257,7 @@ namespace ExitGames.Client.Photon
             return true;
         }
 
-        internal void EnqueueIncoming(object item)
+        internal virtual void EnqueueIncoming(object item)
         {
             lock (incoming)
             {
@@ -253,9 +266,10 @@ namespace ExitGames.Client.Photon
         }
 
         /// <summary>The room server ended the connection: statuses DisconnectByServer, then Disconnect.</summary>
-        internal void DisconnectedByServer()
+        internal virtual void DisconnectedByServer()
         {
             connection = null;
+            remote = null;
             outgoing.Clear();
             PeerState = PeerStateValue.Disconnecting;
             EnqueueIncoming(StatusCode.DisconnectByServer);
@@ -264,6 +278,12 @@ namespace ExitGames.Client.Photon
 
         private void CloseConnection()
         {
+            if (remote != null)
+            {
+                ServerLink.Link closing = remote;
+                remote = null;
+                closing.Close();
+            }
             if (connection != null)
             {
                 RoomServer.Connection closing = connection;
@@ -278,7 +298,7 @@ namespace ExitGames.Client.Photon
             {
                 return;
             }
-            int sample = RoomServer.Clock() - lastSendTime;
+            int sample = Clock() - lastSendTime;
             lastSendTime = -1;
             if (RoundTripTime == 0 && RoundTripTimeVariance == 0)
             {

@@ -14,6 +14,8 @@ namespace ExitGames.Client.Photon
     /// Writes null, bool, byte, short, int, long, float, double, string, arrays, Hashtable,
     /// Dictionary and the custom types registered with PhotonPeer.RegisterType. An enum is written
     /// as its underlying number, so it reads back as that number. Any other type throws.
+    /// A custom type not registered in this process (the room server's, passing on what clients
+    /// sent) is read as its bytes and written back as it came.
     /// </summary>
     public static class Protocol
     {
@@ -38,6 +40,20 @@ namespace ExitGames.Client.Photon
             public byte Code;
             public SerializeMethod Serialize;
             public DeserializeMethod Deserialize;
+        }
+
+        /// <summary>A value of a custom type not registered here, kept as its code and bytes.</summary>
+        private class RawCustom
+        {
+            public byte Code;
+            public byte[] Bytes;
+        }
+
+        /// <summary>An array of a custom type not registered here: its code and its elements.</summary>
+        private class RawCustomArray
+        {
+            public byte Code;
+            public object[] Items;
         }
 
         private static readonly Dictionary<Type, CustomType> typeDict = new Dictionary<Type, CustomType>();
@@ -107,6 +123,28 @@ namespace ExitGames.Client.Photon
             if (value == null)
             {
                 writer.Write(NullCode);
+                return;
+            }
+            if (value is RawCustom)
+            {
+                RawCustom raw = (RawCustom)value;
+                writer.Write(CustomCode);
+                writer.Write(raw.Code);
+                writer.Write(raw.Bytes.Length);
+                writer.Write(raw.Bytes);
+                return;
+            }
+            if (value is RawCustomArray)
+            {
+                RawCustomArray raw = (RawCustomArray)value;
+                writer.Write(ArrayCode);
+                writer.Write(CustomCode);
+                writer.Write(raw.Code);
+                writer.Write(raw.Items.Length);
+                foreach (object item in raw.Items)
+                {
+                    WriteValue(writer, item, null);
+                }
                 return;
             }
             Type type = value.GetType();
@@ -273,13 +311,20 @@ namespace ExitGames.Client.Photon
 
         private static CustomType CustomByCode(byte code)
         {
+            CustomType customType = FindCustomByCode(code);
+            if (customType == null)
+            {
+                throw new Exception("cannot deserialize(): no custom type registered for code " + code);
+            }
+            return customType;
+        }
+
+        private static CustomType FindCustomByCode(byte code)
+        {
             lock (typeDict)
             {
                 CustomType customType;
-                if (!codeDict.TryGetValue(code, out customType))
-                {
-                    throw new Exception("cannot deserialize(): no custom type registered for code " + code);
-                }
+                codeDict.TryGetValue(code, out customType);
                 return customType;
             }
         }
@@ -300,12 +345,29 @@ namespace ExitGames.Client.Photon
                 case StringCode: return reader.ReadString();
                 case CustomCode:
                 {
-                    CustomType custom = CustomByCode(reader.ReadByte());
+                    byte customCode = reader.ReadByte();
+                    CustomType custom = FindCustomByCode(customCode);
                     int length = reader.ReadInt32();
-                    return custom.Deserialize(reader.ReadBytes(length));
+                    byte[] bytes = reader.ReadBytes(length);
+                    return custom == null ? new RawCustom { Code = customCode, Bytes = bytes } : custom.Deserialize(bytes);
                 }
                 case ArrayCode:
                 {
+                    long start = reader.BaseStream.Position;
+                    if (reader.ReadByte() == CustomCode)
+                    {
+                        byte elementCode = reader.ReadByte();
+                        if (FindCustomByCode(elementCode) == null)
+                        {
+                            RawCustomArray raw = new RawCustomArray { Code = elementCode, Items = new object[reader.ReadInt32()] };
+                            for (int i = 0; i < raw.Items.Length; i++)
+                            {
+                                raw.Items[i] = ReadValue(reader);
+                            }
+                            return raw;
+                        }
+                    }
+                    reader.BaseStream.Position = start;
                     Type elementType = ReadTypeInfo(reader);
                     int length = reader.ReadInt32();
                     Array array = Array.CreateInstance(elementType, length);

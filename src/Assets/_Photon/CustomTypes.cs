@@ -10,7 +10,7 @@ namespace Assets._Photon
 {
     /// <summary>
     /// Registers the game's own types that travel in Photon messages: players (IPlayer, sent as
-    /// PlayerInfo) and HeroParams. Each object is written as its public fields and read-write
+    /// PlayerInfo), HeroParams, and the engine's vectors and rotations. Each object is written as its public fields and read-write
     /// properties in declaration order.
     /// </summary>
     public static class CustomTypes
@@ -24,6 +24,26 @@ namespace Assets._Photon
             registered = true;
             PhotonPeer.RegisterType(typeof(IPlayer), (byte)'P', SerializePlayer, DeserializePlayer);
             PhotonPeer.RegisterType(typeof(HeroParams), (byte)'H', SerializeHeroParams, DeserializeHeroParams);
+            PhotonPeer.RegisterType(typeof(UnityEngine.Vector2), (byte)'W', value => Floats(((UnityEngine.Vector2)value).x, ((UnityEngine.Vector2)value).y),
+                data => new UnityEngine.Vector2(Float(data, 0), Float(data, 1)));
+            PhotonPeer.RegisterType(typeof(UnityEngine.Vector3), (byte)'V', value => Floats(((UnityEngine.Vector3)value).x, ((UnityEngine.Vector3)value).y, ((UnityEngine.Vector3)value).z),
+                data => new UnityEngine.Vector3(Float(data, 0), Float(data, 1), Float(data, 2)));
+            PhotonPeer.RegisterType(typeof(UnityEngine.Quaternion), (byte)'Q', value => Floats(((UnityEngine.Quaternion)value).x, ((UnityEngine.Quaternion)value).y, ((UnityEngine.Quaternion)value).z, ((UnityEngine.Quaternion)value).w),
+                data => new UnityEngine.Quaternion(Float(data, 0), Float(data, 1), Float(data, 2), Float(data, 3)));
+        }
+
+        /// <summary>Vectors and rotations travel as their floats, one after the other.</summary>
+        private static byte[] Floats(params float[] values)
+        {
+            byte[] bytes = new byte[values.Length * 4];
+            for (int i = 0; i < values.Length; i++)
+                BitConverter.GetBytes(values[i]).CopyTo(bytes, i * 4);
+            return bytes;
+        }
+
+        private static float Float(byte[] data, int index)
+        {
+            return BitConverter.ToSingle(data, index * 4);
         }
 
         private static byte[] SerializePlayer(object customObject)

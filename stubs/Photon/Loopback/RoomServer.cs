@@ -11,7 +11,7 @@ namespace ExitGames.Client.Photon.Loopback
     /// GameServerAddress talks to the game server part (rooms, actors, events); any other address
     /// is the master (lobby, room lists, matchmaking), which sends clients on to GameServerAddress.
     /// </summary>
-    public class RoomServer
+    public partial class RoomServer
     {
         private static class Op
         {
@@ -84,6 +84,18 @@ namespace ExitGames.Client.Photon.Loopback
             foreach (Connection connection in all)
             {
                 connection.Peer.DisconnectedByServer();
+            }
+        }
+
+        /// <summary>
+        /// The rooms waiting for their players, oldest first: open, visible, and holding only the
+        /// actor that created them (a game master waiting for the players a matchmaker sends).
+        /// </summary>
+        public List<string> RoomsWaitingForPlayers()
+        {
+            lock (sync)
+            {
+                return rooms.Where(r => r.IsOpen && r.IsVisible && r.Actors.Count == 1 && r.Actors.Keys.First() == 1).Select(r => r.Name).ToList();
             }
         }
 

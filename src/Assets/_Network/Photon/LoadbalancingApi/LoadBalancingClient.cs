@@ -174,7 +174,8 @@ namespace Assets._Network.Photon.LoadbalancingApi
 
         /// <summary>
         /// Sets properties of an actor in the room: applied here at once, and on the server, which
-        /// passes them on to the other players.
+        /// passes them on to the other players (their rooms raise PlayerPropertiesChanged; this
+        /// one does not).
         /// </summary>
         public bool OpSetPropertiesOfActor(int actorNr, Hashtable actorProperties)
         {
@@ -186,9 +187,7 @@ namespace Assets._Network.Photon.LoadbalancingApi
                 // Applied as the other players receive it: written and read the way sending does.
                 target.CacheProperties(Protocol.Deserialize(Protocol.Serialize(actorProperties)) as Hashtable);
             }
-            bool sent = loadBalancingPeer.OpSetPropertiesOfActor(actorNr, actorProperties);
-            CurrentRoom.OnPlayerPropertiesChanged();
-            return sent;
+            return loadBalancingPeer.OpSetPropertiesOfActor(actorNr, actorProperties);
         }
 
         private bool IsOnMaster

@@ -5,16 +5,22 @@ namespace Galmetec.ServerEngine.Client.Communication
 {
     /// <summary>
     /// Sends the services' requests through the current transport (by default the in-process
-    /// backend stand-in). The session token, when there is one, goes with every request.
+    /// backend stand-in, or the one in the stand-in server program when PROGRAM_SERVERS names it).
+    /// The session token, when there is one, goes with every request.
     /// </summary>
     public static class ServerConnection
     {
-        static IServerTransport transport = new InProcessTransport();
+        static IServerTransport transport = DefaultTransport();
 
         public static IServerTransport Transport
         {
             get { return transport; }
-            set { transport = value ?? new InProcessTransport(); }
+            set { transport = value ?? DefaultTransport(); }
+        }
+
+        static IServerTransport DefaultTransport()
+        {
+            return ServerLink.Link.Enabled ? (IServerTransport)new LinkedTransport() : new InProcessTransport();
         }
 
         /// <summary>
