@@ -3,11 +3,13 @@
 // its argument (see README.md for the commands). Started with "headless" first, it runs the
 // headless master, the rest of its arguments being the master's, and reads standard input. When
 // copies share the stand-in servers (PROGRAM_SERVERS), frames run at the pace of real time, the
-// servers' clock.
+// servers' clock, and go on between commands, as each copy's game does.
 using System;
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 
 namespace Host
@@ -20,6 +22,8 @@ namespace Host
             TextReader input = args.Length > 0 && !ProgramStart.Headless ? new StreamReader(args[0]) : Console.In;
             ProgramStart.Register();
             Engine.LoadFirstScene(ProgramStart.FirstScene);
+            if (ServerLink.Link.Enabled)
+                return RunOnline(input);
             string line;
             while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
             {
@@ -27,6 +31,37 @@ namespace Host
                 if (line.Length == 0 || line.StartsWith("#"))
                     continue;
                 if (!Run(line, Console.Out))
+                    break;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// A copy sharing the servers: frames run on in real time, and each command runs as it
+        /// comes in; the copy stops when the input ends.
+        /// </summary>
+        static int RunOnline(TextReader input)
+        {
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string read;
+                while ((read = input.ReadLine()) != null)
+                    lines.Add(read);
+                lines.CompleteAdding();
+            });
+            reader.IsBackground = true;
+            reader.Start();
+            while (!Engine.QuitRequested && !lines.IsCompleted)
+            {
+                string line;
+                if (!lines.TryTake(out line))
+                {
+                    Frames(1);
+                    continue;
+                }
+                line = line.Trim();
+                if (line.Length > 0 && !line.StartsWith("#") && !Run(line, Console.Out))
                     break;
             }
             return 0;

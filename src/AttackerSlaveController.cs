@@ -24,22 +24,15 @@ public abstract class AttackerSlaveController : EntitySlaveController
 	}
 
 	/// <summary>
-	/// SKILL1 to SKILL4 cast the attacker's skill of that index where the table aims it.
+	/// A skill cast: the attacker's skill of the sent id, aimed where the table aims it.
 	/// </summary>
 	protected override Hashtable PlayAction(Hashtable hashtable)
 	{
-		if (hashtable.ContainsKey((byte)Action.KEY))
+		if (hashtable.ContainsKey((byte)Action.KEY) && (byte)hashtable[(byte)Action.KEY] == (byte)Action.SKILL1)
 		{
-			byte key = (byte)hashtable[(byte)Action.KEY];
-			if (key >= (byte)Action.SKILL1 && key <= (byte)Action.SKILL4)
-			{
-				Skill skill = Attacker.GetSkill(key - (byte)Action.SKILL1);
-				if (skill != null)
-				{
-					SkillParams param = GetSkillData(hashtable);
-					Attacker.UseSkill(skill, param);
-				}
-			}
+			Skill skill = Attacker.GetSkill((int)hashtable[(byte)Action.SKILL_ID]);
+			if (skill != null)
+				Attacker.UseSkill(skill, GetSkillData(hashtable));
 		}
 		return base.PlayAction(hashtable);
 	}

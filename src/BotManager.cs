@@ -467,8 +467,9 @@ public class BotManager : Singleton<BotManager>
             if (randKey >= keys.Count)
             {
                 Debug.LogWarning("Not enough available heroes");
-                // With no fresh hero left, an already queued one is repeated, cycling by i.
-                botsToSpawn.Enqueue(botsToSpawn.ElementAt(i % botsToSpawn.Count));
+                // With no fresh hero left, an already queued one is repeated, cycling by i; with
+                // none queued (the players took every hero), a hero of the game is repeated.
+                botsToSpawn.Enqueue(botsToSpawn.Count > 0 ? botsToSpawn.ElementAt(i % botsToSpawn.Count) : availableHerosInitValues.First(hero => hero.isUsedInGame));
                 continue;
             }
 

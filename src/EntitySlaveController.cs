@@ -4,6 +4,7 @@ using Assets._Controllable.BasicEntity;
 using Assets._Controllable._EntityPreferences;
 using Assets._Controller;
 using Assets._Controller.Dispatcher;
+using Assets._Network.Codes;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
@@ -14,69 +15,69 @@ using UnityEngine;
 public abstract class EntitySlaveController : EntityController, IEntityController
 {
 	/// <summary>
-	/// Keys of the properties in an entity update.
+	/// Keys of the properties in an entity update: the codes the senders write them under
+	/// (EntityProperty). SERVER_TIME is the time of the packet that brought them.
 	/// </summary>
 	protected enum Property : byte
 	{
-		STATE,
-		LOST_LIFE,
-		EXP,
-		ATTACK_TARGET,
-		VISIBLE_FOR_ENEMIES,
-		SERVER_TIME,
-		POSITION,
-		POSITION_TELEPORT_END,
-		PREDICTED_PATH,
-		MOVE_TARGET_POSITION,
-		DIRECTION_OF_JOY,
-		SLIDE_POSITION,
-		SLIDE_VELOCITY,
-		SLIDE_MAX_TIME,
-		SLIDE_TIME,
-		TIE_POSITION,
-		TIE_TIME,
-		TIME_TO_FLY,
-		FLY_START_TIME,
-		FLY_OFFSET,
-		LOST_MANA,
-		RESPAWN_INTERVAL,
-		SCORE,
-		INVENTORY,
-		CONSUMABLE_INVENTORY,
-		WALLET,
-		STANCE,
-		SKILL_LEVELS,
-		SKILL_IN_QUEUE,
-		ITEM_IN_QUEUE,
-		KILLS_IN_ROW,
-		DROP_PICK_UP,
-		COMMANDS,
-		SPAWN_OWNER,
-		LOOK_AT_POSITION,
-		LANE,
-		CURRENT_WAYPOINT,
-		TARGET_ID,
-		START_POSITION,
-		END_POSITION,
-		POINTS
+		STATE = EntityProperty.State,
+		LOST_LIFE = EntityProperty.LostLife,
+		EXP = EntityProperty.Experience,
+		ATTACK_TARGET = EntityProperty.AttackTarget,
+		VISIBLE_FOR_ENEMIES = EntityProperty.VisibleForEnemies,
+		SERVER_TIME = EntityProperty.Time,
+		POSITION = EntityProperty.Position,
+		POSITION_TELEPORT_END = EntityProperty.FixedPosition,
+		PREDICTED_PATH = EntityProperty.PredictedPath,
+		MOVE_TARGET_POSITION = EntityProperty.MoveTargetPosition,
+		DIRECTION_OF_JOY = EntityProperty.Direction,
+		SLIDE_POSITION = EntityProperty.SlidePosition,
+		SLIDE_VELOCITY = EntityProperty.SlideV,
+		SLIDE_MAX_TIME = EntityProperty.MaxSlideTime,
+		SLIDE_TIME = EntityProperty.TimeToStopSlide,
+		TIE_POSITION = EntityProperty.BindPosition,
+		TIE_TIME = EntityProperty.TimeToStopBind,
+		TIME_TO_FLY = EntityProperty.TimeToStopFly,
+		FLY_START_TIME = EntityProperty.FlyStartTime,
+		FLY_OFFSET = EntityProperty.FlyOffset,
+		LOST_MANA = EntityProperty.ManaLost,
+		RESPAWN_INTERVAL = EntityProperty.RespawnInterval,
+		SCORE = EntityProperty.Score,
+		INVENTORY = EntityProperty.Inventory,
+		CONSUMABLE_INVENTORY = EntityProperty.ConsumableInventory,
+		WALLET = EntityProperty.Wallet,
+		STANCE = EntityProperty.Stance,
+		SKILL_LEVELS = EntityProperty.Skill,
+		SKILL_IN_QUEUE = EntityProperty.SkillInQueue,
+		ITEM_IN_QUEUE = EntityProperty.ItemInQueue,
+		KILLS_IN_ROW = EntityProperty.KillsInRow,
+		DROP_PICK_UP = EntityProperty.DropPickedUp,
+		COMMANDS = EntityProperty.Commands,
+		SPAWN_OWNER = EntityProperty.OwnerID,
+		LOOK_AT_POSITION = EntityProperty.LookAtPosition,
+		LANE = EntityProperty.Lane,
+		CURRENT_WAYPOINT = EntityProperty.Waypoint,
+		TARGET_ID = ActionProperty.AttackTarget,
+		START_POSITION = ActionProperty.StartPosition,
+		END_POSITION = ActionProperty.EndPosition,
+		POINTS = ActionProperty.CurvePoints
 	}
 
 	/// <summary>
-	/// KEY holds the kind of action (SKILL1..SKILL4, TELEPORT, ITEM); ID, NUMBER and BY_POSITION
-	/// hold its arguments. The argument keys sit above the property keys so both fit in one table.
+	/// An action's table, one of those the senders queue under EntityProperty.Actions: KEY holds
+	/// its kind (SKILL1, TELEPORT, ITEM, EntityAction's codes), the others its arguments
+	/// (ActionProperty's codes); where it is aimed is read with the Property keys.
 	/// </summary>
 	protected enum Action : byte
 	{
-		SKILL1 = 0,
-		SKILL2 = 1,
-		SKILL3 = 2,
-		SKILL4 = 3,
-		TELEPORT = 10,
-		ITEM = 11,
-		KEY = 200,
-		ID = 201,
-		NUMBER = 202,
-		BY_POSITION = 203
+		SKILL1 = EntityAction.CastSkill,
+		TELEPORT = EntityAction.Teleport,
+		ITEM = EntityAction.UseItem,
+		KEY = ActionProperty.ActionType,
+		SKILL_ID = ActionProperty.SkillId,
+		ID = ActionProperty.ItemId,
+		NUMBER = ActionProperty.ItemSlotId,
+		BY_POSITION = ActionProperty.Time
 	}
 
 	private const float regenTick = 1f;
@@ -144,15 +145,19 @@ public abstract class EntitySlaveController : EntityController, IEntityControlle
 	}
 
 	/// <summary>
-	/// Entry point of an update from the game master: an action, when the table carries one, then
-	/// the properties.
+	/// Entry point of an update from the game master: the actions it carries, in their order,
+	/// then the properties.
 	/// </summary>
 	public virtual void UpdateQueues(Hashtable hashtable, bool containsAllEntities = false)
 	{
 		if (hashtable == null)
 			return;
-		if (hashtable.ContainsKey((byte)Action.KEY))
-			hashtable = PlayAction(hashtable);
+		Dictionary<byte, object> actions = hashtable[(byte)EntityProperty.Actions] as Dictionary<byte, object>;
+		if (actions != null)
+		{
+			for (byte i = 0; actions.ContainsKey(i); i++)
+				PlayAction((Hashtable)actions[i]);
+		}
 		UpdateProperties(hashtable, containsAllEntities);
 	}
 

@@ -68,6 +68,8 @@ public class HeadlessMasterClient : MonoBehaviour {
     {
         yield return null;
         CreateRoom();
+        // The master watches its match as spectators do, from the West side.
+        Singleton<NetworkManager>.instance.LocalPlayer.Team = Team.West;
     }
 
     void OnStateChange(GameStateType obj)

@@ -73,7 +73,9 @@ public class HeroMasterController : MoverMasterController
 			return;
 
 		Hero hero = GetEntityComponent<Hero>();
-		Hero = hero;
+		Hero = Singleton<NetworkManager>.instance.isMultiplayer ?
+			new HeroSender(hero) :
+			(IHeroControllable)hero;
 		Hero.RespawnInterval = RespawnSettings.currentInstance.startRespawnInterval;
 
 		if (heroAI == null)

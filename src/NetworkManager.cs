@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets._Client;
 using Assets._Controllable.BasicEntity;
+using Assets._Controller.Dispatcher;
 using Assets._Manager;
 using Assets._Network;
 using Assets._Network.Actions;
@@ -92,6 +93,9 @@ public class NetworkManager : Singleton<NetworkManager>
     private readonly PropertiesPacket unreliablePacket = new PropertiesPacket();
     private readonly Hashtable reliableEntities = new Hashtable();
     private readonly Hashtable unreliableEntities = new Hashtable();
+    private readonly List<Hashtable> handedCollections = new List<Hashtable>();
+
+    private static readonly EntityProperty[] SentCollections = { EntityProperty.Inventory, EntityProperty.ConsumableInventory, EntityProperty.Wallet, EntityProperty.DamageRedirectList, EntityProperty.Actions };
     private int lastPacketTime;
     private ReplaySerializer replay;
     private readonly List<PropertiesPacket> receivedPackets = new List<PropertiesPacket>();
@@ -446,6 +450,14 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
+    /// A player's order for its hero (a network dispatcher's), to the game master.
+    /// </summary>
+    public void SendPlayerCommands(Hashtable command)
+    {
+        RaiseEvent(GameEvent.PlayerCommands, command, true, ReceiverGroup.MasterClient, null);
+    }
+
+    /// <summary>
     /// Tells the game master that this client is back in a running game.
     /// </summary>
     public void SendPlayerReconnectEvent()
@@ -476,8 +488,10 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// Adds the changed properties of an entity to the packet being collected. Later values of the
-    /// same entity are merged into the earlier ones.
+    /// Moves the changed properties of an entity, under its id, to the packet being collected:
+    /// the sender's table is emptied, and the collections it held (actions, inventories, wallet)
+    /// once the packet is sent, so that each change goes once. Later values of the same entity
+    /// are merged into the earlier ones.
     /// </summary>
     public void AddPropertiesToPacket(int entityId, Hashtable properties, bool isReliable)
     {
@@ -487,10 +501,15 @@ public class NetworkManager : Singleton<NetworkManager>
         Hashtable entity = entities[entityId] as Hashtable;
         if (entity == null)
         {
-            entity = new Hashtable();
+            entity = new Hashtable { { (byte)EntityProperty.ID, entityId } };
             entities[entityId] = entity;
         }
         entity.Merge(properties);
+        Hashtable collections = new Hashtable();
+        foreach (EntityProperty collection in SentCollections)
+            collections[(byte)collection] = properties[(byte)collection];
+        handedCollections.Add(collections);
+        properties.Clear();
     }
 
     /// <summary>
@@ -524,6 +543,12 @@ public class NetworkManager : Singleton<NetworkManager>
         lastPacketTime = ServerTimeInMilliSeconds;
         SendPacket(reliablePacket, reliableEntities, true);
         SendPacket(unreliablePacket, unreliableEntities, false);
+        foreach (Hashtable collections in handedCollections)
+        {
+            foreach (EntityProperty collection in SentCollections)
+                collections.ClearCollection(collection);
+        }
+        handedCollections.Clear();
     }
 
     private void SendPacket(PropertiesPacket packet, Hashtable entities, bool reliable)
@@ -546,6 +571,7 @@ public class NetworkManager : Singleton<NetworkManager>
         unreliableEntities.Clear();
         reliablePacket.Clear();
         unreliablePacket.Clear();
+        handedCollections.Clear();
     }
 
     private void StartReplay()
@@ -583,6 +609,10 @@ public class NetworkManager : Singleton<NetworkManager>
                 if (data != null && BundleManager.instance != null)
                     BundleManager.instance.UpdateQueues(data);
                 break;
+            case GameEvent.PlayerCommands:
+                if (data != null && IsGameMaster)
+                    ApplyPlayerCommand(data);
+                break;
             case GameEvent.PlayerReconnect:
                 if (IsGameMaster && sender != null)
                     OnPlayerReconnected(sender);
@@ -600,16 +630,20 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// Hands the received entity properties to the entities' slave controllers once the game can
-    /// take them; until then the packets wait. An entity not known yet is created when the
-    /// properties announce a new one.
+    /// Hands the received entity properties, with the time of their packet, to the entities'
+    /// slave controllers once the game can take them; until then the packets wait. An entity not
+    /// known yet is created when the properties announce a new one.
     /// </summary>
     private void ApplyReceivedPackets()
     {
         Assets.game.GameManager game = Assets.game.GameManager.instance;
         if (game == null || !game.IsGameReadyToReceiveData || EntityManager.instance == null)
             return;
-        foreach (PropertiesPacket packet in receivedPackets)
+        // Taken off the queue first: a packet goes to the entities once, even when one of them
+        // fails to take it.
+        List<PropertiesPacket> packets = new List<PropertiesPacket>(receivedPackets);
+        receivedPackets.Clear();
+        foreach (PropertiesPacket packet in packets)
         {
             foreach (Hashtable properties in packet)
             {
@@ -621,12 +655,63 @@ public class NetworkManager : Singleton<NetworkManager>
                     entity = SpawnManager.instance.CreateRemoteSpawn(properties) as Entity;
                 if (entity == null)
                     continue;
+                if (!properties.ContainsKey((byte)EntityProperty.Time))
+                    properties[(byte)EntityProperty.Time] = packet.ServerTime;
                 EntitySlaveController slave = entity.Controller as EntitySlaveController;
                 if (slave != null)
                     slave.UpdateQueues(properties, packet.ContainsAllEntities);
             }
         }
-        receivedPackets.Clear();
+    }
+
+    /// <summary>
+    /// On the game master a player's order (key 0 the command, key 1 the hero id, its arguments
+    /// from key 2 on) is given to the hero as a local player's order is.
+    /// </summary>
+    private void ApplyPlayerCommand(Hashtable command)
+    {
+        Hero hero = EntityManager.instance == null ? null : EntityManager.instance.GetEntity((int)command[(byte)1]) as Hero;
+        HeroInputLocalDispatcher dispatcher = hero == null ? null : hero.GetComponentInChildren<HeroInputLocalDispatcher>();
+        if (dispatcher == null)
+            return;
+        if (dispatcher.Hero == null)
+            dispatcher.Initialize();
+        object[] args = Enumerable.Range(2, command.Count - 2).Select(i => command[(byte)i]).ToArray();
+        switch ((CommandAction)(byte)command[(byte)0])
+        {
+            case CommandAction.MoveToPositionOnMap:
+                dispatcher.MoveToPositionOnMap((Vector3)args[0]);
+                break;
+            case CommandAction.AttackOrFollow:
+                dispatcher.AttackTarget(EntityManager.instance.GetEntity((int)args[0]));
+                break;
+            case CommandAction.UseSkill:
+                dispatcher.UseSkill(hero.GetSkill((int)args[0]), SkillParamsOf(args, 1));
+                break;
+            case CommandAction.UseItem:
+                dispatcher.UseItem(new Assets._Common.Id((string)args[0]), (int)args[1], SkillParamsOf(args, 2));
+                break;
+            case CommandAction.IncreaseSkillLvl:
+                dispatcher.IncreaseSkillLvl((int)args[0]);
+                break;
+            case CommandAction.Teleport:
+                dispatcher.Teleport();
+                break;
+        }
+    }
+
+    /// <summary>Where an order aims: target id, position, start, end and points, from args[from] on.</summary>
+    private static SkillParams SkillParamsOf(object[] args, int from)
+    {
+        if (args.Length < from + 5)
+            return null;
+        return new SkillParams(EntityManager.instance.GetEntity((int)args[from]))
+        {
+            targetPosition = (Vector3)args[from + 1],
+            startPosition = (Vector3)args[from + 2],
+            endPosition = (Vector3)args[from + 3],
+            points = args[from + 4] as Vector3[]
+        };
     }
 
     /// <summary>
@@ -840,3 +925,5 @@ public class NetworkManager : Singleton<NetworkManager>
 
     #endregion
 }
+
+

@@ -60,7 +60,7 @@ public static partial class ProgramStart
         var towers = new Dictionary<Team, Tower>();
         foreach (Team team in new[] { Team.West, Team.East })
         {
-            MapEntity<Assets._Controllable.Base.Base>("Base" + team, team, new Vector3(0f, 0f, 46f * Side(team)), typeof(BaseMasterController));
+            MapEntity<Assets._Controllable.Base.Base>("Base" + team, team, new Vector3(0f, 0f, 46f * Side(team)), typeof(BaseMasterController), typeof(BaseSlaveController));
             Tower outer = TowerEntity("TowerOuter" + team, team, new Vector3(0f, 0f, 20f * Side(team)));
             Tower inner = TowerEntity("TowerInner" + team, team, new Vector3(0f, 0f, 32f * Side(team)));
             inner.previousTower = new[] { outer };
@@ -73,10 +73,10 @@ public static partial class ProgramStart
             vendor.ShopType = Assets._Shop.ShopType.Base;
             vendor.isIntelHolder = true;
 
-            var chest = MapEntity<Chest>("Chest" + team, team, new Vector3(-16f, 0f, 40f * Side(team)), typeof(ChestMasterController));
+            var chest = MapEntity<Chest>("Chest" + team, team, new Vector3(-16f, 0f, 40f * Side(team)), typeof(ChestMasterController), typeof(ChestSlaveController));
             chest.SkinType = SkinType.Chest;
             chests.Add(chest);
-            MapEntity<ChestVendor>("ChestVendor" + team, team, new Vector3(16f, 0f, 40f * Side(team)), typeof(ChestVendorMasterController));
+            MapEntity<ChestVendor>("ChestVendor" + team, team, new Vector3(16f, 0f, 40f * Side(team)), typeof(ChestVendorMasterController), typeof(ChestVendorSlaveController));
 
             lanes[team] = Lane("Lane" + team, team);
         }
@@ -230,7 +230,7 @@ public static partial class ProgramStart
     {
         foreach (float x in new[] { -25f, 25f })
         {
-            var point = MapEntity<ConquestPoint>("ConquestPoint" + (x < 0 ? "Left" : "Right"), Team.Neutral, new Vector3(x, 0f, 0f), typeof(ConquestPointMasterController));
+            var point = MapEntity<ConquestPoint>("ConquestPoint" + (x < 0 ? "Left" : "Right"), Team.Neutral, new Vector3(x, 0f, 0f), typeof(ConquestPointMasterController), typeof(ConquestPointSlaveController));
             point.conquestType = ConquestPointType.ConquestPoint;
             point.maxCaptureTime = 10f;
             point.captureLockTime = 30f;

@@ -17,12 +17,18 @@ namespace ServerLink
     /// </summary>
     public class Link
     {
+        /// <summary>
+        /// The address a test gives the program it runs in its own process (in a fresh load of
+        /// the assemblies), in place of the setting, which other tests of the process would see.
+        /// </summary>
+        public static string TestAddress;
+
         /// <summary>The server program's address, or null when the stand-ins run in this process.</summary>
         public static string Address
         {
             get
             {
-                string address = Environment.GetEnvironmentVariable("PROGRAM_SERVERS");
+                string address = TestAddress ?? Environment.GetEnvironmentVariable("PROGRAM_SERVERS");
                 return string.IsNullOrEmpty(address) ? null : address;
             }
         }

@@ -134,6 +134,9 @@ namespace Assets._Controllable.BasicEntity
 			if (trans == null)
 				trans = transform;
 			this.controller = controller;
+			// Of the controllers the entity carries (the master's and the slave's), only this peer's runs.
+			foreach (EntityController carried in GetComponentsInChildren<EntityController>(true))
+				carried.enabled = ReferenceEquals(carried, controller);
 			this.initValues = initValues;
 			this.team = team;
 			id = entityId;

@@ -7,8 +7,8 @@ using UnityEngine;
 namespace Assets._Controller.Dispatcher
 {
 	/// <summary>
-	/// Sends the orders to the game master as room commands: key 0 the command, key 1 the hero id,
-	/// then its arguments from key 2 on.
+	/// Sends the orders to the game master as player commands: key 0 the command, key 1 the hero
+	/// id, then its arguments from key 2 on.
 	/// </summary>
 	public class HeroInputNetworkDispatcher : HeroInputDispatcherBase
 	{
@@ -21,7 +21,7 @@ namespace Assets._Controller.Dispatcher
 			command[(byte)1] = Hero.Id;
 			for (int i = 0; i < args.Length; i++)
 				command[(byte)(i + 2)] = args[i];
-			NetworkManager.instance.SendRoomCommands(command, true);
+			NetworkManager.instance.SendPlayerCommands(command);
 		}
 
 		private object[] ParamsToArgs(int skillIndex, SkillParams param)

@@ -15,7 +15,10 @@ namespace Assets._Controller.Minion
 		private readonly List<Vector3> waypoints = new List<Vector3>();
 		private int waypointIndex;
 
-		protected global::Minion Minion { get; set; }
+		private global::Minion minion;
+
+		/// <summary>The minion, through its sender in a multiplayer game.</summary>
+		protected Assets._Controllable.Minion.IMinionControllable Minion { get; set; }
 
 		public override IEntityControllable Entity
 		{
@@ -34,7 +37,10 @@ namespace Assets._Controller.Minion
 
 		public override void Initialize()
 		{
-			Minion = GetEntityComponent<global::Minion>();
+			minion = GetEntityComponent<global::Minion>();
+			Minion = Singleton<NetworkManager>.instance.isMultiplayer ?
+				new MinionSender(minion) :
+				(Assets._Controllable.Minion.IMinionControllable)minion;
 			base.Initialize();
 			waypointIndex = 0;
 			SetNextWaypoint();
@@ -58,9 +64,9 @@ namespace Assets._Controller.Minion
 		/// </summary>
 		protected override void Update()
 		{
-			if (isInitialized && Minion != null && Minion.State == EntityState.Dead && Time.time - Minion.LastStateChangeTime > Minion.deadHidingEnd)
+			if (isInitialized && Minion != null && Minion.State == EntityState.Dead && Time.time - minion.LastStateChangeTime > minion.deadHidingEnd)
 			{
-				PersistentSingleton<PoolForEnTities>.instance.PutBack(Minion);
+				PersistentSingleton<PoolForEnTities>.instance.PutBack(minion);
 				return;
 			}
 			base.Update();

@@ -921,3 +921,4 @@ namespace Assets._Network.Sender.BasicEntity
 		#endregion
 	}
 }
+

@@ -1,0 +1,116 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Assets._Manager;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Online play from the program's start: the stand-in servers, the headless master and the
+    /// players, each a copy of the program as the README runs them. One player here runs in the
+    /// test's process, where the test moves its hero through the game's own dispatcher.
+    /// </summary>
+    public class OnlineJobTests
+    {
+        static readonly string[] ToPvp = { "wait 3", "type Login/textFieldUsernameMobile NAME", "click Login/buttonOK", "wait 6",
+            "click NewsMenu/PlayButton", "wait 1", "click PlayMenu/PVPButton", "wait 1" };
+
+        static string[] As(string name, string[] commands)
+        {
+            return commands.Select(command => command.Replace("NAME", name)).ToArray();
+        }
+
+        /// <summary>Runs the in-process player's frames until its log holds text.</summary>
+        static void Until(InProcessRun player, string text, int seconds = 60)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!player.Log.Contains(text))
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException("No \"" + text + "\" in:\n" + player.Log);
+                player.Play("wait 0.5");
+            }
+        }
+
+        /// <summary>Runs the in-process player's frames until its screen shows text; returns the screen.</summary>
+        static string Shown(InProcessRun player, string text, int seconds = 60)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                string screen = player.Play("wait 0.5", "screen");
+                if (screen.Contains(text))
+                    return screen;
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException("No \"" + text + "\" in:\n" + screen);
+            }
+        }
+
+        /// <summary>Runs the in-process player's frames until the copy prints text; returns its output from from on.</summary>
+        static string Until(InProcessRun player, OnlineCopy copy, string text, int from = 0, int seconds = 60)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!copy.Output.Substring(from).Contains(text))
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException("No \"" + text + "\" in:\n" + copy.Output.Substring(from));
+                player.Play("wait 0.5");
+            }
+            return copy.Output.Substring(from);
+        }
+
+        static Vector3 Position(string objects, string name)
+        {
+            Match m = Regex.Match(objects, Regex.Escape(name) + @"\S* \((.*), (.*), (.*)\)");
+            Assert.True(m.Success, "No " + name + " in:\n" + objects);
+            return new Vector3(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value), float.Parse(m.Groups[3].Value));
+        }
+
+        [Fact]
+        public void TwoPlayersFoundForPvpPlayTheHeadlessMastersMatchAndEachSeesTheHeroOfTheOtherMove()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            using (var servers = OnlineCopy.Servers())
+            using (var master = OnlineCopy.Host(servers, "headless"))
+            using (var anna = OnlineCopy.Host(servers))
+            {
+                ServerLink.Link.TestAddress = servers.Address;
+                var gerald = new InProcessRun();
+                master.WaitFor("Logged in");
+                anna.Send(As("Anna", ToPvp));
+                anna.Send("click PVPMenu/playGameButton");
+                gerald.Play(As("Gerald", ToPvp));
+                string searching = anna.Screen("Header/labelETA dfLabel 00:");
+                gerald.Play("click PVPMenu/playGameButton");
+                Until(gerald, "[MM] RoomFound: OK");
+                Until(gerald, anna, "[MM] RoomFound: OK");
+                string annaLobby = anna.Screen("RoomLobby/readyButton");
+                Shown(gerald, "RoomLobby/readyButton");
+                gerald.Play("click RoomLobby/readyButton");
+                anna.Send("click RoomLobby/readyButton");
+                Until(gerald, "Game started", 120);
+                Until(gerald, anna, "Game started", 0, 120);
+                gerald.Play("wait 11");
+
+                Vector3 start = PlayerManager.instance.LocalHero.Position;
+                PlayerManager.InputDispatcher.MoveToPositionOnMap(start + new Vector3(6f, 0f, 0f));
+                gerald.Play("wait 4");
+                string seenByGerald = gerald.Play("objects Gerald");
+                int from = anna.Output.Length;
+                anna.Send("objects Gerald", "objects-end");
+                string seenByAnna = Until(gerald, anna, "objects-end", from);
+
+                Assert.Contains("[MM] Status Update: SEARCHING", anna.Output);
+                Assert.Contains("Header/labelETA dfLabel 00:", searching);
+                Assert.Contains("Joining PVP match: room-", gerald.Log);
+                Assert.Contains("RoomLobby/readyButton dfButton", annaLobby);
+                Assert.True(Position(seenByGerald, "_Heroes/Gerald").x > start.x + 3f, seenByGerald);
+                Assert.True(Position(seenByAnna, "_Heroes/Gerald").x > start.x + 3f, seenByAnna);
+            }
+        }
+    }
+}
