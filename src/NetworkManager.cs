@@ -340,11 +340,14 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// Joins a running game as a spectator.
+    /// Joins a running game as a spectator: as a player getting back into its match, it takes the
+    /// match's players from the room and loads the game.
     /// </summary>
     public void JoinSpectateGame()
     {
         Spectator = true;
+        reconnecting = true;
+        GameStateManager.GoToState(GameStateType.ConnectingRoom);
         RunOnMaster(() =>
         {
             Room game = GetRoomGamesCollection().FirstOrDefault();
@@ -433,11 +436,12 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// The list of players and bots of the match, from the game master to all others.
+    /// The list of players and bots of the match, from the game master to all others, kept in the
+    /// room for those who join the running match (a player reconnecting, a spectator).
     /// </summary>
     public void SendPlayerAndBotData(Hashtable data)
     {
-        RaiseEvent(GameEvent.BotPlayerData, data, true, ReceiverGroup.Others, null);
+        RaiseEvent(GameEvent.BotPlayerData, data, true, ReceiverGroup.Others, null, EventCaching.AddToRoomCache);
     }
 
     /// <summary>
@@ -528,11 +532,11 @@ public class NetworkManager : Singleton<NetworkManager>
         get { return IsMultiplayerGameMaster && ServerTimeInMilliSeconds - lastPacketTime >= packetIntervalInMilliseconds; }
     }
 
-    private void RaiseEvent(GameEvent gameEvent, object content, bool reliable, ReceiverGroup receivers, int[] targetActors)
+    private void RaiseEvent(GameEvent gameEvent, object content, bool reliable, ReceiverGroup receivers, int[] targetActors, EventCaching cache = EventCaching.DoNotCache)
     {
         if (!isMultiplayer || photonInstance == null || !photonInstance.IsInRoom)
             return;
-        if (!photonInstance.OpRaiseEvent((byte)gameEvent, content, reliable, reliable ? (byte)0 : (byte)1, targetActors, receivers))
+        if (!photonInstance.OpRaiseEvent((byte)gameEvent, content, reliable, reliable ? (byte)0 : (byte)1, targetActors, receivers, cache))
             Debug.LogWarning("Could not send " + gameEvent);
     }
 
@@ -631,8 +635,8 @@ public class NetworkManager : Singleton<NetworkManager>
 
     /// <summary>
     /// Hands the received entity properties, with the time of their packet, to the entities'
-    /// slave controllers once the game can take them; until then the packets wait. An entity not
-    /// known yet is created when the properties announce a new one.
+    /// slave controllers once the game can take them; until then the packets wait. A spawn not
+    /// known yet (an entity's creation, with its owner) is created when the properties announce it.
     /// </summary>
     private void ApplyReceivedPackets()
     {
@@ -651,7 +655,7 @@ public class NetworkManager : Singleton<NetworkManager>
                 if (!(id is int))
                     continue;
                 Entity entity = EntityManager.instance.GetEntity((int)id);
-                if (entity == null && properties.ContainsKey((byte)EntityProperty.NewEntity) && SpawnManager.instance != null)
+                if (entity == null && properties.ContainsKey((byte)EntityProperty.NewEntity) && properties.ContainsKey((byte)EntityProperty.OwnerID) && SpawnManager.instance != null)
                     entity = SpawnManager.instance.CreateRemoteSpawn(properties) as Entity;
                 if (entity == null)
                     continue;

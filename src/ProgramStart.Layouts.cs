@@ -93,6 +93,7 @@ public static partial class ProgramStart
         createGame.mapListItemPrefab = Prefab<dfButton>("MapListItem", typeof(UIMapScrollListItem));
         var joinGame = View<UIJoinGame>(playMenu.gameObject, "JoinGame");
         joinGame.gameListItemPrefab = Prefab<dfButton>("GameListItem", typeof(UIGameScrollListItem));
+        CustomRoomButtons(playMenu, createGame, joinGame);
         View<UITutorials>(playMenu.gameObject, "Tutorials");
 
         var shop = ShopMenu(main);

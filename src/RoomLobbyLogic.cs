@@ -61,6 +61,13 @@ public partial class RoomLobbyLogic
             photonGame.PlayerLeftEvent += OnPlayerLeftEvent;
             photonGame.PlayerJoinEvent += OnPlayerJoinEvent;
             photonGame.currentPhotonRoom.PlayerPropertiesChanged += OnPlayerPropertiesChanged;
+            // A game master that plays (the creator of a custom room) takes its place as the
+            // players joining after it do.
+            playersInRoom = new List<PlayerInfo>();
+            if (!photonGame.LocalPlayer.IsSpectator)
+            {
+                OnPlayerJoinEvent(photonGame, new PlayerLeftJoinEventArgs(photonGame.LocalPlayer));
+            }
             playersInRoom = Singleton<NetworkManager>.instance.GetPlayersInRoom();
         }
         else if (Singleton<NetworkManager>.instance.Spectator)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets._Client;
 using Assets._Controllable.BasicEntity;
 using Assets._Manager;
@@ -491,8 +492,10 @@ public class ServiceManager : PersistentSingleton<ServiceManager>
 
     #region Match
     /// <summary>
-    /// The game master records the match's start. Its id becomes lastFinishedMatchID (-1 until
-    /// the answer, and after a failure) and, in a multiplayer room, the room's MatchID property.
+    /// The game master records the match's start (the headless master, which has no player
+    /// session, through the headless match service, with the players' accounts). Its id becomes
+    /// lastFinishedMatchID (-1 until the answer, and after a failure) and, in a multiplayer room,
+    /// the room's MatchID property.
     /// </summary>
     public void StartMatch()
     {
@@ -508,6 +511,13 @@ public class ServiceManager : PersistentSingleton<ServiceManager>
         else
         {
             match.MapName = PersistentSingleton<GUIManager>.instance.SelectedMap;
+        }
+        if (HeadlessMasterClient.IsRunning)
+        {
+            match.UserIds.AddRange(PlayerManager.instance.PlayersInRoomOnStart.Where(player => !player.IsBot).Select(player => player.UserDBID));
+            Assets._Manager.Service.HeadlessServiceManager headless = new Assets._Manager.Service.HeadlessServiceManager(new HeadlessMatchService());
+            Optimal(delegate() { return headless.ServiceMatchStart(match); }, OnMatchStarted);
+            return;
         }
         MatchService service = matchService;
         Optimal(delegate() { return service.StartMatch(match); }, OnMatchStarted);

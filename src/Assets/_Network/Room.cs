@@ -117,8 +117,9 @@ namespace Assets._Network
         {
             get
             {
-                // Rooms with exactly one occupant are hidden from the list.
-                if (playerCount == 1)
+                // A room holding only its master, waiting for the players matchmaking sends it (a
+                // room without a tag), is hidden from the list; a custom room is listed at once.
+                if (playerCount == 1 && tag == RoomTag.None)
                     return false;
                 return true;
             }

@@ -167,9 +167,17 @@ namespace Assets._Network.Photon.LoadbalancingApi
 
         public bool OpRaiseEvent(byte eventCode, object customEventContent, bool sendReliable, byte channelId, int[] targetActors, ReceiverGroup receivers)
         {
+            return OpRaiseEvent(eventCode, customEventContent, sendReliable, channelId, targetActors, receivers, EventCaching.DoNotCache);
+        }
+
+        /// <summary>
+        /// Raises the event; a cached one also reaches the players who join the room later.
+        /// </summary>
+        public bool OpRaiseEvent(byte eventCode, object customEventContent, bool sendReliable, byte channelId, int[] targetActors, ReceiverGroup receivers, EventCaching cache)
+        {
             if (!IsInRoom)
                 return false;
-            return loadBalancingPeer.OpRaiseEvent(eventCode, customEventContent, sendReliable, channelId, targetActors, receivers, EventCaching.DoNotCache);
+            return loadBalancingPeer.OpRaiseEvent(eventCode, customEventContent, sendReliable, channelId, targetActors, receivers, cache);
         }
 
         /// <summary>
