@@ -669,6 +669,29 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
+    /// The full state of every entity the game master sends, in one packet that holds them all.
+    /// </summary>
+    private void SendAllEntities(int[] receivers)
+    {
+        if (EntityManager.instance == null)
+            return;
+        Hashtable entities = new Hashtable();
+        foreach (Entity entity in EntityManager.instance.GetAllEntities())
+        {
+            Assets._Network.Sender.BasicEntity.EntitySender sender = entity.Controller == null ? null : entity.Controller.Entity as Assets._Network.Sender.BasicEntity.EntitySender;
+            if (sender == null)
+                continue;
+            Hashtable table = new Hashtable();
+            sender.GetAllProperties(table);
+            entities[entity.Id] = table;
+        }
+        PropertiesPacket packet = new PropertiesPacket();
+        packet.AddData(entities, true);
+        packet.ContainsAllEntities = true;
+        RaiseEvent(GameEvent.EntityPropertiesChanged, packet.GetAllData(ServerTimeInMilliSeconds), true, ReceiverGroup.Others, receivers);
+    }
+
+    /// <summary>
     /// On the game master a player's order (key 0 the command, key 1 the hero id, its arguments
     /// from key 2 on) is given to the hero as a local player's order is.
     /// </summary>
@@ -719,8 +742,8 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// A player got back into the running game: it gets the players, the bundles and the start
-    /// time again.
+    /// A player got back into the running game: it gets the players, the bundles, every entity's
+    /// state and the start time again.
     /// </summary>
     private void OnPlayerReconnected(Player player)
     {
@@ -732,6 +755,7 @@ public class NetworkManager : Singleton<NetworkManager>
         }
         if (BundleManager.instance != null)
             BundleManager.instance.ForceFullSync(receiver);
+        SendAllEntities(receiver);
         if (Assets.game.GameManager.instance != null)
         {
             int startTime = (int)(Assets.game.GameManager.instance.GameStartTime * 1000f);

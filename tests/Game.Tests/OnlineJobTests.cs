@@ -69,22 +69,41 @@ namespace Game.Tests
             return new Vector3(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value), float.Parse(m.Groups[3].Value));
         }
 
+        /// <summary>Runs the in-process player's frames until the copy's screen shows text; returns the screen.</summary>
+        static string ShownOn(InProcessRun player, OnlineCopy copy, string text, int seconds = 60)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                int from = copy.Output.Length;
+                copy.Send("screen", "screen-end");
+                string screen = Until(player, copy, "unknown command: screen-end", from);
+                if (screen.Contains(text) || watch.Elapsed.TotalSeconds > seconds)
+                    return screen;
+            }
+        }
+
         [Fact]
-        public void TwoPlayersFoundForPvpPlayTheHeadlessMastersMatchAndEachSeesTheHeroOfTheOtherMove()
+        public void TwoPlayersFoundForPvpPlayTheHeadlessMastersMatchEachSeesTheOthersHeroMoveAndAStoppedPlayerReconnects()
         {
             if (InProcessRun.Elsewhere(this))
                 return;
+            string prefs = System.IO.Path.GetTempFileName();
             using (var servers = OnlineCopy.Servers())
             using (var master = OnlineCopy.Host(servers, "headless"))
-            using (var anna = OnlineCopy.Host(servers))
             {
                 ServerLink.Link.TestAddress = servers.Address;
+                var anna = OnlineCopy.Host(servers, "", prefs);
                 var gerald = new InProcessRun();
                 master.WaitFor("Logged in");
                 anna.Send(As("Anna", ToPvp));
                 anna.Send("click PVPMenu/playGameButton");
                 gerald.Play(As("Gerald", ToPvp));
                 string searching = anna.Screen("Header/labelETA dfLabel 00:");
+                anna.Send("click Header/CancelMatchmakingButton");
+                string cancelled = anna.Screen("Header/panelPlayer");
+                anna.Send("click PVPMenu/playGameButton");
+                anna.WaitFor("[MM] Status Update: SEARCHING", 60, anna.Output.Length - 10);
                 gerald.Play("click PVPMenu/playGameButton");
                 Until(gerald, "[MM] RoomFound: OK");
                 Until(gerald, anna, "[MM] RoomFound: OK");
@@ -104,13 +123,29 @@ namespace Game.Tests
                 anna.Send("objects Gerald", "objects-end");
                 string seenByAnna = Until(gerald, anna, "objects-end", from);
 
-                Assert.Contains("[MM] Status Update: SEARCHING", anna.Output);
-                Assert.Contains("Header/labelETA dfLabel 00:", searching);
-                Assert.Contains("Joining PVP match: room-", gerald.Log);
-                Assert.Contains("RoomLobby/readyButton dfButton", annaLobby);
-                Assert.True(Position(seenByGerald, "_Heroes/Gerald").x > start.x + 3f, seenByGerald);
-                Assert.True(Position(seenByAnna, "_Heroes/Gerald").x > start.x + 3f, seenByAnna);
+                anna.Dispose();
+                gerald.Play("wait 2");
+                using (var annaAgain = OnlineCopy.Host(servers, "", prefs))
+                {
+                    string asked = ShownOn(gerald, annaAgain, "Reconnect?");
+                    annaAgain.Send("click Dialog/ButtonRight");
+                    Until(gerald, annaAgain, "Game started", 0, 120);
+                    from = annaAgain.Output.Length;
+                    annaAgain.Send("objects Gerald", "objects-end");
+                    string seenAgain = Until(gerald, annaAgain, "objects-end", from);
+
+                    Assert.Contains("Header/labelETA dfLabel 00:", searching);
+                    Assert.Contains("Header/panelPlayer dfPanel", cancelled);
+                    Assert.DoesNotContain("Header/panelMatchmaking", cancelled);
+                    Assert.Contains("Joining PVP match: room-", gerald.Log);
+                    Assert.Contains("RoomLobby/readyButton dfButton", annaLobby);
+                    Assert.True(Position(seenByGerald, "_Heroes/Gerald").x > start.x + 3f, seenByGerald);
+                    Assert.True(Position(seenByAnna, "_Heroes/Gerald").x > start.x + 3f, seenByAnna);
+                    Assert.Contains("Dialog/TextMessage dfLabel Your game is still running. Reconnect?", asked);
+                    Assert.True(Position(seenAgain, "_Heroes/Gerald").x > start.x + 3f, seenAgain);
+                }
             }
+            System.IO.File.Delete(prefs);
         }
     }
 }

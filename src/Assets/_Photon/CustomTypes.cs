@@ -10,7 +10,7 @@ namespace Assets._Photon
 {
     /// <summary>
     /// Registers the game's own types that travel in Photon messages: players (IPlayer, sent as
-    /// PlayerInfo), HeroParams, and the engine's vectors and rotations. Each object is written as its public fields and read-write
+    /// PlayerInfo), HeroParams, a hero's Score, and the engine's vectors and rotations. Each object is written as its public fields and read-write
     /// properties in declaration order.
     /// </summary>
     public static class CustomTypes
@@ -24,6 +24,7 @@ namespace Assets._Photon
             registered = true;
             PhotonPeer.RegisterType(typeof(IPlayer), (byte)'P', SerializePlayer, DeserializePlayer);
             PhotonPeer.RegisterType(typeof(HeroParams), (byte)'H', SerializeHeroParams, DeserializeHeroParams);
+            PhotonPeer.RegisterType(typeof(Score), (byte)'S', value => Write(value, typeof(Score)), data => Read(data, typeof(Score)));
             PhotonPeer.RegisterType(typeof(UnityEngine.Vector2), (byte)'W', value => Floats(((UnityEngine.Vector2)value).x, ((UnityEngine.Vector2)value).y),
                 data => new UnityEngine.Vector2(Float(data, 0), Float(data, 1)));
             PhotonPeer.RegisterType(typeof(UnityEngine.Vector3), (byte)'V', value => Floats(((UnityEngine.Vector3)value).x, ((UnityEngine.Vector3)value).y, ((UnityEngine.Vector3)value).z),
