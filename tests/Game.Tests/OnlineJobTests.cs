@@ -147,5 +147,44 @@ namespace Game.Tests
             }
             System.IO.File.Delete(prefs);
         }
+    
+        static readonly string[] ToPlayMenu = { "wait 3", "type Login/textFieldUsernameMobile NAME", "click Login/buttonOK", "wait 6",
+            "click NewsMenu/PlayButton", "wait 1" };
+
+        [Fact]
+        public void ACustomRoomIsCreatedAndJoinedAndJoiningsErrorsShowTheirPopups()
+        {
+            using (var servers = OnlineCopy.Servers())
+            using (var anna = OnlineCopy.Host(servers))
+            using (var bruno = OnlineCopy.Host(servers))
+            {
+                anna.Send(As("Anna", ToPlayMenu));
+                anna.Send("click PlayMenu/CreateGameButton", "wait 1", "click CreateGame/playGameButton");
+                bruno.Send(As("Bruno", ToPlayMenu));
+                bruno.Send("click PlayMenu/COOPButton", "wait 1", "click COOPMenu/playGameButton");
+                string noServer = bruno.Screen("Dialog/TextMessage");
+                bruno.Send("click Dialog/ButtonCenter", "wait 3", "click NewsMenu/PlayButton", "wait 1", "click PlayMenu/JoinGameButton");
+                string rooms = bruno.Screen("GameListItem(Clone)/playerLabel dfLabel test_room");
+                bruno.Send("click JoinGame/joinButton");
+                string annaLobby = anna.Screen("RoomLobby/readyButton");
+                string brunoLobby = bruno.Screen("RoomLobby/readyButton");
+                anna.Send("click RoomLobby/readyButton");
+                bruno.Send("click RoomLobby/readyButton");
+                anna.WaitFor("Game started", 120);
+                bruno.WaitFor("Game started", 120);
+
+                servers.Dispose();
+                anna.Send("click HUDMiniMap/SettingsButton", "wait 1", "click HUDOptions/QuitButton", "wait 1", "click Dialog/ButtonLeft", "wait 5",
+                    "click NewsMenu/PlayButton", "wait 1", "click PlayMenu/CreateGameButton", "wait 1", "click CreateGame/playGameButton");
+                string unreachable = anna.Screen("Dialog/TextMessage dfLabel Can't");
+
+                Assert.Contains("Dialog/TextMessage dfLabel No server is available.", noServer);
+                Assert.Contains("Creating Custom Match: test_room", anna.Output);
+                Assert.Contains("playerLabel dfLabel test_room", rooms);
+                Assert.Contains("RoomLobby/readyButton dfButton", annaLobby);
+                Assert.Contains("RoomLobby/readyButton dfButton", brunoLobby);
+                Assert.Contains("Dialog/TextMessage dfLabel Can't connect to the server.", unreachable);
+            }
+        }
     }
 }
