@@ -26,6 +26,7 @@ namespace Assets._Network.Photon.LoadbalancingApi
         private bool createIfNotExists;
         private CreateRoomParams createParams;
         private bool returnToMaster = true;
+        private bool propertiesChangedHere;
 
         private class CreateRoomParams
         {
@@ -101,6 +102,12 @@ namespace Assets._Network.Photon.LoadbalancingApi
         public void Service()
         {
             loadBalancingPeer.Service();
+            if (propertiesChangedHere)
+            {
+                propertiesChangedHere = false;
+                if (CurrentRoom != null)
+                    CurrentRoom.OnPlayerPropertiesChanged();
+            }
         }
 
         /// <summary>
@@ -182,8 +189,8 @@ namespace Assets._Network.Photon.LoadbalancingApi
 
         /// <summary>
         /// Sets properties of an actor in the room: applied here at once, and on the server, which
-        /// passes them on to the other players (their rooms raise PlayerPropertiesChanged; this
-        /// one does not).
+        /// passes them on to the other players. The room here raises PlayerPropertiesChanged at the
+        /// next Service, as the others' rooms do when the change reaches them.
         /// </summary>
         public bool OpSetPropertiesOfActor(int actorNr, Hashtable actorProperties)
         {
@@ -195,6 +202,7 @@ namespace Assets._Network.Photon.LoadbalancingApi
                 // Applied as the other players receive it: written and read the way sending does.
                 target.CacheProperties(Protocol.Deserialize(Protocol.Serialize(actorProperties)) as Hashtable);
             }
+            propertiesChangedHere = true;
             return loadBalancingPeer.OpSetPropertiesOfActor(actorNr, actorProperties);
         }
 
