@@ -60,7 +60,7 @@ public static partial class ProgramStart
         var towers = new Dictionary<Team, Tower>();
         foreach (Team team in new[] { Team.West, Team.East })
         {
-            MapEntity<Assets._Controllable.Base.Base>("Base" + team, team, new Vector3(0f, 0f, 46f * Side(team)), typeof(BaseMasterController), typeof(BaseSlaveController));
+            MapEntity<Assets._Controllable.Base.Base>("Base" + team, team, new Vector3(0f, 0f, 46f * Side(team)), typeof(BaseMasterController), typeof(StillEntitySlaveController));
             Tower outer = TowerEntity("TowerOuter" + team, team, new Vector3(0f, 0f, 20f * Side(team)));
             Tower inner = TowerEntity("TowerInner" + team, team, new Vector3(0f, 0f, 32f * Side(team)));
             inner.previousTower = new[] { outer };
@@ -73,10 +73,10 @@ public static partial class ProgramStart
             vendor.ShopType = Assets._Shop.ShopType.Base;
             vendor.isIntelHolder = true;
 
-            var chest = MapEntity<Chest>("Chest" + team, team, new Vector3(-16f, 0f, 40f * Side(team)), typeof(ChestMasterController), typeof(ChestSlaveController));
+            var chest = MapEntity<Chest>("Chest" + team, team, new Vector3(-16f, 0f, 40f * Side(team)), typeof(ChestMasterController), typeof(StillEntitySlaveController));
             chest.SkinType = SkinType.Chest;
             chests.Add(chest);
-            MapEntity<ChestVendor>("ChestVendor" + team, team, new Vector3(16f, 0f, 40f * Side(team)), typeof(ChestVendorMasterController), typeof(ChestVendorSlaveController));
+            MapEntity<ChestVendor>("ChestVendor" + team, team, new Vector3(16f, 0f, 40f * Side(team)), typeof(ChestVendorMasterController), typeof(StillEntitySlaveController));
 
             lanes[team] = Lane("Lane" + team, team);
         }

@@ -20,6 +20,7 @@ namespace Game.Tests
 
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
+        string folder;
 
         OnlineCopy(string program, string arguments, string servers, string workingDirectory, string prefs)
         {
@@ -69,7 +70,7 @@ namespace Game.Tests
                 folder = Path.Combine(Path.GetTempPath(), "program-headless-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
             }
-            return new OnlineCopy("Host.dll", arguments, servers.Address, folder, prefs);
+            return new OnlineCopy("Host.dll", arguments, servers.Address, folder, prefs) { folder = folder };
         }
 
         public string Address { get; private set; }
@@ -141,6 +142,8 @@ namespace Game.Tests
             {
             }
             process.Dispose();
+            if (folder != null)
+                Directory.Delete(folder, true);
         }
     }
 }
