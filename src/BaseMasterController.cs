@@ -1,9 +1,10 @@
+using Assets._Client;
 using Assets._Controllable.Base;
 using Assets._Controllable.BasicEntity;
 using Assets._Network.Sender.Base;
 
 /// <summary>
-/// Master rules of a team's base: the entity master's hits and the rewards of its fall.
+/// Master rules of a team's base: the entity master's hits, and its fall ends the game.
 /// </summary>
 public class BaseMasterController : EntityMasterController
 {
@@ -21,5 +22,14 @@ public class BaseMasterController : EntityMasterController
 			(IBaseControllable)GetEntityComponent<Base>();
 
 		base.Initialize();
+	}
+
+	/// <summary>
+	/// A fallen base loses the game for its team: the other team wins.
+	/// </summary>
+	protected override void HandleDeath(IAttackerControllable attacker)
+	{
+		base.HandleDeath(attacker);
+		Assets.game.GameManager.instance.ShowWinner(Base.EntityTeam == Team.West ? Team.East : Team.West);
 	}
 }

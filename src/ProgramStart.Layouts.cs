@@ -137,6 +137,9 @@ public static partial class ProgramStart
         };
         layout.MenuFonts = new System.Collections.Generic.List<dfFont>();
         FillControls(root, SharedViews);
+        SummaryRows(summary.westTeamPanel, summary.eastTeamPanel, summary.westTeam, summary.eastTeam);
+        summary.RewardDialog.PlunderItemTexture.Material = TintMaterial();
+        summary.RewardDialog.MysteriousChestItemTexture.Material = TintMaterial();
         StartHidden(container.GetComponentsInChildren<UIMenu>(true).Where(menu => menu != container).ToArray());
 
         Bind<UILogin>(root, "buttonOK", "OnOK");
@@ -163,6 +166,7 @@ public static partial class ProgramStart
         Bind<UISettingsMenu>(root, "musicSlider", "OnMusicValueChanged", "ValueChanged");
         Bind<UISettingsMenu>(root, "soundsSlider", "OnSoundValueChanged", "ValueChanged");
         Bind<UISummary>(root, "exitButton", "OnExitButton");
+        Bind<UIRewardDialog>(root, "claimButton", "Close");
         RoomLobbyBindings(root);
         return root;
     }
@@ -301,6 +305,8 @@ public static partial class ProgramStart
         Bind<HUDPlayer>(root, "ShowStatsButton", "OnShowStatsClick");
         Bind<HUDPlayer>(root, "avatar", "OnHeroAvatar");
         Bind<HUDPlayer>(root, "StatsButton", "OnHeroStats");
+        // A click on the score board shows or hides the match summary.
+        Bind(root.GetComponentInChildren<HUDResults>().GetComponent<dfControl>(), root.GetComponentsInChildren<HUDSummary>(true).First(), "Toggle");
         return root;
     }
 }

@@ -66,12 +66,20 @@ public static partial class ProgramStart
     static void GameLayoutRows(GameObject root)
     {
         var summary = root.GetComponentsInChildren<_GUI._Daikon.HUD.HUDSummary>(true).First();
+        SummaryRows(summary.westTeamPanel, summary.eastTeamPanel, summary.westTeam, summary.eastTeam);
+    }
+
+    /// <summary>
+    /// A summary's three player rows of each team, in its team panels.
+    /// </summary>
+    static void SummaryRows(dfPanel westPanel, dfPanel eastPanel, List<_GUI._Daikon.Item.HUDSummaryPlayerItem> west, List<_GUI._Daikon.Item.HUDSummaryPlayerItem> east)
+    {
         for (int slot = 0; slot < 3; slot++)
         {
-            summary.westTeam.Add(View<_GUI._Daikon.Item.HUDSummaryPlayerItem>(summary.westTeamPanel.gameObject, "WestPlayer" + slot));
-            summary.eastTeam.Add(View<_GUI._Daikon.Item.HUDSummaryPlayerItem>(summary.eastTeamPanel.gameObject, "EastPlayer" + slot));
+            west.Add(View<_GUI._Daikon.Item.HUDSummaryPlayerItem>(westPanel.gameObject, "WestPlayer" + slot));
+            east.Add(View<_GUI._Daikon.Item.HUDSummaryPlayerItem>(eastPanel.gameObject, "EastPlayer" + slot));
         }
-        foreach (var row in summary.westTeam.Concat(summary.eastTeam))
+        foreach (var row in west.Concat(east))
             FillControls(row.gameObject);
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.WWW, WWWForm, AssetBundle and Caching (Unity engine): a request for
-// http://HOST/PATH is answered from the folder WebRoot/HOST/PATH (WebRoot is the environment
-// variable PROGRAM_WEB_ROOT, by default data/web beside Program.sln), so no request leaves the
-// machine. The answer is there from the frame after the request.
+// http://HOST/PATH is answered by the stand-in server of that host when there is one (Servers),
+// else from the folder WebRoot/HOST/PATH (WebRoot is the environment variable PROGRAM_WEB_ROOT, by
+// default data/web beside Program.sln), so no request leaves the machine. The answer is there from
+// the frame after the request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,22 +21,39 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, WWWForm form) : this(url, form == null ? null : form.data)
+        public WWW(string url, WWWForm form) : this(url, form == null ? null : form.data, form)
         {
         }
 
-        public WWW(string url, byte[] postData)
+        public WWW(string url, byte[] postData) : this(url, postData, null)
+        {
+        }
+
+        WWW(string url, byte[] postData, WWWForm form)
         {
             this.url = url;
             requestFrame = Time.frameCount;
+            Uri uri;
+            Func<string, WWWForm, byte[]> server;
             string file = LocalPath(url);
             if (file == null)
                 failure = "Couldn't resolve host";
-            else if (!File.Exists(file))
-                failure = "404 Not Found";
-            else
+            else if (Uri.TryCreate(url, UriKind.Absolute, out uri) && Servers.TryGetValue(uri.Host, out server))
+                data = server(Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'), form);
+            else if (File.Exists(file))
                 data = File.ReadAllBytes(file);
+            if (file != null && data == null)
+                failure = "404 Not Found";
         }
+
+        /// <summary>
+        /// The stand-in servers answering for a host in place of the web root: each gets the path
+        /// and the form posted (null for a plain request) and returns the answer, null for none.
+        /// </summary>
+        public static readonly Dictionary<string, Func<string, WWWForm, byte[]>> Servers = new Dictionary<string, Func<string, WWWForm, byte[]>>
+        {
+            { Reports.ReportsServer.Host, Reports.ReportsServer.Default.Answer },
+        };
 
         public string url { get; private set; }
         public bool isDone { get { return Time.frameCount > requestFrame; } }
@@ -100,13 +118,18 @@ namespace UnityEngine
 
         public byte[] data { get { return body.ToArray(); } }
 
+        /// <summary>The fields as posted, for the stand-in servers: text fields as UTF-8.</summary>
+        public readonly Dictionary<string, byte[]> fields = new Dictionary<string, byte[]>();
+
         public void AddField(string fieldName, string value)
         {
+            fields[fieldName] = Encoding.UTF8.GetBytes(value ?? "");
             Append(fieldName + "=" + Uri.EscapeDataString(value ?? ""));
         }
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
+            fields[fieldName] = contents;
             Append(fieldName + "=");
             body.Write(contents, 0, contents.Length);
         }

@@ -12,6 +12,7 @@ using P31.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Assets.game {
@@ -196,6 +197,7 @@ namespace Assets.game {
 
         public void StartGame() {
             isFinishingGame = false;
+            IsWinnerDisplayed = false;
             gameStartDate = DateTime.Now;
 
             DebugManager.LogCommand(this, null);
@@ -253,8 +255,7 @@ namespace Assets.game {
 
         #region "WinMethodMethods"
         public void ShowWinner(Team winner) {
-            // The winner is shown at most once, because nothing shown here resets
-            // IsWinnerDisplayed.
+            // The winner is shown at most once a game: StartGame resets IsWinnerDisplayed.
             if (IsWinnerDisplayed) {
                 return;
             }
@@ -380,7 +381,24 @@ namespace Assets.game {
                 if (onPerSecondUpdate != null) {
                     onPerSecondUpdate();
                 }
+                CheckGameLength();
             }
+        }
+
+        /// <summary>
+        /// On the game master, a game that has lasted MaxGameLengthInSeconds of play ends: the team
+        /// whose heroes made the most kills wins, and a tie is a draw (no winner).
+        /// </summary>
+        private void CheckGameLength() {
+            if (GameStateManager.Current.Type != GameStateType.PlayingGame || !NetworkManager.IsGameMaster || GameCurrentGuiTime < MaxGameLengthInSeconds) {
+                return;
+            }
+            var kills = EntityManager.instance.GetEntitiesOfType(Assets._Controllable.BasicEntity.EType.Hero).Cast<IHeroControllable>()
+                .GroupBy(hero => hero.EntityTeam)
+                .Select(team => new KeyValuePair<Team, int>(team.Key, team.Sum(hero => hero.Score.Kills)))
+                .OrderByDescending(team => team.Value).ToList();
+            bool tie = kills.Count == 0 || (kills.Count > 1 && kills[0].Value == kills[1].Value);
+            ShowWinner(tie ? Team.None : kills[0].Key);
         }
         #endregion "UpdateMethods"
 
