@@ -132,7 +132,8 @@ public class EntityManager : Singleton<EntityManager>
 	}
 
 	/// <summary>
-	/// Destroys the entity after delay seconds, so its effects can finish.
+	/// Destroys the entity after delay seconds, so its effects can finish, unless it has come back
+	/// meanwhile or a pool holds it for the next spawn (PoolForEnTities keeps those under it).
 	/// </summary>
 	public void LateDestroy(float delay, Entity entity)
 	{
@@ -142,7 +143,7 @@ public class EntityManager : Singleton<EntityManager>
 	private IEnumerator LateDestroyCoroutine(float delay, Entity entity)
 	{
 		yield return new WaitForSeconds(delay);
-		if (entity != null)
+		if (entity != null && !entity.Active && entity.transform.parent != PersistentSingleton<PoolForEnTities>.instance.transform)
 		{
 			Unregister(entity);
 			Destroy(entity.gameObject);

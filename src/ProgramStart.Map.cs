@@ -257,7 +257,7 @@ public static partial class ProgramStart
     /// </summary>
     static readonly string[] UnitPackages =
     {
-        "Geralt", "Succubus", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege",
+        "Geralt", "Succubus", "Troll", "Sorceress", "Assassin", "Operator", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege",
     };
 
     /// <summary>

@@ -33,6 +33,7 @@ public static partial class ProgramStart
         Engine.RegisterPrefab(HeroPrefabName, HeroPrefab);
         Engine.RegisterPrefab("ExplosionRange", ExplosionRangePrefab);
         RegisterUnitPrefabs();
+        RegisterSkillPrefabs();
 
         Engine.RegisterScene("updater", Updater);
         Engine.RegisterScene("main", MainScene);
@@ -102,7 +103,7 @@ public static partial class ProgramStart
         new GameObject("QualityManager").AddComponent<QualityManager>();
         new GameObject("FileDownloader").AddComponent<FileDownloader>();
         new GameObject("FileUploader").AddComponent<FileUploader>();
-        new GameObject("DebugConsole").AddComponent<DebugConsole>();
+        DebugConsoleView();
         new GameObject("NetworkManager").AddComponent<NetworkManager>();
         new GameObject("ServiceManager").AddComponent<ServiceManager>();
         new GameObject("PlayerManager").AddComponent<Assets._Manager.PlayerManager>().prefab = ((GameObject)Resources.Load(HeroPrefabName)).GetComponent<Hero>();
@@ -257,6 +258,7 @@ public static partial class ProgramStart
         Child(minimap.gameObject, "Selector").tag = "Selector";
 
         MapPlacements(sceneName);
+        SpawnPools();
 
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";

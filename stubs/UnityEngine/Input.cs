@@ -134,6 +134,7 @@ namespace UnityEngine
         Return = 13,
         Escape = 27,
         Space = 32,
+        BackQuote = 96,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         KeypadMinus = 269,
         KeypadPlus = 270,
