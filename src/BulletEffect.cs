@@ -1,9 +1,14 @@
+using System.Collections.Generic;
 using Assets._Controllable.BasicEntity;
+using QTree;
 using UnityEngine;
 
 /// <summary>
-/// A shot travelling from its sender to a target entity or point. On arrival it hits the target
-/// entity through its controller and explodes; with speed 0 it arrives at once.
+/// A shot travelling from its sender to a target entity or point, after waiting sendWaitTime. On
+/// arrival it hits the target entity through its controller; a shot at a point hits the enemies
+/// within its skill's explosion range there, and a line shot every enemy it passes. It explodes on
+/// arrival, or when its skill's work time is over (an aura stays on its target that long). With
+/// speed 0 it arrives at once.
 /// </summary>
 public class BulletEffect : MonoBehaviour
 {
@@ -20,6 +25,9 @@ public class BulletEffect : MonoBehaviour
 	protected Skill skill;
 	protected float damage;
 	private bool exploded;
+	private float shotTime;
+	private float arrivalTime = -1f;
+	private readonly List<int> hitIds = new List<int>();
 
 	public bool IsInPool { get; set; }
 
@@ -57,43 +65,87 @@ public class BulletEffect : MonoBehaviour
 		exploded = false;
 		IsSending = true;
 		IsInPool = false;
+		shotTime = Time.time;
+		arrivalTime = -1f;
+		hitIds.Clear();
 		if (sender != null)
 			transform.position = sender.ShootStartPosition;
 	}
 
 	protected virtual void Update()
 	{
-		if (!IsSending || exploded)
+		if (!IsSending || exploded || Time.time - shotTime < sendWaitTime)
 			return;
 		Vector3 target = targetTransform != null ? targetTransform.position : targetPosition;
-		Vector3 toTarget = target - transform.position;
-		float step = speed * Time.deltaTime;
-		if (speed <= 0 || toTarget.magnitude <= step)
+		if (arrivalTime >= 0)
 		{
 			transform.position = target;
+			if (Time.time - arrivalTime >= skill.WorkTime)
+				ForceExplode();
+			return;
+		}
+		Vector3 from = transform.position;
+		Vector3 toTarget = target - from;
+		float step = speed * Time.deltaTime;
+		bool arrives = speed <= 0 || toTarget.magnitude <= step;
+		transform.position = arrives ? target : from + toTarget.normalized * step;
+		if (targetTransform == null && skill != null && skill.TargetingType == Skill.TargetType.Line)
+			HitEnemiesAlong(from, transform.position);
+		if (arrives)
 			Arrive();
-		}
-		else
-		{
-			transform.position += toTarget.normalized * step;
-		}
 	}
 
 	private void Arrive()
 	{
-		IEntityControllable victim = null;
 		if (targetTransform != null)
-			victim = targetTransform.GetComponentInParent<Entity>();
-		if (victim != null && victim.IsAlive)
+		{
+			IEntityControllable victim = targetTransform.GetComponentInParent<Entity>();
+			if (victim != null && victim.IsAlive)
+				Hit(victim);
+		}
+		else if (skill != null && skill.TargetingType != Skill.TargetType.Line)
+		{
+			HitEnemiesAlong(transform.position, transform.position);
+		}
+		if (skill != null && skill.WorkTime > 0)
+			arrivalTime = Time.time;
+		else
+			ForceExplode();
+	}
+
+	/// <summary>
+	/// Hits, once each, the enemies of the sender within the skill's explosion range (at least 1)
+	/// of the way from one point to the other.
+	/// </summary>
+	private void HitEnemiesAlong(Vector3 from, Vector3 to)
+	{
+		if (sender == null)
+			return;
+		float range = Mathf.Max(skill.ExplosionRange, 1f);
+		Vector2 a = new Vector2(from.x, from.z);
+		Vector2 b = new Vector2(to.x, to.z);
+		List<Entity> near = a == b ? QuadTreeFinder.FindCircle(a, range) : QuadTreeFinder.FindInLine(a, b, range);
+		foreach (Entity entity in near)
+		{
+			if (!hitIds.Contains(entity.Id) && entity.IsAlive && entity.IsTargetable && sender.IsEnemy(entity))
+			{
+				hitIds.Add(entity.Id);
+				Hit(entity);
+			}
+		}
+	}
+
+	private void Hit(IEntityControllable victim)
+	{
+		if (damage > 0 || targetTransform != null)
 		{
 			if (victim.Controller != null)
 				victim.Controller.HandleHit(damage, sender, skill);
 			else
 				victim.ReceiveHit(damage, sender, skill);
-			if (onHit != null)
-				onHit(victim);
 		}
-		ForceExplode();
+		if (onHit != null)
+			onHit(victim);
 	}
 
 	/// <summary>

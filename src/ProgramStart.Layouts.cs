@@ -304,8 +304,7 @@ public static partial class ProgramStart
         GameLayoutRows(root);
 
         Bind<HUDMiniMap>(root, "SettingsButton", "OnSettingsClick");
-        Bind<HUDSkills>(root, "SkillButton", "OnSkillButtonClick");
-        Bind<HUDSkills>(root, "PlusButton", "OnPlusButtonClick");
+        PlayerHudViews(root);
         Bind<HUDOptions>(root, "ReturnButton", "OnReturnClick");
         Bind<HUDOptions>(root, "ToggleMusicButton", "OnToggleMusicClick");
         Bind<HUDOptions>(root, "ToggleSoundButton", "OnToggleSoundClick");

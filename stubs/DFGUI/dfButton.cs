@@ -22,6 +22,7 @@ public class dfButton : dfControl
     [SerializeField] ButtonState state;
 
     public event Action<dfButton> onClick;
+    public event PropertyChangedEventHandler<ButtonState> ButtonStateChanged;
 
     public dfButton()
     {
@@ -67,6 +68,8 @@ public class dfButton : dfControl
                 return;
             state = value;
             Signal("OnButtonStateChanged", this, value);
+            if (ButtonStateChanged != null)
+                ButtonStateChanged(this, value);
         }
     }
 
