@@ -27,6 +27,10 @@ public class BulletEffect : MonoBehaviour
 	private bool exploded;
 	private float shotTime;
 	private float arrivalTime = -1f;
+	// The skill's hit area and work time, kept from the shot: an item's skill goes with its last copy.
+	private float hitRange;
+	private bool lineShot;
+	private float workTime;
 	private readonly List<int> hitIds = new List<int>();
 
 	public bool IsInPool { get; set; }
@@ -68,6 +72,9 @@ public class BulletEffect : MonoBehaviour
 		shotTime = Time.time;
 		arrivalTime = -1f;
 		hitIds.Clear();
+		hitRange = skill != null ? Mathf.Max(skill.ExplosionRange, 1f) : 0f;
+		lineShot = skill != null && skill.TargetingType == Skill.TargetType.Line;
+		workTime = skill != null ? skill.WorkTime : 0f;
 		if (sender != null)
 			transform.position = sender.ShootStartPosition;
 	}
@@ -80,7 +87,7 @@ public class BulletEffect : MonoBehaviour
 		if (arrivalTime >= 0)
 		{
 			transform.position = target;
-			if (Time.time - arrivalTime >= skill.WorkTime)
+			if (Time.time - arrivalTime >= workTime)
 				ForceExplode();
 			return;
 		}
@@ -89,7 +96,7 @@ public class BulletEffect : MonoBehaviour
 		float step = speed * Time.deltaTime;
 		bool arrives = speed <= 0 || toTarget.magnitude <= step;
 		transform.position = arrives ? target : from + toTarget.normalized * step;
-		if (targetTransform == null && skill != null && skill.TargetingType == Skill.TargetType.Line)
+		if (targetTransform == null && lineShot)
 			HitEnemiesAlong(from, transform.position);
 		if (arrives)
 			Arrive();
@@ -103,11 +110,11 @@ public class BulletEffect : MonoBehaviour
 			if (victim != null && victim.IsAlive)
 				Hit(victim);
 		}
-		else if (skill != null && skill.TargetingType != Skill.TargetType.Line)
+		else if (hitRange > 0 && !lineShot)
 		{
 			HitEnemiesAlong(transform.position, transform.position);
 		}
-		if (skill != null && skill.WorkTime > 0)
+		if (workTime > 0)
 			arrivalTime = Time.time;
 		else
 			ForceExplode();
@@ -121,7 +128,7 @@ public class BulletEffect : MonoBehaviour
 	{
 		if (sender == null)
 			return;
-		float range = Mathf.Max(skill.ExplosionRange, 1f);
+		float range = hitRange;
 		Vector2 a = new Vector2(from.x, from.z);
 		Vector2 b = new Vector2(to.x, to.z);
 		List<Entity> near = a == b ? QuadTreeFinder.FindCircle(a, range) : QuadTreeFinder.FindInLine(a, b, range);

@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Input from pointers (mouse or fingers): tracks each pointer from press to release, raises the
 /// pointer events and turns a tap into an order for the hero: attack the tapped enemy, cast the
-/// waiting skill there, or walk there.
+/// waiting skill (or use the waiting item) there, or walk there.
 /// </summary>
 public abstract class PointerController : InputController
 {
@@ -123,20 +123,19 @@ public abstract class PointerController : InputController
 		if (CurrentTargetSkill != null)
 		{
 			Skill skill = CurrentTargetSkill;
-			if (skill.TargetingType == Skill.TargetType.Entity)
-			{
-				if (entity != null)
-				{
-					InputDispatcher.UseSkill(skill, entity);
-					CurrentTargetSkill = null;
-				}
+			if (skill.TargetingType == Skill.TargetType.Entity && entity == null)
 				return;
-			}
 			SkillParams param = InputDispatcher.EmptySkillParams;
+			param.targetEntity = entity;
 			param.targetPosition = point;
 			param.startPosition = Hero.Position;
 			param.endPosition = point;
-			InputDispatcher.UseSkill(skill, param);
+			// A waiting item's skill uses the item; any other, the hero's skill.
+			if (SlotWithSkillItem != null && SlotWithSkillItem.Item != null)
+				InputDispatcher.UseItem(SlotWithSkillItem.ItemId, SlotWithSkillItem.Id, param);
+			else
+				InputDispatcher.UseSkill(skill, param);
+			SlotWithSkillItem = null;
 			CurrentTargetSkill = null;
 			return;
 		}

@@ -5,9 +5,9 @@ using Assets._Controllable.BasicEntity;
 using UnityEngine;
 
 /// <summary>
-/// The player's parts of the game layout: the skill bar's buttons (a skill each for Q, W and E,
-/// beside the teleport and the ping), the consumable buttons (A and S), with the bindings the
-/// editor made.
+/// The player's parts of the game layout: the in-game shop's buy button and item slot, the skill
+/// bar's buttons (a skill each for Q, W and E, beside the teleport and the ping), the consumable
+/// buttons (A and S), with the bindings the editor made.
 /// </summary>
 public static partial class ProgramStart
 {
@@ -15,8 +15,20 @@ public static partial class ProgramStart
     const int SkillLevelPoints = 4;
     const int ConsumableSlots = 2;
 
+    /// <summary>
+    /// The icon shown for an item, a skill or a unit whose own icon is not there: a blank one.
+    /// </summary>
+    static void RegisterIcons()
+    {
+        Engine.RegisterAsset(TextureManager.UknownTexture, () => new Texture2D(1, 1));
+    }
+
     static void PlayerHudViews(GameObject root)
     {
+        var shop = root.GetComponentsInChildren<HUDShop>(true)[0];
+        shop.tutorialShopSupport.transform.parent = shop.buyButton.transform;
+        Bind(shop.buyButton, shop, "OnBuyClick");
+
         var skills = root.GetComponentsInChildren<HUDSkills>(true)[0];
         skills.teleportButton.type = SkillHUDItemType.Teleport;
         skills.pingButton.type = SkillHUDItemType.Ping;

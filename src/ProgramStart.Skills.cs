@@ -37,6 +37,7 @@ public static partial class ProgramStart
 
     static void RegisterSkillPrefabs()
     {
+        RegisterIcons();
         foreach (object[] package in SkillPackages)
         {
             object[] p = package;

@@ -391,7 +391,15 @@ public class dfControl : MonoBehaviour
                     .FirstOrDefault(m => m.Name == eventName && Matches(m.GetParameters(), args));
                 if (method == null)
                     continue;
-                method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
+                try
+                {
+                    method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // What the handler threw, as Unity reports it.
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
                 handled = true;
                 break;
             }

@@ -67,6 +67,12 @@ namespace UnityEngine
             };
         }
 
+        /// <summary>An asset that is not a GameObject (a texture), handed out by Resources.Load.</summary>
+        public static void RegisterAsset(string name, Func<Object> build)
+        {
+            resources[name] = build;
+        }
+
         internal static Object LoadResource(string name)
         {
             Object o;

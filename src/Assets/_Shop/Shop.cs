@@ -42,11 +42,11 @@ namespace Assets._Shop
         }
 
         /// <summary>
-        /// The chest shop sells consumables only; the others sell everything else.
+        /// The chest shop sells consumables only; the others sell every item.
         /// </summary>
         protected virtual bool Sells(Item item)
         {
-            return item.ItemType != ItemType.ConsumableItem;
+            return true;
         }
 
         public int CalculateItemPrice(IItem item, IInventory<ISlot<IBaseItem>> inventory)

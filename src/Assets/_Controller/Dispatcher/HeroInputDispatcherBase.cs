@@ -58,6 +58,7 @@ namespace Assets._Controller.Dispatcher
 		public abstract void AttackTarget(IEntityControllable target);
 		public abstract void UseSkill(Skill skill, SkillParams param);
 		public abstract void UseItem(Id itemId, int slotId, SkillParams param);
+		public abstract void BuyItem(Assets._Shop.IShop shop, Id itemId);
 		public abstract void IncreaseSkillLvl(int skillIndex);
 		public abstract void Teleport();
 		public abstract void PickUpDrop(Drop drop);

@@ -55,6 +55,17 @@ namespace Assets._Controller.Dispatcher
 			Hero.UseItem(slot.Item, slotId, param);
 		}
 
+		/// <summary>
+		/// A consumable goes to the consumable inventory, any other item to the inventory.
+		/// </summary>
+		public override void BuyItem(Assets._Shop.IShop shop, Id itemId)
+		{
+			IBaseItem item = PersistentSingleton<InitDataManager>.instance.GetItemById(itemId);
+			if (Hero == null || shop == null || item == null)
+				return;
+			shop.Buy(itemId, Hero.Wallet, item.ItemType == ItemType.ConsumableItem ? Hero.ConsumableInventory : Hero.Inventory);
+		}
+
 		public override void IncreaseSkillLvl(int skillIndex)
 		{
 			if (Hero == null || !InputController.IsSkillAvailable(skillIndex, Hero))

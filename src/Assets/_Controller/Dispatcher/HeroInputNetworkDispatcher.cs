@@ -71,6 +71,12 @@ namespace Assets._Controller.Dispatcher
 			Send(CommandAction.UseItem, withId);
 		}
 
+		public override void BuyItem(Assets._Shop.IShop shop, Id itemId)
+		{
+			if (shop != null && itemId != null)
+				Send(CommandAction.BuyItem, shop.Id.Value, itemId.Value);
+		}
+
 		public override void IncreaseSkillLvl(int skillIndex)
 		{
 			Send(CommandAction.IncreaseSkillLvl, skillIndex);

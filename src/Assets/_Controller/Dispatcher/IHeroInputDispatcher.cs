@@ -20,6 +20,7 @@ namespace Assets._Controller.Dispatcher
 		void UseSkill(Skill skill, SkillParams param);
 		void UseSkill(Skill skill, IEntityControllable target);
 		void UseItem(Id itemId, int slotId, SkillParams param);
+		void BuyItem(Assets._Shop.IShop shop, Id itemId);
 		void IncreaseSkillLvl(int skillIndex);
 		void Teleport();
 		void PickUpDrop(Drop drop);

@@ -6,8 +6,8 @@ namespace Assets._GUI.HUD.Shop
 {
     /// <summary>
     /// One item of the in-game shop. Its tier and category are those of the item it offers;
-    /// ItemBought tells whether the hero already has it. Clicking it previews the item's stats in
-    /// HUDStats.
+    /// ItemBought tells whether the hero already has it. Clicking it picks the item to buy and
+    /// previews the stats an item (not a consumable) gives in HUDStats.
     /// </summary>
     public class HUDShopSlot : UIElement
     {
@@ -41,7 +41,11 @@ namespace Assets._GUI.HUD.Shop
         public void OnClick(dfControl control, dfMouseEventArgs mouseEvent)
         {
             if (item != null && GUIManager.instance.GameLayout != null)
-                GUIManager.instance.GameLayout.HUDStats.SetShopStats(this);
+            {
+                GUIManager.instance.GameLayout.HUDShop.SelectSlot(this);
+                if (item.ItemType != ItemType.ConsumableItem)
+                    GUIManager.instance.GameLayout.HUDStats.SetShopStats(this);
+            }
         }
     }
 }
