@@ -143,7 +143,7 @@ public static partial class ProgramStart
         hero.AddComponent<Assets._Controller.Dispatcher.HeroInputLocalDispatcher>();
         hero.AddComponent<Assets._Controller.Dispatcher.HeroInputNetworkDispatcher>();
         MainRendererOf(hero);
-        ClickableOf(hero.GetComponent<Hero>());
+        HeroParts(hero.GetComponent<Hero>());
         return hero;
     }
 

@@ -240,7 +240,7 @@ public static partial class ProgramStart
         new GameObject("FOWSystem").AddComponent<FOWSystem>();
         new GameObject("FogOfWar").AddComponent<FogOfWar>().TeamFlags = new bool[2];
         new GameObject("LightManager").AddComponent<LightManager>();
-        new GameObject("PingTargetManager").AddComponent<PingTargetManager>();
+        new GameObject("PingTargetManager").AddComponent<PingTargetManager>().pingMinimapPrefab = MinimapMark("PingMark");
         new GameObject("DrawSkillCatcher").AddComponent<DrawSkillCatcher>();
         new GameObject("PointerRecorder").AddComponent<PointerRecorder>();
         new GameObject("MutagenManager").AddComponent<MutagenManager>();

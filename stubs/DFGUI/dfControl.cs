@@ -508,9 +508,9 @@ public class dfControl : MonoBehaviour
         dfInputManager.ControlUnderMouse = this;
         if (canFocus && IsInteractive)
             Focus();
-        var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
+        var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f);
         OnMouseDownHost(args);
-        args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
+        args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f);
         OnMouseUpHost(args);
         if (this)
             OnClickHost(args);

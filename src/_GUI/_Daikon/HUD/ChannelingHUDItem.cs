@@ -1,9 +1,11 @@
+using Assets._Manager;
 using UnityEngine;
 
 namespace _GUI._Daikon.HUD
 {
     /// <summary>
-    /// Channeling bar of the local hero's skill: fills over the cast time, then hides.
+    /// Channeling bar of the local hero's skill or teleport home: fills over the cast time, then
+    /// hides; a cancelled teleport hides it at once.
     /// </summary>
     public class ChannelingHUDItem : HUDElement
     {
@@ -14,6 +16,19 @@ namespace _GUI._Daikon.HUD
         private float duration;
         private float elapsed;
         private bool channeling;
+
+        protected override void Start()
+        {
+            base.Start();
+            PlayerManager.instance.onLocalHeroSet += ListenToTeleport;
+        }
+
+        private void ListenToTeleport()
+        {
+            Hero hero = (Hero)PlayerManager.instance.LocalHero.LocalEntity;
+            hero.onTeleportStart += (teleporting, before) => StartChanneling(teleporting.TeleportCastTime, null, 0f);
+            hero.onTeleportCancel += teleporting => StopChanneling();
+        }
 
         public void StartChanneling(float castTime, Skill skill, float startTime)
         {
