@@ -104,7 +104,7 @@ public static partial class ProgramStart
     }
 
     /// <summary>
-    /// A mark drawn on the minimap: a blank model that the code colours.
+    /// A mark drawn on the map or the minimap: a blank model that the code colours.
     /// </summary>
     static Transform MinimapMark(string name)
     {
@@ -115,5 +115,19 @@ public static partial class ProgramStart
             return mark;
         });
         return ((GameObject)Resources.Load(name)).transform;
+    }
+
+    /// <summary>
+    /// The rings the selection manager puts under a selected entity, and the circle that shows an
+    /// enemy tower's reach.
+    /// </summary>
+    static void SelectionRings(SelectionManager selection)
+    {
+        selection.selectionAllyPrefab = MinimapMark("SelectionAlly");
+        selection.selectionEnemyPrefab = MinimapMark("SelectionEnemy");
+        selection.selectionNeutralPrefab = MinimapMark("SelectionNeutral");
+        selection.selectionInactivePrefab = MinimapMark("SelectionInactive");
+        selection.selectionScale = 1f;
+        selection.rangeOfSelectionPref = MinimapMark("TowerRange").gameObject.AddComponent<RangeViewerShadered>();
     }
 }

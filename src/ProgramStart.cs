@@ -236,7 +236,7 @@ public static partial class ProgramStart
         new GameObject("_workers");
         new GameObject("SpawnManager").AddComponent<SpawnManager>();
         new GameObject("MinionManager").AddComponent<MinionManager>();
-        new GameObject("SelectionManager").AddComponent<SelectionManager>();
+        SelectionRings(new GameObject("SelectionManager").AddComponent<SelectionManager>());
         new GameObject("FOWSystem").AddComponent<FOWSystem>();
         new GameObject("FogOfWar").AddComponent<FogOfWar>().TeamFlags = new bool[2];
         new GameObject("LightManager").AddComponent<LightManager>();

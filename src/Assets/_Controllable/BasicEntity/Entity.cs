@@ -296,8 +296,13 @@ namespace Assets._Controllable.BasicEntity
 		{
 		}
 
+		/// <summary>
+		/// A click on the entity selects it.
+		/// </summary>
 		public virtual void ReactOnClick(Vector3 pos)
 		{
+			if (SelectionManager.instance != null)
+				SelectionManager.instance.Select(this);
 			if (onCommand != null)
 				onCommand(this);
 		}

@@ -1,13 +1,15 @@
 using Assets._Controllable.BasicEntity;
+using UnityEngine;
 
 namespace _GUI._Daikon.HUD
 {
     /// <summary>
-    /// The selected target: shown with its name while there is one.
+    /// The selected target: shown with its name and its life while there is one.
     /// </summary>
     public class HUDTarget : HUDElement
     {
         public dfLabel TargetName;
+        public dfLabel TargetLife;
 
         private IEntityControllable target;
         public IEntityControllable Target
@@ -26,6 +28,12 @@ namespace _GUI._Daikon.HUD
                     TargetName.Text = target.EntityName;
                 Show();
             }
+        }
+
+        private void Update()
+        {
+            if (target != null && TargetLife != null)
+                TargetLife.Text = Mathf.CeilToInt(target.Life) + "/" + Mathf.CeilToInt(target.MaxLife);
         }
     }
 }
