@@ -347,7 +347,7 @@ public static partial class ProgramStart
     /// </summary>
     static readonly string[] UnitPackages =
     {
-        "Geralt", "Succubus", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege", "CommanderWest", "CommanderEast",
+        "Geralt", "Succubus", "Troll", "Sorceress", "Assassin", "Operator", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege", "CommanderWest", "CommanderEast",
     };
 
     /// <summary>

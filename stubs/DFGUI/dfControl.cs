@@ -398,7 +398,15 @@ public class dfControl : MonoBehaviour
                     .FirstOrDefault(m => m.Name == eventName && Matches(m.GetParameters(), args));
                 if (method == null)
                     continue;
-                method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
+                try
+                {
+                    method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // What the handler threw, as Unity reports it.
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
                 handled = true;
                 break;
             }
@@ -522,9 +530,9 @@ public class dfControl : MonoBehaviour
         dfInputManager.ControlUnderMouse = this;
         if (canFocus && IsInteractive)
             Focus();
-        var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
+        var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f);
         OnMouseDownHost(args);
-        args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Vector2.zero, 0f);
+        args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f);
         OnMouseUpHost(args);
         if (this)
             OnClickHost(args);
