@@ -325,7 +325,8 @@ public static partial class ProgramStart
             MainRendererOf(go);
             return go;
         });
-        foreach (string skin in new[] { "SkinTower", "SkinTowerDestroyed" })
+        foreach (string skin in new[] { "SkinTower", "SkinTowerDestroyed", "SkinMinionMelee/West", "SkinMinionMelee/East", "SkinMinionRange/West",
+            "SkinMinionRange/East", "SkinMonster/Wolf", "SkinWitchDoctorWest", "SkinWitchDoctorEast" })
             Art(skin);
         Engine.RegisterPrefab("Bullet", () => new GameObject("Bullet").AddComponent<BulletEffect>().gameObject);
         foreach (string package in UnitPackages)

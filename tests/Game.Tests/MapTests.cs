@@ -206,5 +206,32 @@ namespace Game.Tests
             Assert.Equal(BotDifficulty.DiffLvl.Medium, BotDifficulty.FromLevel(0.5f));
             Assert.Equal(3, All<Hero>().Count(hero => hero.EntityTeam == Team.East));
         }
+
+        [Fact]
+        public void AMonsterLeavesADropAndTheEnemyChestAndIntelVendorGiveTheirKillerTheEnemysIntel()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero[] duel = Duel();
+            Hero me = duel[0];
+            Monster monster = Named<Monster>("MonsterLeft");
+            Chest chest = All<Chest>().First(c => c.EntityTeam != me.EntityTeam);
+            VendorEntity vendor = All<VendorEntity>().First(v => v.EntityTeam != me.EntityTeam);
+
+            monster.Controller.HandleHit(monster.MaxLife * 10f, me, null);
+            run.Play("frames 2");
+            Drop drop = All<Drop>().Single();
+            Assert.Equal("GreenHealingPotionNormal", drop.dropName);
+            Assert.True((drop.Position - monster.Position).magnitude < 1f);
+
+            Assert.DoesNotContain(me.AllCollectedBoosts, boost => boost.name == "Enemy intel");
+            chest.Controller.HandleHit(chest.MaxLife * 10f, me, null);
+            Assert.Contains(me.AllCollectedBoosts, boost => boost.name == "Enemy intel");
+            vendor.Controller.HandleHit(vendor.MaxLife * 10f, me, null);
+            Assert.Equal(EntityState.Dead, vendor.State);
+            Assert.Equal(2, me.AllCollectedBoosts.Count(boost => boost.name == "Enemy intel"));
+        }
     }
 }
