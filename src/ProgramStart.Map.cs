@@ -75,6 +75,11 @@ public static partial class ProgramStart
 
             var chest = MapEntity<Chest>("Chest" + team, team, new Vector3(-16f, 0f, 40f * Side(team)), typeof(ChestMasterController));
             chest.SkinType = SkinType.Chest;
+            GameObject chestModel = Child(chest.gameObject, "Skin");
+            chestModel.AddComponent<Animation>();
+            var chestAnimation = chestModel.AddComponent<ChestAnimationController>();
+            chestAnimation.animationClips = new[] { "Closed", "Open" };
+            chest.animationController = chestAnimation;
             chests.Add(chest);
             MapEntity<ChestVendor>("ChestVendor" + team, team, new Vector3(16f, 0f, 40f * Side(team)), typeof(ChestVendorMasterController));
 
@@ -177,8 +182,8 @@ public static partial class ProgramStart
 
     /// <summary>
     /// The test arena's own pieces: the tickets of capture the flag, each team's commander behind
-    /// its inner tower, its siege engine with the workers that serve it, and a bridge on the lane
-    /// held up by two supports.
+    /// its inner tower, its siege engine with the workers that serve it, a training dummy, and a
+    /// bridge on the lane held up by two supports.
     /// </summary>
     static void TestArenaPlacements(Dictionary<Team, Tower> towers)
     {
@@ -206,6 +211,9 @@ public static partial class ProgramStart
         spawner.waveTriggers = spawner.waveTriggers
             .Concat(new[] { new EntitySpawner.WaveTrigger { triggerName = "Workers", timer = 45f, waves = workerWaves.ToArray(), ignoreFirstTriggerTimer = true } })
             .ToArray();
+
+        var dummy = MapEntity<Assets._Controllable.DummyEntity.DummyEntity>("TrainingDummy", Team.Neutral, new Vector3(-20f, 0f, -20f), typeof(Assets._AI.Controller.Dummy.DummyMasterController));
+        dummy.gameObject.AddComponent<Assets._Controllable.DummyEntity.DummyInitStats>().initValues = new MoveAttackerInitValues { entityName = "Training Dummy", maxLife = 3000f, lifeRegen = 50f, visibilityRange = 5f, goldValues = new GoldInitValues(), expValues = new ExpInitValues() };
 
         var bridge = new GameObject("BreakableBridge").AddComponent<BreakableBridge>();
         bridge.astar = AstarPath.active ?? Object.FindObjectOfType<AstarPath>();
@@ -253,7 +261,7 @@ public static partial class ProgramStart
         foreach (float x in new[] { -30f, 30f })
         {
             var monster = MapEntity<Monster>("Monster" + (x < 0 ? "Left" : "Right"), Team.Neutral, new Vector3(x, 0f, 15f), typeof(MonsterMasterController), typeof(MonsterSlaveController));
-            monster.baseName = "Wolf";
+            monster.baseName = "Dragon";
             var drops = monster.gameObject.AddComponent<Drops>();
             drops.itemName = "GreenHealingPotionNormal";
             drops.chestPrefab = ((GameObject)Resources.Load(DropPrefabName)).GetComponent<Drop>();
@@ -326,8 +334,10 @@ public static partial class ProgramStart
             return go;
         });
         foreach (string skin in new[] { "SkinTower", "SkinTowerDestroyed", "SkinMinionMelee/West", "SkinMinionMelee/East", "SkinMinionRange/West",
-            "SkinMinionRange/East", "SkinMonster/Wolf", "SkinWitchDoctorWest", "SkinWitchDoctorEast" })
+            "SkinMinionRange/East", "SkinWitchDoctorWest", "SkinWitchDoctorEast" })
             Art(skin);
+        // The dragon's model plays its clips by state.
+        AnimatedArt<DragonAnimationController>("SkinMonster/Dragon", "Idle", "Run", "Attack", "Cast", "Dead");
         Engine.RegisterPrefab("Bullet", () => new GameObject("Bullet").AddComponent<BulletEffect>().gameObject);
         foreach (string package in UnitPackages)
         {
@@ -348,8 +358,20 @@ public static partial class ProgramStart
     /// </summary>
     static readonly string[] UnitPackages =
     {
-        "Geralt", "Succubus", "Troll", "Sorceress", "Assassin", "Operator", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Wolf", "Siege", "CommanderWest", "CommanderEast",
+        "Geralt", "Succubus", "Troll", "Sorceress", "Assassin", "Operator", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Dragon", "Siege", "CommanderWest", "CommanderEast",
     };
+
+    /// <summary>
+    /// A blank model, loaded by name, that plays its clips with the animation controller T.
+    /// </summary>
+    static T AnimatedArt<T>(string name, params string[] clips) where T : GeneratedAnimationController
+    {
+        GameObject model = Art(name).gameObject;
+        model.AddComponent<Animation>();
+        T controller = model.AddComponent<T>();
+        typeof(T).GetField("animationClips").SetValue(controller, clips);
+        return controller;
+    }
 
     /// <summary>
     /// Art that is not here, loaded by name: a blank model that draws nothing.
