@@ -182,8 +182,9 @@ public static partial class ProgramStart
 
     /// <summary>
     /// The test arena's own pieces: the tickets of capture the flag, each team's commander behind
-    /// its inner tower, its siege engine with the workers that serve it, a training dummy, and a
-    /// bridge on the lane held up by two supports.
+    /// its inner tower, its siege engine with the workers that serve it, a training dummy, an
+    /// activator that shocks whoever hits it or crosses its line, and a bridge on the lane held up
+    /// by two supports.
     /// </summary>
     static void TestArenaPlacements(Dictionary<Team, Tower> towers)
     {
@@ -214,6 +215,13 @@ public static partial class ProgramStart
 
         var dummy = MapEntity<Assets._Controllable.DummyEntity.DummyEntity>("TrainingDummy", Team.Neutral, new Vector3(-20f, 0f, -20f), typeof(Assets._AI.Controller.Dummy.DummyMasterController));
         dummy.gameObject.AddComponent<Assets._Controllable.DummyEntity.DummyInitStats>().initValues = new MoveAttackerInitValues { entityName = "Training Dummy", maxLife = 3000f, lifeRegen = 50f, visibilityRange = 5f, goldValues = new GoldInitValues(), expValues = new ExpInitValues() };
+
+        var activator = MapEntity<EntityActivator>("Activator", Team.Neutral, new Vector3(20f, 0f, -20f), typeof(EntityActivatorMasterController), typeof(EntityActivatorSlaveController));
+        activator.baseName = "Activator";
+        activator.skillNameOnHit = activator.skillNameOnLineColide = "ActivatorShock";
+        activator.lineActivationBegin = new Vector2(15f, -25f);
+        activator.lineActivationEnd = new Vector2(25f, -25f);
+        activator.lineActivationWidth = 2f;
 
         var bridge = new GameObject("BreakableBridge").AddComponent<BreakableBridge>();
         bridge.astar = AstarPath.active ?? Object.FindObjectOfType<AstarPath>();
@@ -358,7 +366,7 @@ public static partial class ProgramStart
     /// </summary>
     static readonly string[] UnitPackages =
     {
-        "Geralt", "Succubus", "Troll", "Sorceress", "Assassin", "Operator", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Dragon", "Siege", "CommanderWest", "CommanderEast",
+        "Geralt", "Succubus", "Troll", "Sorceress", "Assassin", "Operator", "MinionMelee", "MinionRange", "Tower", "Base", "HealingTower", "ConquestPoint", "Vendor", "Chest", "Dragon", "Siege", "Activator", "CommanderWest", "CommanderEast",
     };
 
     /// <summary>

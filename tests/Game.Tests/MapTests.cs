@@ -233,5 +233,32 @@ namespace Game.Tests
             Assert.Equal(EntityState.Dead, vendor.State);
             Assert.Equal(2, me.AllCollectedBoosts.Count(boost => boost.name == "Enemy intel"));
         }
+
+        [Fact]
+        public void TheTestArenasActivatorShocksAHeroThatHitsItOrCrossesItsLineOncePerCooldown()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy", "MapButton(Clone)#3"));
+            Hero me = Duel()[0];
+            EntityActivator activator = Named<EntityActivator>("Activator");
+            me.FixedPosition = activator.Position + new Vector3(0f, 0f, 2f);
+            run.Play("frames 1");
+            float life = me.Life;
+
+            activator.Controller.HandleHit(1f, me, null);
+            run.Play("frames 2");
+            Assert.True(me.Life < life);
+            life = me.Life;
+            activator.Controller.HandleHit(1f, me, null);
+            run.Play("frames 2");
+            Assert.True(me.Life >= life);
+
+            me.FixedPosition = new Vector3(20f, 0f, -25f);
+            life = me.Life;
+            run.Play("frames 2");
+            Assert.True(me.Life < life);
+        }
     }
 }
