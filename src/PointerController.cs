@@ -173,13 +173,15 @@ public abstract class PointerController : InputController
 			point = hit.point;
 			ClickableObject clickable = hit.collider != null ? hit.collider.GetComponent<ClickableObject>() : null;
 			Entity entity = clickable != null ? clickable.GetComponentInParent<Entity>() : null;
-			if (entity != null && entity.IsAlive)
+			// The hero's own body is picked only while a skill that may target it waits.
+			if (entity != null && entity.IsAlive && (CurrentTargetSkill != null || Hero == null || entity.Id != Hero.Id))
 				return entity;
+			if (clickable != null)
+				point = GroundPoint(ray);
 		}
-		else if (Mathf.Abs(ray.direction.y) > 0.0001f)
+		else
 		{
-			float t = -ray.origin.y / ray.direction.y;
-			point = ray.origin + ray.direction * Mathf.Max(t, 0);
+			point = GroundPoint(ray);
 		}
 		point.y = HeightMap.GetHeight(point);
 
@@ -200,5 +202,11 @@ public abstract class PointerController : InputController
 			}
 		}
 		return nearest;
+	}
+
+	private static Vector3 GroundPoint(Ray ray)
+	{
+		float t = Mathf.Abs(ray.direction.y) > 0.0001f ? -ray.origin.y / ray.direction.y : 0;
+		return ray.origin + ray.direction * Mathf.Max(t, 0);
 	}
 }

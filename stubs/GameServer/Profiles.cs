@@ -345,12 +345,11 @@ namespace GameServer
                 }
                 return hero.ToWire();
             });
+            // Development only (the game's debug console grants reagents with it): this server
+            // is the one the released build talks to, and it refuses.
             On("UserProfile", "AddReagents", a =>
             {
-                // Development only (the game's debug console): adds to every reagent type.
-                var p = SessionProfile(a);
-                AddReagents(p, Int(a, "Quantity"));
-                return ReagentsToWire(p.Reagents);
+                throw new BackendError("DEVELOPMENT_ONLY");
             });
 
             On("Inventory", "GetInventory", a => InventoryToWire(SessionProfile(a)));

@@ -21,7 +21,11 @@ namespace Assets._Controller.Dispatcher
 			if (Hero == null || !Hero.IsAlive)
 				return;
 			CancelTeleport();
+			// A walk order leaves the fight: the hero runs, and a running hero picks no new target.
+			Hero.AttackTarget = null;
 			Hero.MoveTargetPosition = position;
+			if (Hero.State == EntityState.Idle || Hero.State == EntityState.Attack)
+				Hero.State = EntityState.Run;
 		}
 
 		public override void AttackTarget(IEntityControllable target)

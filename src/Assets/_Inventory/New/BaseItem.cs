@@ -26,13 +26,21 @@ namespace Assets._Inventory.New
         public bool Stackable { get; set; }
         public List<Id> PassiveSkillsIds { get; set; }
 
+        [NonSerialized]
+        private Texture2D icon;
+
         /// <summary>
-        /// The icon named by IconName, from TextureManager.
+        /// The icon named by IconName, from TextureManager, taken once.
         /// </summary>
         [JsonIgnore]
         public Texture2D Icon
         {
-            get { return TextureManager.instance != null ? TextureManager.instance.GetTexture(IconName) : null; }
+            get
+            {
+                if (icon == null && TextureManager.instance != null)
+                    icon = TextureManager.instance.GetTexture(IconName);
+                return icon;
+            }
         }
 
         public virtual void Initialize(IAttackerControllable buyer)
