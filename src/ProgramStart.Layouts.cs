@@ -41,9 +41,10 @@ public static partial class ProgramStart
         LoadingScreenSlots(loading.gameLoadingScreen169);
 
         Dialog(root);
-        View<UITutorialDialog>(root, "TutorialDialog");
-        View<UITutorialPopup>(root, "TutorialPopup");
+        // The popup shows its message in the tutorial dialog.
+        View<UITutorialPopup>(root, "TutorialPopup").Dialog = View<UITutorialDialog>(root, "TutorialDialog");
         var friendsConnecting = View<UIFriendsConnectingDialog>(root, "FriendsConnectingDialog");
+        FriendsConnectingDialogView(friendsConnecting);
         FillControls(root, SharedViews);
         StartHidden(friendsConnecting);
 
@@ -95,19 +96,7 @@ public static partial class ProgramStart
         View<UITutorials>(playMenu.gameObject, "Tutorials");
 
         var shop = ShopMenu(main);
-        var profile = View<UIProfileMenu>(main, "ProfileMenu");
-        profile.SectionNavigation = profile.gameObject.AddComponent<UIProfileMenuSectionNavigation>();
-        profile.profileCharacterListItem = Prefab<dfButton>("ProfileCharacterListItem", typeof(ProfileCharacterListItem));
-        profile.profileCharacterListPlaceholder = Prefab<dfPanel>("ProfileCharacterListPlaceholder", typeof(ProfileCharacterListPlaceholder));
-        var character = View<UICharacterMenu>(profile.gameObject, "CharacterMenu");
-        var equipment = View<EquipmentMenu>(character.gameObject, "EquipmentMenu");
-        View<CraftingMenu>(equipment.gameObject, "CraftingMenu");
-        equipment.InventoryItemPrefab = Prefab<dfTextureSprite>("InventoryItem", typeof(InventoryDragableItem), typeof(dfPropertyBinding));
-        equipment.InventoryRibbonPrefab = Prefab<dfCheckbox>("InventoryRibbon");
-        Control<dfLabel>(equipment.InventoryRibbonPrefab, "Label");
-        View<SkillsMenu>(character.gameObject, "SkillsMenu");
-        View<ProficienciesMenu>(character.gameObject, "ProficienciesMenu");
-        View<MutuationMenu>(character.gameObject, "MutuationMenu");
+        var profile = ProfileMenu(main);
         var settings = View<UISettingsMenu>(main, "SettingsMenu");
         settings.FlagItemPrefab = Prefab<dfButton>("FlagItem", typeof(SettingsFlagItem));
         settings.screenSlider = Control<dfSlider>(settings.gameObject, "screenSlider");
@@ -117,6 +106,7 @@ public static partial class ProgramStart
         settings.screenSlider.gameObject.AddComponent<ControlNavigation>();
         settings.soundsSlider.gameObject.AddComponent<ControlNavigation>();
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");
+        FriendsMenus(main, friends);
         View<UICredits>(main, "Credits");
         View<UITutorial>(main, "Tutorial");
         View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");
@@ -147,6 +137,9 @@ public static partial class ProgramStart
         };
         layout.MenuFonts = new System.Collections.Generic.List<dfFont>();
         FillControls(root, SharedViews);
+        SummaryRows(summary.westTeamPanel, summary.eastTeamPanel, summary.westTeam, summary.eastTeam);
+        summary.RewardDialog.PlunderItemTexture.Material = TintMaterial();
+        summary.RewardDialog.MysteriousChestItemTexture.Material = TintMaterial();
         StartHidden(container.GetComponentsInChildren<UIMenu>(true).Where(menu => menu != container).ToArray());
 
         Bind<UILogin>(root, "buttonOK", "OnOK");
@@ -162,10 +155,7 @@ public static partial class ProgramStart
         Bind<UIOfflinePlay>(root, "EasyBotsCheckbox", "OnEasyBotsCheckChanged", "CheckChanged");
         Bind<UIOfflinePlay>(root, "MediumBotsCheckbox", "OnMediumBotsCheckChanged", "CheckChanged");
         Bind<UIOfflinePlay>(root, "HardBotsCheckbox", "OnHardBotsCheckChanged", "CheckChanged");
-        Bind<UICharacterMenu>(root, "LeftPanelButton", "OnLeftPanelButtonClick");
-        Bind<EquipmentMenu>(root, "CraftRibbonButton", "OnCraftRibbonClick");
-        Bind<SkillsMenu>(root, "ResetButton", "OnResetButtonClick");
-        Bind<ProficienciesMenu>(root, "ResetButton", "OnResetButtonClick");
+        FinishProfile(root);
         Bind<UISettingsMenu>(root, "ApplyButton", "OnApply");
         Bind<UISettingsMenu>(root, "EULAButton", "OnEULAClick");
         Bind<UISettingsMenu>(root, "PrivacyPolicyButton", "OnPrivacyPolicyClick");
@@ -176,6 +166,7 @@ public static partial class ProgramStart
         Bind<UISettingsMenu>(root, "musicSlider", "OnMusicValueChanged", "ValueChanged");
         Bind<UISettingsMenu>(root, "soundsSlider", "OnSoundValueChanged", "ValueChanged");
         Bind<UISummary>(root, "exitButton", "OnExitButton");
+        Bind<UIRewardDialog>(root, "claimButton", "Close");
         RoomLobbyBindings(root);
         return root;
     }
@@ -206,6 +197,7 @@ public static partial class ProgramStart
     {
         var shop = View<UIShopMenu>(parent, "ShopMenu");
         GameObject go = shop.gameObject;
+        ShopNavigation(go);
         shop.ChampionButtonPrefab = Prefab<dfPanel>("ChampionButton", typeof(UIShopButtonChampion));
         shop.BundleButtonPrefab = Prefab<dfPanel>("BundleButton", typeof(UIShopButtonBundle));
         shop.SkinRibbonPrefab = SkinRibbon(null, "SkinRibbon").gameObject;
@@ -312,6 +304,8 @@ public static partial class ProgramStart
         Bind<HUDPlayer>(root, "ShowStatsButton", "OnShowStatsClick");
         Bind<HUDPlayer>(root, "avatar", "OnHeroAvatar");
         Bind<HUDPlayer>(root, "StatsButton", "OnHeroStats");
+        // A click on the score board shows or hides the match summary.
+        Bind(root.GetComponentInChildren<HUDResults>().GetComponent<dfControl>(), root.GetComponentsInChildren<HUDSummary>(true).First(), "Toggle");
         return root;
     }
 }
