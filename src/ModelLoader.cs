@@ -32,6 +32,14 @@ public class ModelLoader : MonoBehaviour
                 return;
             }
 
+            // A preview (an object that is no entity) only shows the model: the controller that
+            // plays an entity's states has none to play.
+            if (model != null && GetComponent<Assets._Controllable.BasicEntity.Entity>() == null)
+            {
+                foreach (Assets._Animations.AbstractAnimationController controller in model.GetComponentsInChildren<Assets._Animations.AbstractAnimationController>())
+                    controller.enabled = false;
+            }
+
             if (string.IsNullOrEmpty(itemName))
             {
                 Place(model, weapon, onModelLoad, objInfo);

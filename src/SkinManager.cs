@@ -16,18 +16,7 @@ public static class SkinManager
 	public static void SetSkinToGameObject(GameObject target, string skinName, string alterName = null, string itemName = null, ModelLoader.OnModelLoad onDownload = null)
 	{
 		ModelLoader loader = target.GetComponent<ModelLoader>() ?? target.AddComponent<ModelLoader>();
-		loader.Load(skinName, alterName, itemName, (model, weapon, objInfo) =>
-		{
-			// A preview (an object that is no entity) only shows the model: the controller that
-			// plays an entity's states has none to play.
-			if (model != null && target.GetComponent<Entity>() == null)
-			{
-				foreach (AbstractAnimationController controller in model.GetComponentsInChildren<AbstractAnimationController>())
-					controller.enabled = false;
-			}
-			if (onDownload != null)
-				onDownload(model, weapon, objInfo);
-		});
+		loader.Load(skinName, alterName, itemName, onDownload);
 	}
 
 	private static void OnEntitySkinLoaded(Entity entity, GameObject model)
