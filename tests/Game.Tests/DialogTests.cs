@@ -6,6 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The rules of the shared popup dialog (UIDialog).</summary>
+    [Collection("Engine")]
     public class DialogTests
     {
         readonly UIDialog dialog;

@@ -15,6 +15,7 @@ namespace Game.Tests
     /// holds one page of 8 x 7 cells of 50 pixels at (600, 100), a sword on the last column, the
     /// hero's drop area, a gloves and a belt slot, and the salvage ribbon.
     /// </summary>
+    [Collection("Engine")]
     public class EquipmentRuleTests
     {
         readonly EquipmentMenu menu;

@@ -18,6 +18,7 @@ namespace Game.Tests
         protected override void UnregisterGUIEvents() { Calls.Add(name + ".UnregisterGUI"); }
     }
 
+    [Collection("Engine")]
     public class GameStateManagerTests
     {
         readonly List<GameStateType> changed = new List<GameStateType>();

@@ -11,6 +11,7 @@ namespace Game.Tests
     /// What a hero earns when an enemy dies: by its own hand the victim's kill reward with the
     /// bonuses of the moment, as a helper the assist reward, and nothing twice for one death.
     /// </summary>
+    [Collection("Engine")]
     public class KillRewardTests
     {
         Hero hero;

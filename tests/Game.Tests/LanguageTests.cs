@@ -6,6 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The rules of picking, loading and looking up the language.</summary>
+    [Collection("Engine")]
     public class LanguageTests
     {
         readonly LanguageManager languages;

@@ -8,6 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The rules of the menu tree and of UIMenuManager.GoToMenu.</summary>
+    [Collection("Engine")]
     public class MenuStackTests
     {
         UIMenu main, news, play;

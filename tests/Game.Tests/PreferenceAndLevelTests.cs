@@ -10,6 +10,7 @@ namespace Game.Tests
     /// How boosts add up on an entity's values, the limits of speed, armour and cooldown
     /// reduction, and the experience a level takes.
     /// </summary>
+    [Collection("Engine")]
     public class PreferenceAndLevelTests
     {
         public PreferenceAndLevelTests()

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("Engine")]
     public class ServiceQueueTests
     {
         readonly ServiceCallbackManager callbacks;

@@ -13,6 +13,7 @@ namespace Game.Tests
     /// list, the page is sold until the inventory has its last page, and buying for reagents needs
     /// as many reagents of the first kind as the price.
     /// </summary>
+    [Collection("Engine")]
     public class ShopPriceRuleTests
     {
         readonly PageBuyInventory page;

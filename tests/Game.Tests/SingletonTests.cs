@@ -1,7 +1,6 @@
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Game.Tests
 {
@@ -13,6 +12,7 @@ namespace Game.Tests
     {
     }
 
+    [Collection("Engine")]
     public class SingletonTests
     {
         public SingletonTests()

@@ -9,6 +9,7 @@ namespace Game.Tests
     /// A skill's cooldown and cost, its levels, the ultimate's unlock and the selectable values of
     /// its description.
     /// </summary>
+    [Collection("Engine")]
     public class SkillRuleTests
     {
         readonly IHeroControllable hero;
