@@ -70,12 +70,7 @@ public class EntityActivatorMasterController : AttackerMasterController
 	{
 		if (skill == null || target == null || !skill.IsActivable)
 			return;
-		SkillParams param = new SkillParams(target);
-		param.targetPosition = target.Position;
-		param.startPosition = Activator.Position;
-		param.endPosition = target.Position;
-		param.points = new[] { target.Position };
-		Activator.UseSkill(skill, param);
+		Activator.UseSkill(skill, SkillParams.At(Activator, target));
 	}
 
 	private static float DistanceToLine(Vector2 point, Vector2 begin, Vector2 end)

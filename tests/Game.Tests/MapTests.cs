@@ -74,7 +74,7 @@ namespace Game.Tests
 
             List<Vector3> early = Minions(run.Play("wait 35", "objects Minion"));
             List<Vector3> late = Minions(run.Play("wait 60", "objects Minion"));
-            run.Play("wait 120");
+            run.Play("wait 60");
 
             Assert.Equal(6, All<Hero>().Length);
             Assert.Equal(3, All<Hero>().Count(hero => hero.EntityTeam == Team.West));

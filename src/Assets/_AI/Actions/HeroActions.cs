@@ -106,12 +106,7 @@ namespace Assets._AI.Actions
                 IEntityControllable aim = skill.Type == SkillType.SelfSupport || skill.Type == SkillType.TargetSupport ? hero : target;
                 if (aim != hero && skill.Range > 0 && !hero.HasInRange(aim, skill.Range))
                     continue;
-                SkillParams param = new SkillParams(aim);
-                param.targetPosition = aim.Position;
-                param.startPosition = hero.Position;
-                param.endPosition = aim.Position;
-                param.points = new[] { aim.Position };
-                hero.UseSkill(skill, param);
+                hero.UseSkill(skill, SkillParams.At(hero, aim));
                 return true;
             }
             return false;

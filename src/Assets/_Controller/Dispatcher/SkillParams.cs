@@ -23,5 +23,19 @@ namespace Assets._Controller.Dispatcher
 		{
 			this.targetEntity = targetEntity;
 		}
+
+		/// <summary>
+		/// Aimed at target from caster, whatever the skill's targeting type: the target, its place, a
+		/// line from the caster to it, and a curve through it.
+		/// </summary>
+		public static SkillParams At(IEntityControllable caster, IEntityControllable target)
+		{
+			SkillParams param = new SkillParams(target);
+			param.targetPosition = target.Position;
+			param.startPosition = caster.Position;
+			param.endPosition = target.Position;
+			param.points = new[] { target.Position };
+			return param;
+		}
 	}
 }
