@@ -721,6 +721,9 @@ public class NetworkManager : Singleton<NetworkManager>
             case CommandAction.IncreaseSkillLvl:
                 dispatcher.IncreaseSkillLvl((int)args[0]);
                 break;
+            case CommandAction.BuyItem:
+                dispatcher.BuyItem(Assets._Shop.ShopManager.instance.GetShop((string)args[0]), new Assets._Common.Id((string)args[1]));
+                break;
             case CommandAction.Teleport:
                 dispatcher.Teleport();
                 break;

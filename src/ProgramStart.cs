@@ -33,6 +33,7 @@ public static partial class ProgramStart
         Engine.RegisterPrefab(HeroPrefabName, HeroPrefab);
         Engine.RegisterPrefab("ExplosionRange", ExplosionRangePrefab);
         RegisterUnitPrefabs();
+        RegisterSkillPrefabs();
 
         Engine.RegisterScene("updater", Updater);
         Engine.RegisterScene("main", MainScene);
@@ -102,7 +103,7 @@ public static partial class ProgramStart
         new GameObject("QualityManager").AddComponent<QualityManager>();
         new GameObject("FileDownloader").AddComponent<FileDownloader>();
         new GameObject("FileUploader").AddComponent<FileUploader>();
-        new GameObject("DebugConsole").AddComponent<DebugConsole>();
+        DebugConsoleView();
         // Started before the network, which it sets up as the headless master.
         HeadlessMaster();
         new GameObject("NetworkManager").AddComponent<NetworkManager>();
@@ -241,11 +242,11 @@ public static partial class ProgramStart
         new GameObject("_workers");
         new GameObject("SpawnManager").AddComponent<SpawnManager>();
         new GameObject("MinionManager").AddComponent<MinionManager>();
-        new GameObject("SelectionManager").AddComponent<SelectionManager>();
+        SelectionRings(new GameObject("SelectionManager").AddComponent<SelectionManager>());
         new GameObject("FOWSystem").AddComponent<FOWSystem>();
         new GameObject("FogOfWar").AddComponent<FogOfWar>().TeamFlags = new bool[2];
         new GameObject("LightManager").AddComponent<LightManager>();
-        new GameObject("PingTargetManager").AddComponent<PingTargetManager>();
+        new GameObject("PingTargetManager").AddComponent<PingTargetManager>().pingMinimapPrefab = MinimapMark("PingMark");
         new GameObject("DrawSkillCatcher").AddComponent<DrawSkillCatcher>();
         new GameObject("PointerRecorder").AddComponent<PointerRecorder>();
         new GameObject("MutagenManager").AddComponent<MutagenManager>();
@@ -263,6 +264,7 @@ public static partial class ProgramStart
         Child(minimap.gameObject, "Selector").tag = "Selector";
 
         MapPlacements(sceneName);
+        SpawnPools();
 
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";

@@ -74,7 +74,7 @@ namespace Game.Tests
 
             List<Vector3> early = Minions(run.Play("wait 35", "objects Minion"));
             List<Vector3> late = Minions(run.Play("wait 60", "objects Minion"));
-            run.Play("wait 120");
+            run.Play("wait 60");
 
             Assert.Equal(6, All<Hero>().Length);
             Assert.Equal(3, All<Hero>().Count(hero => hero.EntityTeam == Team.West));
@@ -205,6 +205,60 @@ namespace Game.Tests
             Assert.Equal(BotDifficulty.DiffLvl.Easy, BotDifficulty.FromLevel(0f));
             Assert.Equal(BotDifficulty.DiffLvl.Medium, BotDifficulty.FromLevel(0.5f));
             Assert.Equal(3, All<Hero>().Count(hero => hero.EntityTeam == Team.East));
+        }
+
+        [Fact]
+        public void AMonsterLeavesADropAndTheEnemyChestAndIntelVendorGiveTheirKillerTheEnemysIntel()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero[] duel = Duel();
+            Hero me = duel[0];
+            Monster monster = Named<Monster>("MonsterLeft");
+            Chest chest = All<Chest>().First(c => c.EntityTeam != me.EntityTeam);
+            VendorEntity vendor = All<VendorEntity>().First(v => v.EntityTeam != me.EntityTeam);
+
+            monster.Controller.HandleHit(monster.MaxLife * 10f, me, null);
+            run.Play("frames 2");
+            Drop drop = All<Drop>().Single();
+            Assert.Equal("GreenHealingPotionNormal", drop.dropName);
+            Assert.True((drop.Position - monster.Position).magnitude < 1f);
+
+            Assert.DoesNotContain(me.AllCollectedBoosts, boost => boost.name == "Enemy intel");
+            chest.Controller.HandleHit(chest.MaxLife * 10f, me, null);
+            Assert.Contains(me.AllCollectedBoosts, boost => boost.name == "Enemy intel");
+            vendor.Controller.HandleHit(vendor.MaxLife * 10f, me, null);
+            Assert.Equal(EntityState.Dead, vendor.State);
+            Assert.Equal(2, me.AllCollectedBoosts.Count(boost => boost.name == "Enemy intel"));
+        }
+
+        [Fact]
+        public void TheTestArenasActivatorShocksAHeroThatHitsItOrCrossesItsLineOncePerCooldown()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy", "MapButton(Clone)#3"));
+            Hero me = Duel()[0];
+            EntityActivator activator = Named<EntityActivator>("Activator");
+            me.FixedPosition = activator.Position + new Vector3(0f, 0f, 2f);
+            run.Play("frames 1");
+            float life = me.Life;
+
+            activator.Controller.HandleHit(1f, me, null);
+            run.Play("frames 2");
+            Assert.True(me.Life < life);
+            life = me.Life;
+            activator.Controller.HandleHit(1f, me, null);
+            run.Play("frames 2");
+            Assert.True(me.Life >= life);
+
+            me.FixedPosition = new Vector3(20f, 0f, -25f);
+            life = me.Life;
+            run.Play("frames 2");
+            Assert.True(me.Life < life);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using Assets._Client;
+using Assets._Controllable.BasicEntity;
 using Assets._Skins;
 using ExitGames.Client.Photon;
 
@@ -10,7 +11,8 @@ namespace Assets._Photon
 {
     /// <summary>
     /// Registers the game's own types that travel in Photon messages: players (IPlayer, sent as
-    /// PlayerInfo), HeroParams, a hero's Score, and the engine's vectors and rotations. Each object is written as its public fields and read-write
+    /// PlayerInfo), HeroParams, a hero's Score, damage redirections, and the engine's vectors and
+    /// rotations. Each object is written as its public fields and read-write
     /// properties in declaration order.
     /// </summary>
     public static class CustomTypes
@@ -25,12 +27,34 @@ namespace Assets._Photon
             PhotonPeer.RegisterType(typeof(IPlayer), (byte)'P', SerializePlayer, DeserializePlayer);
             PhotonPeer.RegisterType(typeof(HeroParams), (byte)'H', SerializeHeroParams, DeserializeHeroParams);
             PhotonPeer.RegisterType(typeof(Score), (byte)'S', value => Write(value, typeof(Score)), data => Read(data, typeof(Score)));
+            PhotonPeer.RegisterType(typeof(DamageRedirectInfo), (byte)'D', SerializeDamageRedirect, DeserializeDamageRedirect);
             PhotonPeer.RegisterType(typeof(UnityEngine.Vector2), (byte)'W', value => Floats(((UnityEngine.Vector2)value).x, ((UnityEngine.Vector2)value).y),
                 data => new UnityEngine.Vector2(Float(data, 0), Float(data, 1)));
             PhotonPeer.RegisterType(typeof(UnityEngine.Vector3), (byte)'V', value => Floats(((UnityEngine.Vector3)value).x, ((UnityEngine.Vector3)value).y, ((UnityEngine.Vector3)value).z),
                 data => new UnityEngine.Vector3(Float(data, 0), Float(data, 1), Float(data, 2)));
             PhotonPeer.RegisterType(typeof(UnityEngine.Quaternion), (byte)'Q', value => Floats(((UnityEngine.Quaternion)value).x, ((UnityEngine.Quaternion)value).y, ((UnityEngine.Quaternion)value).z, ((UnityEngine.Quaternion)value).w),
                 data => new UnityEngine.Quaternion(Float(data, 0), Float(data, 1), Float(data, 2), Float(data, 3)));
+        }
+
+        /// <summary>A damage redirection travels with its target's entity id (-1 for none).</summary>
+        private static byte[] SerializeDamageRedirect(object customObject)
+        {
+            DamageRedirectInfo info = (DamageRedirectInfo)customObject;
+            byte[] bytes = new byte[12];
+            BitConverter.GetBytes(info.target != null ? info.target.Id : -1).CopyTo(bytes, 0);
+            Floats(info.manaCost, info.dmgFactor).CopyTo(bytes, 4);
+            return bytes;
+        }
+
+        private static object DeserializeDamageRedirect(byte[] data)
+        {
+            int target = BitConverter.ToInt32(data, 0);
+            return new DamageRedirectInfo
+            {
+                target = target >= 0 && EntityManager.instance != null ? EntityManager.instance.GetEntity(target) : null,
+                manaCost = BitConverter.ToSingle(data, 4),
+                dmgFactor = BitConverter.ToSingle(data, 8)
+            };
         }
 
         /// <summary>Vectors and rotations travel as their floats, one after the other.</summary>

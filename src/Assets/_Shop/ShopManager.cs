@@ -28,6 +28,12 @@ namespace Assets._Shop
             return shop;
         }
 
+        /// <summary>The shop of that id, or null.</summary>
+        public IShop GetShop(string id)
+        {
+            return shops.Find(shop => shop.Id != null && shop.Id.Value == id);
+        }
+
         public void AddVendor(VendorEntity vendor)
         {
             if (!vendors.Contains(vendor))

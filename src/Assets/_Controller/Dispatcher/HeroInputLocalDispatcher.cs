@@ -21,7 +21,11 @@ namespace Assets._Controller.Dispatcher
 			if (Hero == null || !Hero.IsAlive)
 				return;
 			CancelTeleport();
+			// A walk order leaves the fight: the hero runs, and a running hero picks no new target.
+			Hero.AttackTarget = null;
 			Hero.MoveTargetPosition = position;
+			if (Hero.State == EntityState.Idle || Hero.State == EntityState.Attack)
+				Hero.State = EntityState.Run;
 		}
 
 		public override void AttackTarget(IEntityControllable target)
@@ -53,6 +57,17 @@ namespace Assets._Controller.Dispatcher
 			if (slot == null || slot.Item == null || (itemId != null && slot.ItemId != null && !slot.ItemId.Equals(itemId)))
 				return;
 			Hero.UseItem(slot.Item, slotId, param);
+		}
+
+		/// <summary>
+		/// A consumable goes to the consumable inventory, any other item to the inventory.
+		/// </summary>
+		public override void BuyItem(Assets._Shop.IShop shop, Id itemId)
+		{
+			IBaseItem item = PersistentSingleton<InitDataManager>.instance.GetItemById(itemId);
+			if (Hero == null || shop == null || item == null)
+				return;
+			shop.Buy(itemId, Hero.Wallet, item.ItemType == ItemType.ConsumableItem ? Hero.ConsumableInventory : Hero.Inventory);
 		}
 
 		public override void IncreaseSkillLvl(int skillIndex)
