@@ -36,8 +36,6 @@ public class ConnectingRoomState :  GameState
         player.Team = RoomLobbyLogic.GetDefaultTeam(true);
         player.Mutagens = string.Empty;
         player.Level = RoomLobbyLogic.GetDefaultLevel(true);
-        // The account the player plays the match with, as the backend records it.
-        player.UserDBID = ServiceManager.User != null ? ServiceManager.User.UserId : -1;
     }
 
     public override void ExitLogic ()

@@ -26,6 +26,8 @@ public class MainMenuState : GameState
 
 
         PlayerManager.instance.PlayerName = PlayerAccount.PlayerName;
+        // The account the player plays with, as matchmaking and the backend know it.
+        NetworkManager.instance.LocalPlayer.UserDBID = ServiceManager.User != null ? ServiceManager.User.UserId : -1;
         MemoryManager.ClearAfterLoadingMain();
 
         // Being in a room here is unexpected; the room is left and the result logged.

@@ -10,8 +10,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// Online play from the program's start: the stand-in servers, the headless master and the
-    /// players, each a copy of the program as the README runs them. One player here runs in the
-    /// test's process, where the test moves its hero through the game's own dispatcher.
+    /// players, each a copy of the program as the README runs them. One player of the PvP match
+    /// runs in the test's process, where the test moves its hero through the game's own
+    /// dispatcher; the other moves its hero with the host's mouse.
     /// </summary>
     public class OnlineJobTests
     {
@@ -113,6 +114,8 @@ namespace Game.Tests
                 anna.Send("click RoomLobby/readyButton");
                 Until(gerald, "Game started", 120);
                 Until(gerald, anna, "Game started", 0, 120);
+                // Anna plays with the mouse, chosen before the players are let go.
+                anna.Send("key BackQuote", "type Console/CommandLine inputMouse", "key Return", "key BackQuote");
                 gerald.Play("wait 11");
 
                 Vector3 start = PlayerManager.instance.LocalHero.Position;
@@ -122,6 +125,11 @@ namespace Game.Tests
                 int from = anna.Output.Length;
                 anna.Send("objects Gerald", "objects-end");
                 string seenByAnna = Until(gerald, anna, "objects-end", from);
+                Vector3 annaStart = Position(gerald.Play("objects Anna"), "_Heroes/Anna");
+                // A click on the ground toward the middle of the map, the bases being behind the heroes.
+                anna.Send("mouse 640 " + (annaStart.z > 0 ? 200 : 520), "mousedown 0", "frames 2", "mouseup 0");
+                gerald.Play("wait 5");
+                string annaSeenByGerald = gerald.Play("objects Anna");
 
                 anna.Dispose();
                 gerald.Play("wait 2");
@@ -141,6 +149,7 @@ namespace Game.Tests
                     Assert.Contains("RoomLobby/readyButton dfButton", annaLobby);
                     Assert.True(Position(seenByGerald, "_Heroes/Gerald").x > start.x + 3f, seenByGerald);
                     Assert.True(Position(seenByAnna, "_Heroes/Gerald").x > start.x + 3f, seenByAnna);
+                    Assert.True((Position(annaSeenByGerald, "_Heroes/Anna") - annaStart).magnitude > 1f, annaSeenByGerald);
                     Assert.Contains("Dialog/TextMessage dfLabel Your game is still running. Reconnect?", asked);
                     Assert.True(Position(seenAgain, "_Heroes/Gerald").x > start.x + 3f, seenAgain);
                 }
