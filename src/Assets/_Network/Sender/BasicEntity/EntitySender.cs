@@ -921,4 +921,3 @@ namespace Assets._Network.Sender.BasicEntity
 		#endregion
 	}
 }
-
