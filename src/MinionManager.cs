@@ -44,7 +44,7 @@ public class MinionManager : Singleton<MinionManager>
 	/// <summary>
 	/// Takes a minion from the pool and sends it along the lane's waypoints.
 	/// </summary>
-	public Minion SpawnCachedMinion(Minion prefab, Transform point, Team team, bool isMaster, Lane lane, Waypoints waypoints)
+	public Minion SpawnCachedMinion(Minion prefab, Transform point, Team team, bool isMaster, Lane lane, Waypoints waypoints, int id = -1)
 	{
 		Minion minion = (Minion)PersistentSingleton<PoolForEnTities>.instance.TakeOne(prefab);
 		minion.transform.position = point.position;
@@ -61,7 +61,7 @@ public class MinionManager : Singleton<MinionManager>
 		bool ranged = prefab.SkinType == SkinType.MinionRangeWest || prefab.SkinType == SkinType.MinionRangeEast;
 		EntityInitValues initValues = ranged ? (EntityInitValues)InitDataManager.instance.MinionRange : InitDataManager.instance.MinionMelee;
 
-		minion.Initialize(controller, initValues, team, nextMinionId++);
+		minion.Initialize(controller, initValues, team, id < 0 ? nextMinionId++ : id);
 		minion.MinionLane = lane;
 
 		MinionMasterController master = controller as MinionMasterController;
@@ -69,6 +69,11 @@ public class MinionManager : Singleton<MinionManager>
 			master.SetWaypoints(waypoints);
 
 		controller.Initialize();
+		if (isMaster && NetworkManager.instance.isMultiplayer)
+			NetworkManager.instance.SendSpawnMinion(new ExitGames.Client.Photon.Hashtable
+			{
+				{ (byte)0, prefab.name }, { (byte)1, point.position }, { (byte)2, point.rotation }, { (byte)3, (byte)team }, { (byte)4, (byte)lane }, { (byte)5, minion.Id }
+			});
 
 		while (minion.Lvl < RequestedMinionLvl)
 		{
@@ -77,6 +82,21 @@ public class MinionManager : Singleton<MinionManager>
 			if (minion.Lvl == before)
 				break;
 		}
+		return minion;
+	}
+
+	/// <summary>
+	/// On the other peers, the copy of a minion the game master spawned (see SendSpawnMinion): the
+	/// same prefab, place, team, lane and id, driven by its slave controller.
+	/// </summary>
+	public Minion SpawnRemoteMinion(ExitGames.Client.Photon.Hashtable data)
+	{
+		GameObject prefab = (GameObject)Resources.Load((string)data[(byte)0]);
+		Transform point = new GameObject("MinionSpawnPoint").transform;
+		point.position = (Vector3)data[(byte)1];
+		point.rotation = (Quaternion)data[(byte)2];
+		Minion minion = SpawnCachedMinion(prefab.GetComponent<Minion>(), point, (Team)(byte)data[(byte)3], false, (Lane)(byte)data[(byte)4], null, (int)data[(byte)5]);
+		Destroy(point.gameObject);
 		return minion;
 	}
 }

@@ -454,6 +454,22 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
+    /// The winner of the game (key 0), from the game master to all others.
+    /// </summary>
+    public void SendShowWinner(Team winner)
+    {
+        RaiseEvent(GameEvent.ShowWinner, new Hashtable { { (byte)0, (byte)winner } }, true, ReceiverGroup.Others, null);
+    }
+
+    /// <summary>
+    /// A minion the game master spawned (its prefab, place, team, lane and id), to all others.
+    /// </summary>
+    public void SendSpawnMinion(Hashtable minion)
+    {
+        RaiseEvent(GameEvent.SpawnMinions, minion, true, ReceiverGroup.Others, null);
+    }
+
+    /// <summary>
     /// A player's order for its hero (a network dispatcher's), to the game master.
     /// </summary>
     public void SendPlayerCommands(Hashtable command)
@@ -620,6 +636,14 @@ public class NetworkManager : Singleton<NetworkManager>
             case GameEvent.PlayerReconnect:
                 if (IsGameMaster && sender != null)
                     OnPlayerReconnected(sender);
+                break;
+            case GameEvent.ShowWinner:
+                if (data != null)
+                    Assets.game.GameManager.instance.ShowWinner((Team)(byte)data[(byte)0]);
+                break;
+            case GameEvent.SpawnMinions:
+                if (data != null && MinionManager.instance != null)
+                    MinionManager.instance.SpawnRemoteMinion(data);
                 break;
             case GameEvent.EntityPropertiesChanged:
                 if (data != null)
@@ -912,6 +936,12 @@ public class NetworkManager : Singleton<NetworkManager>
     {
         if (!isOfflineMode)
             EnsureConnection();
+        // The game master tells the others who won.
+        Assets.game.GameManager.instance.onGameEndEvent += (winner, time) =>
+        {
+            if (IsMultiplayerGameMaster)
+                SendShowWinner(winner);
+        };
     }
 
     private void Update()

@@ -141,6 +141,11 @@ namespace Game.Tests
                     from = annaAgain.Output.Length;
                     annaAgain.Send("objects Gerald", "objects-end");
                     string seenAgain = Until(gerald, annaAgain, "objects-end", from);
+                    // The headless master's minion waves reach the players' copies.
+                    var waves = Stopwatch.StartNew();
+                    string minions = gerald.Play("objects Minion");
+                    while (!minions.Contains("(Clone)") && waves.Elapsed.TotalSeconds < 60)
+                        minions = gerald.Play("wait 1", "objects Minion");
 
                     Assert.Contains("Header/labelETA dfLabel 00:", searching);
                     Assert.Contains("Header/panelPlayer dfPanel", cancelled);
@@ -152,6 +157,7 @@ namespace Game.Tests
                     Assert.True((Position(annaSeenByGerald, "_Heroes/Anna") - annaStart).magnitude > 1f, annaSeenByGerald);
                     Assert.Contains("Dialog/TextMessage dfLabel Your game is still running. Reconnect?", asked);
                     Assert.True(Position(seenAgain, "_Heroes/Gerald").x > start.x + 3f, seenAgain);
+                    Assert.Contains("MinionMeleeWest(Clone)", minions);
                 }
             }
             System.IO.File.Delete(prefs);
