@@ -149,7 +149,7 @@ namespace Host
         {
             try
             {
-                input();
+                Engine.HostInput(input);
             }
             catch (Exception e)
             {

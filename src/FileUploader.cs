@@ -3,20 +3,25 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// Posts a text file to the data server, under dir/fileName.
+/// Posts a file (text, or bytes) to the data server, under dir/fileName.
 /// </summary>
 public class FileUploader : Singleton<FileUploader>
 {
     public void UploadFileFromString(string text, string dir, string fileName, FileDownloader.OnFileDownload onUploaded = null)
     {
-        StartCoroutine(Upload(text, dir, fileName, onUploaded));
+        UploadFile(Encoding.UTF8.GetBytes(text), dir, fileName, onUploaded);
     }
 
-    IEnumerator Upload(string text, string dir, string fileName, FileDownloader.OnFileDownload onUploaded)
+    public void UploadFile(byte[] file, string dir, string fileName, FileDownloader.OnFileDownload onUploaded = null)
+    {
+        StartCoroutine(Upload(file, dir, fileName, onUploaded));
+    }
+
+    IEnumerator Upload(byte[] file, string dir, string fileName, FileDownloader.OnFileDownload onUploaded)
     {
         var form = new WWWForm();
         form.AddField("dir", dir);
-        form.AddBinaryData("file", Encoding.UTF8.GetBytes(text), fileName);
+        form.AddBinaryData("file", file, fileName);
         string url = UpdateManager.baseDataUrl + dir + fileName;
         WWW www = new WWW(url, form);
         yield return www;

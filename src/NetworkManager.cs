@@ -361,10 +361,12 @@ public class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// Leaves the room. False when the client is in no room.
+    /// Leaves the room, uploading the replay the game master recorded there. False when the client
+    /// is in no room.
     /// </summary>
     public bool LeaveRoom()
     {
+        UploadReplay();
         ClearPackets();
         if (photonInstance == null || !photonInstance.IsInRoom)
             return false;

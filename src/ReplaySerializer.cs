@@ -79,8 +79,8 @@ public class ReplaySerializer : IDisposable
     }
 
     /// <summary>
-    /// When no end was recorded, writes Team.None with the elapsed seconds, then releases the
-    /// streams.
+    /// When no end was recorded, writes Team.None with the elapsed seconds, then uploads the header
+    /// and the main stream as one file, "replay" and the match id, and releases the streams.
     /// </summary>
     public void UploadFile()
     {        
@@ -88,6 +88,13 @@ public class ReplaySerializer : IDisposable
         {
             // Manually end game
             OnGameEnd(Team.None, 0.001f * (NetworkManager.instance.ServerTimeInMilliSeconds - gameStartedTime));
+        }
+        filename = "replay" + matchID;
+        using (var file = new MemoryStream())
+        {
+            CopyStream(header, file);
+            CopyStream(mainStream, file);
+            Singleton<FileUploader>.instance.UploadFile(file.ToArray(), UpdateManager.DataDir + "_replays/", filename);
         }
         Dispose();
     }

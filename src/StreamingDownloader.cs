@@ -109,12 +109,17 @@ public class StreamingDownloader : IDisposable
         this.client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         EndPoint remoteEP;
         IPAddress address;
-        if (!IPAddress.TryParse(host, out address))
+        // Port 80, unless the host ends with ":port". A host name resolves to the first DNS address.
+        int colon = host.LastIndexOf(':');
+        int port = 80;
+        string name = colon > 0 && int.TryParse(host.Substring(colon + 1), out port) ? host.Substring(0, colon) : host;
+        if (name == host)
+            port = 80;
+        if (!IPAddress.TryParse(name, out address))
         {
-            address = Dns.GetHostAddresses(host)[0];
+            address = Dns.GetHostAddresses(name)[0];
         }
-        // Always port 80. A host name resolves to the first DNS address.
-        remoteEP = new IPEndPoint(address, 80);
+        remoteEP = new IPEndPoint(address, port);
 
         SocketAsyncEventArgs cargs = new SocketAsyncEventArgs()
         {

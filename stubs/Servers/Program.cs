@@ -1,8 +1,8 @@
 // The stand-in server program: the servers that several copies of the program share on this
-// machine (Photon's room server, the matchmaking server, the game backend), the same stand-in
-// classes a copy otherwise holds in its own process. It listens on 127.0.0.1:PORT for the copies
-// started with PROGRAM_SERVERS=127.0.0.1:PORT; each connection's first frame names the server it
-// talks to. Run: dotnet run --project stubs/Servers -- PORT
+// machine (Photon's room server, the matchmaking server, the game backend, the replay server's
+// store), the same stand-in classes a copy otherwise holds in its own process. It listens on
+// 127.0.0.1:PORT for the copies started with PROGRAM_SERVERS=127.0.0.1:PORT; each connection's
+// first frame names the server it talks to. Run: dotnet run --project stubs/Servers -- PORT
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -21,6 +21,7 @@ namespace Servers
             { "photon", RoomServer.ServeLink },
             { "matchmaking", Matchmaking.MatchmakingServer.ServeLink },
             { "backend", GameServer.BackendServer.ServeLink },
+            { "replays", Replays.ReplayServer.ServeLink },
         };
 
         public static int Main(string[] args)

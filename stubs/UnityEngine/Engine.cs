@@ -112,6 +112,7 @@ namespace UnityEngine
             }
             sceneObjects.Clear();
             pendingStart.Clear();
+            startAfterNextFrame.Clear();
             started.Clear();
             coroutines.Clear();
             invokes.Clear();
@@ -199,8 +200,8 @@ namespace UnityEngine
         {
             if (enabled)
             {
-                if (!started.Contains(b) && !pendingStart.Contains(b))
-                    pendingStart.Add(b);
+                if (!started.Contains(b) && !pendingStart.Contains(b) && !startAfterNextFrame.Contains(b))
+                    (hostInput && !inFrame ? startAfterNextFrame : pendingStart).Add(b);
                 Call(b, "OnEnable");
             }
             else
@@ -219,6 +220,7 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.owner == c);
             invokes.RemoveAll(i => i.owner == c);
             pendingStart.Remove(b);
+            startAfterNextFrame.Remove(b);
             started.Remove(b);
         }
 
@@ -297,6 +299,26 @@ namespace UnityEngine
         /// </summary>
         static bool inFrame;
 
+        /// <summary>
+        /// Runs the host's input between frames. As it belongs to the next frame's Update, what it
+        /// enables starts after that frame, its scene load included, as in Unity.
+        /// </summary>
+        public static void HostInput(Action input)
+        {
+            hostInput = true;
+            try
+            {
+                input();
+            }
+            finally
+            {
+                hostInput = false;
+            }
+        }
+
+        static bool hostInput;
+        static readonly List<Behaviour> startAfterNextFrame = new List<Behaviour>();
+
         static void StepFrame()
         {
             Time.Advance(FrameTime);
@@ -311,6 +333,8 @@ namespace UnityEngine
             ResumeCoroutines(Phase.EndOfFrame);
             ProcessDestroyQueue();
             ProcessSceneLoad();
+            pendingStart.AddRange(startAfterNextFrame);
+            startAfterNextFrame.Clear();
             Input.EndFrame();
         }
 

@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.WWW, WWWForm, AssetBundle and Caching (Unity engine): a request for
 // http://HOST/PATH is answered by the stand-in server of that host when there is one (Servers),
-// else from the folder WebRoot/HOST/PATH (WebRoot is the environment variable PROGRAM_WEB_ROOT, by
-// default data/web beside Program.sln), so no request leaves the machine. The answer is there from
-// the frame after the request.
+// else, or when that server has no answer, from the folder WebRoot/HOST/PATH (WebRoot is the
+// environment variable PROGRAM_WEB_ROOT, by default data/web beside Program.sln), so no request
+// leaves the machine. The answer is there from the frame after the request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +40,7 @@ namespace UnityEngine
                 failure = "Couldn't resolve host";
             else if (Uri.TryCreate(url, UriKind.Absolute, out uri) && Servers.TryGetValue(uri.Host, out server))
                 data = server(Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'), form);
-            else if (File.Exists(file))
+            if (file != null && data == null && File.Exists(file))
                 data = File.ReadAllBytes(file);
             if (file != null && data == null)
                 failure = "404 Not Found";
@@ -48,11 +48,13 @@ namespace UnityEngine
 
         /// <summary>
         /// The stand-in servers answering for a host in place of the web root: each gets the path
-        /// and the form posted (null for a plain request) and returns the answer, null for none.
+        /// and the form posted (null for a plain request) and returns the answer, null for none (the
+        /// web root's file then answers).
         /// </summary>
         public static readonly Dictionary<string, Func<string, WWWForm, byte[]>> Servers = new Dictionary<string, Func<string, WWWForm, byte[]>>
         {
             { Reports.ReportsServer.Host, Reports.ReportsServer.Default.Answer },
+            { Replays.ReplayServer.Host, Replays.ReplayServer.Default.Answer },
         };
 
         public string url { get; private set; }

@@ -4,6 +4,7 @@ using Assets._Client;
 using Assets._Controllable.Base;
 using Assets._Controllable.BasicEntity;
 using Assets._Manager;
+using Assets._Network;
 using Assets.game;
 using UnityEngine;
 using Xunit;
@@ -115,6 +116,34 @@ namespace Game.Tests
                 .SetValue(GameManager.instance, GameManager.instance.GameStartTime - GameManager.MaxGameLengthInSeconds);
             run.Play("wait 1.1");
             Assert.Equal(Team.West, GameManager.instance.Winner);
+        }
+
+        [Fact]
+        public void TheGameMasterUploadsTheReplayOfItsMatchAndTheReplayServerServesThatMatchBack()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(LogIn);
+            run.Play("click NewsMenu/PlayButton", "wait 1", "click PlayMenu/CreateGameButton", "wait 1", "click CreateGame/playGameButton", "wait 2",
+                "click RoomLobby/readyButton", "wait 20");
+            Room room = NetworkManager.instance.CurrentRoom;
+            IHeroControllable me = PlayerManager.instance.LocalHero;
+            Base enemyBase = Object.FindObjectsOfType<Base>().First(b => b.EntityTeam != me.EntityTeam);
+            float length = NetworkManager.instance.ServerTimeInSeconds - GameManager.instance.GameStartTime;
+            enemyBase.Controller.HandleHit(enemyBase.MaxLife * 10f, me, null);
+            run.Play("wait 1", "click HUDMiniMap/SettingsButton", "wait 1", "click HUDOptions/QuitButton", "wait 1", "click Dialog/ButtonLeft", "wait 5");
+
+            var replay = ReplayDeSerializer.GetReplayDeSerializer(Replays.ReplayServer.Default.Address, room.matchID.ToString());
+
+            Assert.True(room.matchID > 0);
+            Assert.Equal(me.EntityTeam, replay.WinnerTeam);
+            Assert.Equal(length, replay.GameLength, 1f);
+            Assert.Equal(BuildInfo.instance.FullVersion, replay.FullVersion);
+            Assert.Equal(room.maptype, replay.MapType);
+            Assert.Equal(room.mapAsset, replay.MapAsset);
+            Assert.Contains("Gerald", replay.Players.Select(player => player.Name));
+            Assert.DoesNotContain("Exception", run.Log);
         }
 
         [Fact]

@@ -42,6 +42,7 @@ namespace Game.Tests
             Assert.Contains("NewsMenu/PlayButton dfButton", afterQuit);
             Assert.Contains("Header/PlayerNameLabel dfLabel Gerald", afterQuit);
             Assert.DoesNotContain("GameLayout/", afterQuit);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 }
