@@ -1,9 +1,11 @@
+using System.Linq;
 using Assets._Controllable.BasicEntity;
 using UnityEngine;
 
 /// <summary>
 /// Master rules of a unit that walks: it walks toward its move target, or toward its attack target
-/// until it is in range, at its move speed, and carries out slides, binds and flights.
+/// until it is in range, at its move speed along the A* path, and carries out slides, binds and
+/// flights.
 /// </summary>
 public abstract class MoverMasterController : AttackerMasterController
 {
@@ -88,6 +90,12 @@ public abstract class MoverMasterController : AttackerMasterController
 		if (Mover.AttackTarget != null && Mover.HasInAttackRange(Mover.AttackTarget))
 			return;
 
+		if (delta.magnitude > arriveDistance)
+		{
+			delta = NextCorner(target) - Mover.Position;
+			delta.y = 0;
+		}
+		// At the target, or as near as the walkable ground lets it come.
 		if (delta.magnitude <= arriveDistance)
 		{
 			if (Mover.State == EntityState.Run)
@@ -105,6 +113,37 @@ public abstract class MoverMasterController : AttackerMasterController
 		if (Mover.State != EntityState.Run)
 			Mover.State = EntityState.Run;
 	}
+
+	/// <summary>
+	/// The next corner of the A* path to the target (Mover.PredictedPath, without the unit's own
+	/// place), searched again when the target moves; a corner reached is dropped. Without a walkable
+	/// way, the unit walks straight to the target.
+	/// </summary>
+	private Vector3 NextCorner(Vector3 target)
+	{
+		Vector3[] path = Mover.PredictedPath;
+		if (path == null || path.Length == 0 || (target - pathTarget).sqrMagnitude > arriveDistance * arriveDistance)
+		{
+			pathTarget = target;
+			path = new[] { target };
+			if (AstarPath.active != null)
+			{
+				Pathfinding.ABPath search = Pathfinding.ABPath.Construct(Mover.Position, target);
+				AstarPath.StartPath(search);
+				AstarPath.WaitForPath(search);
+				if (!search.error)
+					path = search.vectorPath.GetRange(1, search.vectorPath.Count - 1).ToArray();
+			}
+			Mover.PredictedPath = path;
+		}
+		Vector3 corner = path[0] - Mover.Position;
+		corner.y = 0;
+		if (path.Length > 1 && corner.magnitude <= arriveDistance)
+			Mover.PredictedPath = path = path.Skip(1).ToArray();
+		return path[0];
+	}
+
+	private Vector3 pathTarget;
 
 	public override void SlideToPosition(Vector3 pos, float slideTime = 0.5f)
 	{

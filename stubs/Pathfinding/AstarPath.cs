@@ -1,4 +1,7 @@
-// Stand-in for AstarPath (A* Pathfinding Project): one flat grid graph of 1x1 cells on the ground plane (y = 0), every cell walkable until a graph update changes it.
+// Stand-in for AstarPath (A* Pathfinding Project): one flat grid graph of 1x1 cells on the ground
+// plane (y = 0), every cell walkable until a graph update changes it. A path is searched at once,
+// by A* over each cell's eight neighbours (no corner cut), and kept as its corners only: a
+// straight stretch over walkable ground is one segment.
 using System.Collections.Generic;
 using Pathfinding;
 using UnityEngine;
@@ -93,9 +96,136 @@ public class AstarPath : MonoBehaviour
         }
     }
 
+    /// <summary>How many cells a search looks at before it gives up (error).</summary>
+    private const int maxSearchedCells = 20000;
+
+    /// <summary>Searches the path (ABPath) at once on the active graph.</summary>
+    public static void StartPath(Path p)
+    {
+        active.Search((ABPath)p);
+    }
+
+    /// <summary>The stand-in's search is done when StartPath returns.</summary>
+    public static void WaitForPath(Path p)
+    {
+    }
+
+    private void Search(ABPath p)
+    {
+        p.vectorPath.Clear();
+        p.error = false;
+        Vector3 start = new Vector3(p.startPoint.x, 0f, p.startPoint.z);
+        Vector3 end = new Vector3(p.endPoint.x, 0f, p.endPoint.z);
+        if (IsClear(start, end))
+        {
+            p.vectorPath.Add(start);
+            p.vectorPath.Add(end);
+            return;
+        }
+        NNInfo goal = GetNearest(end);
+        if (goal.node == null)
+        {
+            p.error = true;
+            return;
+        }
+        end = goal.clampedPosition;
+        long first = Key(Mathf.FloorToInt(start.x), Mathf.FloorToInt(start.z));
+        long last = Key(Mathf.FloorToInt(end.x), Mathf.FloorToInt(end.z));
+        var cost = new Dictionary<long, float> { { first, 0f } };
+        var from = new Dictionary<long, long>();
+        var open = new SortedSet<KeyValuePair<float, long>>(Comparer<KeyValuePair<float, long>>.Create((a, b) => a.Key != b.Key ? a.Key.CompareTo(b.Key) : a.Value.CompareTo(b.Value)));
+        open.Add(new KeyValuePair<float, long>(0f, first));
+        while (open.Count > 0 && cost.Count < maxSearchedCells)
+        {
+            long cell = open.Min.Value;
+            open.Remove(open.Min);
+            if (cell == last)
+            {
+                p.vectorPath.AddRange(Corners(start, end, cell, first, from));
+                return;
+            }
+            int cx = (int)(cell >> 32), cz = (int)(uint)cell;
+            for (int dx = -1; dx <= 1; dx++)
+            {
+                for (int dz = -1; dz <= 1; dz++)
+                {
+                    if ((dx == 0 && dz == 0) || !GetNode(cx + dx, cz + dz).Walkable || !GetNode(cx + dx, cz).Walkable || !GetNode(cx, cz + dz).Walkable)
+                    {
+                        continue;
+                    }
+                    long next = Key(cx + dx, cz + dz);
+                    float nextCost = cost[cell] + (dx != 0 && dz != 0 ? 1.4142f : 1f);
+                    float known;
+                    if (cost.TryGetValue(next, out known))
+                    {
+                        if (known <= nextCost)
+                        {
+                            continue;
+                        }
+                        open.Remove(new KeyValuePair<float, long>(known + Distance(next, last), next));
+                    }
+                    cost[next] = nextCost;
+                    from[next] = cell;
+                    open.Add(new KeyValuePair<float, long>(nextCost + Distance(next, last), next));
+                }
+            }
+        }
+        p.error = true;
+    }
+
+    /// <summary>The cells' centres from the start to the end, with each corner that a straight walkable line can skip left out.</summary>
+    private List<Vector3> Corners(Vector3 start, Vector3 end, long cell, long first, Dictionary<long, long> from)
+    {
+        var points = new List<Vector3> { end };
+        for (; cell != first; cell = from[cell])
+        {
+            points.Add(GetNode((int)(cell >> 32), (int)(uint)cell).position);
+        }
+        points.Add(start);
+        points.Reverse();
+        var corners = new List<Vector3> { start };
+        for (int i = 0; i < points.Count - 1;)
+        {
+            int j = points.Count - 1;
+            while (j > i + 1 && !IsClear(points[i], points[j]))
+            {
+                j--;
+            }
+            corners.Add(points[j]);
+            i = j;
+        }
+        return corners;
+    }
+
+    /// <summary>Whether every cell a straight line crosses (looked at every quarter cell) is walkable.</summary>
+    private bool IsClear(Vector3 a, Vector3 b)
+    {
+        int steps = Mathf.CeilToInt(Vector3.Distance(a, b) * 4f);
+        for (int i = 0; i <= steps; i++)
+        {
+            Vector3 point = steps == 0 ? a : Vector3.Lerp(a, b, i / (float)steps);
+            if (!GetNode(Mathf.FloorToInt(point.x), Mathf.FloorToInt(point.z)).Walkable)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    private float Distance(long a, long b)
+    {
+        int ax = (int)(a >> 32), az = (int)(uint)a, bx = (int)(b >> 32), bz = (int)(uint)b;
+        return Mathf.Sqrt((ax - bx) * (ax - bx) + (az - bz) * (az - bz));
+    }
+
+    private static long Key(int x, int z)
+    {
+        return ((long)x << 32) ^ (uint)z;
+    }
+
     private GraphNode GetNode(int x, int z)
     {
-        long key = ((long)x << 32) ^ (uint)z;
+        long key = Key(x, z);
         GraphNode node;
         if (!nodes.TryGetValue(key, out node))
         {

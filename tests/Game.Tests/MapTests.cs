@@ -106,6 +106,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHeroWalksAroundGroundThatIsNotWalkableAndStopsWhereTheWalkableGroundEnds()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero me = Duel()[0];
+            Vector3 start = me.Position, target = start + new Vector3(8f, 0f, 0f);
+            var wall = new Bounds(new Vector3(start.x + 4f, 0f, start.z), new Vector3(1f, 2f, 9f));
+            AstarPath.active.UpdateGraphs(new Pathfinding.GraphUpdateObject(wall) { modifyWalkability = true, setWalkability = false });
+
+            PlayerManager.InputDispatcher.MoveToPositionOnMap(target);
+            bool crossed = false;
+            for (int frame = 0; frame < 180; frame++)
+            {
+                run.Play("frames 1");
+                Vector3 ground = new Vector3(me.Position.x, 0f, me.Position.z);
+                crossed |= (AstarPath.active.GetNearest(ground).clampedPosition - ground).sqrMagnitude > 0.0001f;
+            }
+            Vector3 around = me.Position;
+            PlayerManager.InputDispatcher.MoveToPositionOnMap(wall.center);
+            run.Play("wait 3");
+
+            Assert.False(crossed);
+            Assert.Equal(target.x, around.x, 0.2f);
+            Assert.Equal(target.z, around.z, 0.2f);
+            Assert.Equal(EntityState.Idle, me.State);
+            Assert.InRange(Mathf.Abs(me.Position.x - wall.center.x), 0.4f, 1.1f);
+        }
+
+        [Fact]
         public void ATowerIsOpenToAttackOnceItsPrerequisiteFallsAndTurnsOnAHeroThatHitsAnAllyHero()
         {
             if (InProcessRun.Elsewhere(this))
