@@ -38,6 +38,17 @@ internal class MinionSlaveController : MoverSlaveController {
         base.Initialize();
     }
 
+    /// <summary>
+    /// A dead minion's copy goes back to its pool once its body has been hidden, as on the master.
+    /// </summary>
+    protected override void Update() {
+        if (isInitialized && this.Minion != null && this.Minion.State == EntityState.Dead && Time.time - this.Minion.LastStateChangeTime > this.Minion.LocalEntity.deadHidingEnd) {
+            PersistentSingleton<PoolForEnTities>.instance.PutBack(this.Minion.LocalEntity);
+            return;
+        }
+        base.Update();
+    }
+
     public override void Respawn(Vector3 pos) {
         base.Respawn(pos);
     }

@@ -106,6 +106,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMinionsCopyFromTheGameMasterLeavesOnceItHasDiedAndItsBodyIsHidden()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Minion copy = MinionManager.instance.SpawnRemoteMinion(new ExitGames.Client.Photon.Hashtable { { (byte)0, "MinionMeleeWest" },
+                { (byte)1, Vector3.zero }, { (byte)2, Quaternion.identity }, { (byte)3, (byte)Team.West }, { (byte)4, (byte)Assets._Maps.Lane.Middle }, { (byte)5, 900000 } });
+            run.Play("wait 1");
+            bool alive = All<Minion>().Contains(copy);
+            copy.State = EntityState.Dead;
+            string dying = run.Play("wait 2", "objects MinionMeleeWest");
+            string gone = run.Play("wait 2", "objects MinionMeleeWest");
+
+            Assert.True(alive);
+            Assert.Contains("MinionMeleeWest(Clone) (0.0, 0.0, 0.0)", dying);
+            Assert.DoesNotContain("MinionMeleeWest(Clone)", gone);
+        }
+
+        [Fact]
         public void AHeroWalksAroundGroundThatIsNotWalkableAndStopsWhereTheWalkableGroundEnds()
         {
             if (InProcessRun.Elsewhere(this))

@@ -94,7 +94,7 @@ namespace Game.Tests
             ApproachTheEnemyTower();
             string hit = game.Ask("wait 2", "screen");
             double[] hero = Hero();
-            string bomb = game.Ask("key S", "mouse " + Pointer(-hero[0], 20 * -side - hero[2]), "mousedown 0", "frames 1", "mouseup 0", "frames 4", "screen");
+            string bomb = game.Ask("key S", "mouse " + Pointer(-hero[0], 20 * -side - hero[2]), "mousedown 0", "frames 1", "mouseup 0", "wait 1", "screen");
             string potion = game.Ask("key A", "frames 2", "screen");
             string dead = WaitFor("HudRespawn/counterLabel", 20);
             string respawned = WaitFor("HudPlayer/hpText dfLabel " + MaxLife(dead) + "/" + MaxLife(dead), 20);
