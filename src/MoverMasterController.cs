@@ -130,7 +130,6 @@ public abstract class MoverMasterController : AttackerMasterController
 			{
 				Pathfinding.ABPath search = Pathfinding.ABPath.Construct(Mover.Position, target);
 				AstarPath.StartPath(search);
-				AstarPath.WaitForPath(search);
 				if (!search.error)
 					path = search.vectorPath.GetRange(1, search.vectorPath.Count - 1).ToArray();
 			}

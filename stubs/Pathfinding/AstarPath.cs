@@ -99,15 +99,10 @@ public class AstarPath : MonoBehaviour
     /// <summary>How many cells a search looks at before it gives up (error).</summary>
     private const int maxSearchedCells = 20000;
 
-    /// <summary>Searches the path (ABPath) at once on the active graph.</summary>
+    /// <summary>Searches the path (ABPath) on the active graph; it is done when this returns.</summary>
     public static void StartPath(Path p)
     {
         active.Search((ABPath)p);
-    }
-
-    /// <summary>The stand-in's search is done when StartPath returns.</summary>
-    public static void WaitForPath(Path p)
-    {
     }
 
     private void Search(ABPath p)
