@@ -542,7 +542,14 @@ public class ConnectingDBState : GameState
     }
 
     //Util
-    private IGameState GoToNextState(){ return GameStateManager.GoToState(GameStateType.MainMenu); }
+    private IGameState GoToNextState(){
+        // The first run offers the tutorial; UITutorial keeps the player's choice and goes on.
+        if (!GalmetecPrefs.HasKey(PrefsKeys.TutorialShown)) {
+            UITutorial.instance.BringIn();
+            return null;
+        }
+        return GameStateManager.GoToState(GameStateType.MainMenu);
+    }
 
     /// <summary>
     /// The value must not be null; it is read for its length before the loop. Only '/', '\' and '"'

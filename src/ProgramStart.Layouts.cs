@@ -109,7 +109,7 @@ public static partial class ProgramStart
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");
         FriendsMenus(main, friends);
         View<UICredits>(main, "Credits");
-        View<UITutorial>(main, "Tutorial");
+        TutorialsMenu(playMenu, View<UITutorial>(menus, "Tutorial"));
         View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");
 
         news.PlayButton = MenuButton<UIPlayMenuButton>(news.gameObject, "PlayButton", playMenu);
@@ -293,6 +293,7 @@ public static partial class ProgramStart
         View<HUDUnits>(root, "HUDUnits");
         View<HUDResults>(root, "HUDResults");
         View<HUDSkillTooltip>(root, "HUDSkillTooltip");
+        CameraToggle(root);
         FillControls(root, SharedViews);
         GameLayoutRows(root);
 

@@ -121,8 +121,7 @@ public static partial class ProgramStart
         new GameObject("InAppPurchaseManager").AddComponent<InAppPurchaseManager>();
         new GameObject("ShopManager").AddComponent<Assets._Shop.ShopManager>();
         new GameObject("AchievementManager").AddComponent<Assets._Data.Unlocks.AchievementManager>();
-        new GameObject("TutorialManager").AddComponent<TutorialManager>();
-        new GameObject("TutorialParticlesContainer").AddComponent<TutorialParticlesContainer>();
+        TutorialParts();
         new GameObject("UIColors").AddComponent<UIColors>();
         new GameObject("SkillManager").AddComponent<SkillManager>();
         // Lives on through the games: the game layout made before a map loads listens to it.

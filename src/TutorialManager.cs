@@ -85,10 +85,12 @@ public class TutorialManager : Singleton<TutorialManager>
         tutorialOnGameStartClasses.Add(typeof(TutorialOnNearConquest));
         tutorialOnGameStartClasses.Add(typeof(TutorialOnAfterConquesting));
         tutorialOnGameStartClasses.Add(typeof(TutorialOnTooltipPointsHide));
+        tutorialOnGameStartClasses.Add(typeof(TutorialOnTooltipMapHide));
         tutorialOnGameStartClasses.Add(typeof(TutorialOnNearEnemy));
         tutorialOnGameStartClasses.Add(typeof(TutorialOnBattleEnd));
         tutorialOnGameStartClasses.Add(typeof(TutorialOnDeath));
         tutorialOnGameStartClasses.Add(typeof(TutorialInGameShopBuy));
+        tutorialOnGameStartClasses.Add(typeof(TutorialOnGameEnd));
 
         // Game-start tutorials are rebuilt on every game start event.
         GameManager.instance.onGameStartEvent += OnGameStart;
@@ -100,6 +102,7 @@ public class TutorialManager : Singleton<TutorialManager>
         tutorialOnLevelLoadClasses.Add(typeof(TutorialCharacterInventory));
         tutorialOnLevelLoadClasses.Add(typeof(TutorialCharacterProfileSelection));
         tutorialOnLevelLoadClasses.Add(typeof(TutorialRoomLobby));
+        tutorialOnLevelLoadClasses.Add(typeof(TutorialBombNPotion));
 
         AddTutorialBotsDifficultySetter();
     }

@@ -42,6 +42,26 @@ public class dfControl : MonoBehaviour
     public event PropertyChangedEventHandler<dfLanguageCode> Localized;
     public event PropertyChangedEventHandler<Vector2> SizeChanged;
 
+    /// <summary>
+    /// Daikon Forge keeps a box collider on each control for its mouse picking; here it is made
+    /// the first time the code asks for it, the control's box, a trigger that the world's
+    /// raycasts pass through.
+    /// </summary>
+    public new Collider collider
+    {
+        get
+        {
+            Collider box = GetComponent<Collider>();
+            if (box != null)
+                return box;
+            var made = gameObject.AddComponent<BoxCollider>();
+            made.isTrigger = true;
+            made.center = new Vector3(size.x / 2f, -size.y / 2f);
+            made.size = new Vector3(size.x, size.y);
+            return made;
+        }
+    }
+
     public dfControl Parent
     {
         get

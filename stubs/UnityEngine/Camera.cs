@@ -39,6 +39,21 @@ namespace UnityEngine
                 .Where(c => c.enabled);
         }
 
+        /// <summary>
+        /// Whether an enabled camera that draws the layer has the point inside its view, between
+        /// its clip planes: what a renderer's isVisible tells.
+        /// </summary>
+        internal static bool AnySees(Vector3 point, int layer)
+        {
+            foreach (Camera c in AllEnabled())
+            {
+                Vector3 v = c.WorldToViewportPoint(point);
+                if ((c.cullingMask & (1 << layer)) != 0 && v.z >= c.nearClipPlane && v.z <= c.farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f)
+                    return true;
+            }
+            return false;
+        }
+
         public bool isOrthoGraphic
         {
             get { return orthographic; }

@@ -13,7 +13,8 @@ namespace UnityEngine
 
         [field: SerializeField]
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return false; } }
+        // Seen by a camera: its bounds' centre is in the view of an enabled camera.
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy && Camera.AnySees(bounds.center, gameObject.layer); } }
 
         public Bounds bounds
         {

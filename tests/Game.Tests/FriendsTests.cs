@@ -22,7 +22,7 @@ namespace Game.Tests
     /// </summary>
     public class FriendsTests
     {
-        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1" };
 
         [Fact]
         public void FromTheStartTheRefusedConnectionLeavesTheFriendsListsEmptyWithoutAnException()

@@ -61,7 +61,7 @@ namespace Game.Tests
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            run.Play("wait 3", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 6", "click NewsMenu/PlayButton", "wait 1",
+            run.Play("wait 3", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 6", "click Tutorial/veteranButton", "wait 1", "click NewsMenu/PlayButton", "wait 1",
                 "click PlayMenu/CreateGameButton", "wait 1", "click CreateGame/playGameButton", "wait 2");
             int untilStart = RoomLobbyLogic.instance.MilisecondsToStartGame;
             PhotonGame other = Joined(run, NetworkManager.instance.CurrentRoom.idName);

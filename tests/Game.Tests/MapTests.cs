@@ -20,7 +20,7 @@ namespace Game.Tests
     {
         static string[] Practice(string difficulty, string map = null)
         {
-            var commands = new List<string> { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10",
+            var commands = new List<string> { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1",
                 "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2" };
             if (map != null)
                 commands.AddRange(new[] { "click MapsContainer/" + map + "/Button", "wait 1" });

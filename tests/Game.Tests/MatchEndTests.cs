@@ -17,7 +17,7 @@ namespace Game.Tests
     /// </summary>
     public class MatchEndTests
     {
-        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1" };
 
         static readonly string[] Practice = { "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2",
             "click OfflinePlay/playGameButton", "wait 3", "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 12" };

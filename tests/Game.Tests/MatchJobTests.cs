@@ -5,7 +5,7 @@ namespace Game.Tests
     /// <summary>The match path, from the program's start, as a player drives it: a practice game against the map's managers.</summary>
     public class MatchJobTests
     {
-        static readonly string[] ToLobby = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10",
+        static readonly string[] ToLobby = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1",
             "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2", "click OfflinePlay/playGameButton", "wait 3",
             "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1" };
 

@@ -5,7 +5,7 @@ namespace Game.Tests
     /// <summary>The out-of-game jobs, from the program's start, as a player drives them.</summary>
     public class MenuJobTests
     {
-        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1" };
 
         [Fact]
         public void ANewPlayerLogsInWithANameAndReachesTheMainMenuWithTheProfileInTheHeader()
@@ -24,7 +24,7 @@ namespace Game.Tests
         public void ARefusedNameShowsItsMessageAndTheNextNameKeepsTheSameAccount()
         {
             string output = GameRun.Play("wait 30", "type Login/textFieldUsernameMobile ab", "click Login/buttonOK", "wait 5", "screen",
-                "click Dialog/ButtonCenter", "wait 2", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "screen");
+                "click Dialog/ButtonCenter", "wait 2", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1", "screen");
 
             Assert.Contains("Dialog/TextMessage dfLabel The name is too short.", output);
             Assert.Contains("Header/PlayerNameLabel dfLabel Gerald", output);

@@ -16,7 +16,7 @@ namespace Game.Tests
     /// </summary>
     public class OnlineJobTests
     {
-        static readonly string[] ToPvp = { "wait 3", "type Login/textFieldUsernameMobile NAME", "click Login/buttonOK", "wait 6",
+        static readonly string[] ToPvp = { "wait 3", "type Login/textFieldUsernameMobile NAME", "click Login/buttonOK", "wait 6", "click Tutorial/veteranButton", "wait 1",
             "click NewsMenu/PlayButton", "wait 1", "click PlayMenu/PVPButton", "wait 1" };
 
         static string[] As(string name, string[] commands)
@@ -163,7 +163,7 @@ namespace Game.Tests
             System.IO.File.Delete(prefs);
         }
     
-        static readonly string[] ToPlayMenu = { "wait 3", "type Login/textFieldUsernameMobile NAME", "click Login/buttonOK", "wait 6",
+        static readonly string[] ToPlayMenu = { "wait 3", "type Login/textFieldUsernameMobile NAME", "click Login/buttonOK", "wait 6", "click Tutorial/veteranButton", "wait 1",
             "click NewsMenu/PlayButton", "wait 1" };
 
         [Fact]

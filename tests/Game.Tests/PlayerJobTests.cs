@@ -20,7 +20,7 @@ namespace Game.Tests
 
         public PlayerJobTests()
         {
-            game = new GameSession("wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10");
+            game = new GameSession("wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1");
             game.Ask(Console("nobots"));
             started = game.Ask(new[] { "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2", "click OfflinePlay/playGameButton",
                 "wait 3", "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 10" }

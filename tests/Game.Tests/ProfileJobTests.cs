@@ -11,7 +11,7 @@ namespace Game.Tests
     /// </summary>
     public class ProfileJobTests
     {
-        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1" };
 
         /// <summary>The shop's redeem page gives the sword, the boots, a potion and a bomb; the shop stays open.</summary>
         static readonly string[] RedeemStarterItems = { "click NewsMenu/ShopButton", "wait 2", "click TabStrip/RedeemTab", "wait 1",

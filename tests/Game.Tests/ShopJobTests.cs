@@ -5,7 +5,7 @@ namespace Game.Tests
     /// <summary>The shop's jobs, from the program's start, as a player drives them.</summary>
     public class ShopJobTests
     {
-        static readonly string[] LogInAndOpenTheShop = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10",
+        static readonly string[] LogInAndOpenTheShop = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1",
             "click NewsMenu/ShopButton", "wait 2" };
 
         [Fact]

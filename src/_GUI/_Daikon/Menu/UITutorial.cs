@@ -33,9 +33,12 @@ namespace _GUI._Daikon.Menu
             base.Show();
             
             //don't allow to start beginner without online
-            beginnerButton.Disable();
+            if (ServiceManager.ServiceCrash || NetworkManager.isOfflineMode)
+                beginnerButton.Disable();
+            else
+                beginnerButton.Enable();
             
-            // Pad focus goes to the veteran button because the beginner button is disabled.
+            // Pad focus goes to the veteran button.
             FocusTutorialButton();
         }
 
