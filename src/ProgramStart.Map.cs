@@ -89,7 +89,10 @@ public static partial class ProgramStart
         EntitySpawnerOf(lanes, chests);
 
         if (mode == GameMode.Classic)
+        {
             ConquestPoints();
+            ConquestTeleports();
+        }
         if (mode == GameMode.CaptureTheFlag)
             TestArenaPlacements(towers);
 

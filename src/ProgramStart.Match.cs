@@ -151,6 +151,7 @@ public static partial class ProgramStart
         hero.AddComponent<Assets._Controller.Dispatcher.HeroInputLocalDispatcher>();
         hero.AddComponent<Assets._Controller.Dispatcher.HeroInputNetworkDispatcher>();
         MainRendererOf(hero);
+        HeroVoice(hero);
         HeroParts(hero.GetComponent<Hero>());
         return hero;
     }

@@ -107,6 +107,7 @@ public static partial class ProgramStart
         package.stacks = new StackEffect[stacks];
         for (int i = 0; i < stacks; i++)
             package.stacks[i] = Child(package.gameObject, name + "Stack" + i).AddComponent<StackEffect>();
+        SkillSounds(package);
         return package;
     }
 

@@ -14,7 +14,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The map's world in a practice match with bots, from the program's start: minion waves,
-    /// towers, conquest points, kill rewards and the bots, and the rules they rest on.
+    /// towers, conquest points and the teleports to them, kill rewards and the bots, and the
+    /// rules they rest on.
     /// </summary>
     public class MapTests
     {
@@ -215,6 +216,34 @@ namespace Game.Tests
             Assert.Equal(me.EntityTeam, point.LastCaptureTeam);
             Assert.True(point.IsLocked);
             Assert.Equal(0f, point.CaptureProgress);
+        }
+
+        [Fact]
+        public void ATeamsTeleportSendsAHeroOnItToTheConquestPointItsTeamCapturedAndShowsItIsActive()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(Practice("Easy"));
+            Hero me = Duel()[0];
+            ConquestPoint point = Named<ConquestPoint>("ConquestPointLeft");
+            ConquestTransportTeleport teleport = Named<ConquestTransportTeleport>("ConquestTeleport" + me.EntityTeam);
+            me.FixedPosition = teleport.transform.position;
+            run.Play("wait 2");
+            Assert.Equal(teleport.transform.position.z, me.Position.z, 1);
+
+            me.FixedPosition = point.Position;
+            run.Play("wait 75");
+            Assert.Equal(me.EntityTeam, point.LastCaptureTeam);
+            me.FixedPosition = teleport.transform.position;
+            // The teleport looks for its units once a second; on the point the hero may at once
+            // walk to fight.
+            for (int frame = 0; frame < 40 && me.Position == teleport.transform.position; frame++)
+                run.Play("frames 1");
+            Vector3 offset = me.Position - point.Position;
+            Assert.InRange(new Vector2(offset.x, offset.z).magnitude, 0f, 0.5f);
+            Assert.True(teleport.transform.Find("TeleportActive").gameObject.activeSelf);
+            Assert.DoesNotContain("Exception", run.Log);
         }
 
         [Fact]

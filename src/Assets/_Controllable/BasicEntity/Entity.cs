@@ -123,7 +123,8 @@ namespace Assets._Controllable.BasicEntity
 			if (mainRendererComponent == null)
 				mainRendererComponent = GetComponentInChildren<MainRenderer>();
 			renderers = GetComponentsInChildren<Renderer>();
-			audioEntity = GetComponent(typeof(IAudioEntity)) as IAudioEntity;
+			// The entity's sounds: its own component, or the audio object under it (a hero's voice).
+			audioEntity = gameObject.GetComponentInChildren(typeof(IAudioEntity)) as IAudioEntity;
 		}
 
 		/// <summary>
@@ -178,6 +179,10 @@ namespace Assets._Controllable.BasicEntity
 			if (!postInitDone)
 			{
 				postInitDone = true;
+				// An audio object under the entity plays for it once it is handed the entity.
+				AudioEntity voice = audioEntity as AudioEntity;
+				if (voice != null && voice.gameObject != gameObject)
+					voice.SetTargetEntity(this);
 				PostInitOnce();
 			}
 			if (DataPackageManager.instance != null && initValues != null && !string.IsNullOrEmpty(initValues.dataPackage))
