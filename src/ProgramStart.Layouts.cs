@@ -138,6 +138,7 @@ public static partial class ProgramStart
         };
         layout.MenuFonts = new System.Collections.Generic.List<dfFont>();
         FillControls(root, SharedViews);
+        PracticeOptions(practice);
         SummaryRows(summary.westTeamPanel, summary.eastTeamPanel, summary.westTeam, summary.eastTeam);
         summary.RewardDialog.PlunderItemTexture.Material = TintMaterial();
         summary.RewardDialog.MysteriousChestItemTexture.Material = TintMaterial();

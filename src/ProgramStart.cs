@@ -107,6 +107,7 @@ public static partial class ProgramStart
         // Started before the network, which it sets up as the headless master.
         HeadlessMaster();
         new GameObject("NetworkManager").AddComponent<NetworkManager>();
+        NetworkParts();
         new GameObject("ServiceManager").AddComponent<ServiceManager>();
         new GameObject("PlayerManager").AddComponent<Assets._Manager.PlayerManager>().prefab = ((GameObject)Resources.Load(HeroPrefabName)).GetComponent<Hero>();
         new GameObject("InitDataManager").AddComponent<InitDataManager>().LoadInitType = LoadInitDataType.JsonWWW;

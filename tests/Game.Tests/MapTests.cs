@@ -24,7 +24,7 @@ namespace Game.Tests
                 "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2" };
             if (map != null)
                 commands.AddRange(new[] { "click MapsContainer/" + map + "/Button", "wait 1" });
-            commands.AddRange(new[] { "click OfflinePlay/" + difficulty + "BotsCheckbox", "click OfflinePlay/playGameButton", "wait 3",
+            commands.AddRange(new[] { "click optionsContainer/" + difficulty + "Bots", "click OfflinePlay/playGameButton", "wait 3",
                 "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 1" });
             return commands.ToArray();
         }
