@@ -76,6 +76,7 @@ public static partial class ProgramStart
         var news = View<UINewsMenu>(main, "NewsMenu");
         mainMenu.InitialChild = news;
         news.LeaderboardsButton = Control<dfButton>(news.gameObject, "LeaderboardsButton");
+        // The two news beside the menu: its two NewsItem fields are made by FillControls.
         View<NewsOverlay>(main, "NewsOverlay");
 
         var playMenu = View<UIPlayMenu>(main, "PlayMenu");
@@ -108,7 +109,8 @@ public static partial class ProgramStart
         settings.soundsSlider.gameObject.AddComponent<ControlNavigation>();
         var friends = View<UIFriendsMenu>(main, "FriendsMenu");
         FriendsMenus(main, friends);
-        View<UICredits>(main, "Credits");
+        // The credits, brought in by their button in the settings menu.
+        MenuButton<UIMenuButton>(settings.gameObject, "CreditsButton", View<UICredits>(main, "Credits"));
         View<UITutorial>(main, "Tutorial");
         View<_GUI._Daikon.Menu.BattleTV.UITutorialMenu>(main, "TutorialMenu");
 
@@ -192,7 +194,9 @@ public static partial class ProgramStart
     /// The shop: the hero list in a frame of its own (the code hides and shows the list's
     /// parent), the tab strip and, beside it, its pages in the same order (the code opens the
     /// heroes at tab 1 and the armors at tab 2), each page a panel holding its shop page, and the
-    /// two hero ribbons the hero panel takes.
+    /// two hero ribbons the hero panel takes. The panels' skin pages are the PageBuyHero kinds
+    /// (PageBuyHeroOwnership, and the PageBuyHeroItem kinds for armors and weapons); the heroes
+    /// panel's PageHeroStatistics is made for its field.
     /// </summary>
     static UIShopMenu ShopMenu(GameObject parent)
     {

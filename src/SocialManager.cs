@@ -117,6 +117,21 @@ public class SocialManager : PersistentSingleton<SocialManager>
         });
     }
 
+    /// <summary>
+    /// The achievements count their steps (a win each); the count done so far is the progress
+    /// sent. Nothing is sent while nobody is signed in.
+    /// </summary>
+    public void ReportProgress(string achievementId, int steps)
+    {
+        if (!IsLoggedIn)
+            return;
+        Social.ReportProgress(achievementId, steps, delegate(bool success)
+        {
+            if (!success)
+                Debug.LogWarning("Progress not reported to " + achievementId);
+        });
+    }
+
     public void ShowAchievementsUI()
     {
         if (IsLoggedIn)

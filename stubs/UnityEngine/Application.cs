@@ -15,7 +15,17 @@ namespace UnityEngine
 
         public static int loadedLevel { get; internal set; }
         public static string loadedLevelName { get; internal set; }
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+        static RuntimePlatform runningOn = RuntimePlatform.WindowsPlayer;
+
+        /// <summary>A Windows player, unless a test's own call (RunOn) names another device.</summary>
+        public static RuntimePlatform platform { get { return runningOn; } }
+
+        /// <summary>Test-only: the device the program runs on from now. Nothing in src/ or host/ calls it.</summary>
+        public static void RunOn(RuntimePlatform device)
+        {
+            runningOn = device;
+        }
+
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool runInBackground { get; set; }

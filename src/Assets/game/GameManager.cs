@@ -283,6 +283,12 @@ namespace Assets.game {
 
             GameStateManager.GoToState(GameStateType.AfterGame);
 
+            // The achievements are the local player's: a copy without its own hero (the headless
+            // master, a spectator) has none.
+            if (PlayerManager.instance.LocalHero != null) {
+                AddEndGameAchievements(winner);
+            }
+
             if (onGameEndEvent != null) {
                 onGameEndEvent(winner, NetworkManager.instance.ServerTimeInSeconds - gameStartTime);
             }
