@@ -132,6 +132,12 @@ namespace Host
                 case "mouseup":
                     Input.KeyUp(KeyCode.Mouse0 + int.Parse(rest));
                     return true;
+                case "axis":
+                    {
+                        var axis = rest.Split(' ');
+                        Input.SetAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture));
+                        return true;
+                    }
                 case "objects":
                     foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.Contains(rest)))
                         output.WriteLine(PathOf(go.transform) + " " + go.transform.position);

@@ -107,18 +107,19 @@ public class PadController : InputController
 	{
 		switch (button)
 		{
+			// A stick pushed up reads a negative Y, as the calibration and the free-fly camera take it.
 			case ControllerButtons.LEFTSTICK_UP:
-				return getAnalog(ControllerAnalogs.LEFTY) > buttonThreshold;
-			case ControllerButtons.LEFTSTICK_DOWN:
 				return getAnalog(ControllerAnalogs.LEFTY) < -buttonThreshold;
+			case ControllerButtons.LEFTSTICK_DOWN:
+				return getAnalog(ControllerAnalogs.LEFTY) > buttonThreshold;
 			case ControllerButtons.LEFTSTICK_RIGHT:
 				return getAnalog(ControllerAnalogs.LEFTX) > buttonThreshold;
 			case ControllerButtons.LEFTSTICK_LEFT:
 				return getAnalog(ControllerAnalogs.LEFTX) < -buttonThreshold;
 			case ControllerButtons.RIGHTSTICK_UP:
-				return getAnalog(ControllerAnalogs.RIGHTY) > buttonThreshold;
-			case ControllerButtons.RIGHTSTICK_DOWN:
 				return getAnalog(ControllerAnalogs.RIGHTY) < -buttonThreshold;
+			case ControllerButtons.RIGHTSTICK_DOWN:
+				return getAnalog(ControllerAnalogs.RIGHTY) > buttonThreshold;
 			case ControllerButtons.RIGHTSTICK_RIGHT:
 				return getAnalog(ControllerAnalogs.RIGHTX) > buttonThreshold;
 			case ControllerButtons.RIGHTSTICK_LEFT:
@@ -141,7 +142,7 @@ public class PadController : InputController
 		if (joystick.IsEnabled && InputDispatcher != null && Hero != null && Hero.IsAlive)
 		{
 			Vector2 dir = joystick.Direction;
-			Hero.DirectionOfJoy = new Vector3(dir.x, 0, dir.y);
+			Hero.DirectionOfJoy = new Vector3(dir.x, 0, -dir.y);
 		}
 
 		if (isPressed(ControllerButtons.BUTA))

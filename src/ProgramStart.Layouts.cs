@@ -50,6 +50,7 @@ public static partial class ProgramStart
 
         Bind<UITutorialDialog>(root, "CloseButton", "OnCloseClick");
         Bind<UITutorialDialog>(root, "CloseDontShowButton", "OnCloseDontShow");
+        CommonPadParts(root);
         return root;
     }
 
@@ -169,6 +170,7 @@ public static partial class ProgramStart
         Bind<UISummary>(root, "exitButton", "OnExitButton");
         Bind<UIRewardDialog>(root, "claimButton", "Close");
         RoomLobbyBindings(root);
+        MenuPadParts(root);
         return root;
     }
 

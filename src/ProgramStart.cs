@@ -271,6 +271,7 @@ public static partial class ProgramStart
         camera.AddComponent<Camera>();
         camera.AddComponent<CameraController>();
         camera.AddComponent<SilhouetteController>();
+        FreeFlyCamera(sceneName);
     }
 
     // ---- helpers ----

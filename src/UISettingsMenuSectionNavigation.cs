@@ -191,7 +191,8 @@ public class UISettingsMenuSectionNavigation : UISectionNavigation
 
 			if(Singleton<InputManager>.instance.padController.isPressed(PadController.ControllerButtons.BUTY))
 			{
-				Application.LoadLevel("calibration");				
+				// Over the menu, which CalibrationManager suspends and resumes when it closes.
+				Application.LoadLevelAdditive("calibration");				
 			}
         }
     }

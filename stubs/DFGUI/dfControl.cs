@@ -565,6 +565,6 @@ public class dfControl : MonoBehaviour
     // Host: every visible control in the scene.
     public static IEnumerable<dfControl> HostVisibleControls()
     {
-        return FindObjectsOfType<dfControl>().Where(c => c.IsVisible);
+        return FindObjectsOfType<dfControl>().Where(c => c.IsVisible && (c.GetManager() == null || !c.GetManager().RenderingSuspended));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Daikon Forge GUI's dfGUIManager: the root of a GUI; keeps which control has the
-// focus and the screen size. Nothing is drawn.
+// focus and the screen size. Nothing is drawn; while its rendering is suspended, its controls are
+// not on the screen.
 using UnityEngine;
 
 public class dfGUIManager : MonoBehaviour
@@ -71,11 +72,15 @@ public class dfGUIManager : MonoBehaviour
     {
     }
 
+    public bool RenderingSuspended { get; private set; }
+
     public void SuspendRendering()
     {
+        RenderingSuspended = true;
     }
 
     public void ResumeRendering()
     {
+        RenderingSuspended = false;
     }
 }

@@ -42,6 +42,11 @@ namespace UnityEngine
             Engine.RequestLoad(Engine.SceneName(index), false, null);
         }
 
+        public static void LoadLevelAdditive(string name)
+        {
+            Engine.RequestLoad(name, true, null);
+        }
+
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
             var op = new AsyncOperation();

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Input (Unity engine): fed by the host's key and mouse commands; a key
-// pressed with Press is down for one frame.
+// Stand-in for UnityEngine.Input (Unity engine): fed by the host's key, mouse and axis commands; a
+// key pressed with Press is down for one frame; an axis holds its value until set again, and a
+// gamepad is connected once an axis has been set.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,6 +11,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get { return 0; } }
@@ -22,7 +24,7 @@ namespace UnityEngine
 
         public static string[] GetJoystickNames()
         {
-            return new string[0];
+            return axes.Count > 0 ? new[] { "Gamepad" } : new string[0];
         }
 
         public static bool GetKey(KeyCode key)
@@ -57,11 +59,14 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName)
         {
+            // The keyboard's arrows and WASD drive Horizontal and Vertical, as a pad's stick may.
+            float keys = 0f;
             if (axisName == "Horizontal")
-                return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+                keys = (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
             if (axisName == "Vertical")
-                return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
-            return 0f;
+                keys = (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
+            float value;
+            return keys == 0f && axes.TryGetValue(axisName, out value) ? value : keys;
         }
 
         // ---- fed by the host ----
@@ -69,6 +74,12 @@ namespace UnityEngine
         public static void SetMousePosition(float x, float y)
         {
             mousePosition = new Vector3(x, y, 0f);
+        }
+
+        /// <summary>Holds the axis at value (clamped to -1..1) until set again.</summary>
+        public static void SetAxis(string axisName, float value)
+        {
+            axes[axisName] = Mathf.Clamp(value, -1f, 1f);
         }
 
         public static void KeyDown(KeyCode key)
@@ -105,6 +116,7 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             releaseAfterFrame.Clear();
+            axes.Clear();
             mousePosition = Vector3.zero;
         }
     }
