@@ -174,10 +174,11 @@ namespace Game.Tests
             using (var bruno = OnlineCopy.Host(servers))
             {
                 anna.Send(As("Anna", ToPlayMenu));
-                anna.Send("click PlayMenu/CreateGameButton", "wait 1", "click CreateGame/playGameButton");
                 bruno.Send(As("Bruno", ToPlayMenu));
                 bruno.Send("click PlayMenu/COOPButton", "wait 1", "click COOPMenu/playGameButton");
                 string noServer = bruno.Screen("Dialog/TextMessage");
+                // Made once Bruno's search has ended, so that the search finds no room waiting.
+                anna.Send("click PlayMenu/CreateGameButton", "wait 1", "click CreateGame/playGameButton");
                 bruno.Send("click Dialog/ButtonCenter", "wait 3", "click NewsMenu/PlayButton", "wait 1", "click PlayMenu/JoinGameButton");
                 string rooms = bruno.Screen("GameListItem(Clone)/playerLabel dfLabel test_room");
                 bruno.Send("click JoinGame/joinButton");
