@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void APracticeOptionButtonChoosesTheBotsDifficultyAndAloneShowsItsCircle()
         {
-            using (var game = new GameSession("wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10",
+            using (var game = new GameSession("wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1",
                 "click NewsMenu/PlayButton", "wait 2"))
             {
                 string before = game.Ask("click PlayMenu/PracticeButton", "wait 2", "screen");

@@ -10,7 +10,7 @@ namespace Game.Tests
     /// <summary>The main menu's news, credits and leaderboards, from the program's start, as a player drives them.</summary>
     public class NewsJobTests
     {
-        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1" };
 
         [Fact]
         public void TheNewsShowTheirTextsAndOpenTheTutorialAndTheShopAtTheirHeroAndTheCreditsOpenAndClose()

@@ -7,7 +7,7 @@ namespace Game.Tests
     /// <summary>The gamepad's jobs, from the program's start, with the pad fed by the host's axis command.</summary>
     public class PadJobTests
     {
-        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10" };
+        static readonly string[] LogIn = { "wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1" };
 
         [Fact]
         public void APadConnectingShowsTheSettingsCalibrationHint()
