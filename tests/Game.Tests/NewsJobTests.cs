@@ -21,6 +21,7 @@ namespace Game.Tests
                 string credits = game.Ask("click NewsMenu/SettingsButton", "wait 1", "click SettingsMenu/CreditsButton", "wait 1", "screen");
                 string back = game.Ask("click Navigation/BackButton", "wait 1", "key Escape", "wait 1", "screen");
                 string news = game.Ask("click NewsMenu/FirstNewsButton", "wait 1", "click NewsMenu/SecondNewsButton", "wait 2", "screen");
+                string shop = game.Ask("key Escape", "wait 1", "click NewsMenu/ShopButton", "wait 2", "click RibbonsScrollPanel/HeroRibbon#2", "wait 1", "screen");
 
                 Assert.Contains("NewsOverlay/news1/TopLabel dfLabel Watch the tutorial", menu);
                 Assert.Contains("NewsOverlay/news2/TopLabel dfLabel Silver dragon armor", menu);
@@ -29,7 +30,8 @@ namespace Game.Tests
                 Assert.Contains("NewsMenu/PlayButton dfButton", back);
                 Assert.Contains("Application.OpenURL http://game.example/tutorial", news);
                 Assert.Contains("PanelHeroArmors/SkinPage/Title dfLabel Silver Dragon Scales", news);
-                Assert.DoesNotContain("Exception", menu + credits + back + news);
+                Assert.Contains("PanelHeroOwnership/StatsPage/Title dfLabel Letho of Gulet - Skills", shop);
+                Assert.DoesNotContain("Exception", menu + credits + back + news + shop);
             }
         }
 
