@@ -139,6 +139,9 @@ public class PadController : InputController
 		Poll();
 
 		joystick.Direction = getAnalogVec2(ControllerAnalogs.LEFTX, ControllerAnalogs.LEFTY);
+		// Before the main scene (the updater, its calibration) there is no player to steer.
+		if (Assets._Manager.PlayerManager.instance == null)
+			return;
 		if (joystick.IsEnabled && InputDispatcher != null && Hero != null && Hero.IsAlive)
 		{
 			Vector2 dir = joystick.Direction;

@@ -81,6 +81,9 @@ public static partial class ProgramStart
         Dialog(gui);
         FillControls(gui);
 
+        // Tells the updater whether a gamepad is in use, which sends a first run to calibration.
+        InputManagerObject();
+
         var updater = new GameObject("UpdateManager").AddComponent<UpdateManager>();
         updater.label = label;
         updater.labelSize = labelSize;

@@ -39,6 +39,23 @@ namespace Game.Tests
             Assert.InRange(PlayerPrefs.GetFloat("GUIScale"), 1.02f, 1.03f);
             Assert.DoesNotContain("Exception", run.Log);
         }
+
+        [Fact]
+        public void OnAnAndroidDeviceWithAPadTheUpdaterCalibratesBeforeTheMainScene()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            Application.RunOn(RuntimePlatform.Android);
+            var run = new InProcessRun();
+            string calibrating = run.Play("axis LEFTX 0", "wait 30", "screen");
+            string main = run.Play("axis LEFTY -1", "frames 10", "axis LEFTY 0", "axis BUTA 1", "frames 1", "axis BUTA 0", "wait 10", "screen");
+
+            Assert.Contains("CalibrationGUI/CalibrationContainer dfPanel", calibrating);
+            Assert.Contains("Login/buttonOK dfButton", main);
+            Assert.DoesNotContain("CalibrationGUI", main);
+            Assert.InRange(PlayerPrefs.GetFloat("GUIScale"), 1.02f, 1.03f);
+            Assert.DoesNotContain("Exception", run.Log);
+        }
     }
 
     /// <summary>The free-fly camera's input chain: the sticks' dead zones, then scale, then smoothing; the triggers have no dead zone.</summary>
