@@ -23,6 +23,9 @@ public static partial class ProgramStart
             indicator.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// The camera lock toggle beside the minimap, which the tutorial's steps look up.
+    /// </summary>
     static void CameraToggle(GameObject root)
     {
         var minimap = root.GetComponentsInChildren<HUDMiniMap>(true)[0];
