@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms) behind Game Center and Google Play games: never signed in, unless a test's own call (SignIn) signs a player in; it keeps the scores and achievement progress a signed-in player reports.
+// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms) behind Game Center and Google Play games: never signed in, unless a test's own call (SignIn) signs a player in; it keeps the achievement progress a signed-in player reports.
 using System;
 using System.Collections.Generic;
 
@@ -36,7 +36,6 @@ namespace UnityEngine
         static readonly ILocalUser user = new LocalUser();
         static string signedInId;
         static string signedInName;
-        static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
 
         public static ILocalUser localUser
@@ -54,12 +53,6 @@ namespace UnityEngine
             signedInName = userName;
         }
 
-        /// <summary>The last score each leaderboard received from the signed-in player.</summary>
-        public static IDictionary<string, long> Scores
-        {
-            get { return scores; }
-        }
-
         /// <summary>The last progress each achievement received from the signed-in player.</summary>
         public static IDictionary<string, double> Achievements
         {
@@ -69,14 +62,9 @@ namespace UnityEngine
         /// <summary>How often the leaderboards were shown to the signed-in player.</summary>
         public static int LeaderboardsShown { get; private set; }
 
-        /// <summary>How often the achievements were shown to the signed-in player.</summary>
-        public static int AchievementsShown { get; private set; }
-
-        /// <summary>Only a signed-in player can report; the service keeps the score.</summary>
+        /// <summary>Only a signed-in player can report a score.</summary>
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (user.authenticated)
-                scores[board] = score;
             if (callback != null)
                 callback(user.authenticated);
         }
@@ -94,7 +82,6 @@ namespace UnityEngine
         {
             if (!user.authenticated)
                 return;
-            AchievementsShown++;
             Debug.Log("Social: achievements shown to " + signedInName);
         }
 
