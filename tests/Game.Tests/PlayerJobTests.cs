@@ -93,9 +93,9 @@ namespace Game.Tests
             string bought = game.Ask("click slotsPanel/GreenHealingPotionNormal", "click HUDShop/buyButton", "click slotsPanel/SmallBomb", "click HUDShop/buyButton", "screen");
             ApproachTheEnemyTower();
             string hit = game.Ask("wait 2", "screen");
+            string potion = game.Ask("key A", "frames 2", "screen");
             double[] hero = Hero();
             string bomb = game.Ask("key S", "mouse " + Pointer(-hero[0], 20 * -side - hero[2]), "mousedown 0", "frames 1", "mouseup 0", "wait 1", "screen");
-            string potion = game.Ask("key A", "frames 2", "screen");
             string dead = WaitFor("HudRespawn/counterLabel", 20);
             string respawned = WaitFor("HudPlayer/hpText dfLabel " + MaxLife(dead) + "/" + MaxLife(dead), 20);
 
@@ -107,7 +107,7 @@ namespace Game.Tests
             Assert.DoesNotContain("Consumable1/icon", bomb);
             Assert.True(Life(bomb, "HudTarget/TargetLife") < Life(hit, "HudTarget/TargetLife"));
             Assert.DoesNotContain("Consumable0/icon", potion);
-            Assert.True(Life(potion, "HudPlayer/hpText") > Life(bomb, "HudPlayer/hpText"));
+            Assert.True(Life(potion, "HudPlayer/hpText") > Life(hit, "HudPlayer/hpText"));
             Assert.Contains("HudPlayer/deaths dfLabel 1", dead);
             Assert.Matches("HudRespawn/counterLabel dfLabel [1-8]", dead);
             Assert.DoesNotContain("HudRespawn", respawned);
