@@ -110,6 +110,15 @@ namespace Host
                         Engine.Step();
                         return true;
                     }
+                case "hold":
+                    {
+                        int split = rest.LastIndexOf(' ');
+                        var c = Find(rest.Substring(0, split), output);
+                        if (c != null)
+                            Hold(c, float.Parse(rest.Substring(split + 1), CultureInfo.InvariantCulture));
+                        Engine.Step();
+                        return true;
+                    }
                 case "key":
                     Input.Press(Key(rest));
                     Engine.Step();
@@ -131,6 +140,15 @@ namespace Host
                     return true;
                 case "mouseup":
                     Input.KeyUp(KeyCode.Mouse0 + int.Parse(rest));
+                    return true;
+                case "touchdown":
+                    {
+                        var finger = rest.Split(' ');
+                        Input.TouchDown(int.Parse(finger[0]), float.Parse(finger[1], CultureInfo.InvariantCulture), float.Parse(finger[2], CultureInfo.InvariantCulture));
+                        return true;
+                    }
+                case "touchup":
+                    Input.TouchUp(int.Parse(rest));
                     return true;
                 case "axis":
                     {
@@ -196,6 +214,22 @@ namespace Host
             {
                 Input.KeyUp(KeyCode.Mouse0);
             }
+        }
+
+        /// <summary>
+        /// A long press: the button goes down over the control and stays down, under the pointer,
+        /// for the seconds' frames, then comes up there.
+        /// </summary>
+        static void Hold(dfControl c, float seconds)
+        {
+            PointAt(c);
+            Input.KeyDown(KeyCode.Mouse0);
+            bool pressed = false;
+            Safely(() => pressed = c.HostPress());
+            Frames((int)Math.Round(seconds / Engine.FrameTime));
+            if (pressed)
+                Safely(c.HostRelease);
+            Input.KeyUp(KeyCode.Mouse0);
         }
 
         /// <summary>The pointer over the middle of the control.</summary>

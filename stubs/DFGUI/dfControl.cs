@@ -545,14 +545,27 @@ public class dfControl : MonoBehaviour
     // sent as a message to the scripts on the GameObject and bubbled to the parent controls.
     public void HostClick()
     {
+        if (HostPress())
+            HostRelease();
+    }
+
+    // Host: the left button goes down over this control: focus and MouseDown (a button takes its
+    // pressed state); false when the control takes no input.
+    public bool HostPress()
+    {
         if (!AcceptsInput)
-            return;
+            return false;
         dfInputManager.ControlUnderMouse = this;
         if (canFocus && IsInteractive)
             Focus();
+        OnMouseDownHost(new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f));
+        return true;
+    }
+
+    // Host: the left button pressed over this control comes up there: MouseUp, then Click.
+    public void HostRelease()
+    {
         var args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f);
-        OnMouseDownHost(args);
-        args = new dfMouseEventArgs(this, dfMouseButtons.Left, 1, default(Ray), Input.mousePosition, 0f);
         OnMouseUpHost(args);
         if (this)
             OnClickHost(args);

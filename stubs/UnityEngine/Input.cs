@@ -1,7 +1,9 @@
-// Stand-in for UnityEngine.Input (Unity engine): fed by the host's key, mouse and axis commands; a
-// key pressed with Press is down for one frame; an axis holds its value until set again, and a
-// gamepad is connected once an axis has been set.
+// Stand-in for UnityEngine.Input (Unity engine): fed by the host's key, mouse, axis and finger
+// commands; a key pressed with Press is down for one frame; an axis holds its value until set
+// again, and a gamepad is connected once an axis has been set; a finger put down is a touch until
+// the frame after it is lifted.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,10 +14,33 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly SortedDictionary<int, Finger> fingers = new SortedDictionary<int, Finger>();
+
+        /// <summary>A finger on the screen: where it is, where it was at the last frame's end.</summary>
+        class Finger
+        {
+            public Vector2 position;
+            public Vector2 last;
+            public bool began;
+            public bool lifted;
+        }
 
         public static Vector3 mousePosition { get; private set; }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        public static int touchCount { get { return fingers.Count; } }
+
+        public static Touch[] touches
+        {
+            get
+            {
+                return fingers.Select(f => new Touch
+                {
+                    fingerId = f.Key,
+                    position = f.Value.position,
+                    phase = f.Value.began ? TouchPhase.Began : f.Value.lifted ? TouchPhase.Ended
+                        : f.Value.position != f.Value.last ? TouchPhase.Moved : TouchPhase.Stationary
+                }).ToArray();
+            }
+        }
 
         public static Touch GetTouch(int index)
         {
@@ -94,6 +119,23 @@ namespace UnityEngine
                 up.Add(key);
         }
 
+        /// <summary>The finger down at x, y (a new touch), or moved there while it is down.</summary>
+        public static void TouchDown(int finger, float x, float y)
+        {
+            Finger f;
+            if (!fingers.TryGetValue(finger, out f) || f.lifted)
+                fingers[finger] = f = new Finger { began = true };
+            f.position = new Vector2(x, y);
+        }
+
+        /// <summary>The finger lifted: Ended on the next frame after its first, then gone.</summary>
+        public static void TouchUp(int finger)
+        {
+            Finger f;
+            if (fingers.TryGetValue(finger, out f))
+                f.lifted = true;
+        }
+
         /// <summary>Down for the next frame, released after it.</summary>
         public static void Press(KeyCode key)
         {
@@ -108,6 +150,13 @@ namespace UnityEngine
             foreach (var key in releaseAfterFrame)
                 KeyUp(key);
             releaseAfterFrame.Clear();
+            foreach (var f in fingers.Where(f => f.Value.lifted && !f.Value.began).ToList())
+                fingers.Remove(f.Key);
+            foreach (var f in fingers.Values)
+            {
+                f.began = false;
+                f.last = f.position;
+            }
         }
 
         internal static void Reset()
@@ -117,6 +166,7 @@ namespace UnityEngine
             up.Clear();
             releaseAfterFrame.Clear();
             axes.Clear();
+            fingers.Clear();
             mousePosition = Vector3.zero;
         }
     }

@@ -8,8 +8,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// The player's jobs in a practice match, from the program's start: the debug console turns the
-    /// bots off in the menu and switches the input to the mouse in the match, then the mouse and the
-    /// keys play Geralt against the map's towers.
+    /// bots off in the menu; the match starts in touch input, where taps and the HUD's buttons play
+    /// Geralt, and the console switches it to the mouse, where the mouse and the keys play him
+    /// against the map's towers.
     /// </summary>
     public class PlayerJobTests : IDisposable
     {
@@ -17,14 +18,14 @@ namespace Game.Tests
         readonly string started;
         /// <summary>-1 for West (the bottom of the map), +1 for East.</summary>
         readonly int side;
+        bool mouse;
 
         public PlayerJobTests()
         {
             game = new GameSession("wait 30", "type Login/textFieldUsernameMobile Gerald", "click Login/buttonOK", "wait 10", "click Tutorial/veteranButton", "wait 1");
             game.Ask(Console("nobots"));
             started = game.Ask(new[] { "click NewsMenu/PlayButton", "wait 2", "click PlayMenu/PracticeButton", "wait 2", "click OfflinePlay/playGameButton",
-                "wait 3", "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 10" }
-                .Concat(Console("inputMouse")).Concat(new[] { "wait 12" }).ToArray());
+                "wait 3", "click RoomLobby/ChampionCardsScrollList/Geralt", "wait 1", "click RoomLobby/startButton", "wait 10" });
             side = Hero()[2] < 0 ? -1 : 1;
         }
 
@@ -42,27 +43,39 @@ namespace Game.Tests
                 .Concat(new[] { "key BackQuote" }).ToArray();
         }
 
+        /// <summary>
+        /// The console switches the match's input from touch to the mouse before the players are
+        /// unlocked, then the match runs until they are; the console's answer.
+        /// </summary>
+        string Mouse()
+        {
+            mouse = true;
+            return game.Ask(Console("inputMouse").Concat(new[] { "wait 12" }).ToArray());
+        }
+
         [Fact]
         public void TheConsoleTurnsTheMouseOnAndAClickWalksTheHeroThereWithTheCamera()
         {
+            string switched = Mouse();
             double[] start = Hero();
             string console = game.Ask(Console("nextLevel", "AddReagents 1000")) + game.Ask("wait 1");
             Click(3, 2);
             game.Ask("wait 2");
 
-            Assert.Contains("> inputMouse: Input: mouse", started);
+            Assert.Contains("> inputMouse: Input: mouse", switched);
             Assert.Contains("> nextLevel: next level activated", console);
             // The grant is for the developers' own servers: the game's backend refuses it.
             Assert.Contains("Reagents added: False", console);
             Assert.Equal(new[] { start[0] + 3, start[2] + 2 }, new[] { Hero()[0], Hero()[2] }, new Near(0.2));
             double[] camera = Position(game.Ask("objects Main Camera"), "Main Camera");
             Assert.Equal(new[] { Hero()[0], 8.2, Hero()[2] - 5.7 }, camera, new Near(0.2));
-            Assert.DoesNotContain("Exception", started + console);
+            Assert.DoesNotContain("Exception", started + switched + console);
         }
 
         [Fact]
         public void AClickOnAnEnemyAttacksItAndTheLearnedSkillsCastForTheirCostAndCooldownAndHurtIt()
         {
+            Mouse();
             string level = game.Ask(Console("nextlvl")) + game.Ask("screen");
             string upgraded = game.Ask("keydown LeftShift", "key Q", "keyup LeftShift", "click Skill1/PlusButton", "wait 0.5", "screen");
             ApproachTheEnemyTower();
@@ -87,6 +100,7 @@ namespace Game.Tests
         [Fact]
         public void ItemsBoughtAtTheVendorAreUsedWithAAndSAndADeadHeroRespawnsHomeAfterItsTimer()
         {
+            Mouse();
             double[] spawn = Hero();
             WalkTo(-10, 40 * side);
             string shop = game.Ask("screen");
@@ -119,6 +133,7 @@ namespace Game.Tests
         [Fact]
         public void TeleportTakesTheHeroHomeAfterItsChannelAndMovingCancelsIt()
         {
+            Mouse();
             double[] spawn = Hero();
             Click(4, 0);
             game.Ask("wait 2");
@@ -139,7 +154,32 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", channel + home + cancelled);
         }
 
-        // ---- playing with the mouse ----
+        [Fact]
+        public void InTouchInputATapWalksTheHeroAClickedSkillIsCastOnAnEnemyByATapAndAHeldOneShowsItsTooltip()
+        {
+            string unlocked = game.Ask("wait 12");
+            double[] start = Hero();
+            Click(3, 2);
+            game.Ask("wait 2");
+            double[] walked = Hero();
+            string learned = game.Ask("click Skill0/PlusButton", "screen");
+            string held = game.Ask("hold HUDSkills/Skill0/SkillButton 1", "screen");
+            ApproachTheEnemyTower();
+            string attacked = game.Ask("wait 1", "screen");
+            game.Ask("click HUDSkills/Skill0/SkillButton");
+            Click(-Hero()[0], 20 * -side - Hero()[2]);
+            string cast = game.Ask("frames 2", "screen");
+
+            Assert.Equal(new[] { start[0] + 3, start[2] + 2 }, new[] { walked[0], walked[2] }, new Near(0.2));
+            Assert.Contains("Setup tooltip", held);
+            Assert.DoesNotContain("HUDSkillTooltip", held);
+            Assert.Equal(Life(learned, "HudPlayer/manaText"), Life(held, "HudPlayer/manaText"));
+            Assert.Contains("HudTarget/TargetName dfLabel Tower", attacked);
+            Assert.InRange(Life(attacked, "HudPlayer/manaText") - Life(cast, "HudPlayer/manaText"), 39, 40);
+            Assert.DoesNotContain("Exception", started + unlocked + learned + held + attacked + cast);
+        }
+
+        // ---- playing with the mouse, or with a finger ----
 
         double[] Hero()
         {
@@ -198,9 +238,13 @@ namespace Game.Tests
             return screen;
         }
 
+        /// <summary>A click on the ground dx, dz from the hero, or a tap there while the input is touch.</summary>
         void Click(double dx, double dz)
         {
-            game.Ask("mouse " + Pointer(dx, dz), "mousedown 0", "frames 1", "mouseup 0");
+            if (mouse)
+                game.Ask("mouse " + Pointer(dx, dz), "mousedown 0", "frames 1", "mouseup 0");
+            else
+                game.Ask("touchdown 0 " + Pointer(dx, dz), "frames 1", "touchup 0");
         }
 
         /// <summary>

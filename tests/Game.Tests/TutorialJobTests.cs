@@ -25,10 +25,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFirstRunOffersTheTutorialWhoseMatchShowsTheWelcomeThenTheSkillPointThenHowToAim()
+        public void TheFirstRunOffersTheTutorialWhoseMatchShowsTheWelcomeThenTheSkillPointThenHowToAimThenWhereToWalkOnceAButtonIsHeld()
         {
             string output = GameRun.Play(GameRun.After(LogIn, "screen", "click Tutorial/beginnerButton", "wait 8", "screen", "wait 12", "screen",
-                "click HUDSkills/Skill0/PlusButton", "wait 4", "screen"));
+                "click HUDSkills/Skill0/PlusButton", "wait 4", "screen", "hold HUDSkills/Skill0/SkillButton 1", "wait 2", "screen"));
 
             string choice = output.Substring(0, output.IndexOf("Creating Tutorial Match"));
             string[] match = output.Substring(output.IndexOf("Creating Tutorial Match")).Split(new[] { "CommonLayout/TutorialDialog dfPanel" }, StringSplitOptions.None);
@@ -40,6 +40,8 @@ namespace Game.Tests
             Assert.Contains("HUDSkills/Skill0/plusTutorialSupport dfPanel", match[2]);
             Assert.Contains("textMessage dfLabel Hold a skill's button to aim it", match[3]);
             Assert.DoesNotContain("You have a skill point.", match[3]);
+            Assert.Contains("textMessage dfLabel Click the ground to walk there.", match[4]);
+            Assert.DoesNotContain("Hold a skill's button", match[4]);
             Assert.DoesNotContain("Exception", output);
         }
 
