@@ -351,9 +351,9 @@ public class UIFriendsMenu : UIMenu
 
         foreach (UserProfileDTO profile in profiles)
         {
-            // Rows are matched by label text. A profile with no matching contact or invitation row
-            // is skipped.
-            FriendsActivity friend = _contactFriends.FirstOrDefault(c => c.NameLabel.Text == profile.Username);
+            // Rows are matched by label text, a contact's whatever its case (the roster's names come
+            // from the server). A profile with no matching contact or invitation row is skipped.
+            FriendsActivity friend = _contactFriends.FirstOrDefault(c => string.Equals(c.NameLabel.Text, profile.Username, System.StringComparison.OrdinalIgnoreCase));
             if (friend != null)
             {
                 friend.Level.Text = profile.AccountLevel.ToString();

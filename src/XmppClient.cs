@@ -43,7 +43,7 @@ public class XmppClient : PersistentSingleton<XmppClient>, IMessageClient
 
     public Dictionary<string, XmppContact> ContactsInvited = new Dictionary<string, XmppContact>();
 
-    private Dictionary<string, XmppContact> invitations = new Dictionary<string, XmppContact>();
+    private Dictionary<string, XmppContact> invitations = new Dictionary<string, XmppContact>(StringComparer.OrdinalIgnoreCase);
 
     private bool registered = true;
 
@@ -982,7 +982,7 @@ public class XmppClient : PersistentSingleton<XmppClient>, IMessageClient
 
         XmppContact contact;
         
-        if (invitations.TryGetValue(user, out contact))
+        if (invitations.TryGetValue(user.ToLowerMemOpti(), out contact))
         {
             AcceptInvitation(contact);
             return;

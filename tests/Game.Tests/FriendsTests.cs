@@ -55,14 +55,14 @@ namespace Game.Tests
             string list = run.Play("click ShowFriendsMenuButton", "wait 10", "screen");
 
             Assert.Contains("MiniFriendsMenu/FriendsCount dfLabel 2", online);
-            Assert.Contains("OnlineFriendsScrollPanel/MiniFriendStatusPrefab(Clone)/FriendNameLabel dfLabel Anna", online);
-            Assert.Contains("InGameFriendsScrollPanel/MiniFriendStatusPrefab(Clone)/FriendNameLabel dfLabel Bruno", inGame);
-            Assert.DoesNotContain("Cora", online + inGame);
-            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Anna", list);
+            Assert.Contains("OnlineFriendsScrollPanel/MiniFriendStatusPrefab(Clone)/FriendNameLabel dfLabel anna", online);
+            Assert.Contains("InGameFriendsScrollPanel/MiniFriendStatusPrefab(Clone)/FriendNameLabel dfLabel bruno", inGame);
+            Assert.DoesNotContain("cora", online + inGame);
+            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel anna", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/StatusLabel dfLabel Online", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/Level dfLabel 1", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#2/StatusLabel dfLabel Playing", list);
-            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#3/NameLabel dfLabel Cora", list);
+            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#3/NameLabel dfLabel cora", list);
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)#3/StatusLabel dfLabel Offline", list);
             Assert.Equal("2h", global::XmppClient.instance.GetFriendFromList("Cora").LastActivityString);
             Assert.DoesNotContain("Exception", run.Log);
@@ -91,8 +91,8 @@ namespace Game.Tests
             Assert.Contains("FriendSearchAcceptListPrefab(Clone)/AddFriendIcon", found);
             Assert.Contains("FriendSearchAcceptListPrefab(Clone)/PendingInvitationIcon", invited);
             Assert.Equal(new[] { "Bella" }, subscribed);
-            Assert.Equal(new[] { "Bella" }, Presences(server, PresenceType.subscribed));
-            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Bella", friends);
+            Assert.Equal(new[] { "bella" }, Presences(server, PresenceType.subscribed));
+            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel bella", friends);
             Assert.DoesNotContain("Exception", run.Log);
         }
 
@@ -102,7 +102,7 @@ namespace Game.Tests
             if (InProcessRun.Elsewhere(this))
                 return;
             var run = new InProcessRun();
-            Server server = LogInWith(run, "Emil");
+            Server server = LogInWith(run, "Emil", "Carl", "Dora");
             server.ServerSends(Roster(IqType.result));
             foreach (string name in new[] { "Carl", "Dora", "Emil" })
                 server.ServerSends(Presence(name, Show.NONE, PresenceType.subscribe));
@@ -126,8 +126,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "carl", "emil" }, Presences(server, PresenceType.subscribed));
             Assert.Equal(new[] { "dora" }, Presences(server, PresenceType.unsubscribed));
             Assert.Equal(new[] { "Carl" }, Presences(server, PresenceType.subscribe));
-            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Carl", friends);
-            Assert.DoesNotContain("Dora", friends);
+            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel carl", friends);
+            Assert.DoesNotContain("dora", friends);
         }
 
         [Fact]
@@ -144,12 +144,12 @@ namespace Game.Tests
             string after = run.Play("click Dialog/ButtonLeft", "wait 1", "screen");
 
             Assert.Contains("MiniFriendsMenu/FriendsCount dfLabel 1", before);
-            Assert.Contains("Dialog/TextMessage dfLabel Do you want to remove your friend Anna?", asked);
-            Assert.Equal(new[] { "Anna" }, server.Sent.OfType<Iq>().Where(iq => iq.Query != null && iq.Query.Name.LocalName == "query" && iq.Type == IqType.set)
+            Assert.Contains("Dialog/TextMessage dfLabel Do you want to remove your friend anna?", asked);
+            Assert.Equal(new[] { "anna" }, server.Sent.OfType<Iq>().Where(iq => iq.Query != null && iq.Query.Name.LocalName == "query" && iq.Type == IqType.set)
                 .SelectMany(iq => iq.Query.Elements().OfType<RosterItem>()).Where(item => item.Subscription == Subscription.remove).Select(item => item.Jid.User));
-            Assert.DoesNotContain("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Anna", after);
+            Assert.DoesNotContain("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel anna", after);
             Assert.DoesNotContain("MiniFriendsMenu/FriendsCount", after);
-            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel Bruno", after);
+            Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel bruno", after);
         }
 
         static readonly string[] InviteAnnaAndBruno =
@@ -185,8 +185,8 @@ namespace Game.Tests
 
             Assert.StartsWith("<matchmaking>Invitation{", invitation);
             Assert.Equal(invitation, MessagesTo(server, "Bruno").First());
-            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)/PlayerName dfLabel Anna", invited);
-            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)#2/PlayerName dfLabel Bruno", invited);
+            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)/PlayerName dfLabel anna", invited);
+            Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)#2/PlayerName dfLabel bruno", invited);
             Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)/ActiveControl", oneAccepted);
             Assert.DoesNotContain("PlayersScrollPanel/ActivityPrefab(Clone)#2/ActiveControl", oneAccepted);
             Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)#2/ActiveControl", allAccepted);
@@ -293,7 +293,7 @@ namespace Game.Tests
             server.ServerSends(Chat("Anna", token));
             string joined = run.Play("wait 1", "screen");
 
-            Assert.Contains("message is out of system, from: Anna  msg: hello", run.Log);
+            Assert.Contains("message is out of system, from: anna  msg: hello", run.Log);
             Assert.Contains("FriendsConnectingDialog/InvitationPanel/InvitingPlayerName dfLabel Anna", invited);
             Assert.Equal(new[] { "<matchmaking>InvitationAnswer{\"Id\":\"" + id + "\",\"From\":\"gerald\",\"Answer\":true}" }, MessagesTo(server, "Anna"));
             Assert.Empty(MessagesTo(server, "Bruno"));
@@ -303,7 +303,7 @@ namespace Game.Tests
             Assert.DoesNotContain("InvitationPanel", accepted);
             Assert.Contains("answer from wrong invite", run.Log);
             Assert.Contains("PlayersScrollPanel/ActivityPrefab(Clone)#2/ActiveControl", allAccepted);
-            Assert.Contains("token not matching current invitation, from: Bruno", run.Log);
+            Assert.Contains("token not matching current invitation, from: bruno", run.Log);
             Assert.DoesNotContain("Header/panelMatchmaking", notFromTheInviter);
             Assert.Contains("[MM] RequestReturn: Success", run.Log);
             Assert.Contains("Header/panelMatchmaking", joined);
@@ -336,9 +336,10 @@ namespace Game.Tests
             return client;
         }
 
+        /// <summary>A user's JID as the server hands it out, its user part case-folded.</summary>
         static string Jid(string name)
         {
-            return name + "@" + global::XmppClient.server + "/Android";
+            return name.ToLower() + "@" + global::XmppClient.server + "/Android";
         }
 
         static RosterItem Friend(string name, Subscription subscription, Ask ask = Ask.NONE)
@@ -377,10 +378,10 @@ namespace Game.Tests
             return server.Sent.OfType<Presence>().Where(p => p.Type == type).Select(p => p.To.User).ToArray();
         }
 
-        /// <summary>The bodies of the messages the client sent to the user, in order.</summary>
+        /// <summary>The bodies of the messages the client sent to the user (whatever the case, as the server delivers them), in order.</summary>
         static string[] MessagesTo(Server server, string user)
         {
-            return server.Sent.OfType<Message>().Where(m => m.To.User == user).Select(m => m.Body).ToArray();
+            return server.Sent.OfType<Message>().Where(m => string.Equals(m.To.User, user, StringComparison.OrdinalIgnoreCase)).Select(m => m.Body).ToArray();
         }
 
         /// <summary>A text field of a message's JSON.</summary>
