@@ -16,6 +16,7 @@ public class EntityManager : Singleton<EntityManager>
 	public delegate void DeathNotification(IEntityControllable target, IAttackerControllable attacker, IEnumerable<HitInfo> assisters);
 
 	private static readonly List<Entity> registered = new List<Entity>();
+	private static int nextFreeId = 1000000;
 
 	/// <summary>
 	/// Spawn points of each team (the named ones and the death match's) and entity type, filled by
@@ -46,6 +47,14 @@ public class EntityManager : Singleton<EntityManager>
 	/// <summary>
 	/// Entities add themselves when they are initialized.
 	/// </summary>
+	/// <summary>
+	/// An id above those of the map's entities, the heroes and the minions, given out once.
+	/// </summary>
+	public static int NextFreeId()
+	{
+		return nextFreeId++;
+	}
+
 	public static void Register(Entity entity)
 	{
 		if (entity != null && !registered.Contains(entity))

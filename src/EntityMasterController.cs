@@ -133,7 +133,7 @@ public abstract class EntityMasterController : EntityController, IEntityControll
 					assisters.Add(info);
 				}
 
-				KillState killState = hero.UpdateEntityDeath(Entity, killer);
+				KillState killState = hero.UpdateEntityDeath(Entity.LocalEntity, killer);
 				if (killState != KillState.None && hero.Controller != null)
 				{
 					EntityMasterController heroController = hero.Controller as EntityMasterController;

@@ -32,6 +32,8 @@ namespace Servers
                 Console.Error.WriteLine("usage: Servers PORT");
                 return 2;
             }
+            // The program is the servers: it holds them here, whatever PROGRAM_SERVERS says.
+            Environment.SetEnvironmentVariable("PROGRAM_SERVERS", null);
             Stopwatch clock = Stopwatch.StartNew();
             RoomServer.Clock = () => (int)clock.ElapsedMilliseconds;
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);

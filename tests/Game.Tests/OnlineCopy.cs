@@ -28,6 +28,7 @@ namespace Game.Tests
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
                 UseShellExecute = false,
                 WorkingDirectory = workingDirectory ?? Bin,
             };
@@ -42,7 +43,14 @@ namespace Game.Tests
                     lock (output)
                         output.AppendLine(e.Data);
             };
+            process.ErrorDataReceived += (sender, e) =>
+            {
+                if (e.Data != null)
+                    lock (output)
+                        output.AppendLine(e.Data);
+            };
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
         }
 
         /// <summary>The stand-in server program on a free local port; its address is Address.</summary>

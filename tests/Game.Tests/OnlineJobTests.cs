@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Assets._Controllable.BasicEntity;
 using Assets._Manager;
 using UnityEngine;
 using Xunit;
@@ -84,8 +85,21 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Fails with the first exception the log holds.</summary>
+        static void NoException(string log)
+        {
+            int at = log.IndexOf("Exception");
+            Assert.True(at < 0, at < 0 ? null : log.Substring(at, Math.Min(3000, log.Length - at)));
+        }
+
+        /// <summary>Whether a hero of the match, as this process sees it, has died.</summary>
+        static bool HeroDied()
+        {
+            return EntityManager.instance.GetEntitiesOfType(EType.Hero).OfType<IHeroControllable>().Any(hero => hero.Score.Deaths > 0);
+        }
+
         [Fact]
-        public void TwoPlayersFoundForPvpPlayTheHeadlessMastersMatchEachSeesTheOthersHeroMoveAndAStoppedPlayerReconnects()
+        public void TwoPlayersFoundForPvpPlayTheHeadlessMastersMatchEachSeesTheOthersHeroMoveAStoppedPlayerReconnectsAndASpectatorJoinsWithNoExceptionInAnyCopy()
         {
             if (InProcessRun.Elsewhere(this))
                 return;
@@ -146,6 +160,20 @@ namespace Game.Tests
                     string minions = gerald.Play("objects Minion");
                     while (!minions.Contains("(Clone)") && waves.Elapsed.TotalSeconds < 60)
                         minions = gerald.Play("wait 1", "objects Minion");
+                    // The bots fight from the start: the match runs until their bullets have killed a hero.
+                    var fight = Stopwatch.StartNew();
+                    while (!HeroDied() && fight.Elapsed.TotalSeconds < 240)
+                        gerald.Play("wait 1");
+                    bool heroDied = HeroDied();
+                    string spectated;
+                    using (var carl = OnlineCopy.Host(servers))
+                    {
+                        carl.Send(As("Carl", ToPvp));
+                        carl.Send("click PVPMenu/spectateGameButton");
+                        Until(gerald, carl, "Game started", 0, 120);
+                        gerald.Play("wait 10");
+                        spectated = carl.Output;
+                    }
 
                     Assert.Contains("Header/labelETA dfLabel 00:", searching);
                     Assert.Contains("Header/panelPlayer dfPanel", cancelled);
@@ -158,6 +186,9 @@ namespace Game.Tests
                     Assert.Contains("Dialog/TextMessage dfLabel Your game is still running. Reconnect?", asked);
                     Assert.True(Position(seenAgain, "_Heroes/Gerald").x > start.x + 3f, seenAgain);
                     Assert.Contains("MinionMeleeWest(Clone)", minions);
+                    Assert.True(heroDied, "no hero died");
+                    foreach (string log in new[] { gerald.Log, anna.Output, annaAgain.Output, spectated, master.Output, servers.Output })
+                        NoException(log);
                 }
             }
             System.IO.File.Delete(prefs);

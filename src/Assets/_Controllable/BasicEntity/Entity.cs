@@ -140,7 +140,9 @@ namespace Assets._Controllable.BasicEntity
 				carried.enabled = ReferenceEquals(carried, controller);
 			this.initValues = initValues;
 			this.team = team;
-			id = entityId;
+			// A unit the game master makes with no id (a skill's spawn, a worker, a drop) takes a free
+			// one, so that the other copies tell it from the rest.
+			id = entityId != 0 || controller == null || !controller.IsEntityMaster ? entityId : EntityManager.NextFreeId();
 			entityName = initValues.entityName;
 			isVisibleForEnemies = !initValues.isInvisibleForEnemies;
 
@@ -884,7 +886,8 @@ namespace Assets._Controllable.BasicEntity
 			if (Life <= 0)
 			{
 				Killer = ComputeLastKiller();
-				State = EntityState.Dead;
+				// Through the controller's entity, so that online the sender passes the death on.
+				(controller != null ? controller.Entity : this).State = EntityState.Dead;
 				FireOnDeath();
 			}
 			return real;
