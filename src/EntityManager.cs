@@ -45,9 +45,6 @@ public class EntityManager : Singleton<EntityManager>
 	}
 
 	/// <summary>
-	/// Entities add themselves when they are initialized.
-	/// </summary>
-	/// <summary>
 	/// An id above those of the map's entities, the heroes and the minions, given out once.
 	/// </summary>
 	public static int NextFreeId()
@@ -55,6 +52,9 @@ public class EntityManager : Singleton<EntityManager>
 		return nextFreeId++;
 	}
 
+	/// <summary>
+	/// Entities add themselves when they are initialized.
+	/// </summary>
 	public static void Register(Entity entity)
 	{
 		if (entity != null && !registered.Contains(entity))
