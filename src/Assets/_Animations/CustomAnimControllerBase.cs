@@ -212,7 +212,7 @@ namespace Assets._Animations
 
         public override int CurrentFinalState
         {
-            get { return GeneratedAnimationController.CalculateStateSummaryId(animState.entityState, animState.skillId, animState.stance, animState.stance); }
+            get { return GeneratedAnimationController.CalculateStateSummaryId(animState.entityState, animState.skillId, animState.stance, animState.animStateBoost); }
         }
 
         public override Animator Animator
