@@ -224,6 +224,18 @@ namespace Assets._Animations.CustomAnimationControllers
                 {
                     Debug.LogWarning("[GeraltAnimController] Exception in OnDestroy (harmless)\n" + e, this);
                 }
+                try {
+                    var signs = Hero.GetSkill(WayOfSignsID).ScriptableSkill as ScriptableSkills.WayOfSigns;
+                    if (signs != null)
+                    {
+                        signs.onUsed -= wayOfSigns_onUsed;
+                        signs.onPutOnGround -= wayOfSigns_onPutOnGround;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("[GeraltAnimController] Exception in OnDestroy (harmless)\n" + e, this);
+                }
             }
         }
     }
