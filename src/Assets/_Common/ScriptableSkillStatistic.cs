@@ -249,7 +249,11 @@ namespace Assets._Common
                     }
                     else
                     {
-                        stringBuilder.Append(Values);
+                        float rawValue;
+                        if (isPercentage && float.TryParse(Values, out rawValue))
+                            stringBuilder.Append(Math.Round(rawValue * 100, 2).ToString());
+                        else
+                            stringBuilder.Append(Values);
                     }
                 }
                 else
