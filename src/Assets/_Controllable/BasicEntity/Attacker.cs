@@ -249,7 +249,7 @@ namespace Assets._Controllable.BasicEntity
                         Damage,
                         null);
 
-                    lastSimpleBullet.onHit += OnSimpleBulletHit;
+                    lastSimpleBullet.onHit += new SimpleBulletHitRelay { owner = this, bullet = lastSimpleBullet }.OnHit;
 
                     if (OnAutoAttackRelease != null)
                         OnAutoAttackRelease(this, entityTarget);
@@ -298,13 +298,25 @@ namespace Assets._Controllable.BasicEntity
         /// <summary>
         /// Unsubscribing and clearing makes the handler run at most once for this bullet.
         /// </summary>
+        private class SimpleBulletHitRelay
+        {
+            public Attacker owner;
+            public BulletEffect bullet;
+
+            public void OnHit(IEntityControllable victim)
+            {
+                owner.OnSimpleBulletHit(victim);
+
+                bullet.onHit -= OnHit;
+                if (owner.lastSimpleBullet == bullet)
+                    owner.lastSimpleBullet = null;
+            }
+        }
+
         private void OnSimpleBulletHit(IEntityControllable victim)
         {
             if (onSimpleBulletHit != null)
                 onSimpleBulletHit(victim);
-
-            lastSimpleBullet.onHit -= OnSimpleBulletHit;
-            lastSimpleBullet = null;
         }
 
         public virtual void RotateTowardsNow(Vector3 vector3) { }
