@@ -1155,7 +1155,7 @@ public partial class Hero : Mover, IAttackerControllable, IHeroControllable, IHe
 				// boost is nonzero, and Cast. So back-to-back casts still fire the state event and
 				// replay the animation.
 				if (state == value && 
-				    (state != EntityState.Run || MoveSpeedBoostValue != 0) && 
+				    (state != EntityState.Run || MoveSpeedBoostValue == 0) && 
 				    state != EntityState.Cast)
 				    return;
                 if (state != value)

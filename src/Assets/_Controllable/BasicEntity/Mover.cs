@@ -399,7 +399,7 @@ namespace Assets._Controllable.BasicEntity
 					// Setting the same state is ignored, except Run while speed is boosted. That
 					// case is re-applied so the animation speed refreshes. lastStateChangeTime and
 					// lastState change only on a real change.
-					if (state != EntityState.Run || MoveSpeedBoostValue != 0)
+					if (state != EntityState.Run || MoveSpeedBoostValue == 0)
 					{
 						return;
 					}
