@@ -156,7 +156,7 @@ namespace Assets._Controllable._EntityPreferences
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return id.GetHashCode();
         }
 
         public static bool operator ==(EntityBoost boost1, EntityBoost boost2)
