@@ -238,9 +238,12 @@ namespace Assets._GUI._Daikon.Popup
             StartCoroutine(UpdateRewardsValues(reward.SpoilsOfWar, reward.Experience));
             _lastReward = reward;
             bagTween.Play();
-            // SetupMysteriousChest reads IsRolled directly, so the reward must carry a non-null
+            // SetupMysteriousChest reads IsRolled directly, so it is called only for a non-null
             // MysteriousChestRolled.
-            SetupMysteriousChest(reward.MysteriousChestRolled);
+            if (reward.MysteriousChestRolled != null)
+            {
+                SetupMysteriousChest(reward.MysteriousChestRolled);
+            }
             SetupPlunder(reward.Plunder);
             Show();
             reagentParticles.SetActive(true);
@@ -370,7 +373,7 @@ namespace Assets._GUI._Daikon.Popup
             {
                 if (size.x > size.y)
                 {
-                    textureSprite.Size = new Vector2(fixedSize, fixedSize * ratio);
+                    textureSprite.Size = new Vector2(fixedSize, fixedSize / ratio);
                 }
                 else
                 {
@@ -414,7 +417,7 @@ namespace Assets._GUI._Daikon.Popup
             // This aims at about four seconds in total. Experience 30 gives step 1 and 30 ticks of
             // 0.133 s. Experience 600 gives step 10 and 60 ticks of 0.0067 s each, and
             // WaitForSeconds shorter than a frame resumes on the next frame.
-            float time = 4.0f / experience;
+            float time = 4.0f / Math.Max(1, experience);
             var step = Math.Max(1, experience / 60);
             ExperienceLabel.Text = "0";
             var sum = 0f;
@@ -431,15 +434,16 @@ namespace Assets._GUI._Daikon.Popup
                 updated = false;
                 if (int.Parse(ExperienceLabel.Text) < experience)
                 {
-                    ExperienceLabel.Text = (int.Parse(ExperienceLabel.Text) + step).ToString();
+                    ExperienceLabel.Text = Math.Min(int.Parse(ExperienceLabel.Text) + step, experience).ToString();
                     updated = true;
                 }
 
-                // The reagent counter moves by one per tick, and only while the experience counter
-                // is still running, because the loop ends when experience reaches its target.
+                // The reagent counter moves by one per tick towards its target, and the loop runs
+                // until both counters reach their targets.
                 if (sum != mainReagent.value)
                 {
-                    mainReagent.SetValue(mainReagent.value + 1);
+                    mainReagent.SetValue(mainReagent.value + (sum > mainReagent.value ? 1 : -1));
+                    updated = true;
                 }
 
                 yield return new WaitForSeconds(time);
@@ -569,10 +573,14 @@ namespace Assets._GUI._Daikon.Popup
                     return;
                 }
 
-                // OnSalvageItem removes whatever itemToRemove holds when the reply arrives, so a
-                // second salvage started before that reply changes which item is removed.
-                itemToRemove = _plunderItem;
-                PersistentSingleton<ServiceManager>.instance.SalvageItem(OnSalvageItem, _plunderItem.Id);
+                // Each reply sets itemToRemove to the item it was sent for before OnSalvageItem
+                // removes it.
+                var salvagedPlunder = _plunderItem;
+                PersistentSingleton<ServiceManager>.instance.SalvageItem((o, t) =>
+                {
+                    itemToRemove = salvagedPlunder;
+                    OnSalvageItem(o, t);
+                }, salvagedPlunder.Id);
                 // Hidden at once, before the server answers. A failed salvage leaves the panel
                 // hidden.
                 PlunderItemPanel.Hide();
@@ -636,8 +644,12 @@ namespace Assets._GUI._Daikon.Popup
                         DialogSize.Medium, OnCloseSalvagePopup, DialogType.OneOkButton);
                     return;
                 }
-                itemToRemove = _mysteriousChestItem;
-                PersistentSingleton<ServiceManager>.instance.SalvageItem(OnSalvageItem, _mysteriousChestItem.Id);
+                var salvagedChestItem = _mysteriousChestItem;
+                PersistentSingleton<ServiceManager>.instance.SalvageItem((o, t) =>
+                {
+                    itemToRemove = salvagedChestItem;
+                    OnSalvageItem(o, t);
+                }, salvagedChestItem.Id);
                 MysteriousChestPanel.Hide();
                 XControl.Hide();
             }
