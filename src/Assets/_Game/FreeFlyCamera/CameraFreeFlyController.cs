@@ -78,7 +78,7 @@ namespace Assets._Game.FreeFlyCamera
             cc.enabled = false;
             cc.transform.parent = transform;
             cc.transform.localPosition = Vector3.zero;
-            cc.transform.localScale = Vector3.zero;
+            cc.transform.localScale = Vector3.one;
             cc.transform.localRotation = Quaternion.identity;
         }
 
