@@ -56,6 +56,7 @@ namespace Assets._Network
             systemTokenLength = systemToken.Length;
 
             myLowerCaseName = messageClient.UserName.ToLower();
+            CurrentInvites = new List<MatchmakingFriend>();
 
             timeoutTimer = new System.Threading.Timer(TimoutCheck, null, new TimeSpan(0,0,0,0,500), new TimeSpan(0, 0, 0, 0, 500));
         }
