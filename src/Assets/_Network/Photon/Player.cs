@@ -343,7 +343,7 @@ namespace Assets._Network.Photon
                 allProperties[(byte)247] = this.playerinfo.FpsValue;
                 allProperties[(byte)248] = this.playerinfo.PingValue;
                 allProperties[(byte)245] = this.playerinfo.SlotNumber;
-                allProperties[(byte)242] = this.playerinfo.SlotNumber;
+                allProperties[(byte)242] = this.playerinfo.Level;
                 allProperties[(byte)250] = this.playerinfo.CharacterName;
                 allProperties[(byte)243] = this.playerinfo.HeroID;
                 allProperties[(byte)249] = this.IsReady;
@@ -421,7 +421,7 @@ namespace Assets._Network.Photon
 
             if (properties.ContainsKey((byte)242))
             {
-                int level = (int)properties[(byte)242];
+                float level = Convert.ToSingle(properties[(byte)242]);
                 playerinfo.Level = level;
             }
 
