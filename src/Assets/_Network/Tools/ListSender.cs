@@ -27,9 +27,10 @@ namespace Assets._Network.Tools
         }
         public void Clear()
         {
-            // Pending changes are dropped and every existing key is sent as null, so the receiver
+            // Every pending key and every existing key is sent as null, so the receiver
             // empties its list.
-            modified.Clear();
+            foreach (var key in new List<byte>(modified.Keys))
+                modified[key] = null;
             foreach (var item in list.internalDictionary)
             {
                 modified[item.Key] = null;
