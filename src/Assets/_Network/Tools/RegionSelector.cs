@@ -27,7 +27,7 @@ namespace Assets._Network.Tools
             {
                 Region = regionEnum;
                 TestUrl = url;
-                RequestTime = 0;
+                RequestTime = double.MaxValue;
                 TestThread = null;
             }
         }
