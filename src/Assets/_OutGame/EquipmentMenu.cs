@@ -450,10 +450,9 @@ namespace Assets._OutGame {
                         continue;
                     }
                     bool free = true;
-                    // The match is by DefId, not by instance, so every item sharing the DefId of
-                    // the item being salvaged is left off the pages while the salvage request is
-                    // pending.
-                    if (_currentlySalvagedItem != null && _currentlySalvagedItem.Item.DefId == item.DefId) {
+                    // The match is by Id, so only the item being salvaged is left off the pages
+                    // while the salvage request is pending.
+                    if (_currentlySalvagedItem != null && _currentlySalvagedItem.Item.Id == item.Id) {
                         // Пропускаем предметы которые салваются
                         continue;
                     }
@@ -524,6 +523,10 @@ namespace Assets._OutGame {
                                         gridList[item.PageNo][item.PosY + jx][item.PosX + ix] = true;
                                     }
                                 }
+                                dfControl newItemControl = GridsControls[k].AddPrefab(InventoryItemPrefab);
+                                InventoryDragableItem dragablecomponent = newItemControl.GetComponent<InventoryDragableItem>();
+                                dragablecomponent.Init(item, baseWidth, baseHeight, this, null, dragParentControl);
+                                dragableItems.Add(dragablecomponent);
                                 // Выходим из циклов
                                 k = inventory.PagesCount;
                                 i = (int)InventorySlotsHorizontal;
@@ -939,8 +942,10 @@ namespace Assets._OutGame {
             base.InitWithHeroInitValues(hero);
             // Each call subscribes again, so calls must be paired with Clear to avoid duplicate
             // handlers.
-            hero.OnEquipemntItemAddRecieve += OnBindDone;
-            hero.OnEquipmentItemRemoveRecieve += OnUnBindDone;
+            if (hero != null) {
+                hero.OnEquipemntItemAddRecieve += OnBindDone;
+                hero.OnEquipmentItemRemoveRecieve += OnUnBindDone;
+            }
             // The change flag is reset per hero. SaveItemsPosition sends only when it is set.
             inventoryChanged = false;
 
@@ -1324,7 +1329,7 @@ namespace Assets._OutGame {
 
         public void PutDraggableItemOnPage(InventoryDragableItem holdItem, int Page, Vector2 position) {
             MoveItem(holdItem, position);
-            holdItem.Control.RemoveControl(holdItem.Control, false);
+            holdItem.Control.Parent.RemoveControl(holdItem.Control, false);
             GridsControls[Page].AddControl(holdItem.Control);
             currentDraggingItem = null;
             RefreshGrids();
