@@ -151,6 +151,9 @@ public class AudioEntity : MonoBehaviour, IAudioEntity
 	public void PlayDeath ()
 	{
             // Unlike the other voice lines, death ignores locality and the voice-over busy flag.
+            if (deathEvents.Length == 0)
+                return;
+
             AudioEvent ae = deathEvents[hero == null ? 0 : hero.Stance % deathEvents.Length];
 
             PlayVoiceOver(ae);
@@ -158,7 +161,7 @@ public class AudioEntity : MonoBehaviour, IAudioEntity
 
 	public void PlayCommand ()
 	{
-		if (!isLocalEntity || isPlayingVoiceOver)
+		if (!isLocalEntity || commandEvents.Length == 0 || isPlayingVoiceOver)
 			return;
 
 		AudioEvent ae = commandEvents[hero == null ? 0 : hero.Stance % commandEvents.Length];
@@ -168,7 +171,7 @@ public class AudioEntity : MonoBehaviour, IAudioEntity
 
 	public void PlayTeleport()
 	{
-		if (!isLocalEntity)
+		if (!isLocalEntity || teleportEvents.Length == 0)
 			return;
 
 		AudioEvent ae = teleportEvents[hero == null ? 0 : hero.Stance % teleportEvents.Length];
