@@ -46,12 +46,12 @@ public class AudioEvents : MonoBehaviour
 	public AudioEvent GetMusicAudioEvent(MusicAudioEventCode code)
 	{
 		AudioEvent aeToReturn = null;
-		// Keeps the last entry with a matching code, but scanning stops at the first entry named
+		// Keeps the last entry with a matching code and no map name or the loaded map's name, but scanning stops at the first entry named
 		// for the loaded map. For [A, A for mapX], mapX returns the second. Entries after the
 		// first mapX entry are never checked.
 		foreach(MusicEvent me in eventsMusic)
 		{
-			if(me.audioCode == code)
+			if(me.audioCode == code && (string.IsNullOrEmpty(me.mapName) || (MapManager.instance != null && MapManager.instance.LastLoadedMap != null && MapManager.instance.LastLoadedMap.mapName == me.mapName)))
 				aeToReturn = me.audioEvent;
 
 			if(!string.IsNullOrEmpty(me.mapName) && MapManager.instance != null && MapManager.instance.LastLoadedMap != null && MapManager.instance.LastLoadedMap.mapName == me.mapName)
