@@ -204,6 +204,10 @@ public class ConquestVisual : AttackerVisual
 				currentCapturedVFX = null;
 				currentPoolableVFX = null;
 			}
+			if (conquestVFX == null)
+			{
+				InitConquestVFX();
+			}
 			Transform transform = ((PlayerManager.instance.LocalHeroTeam != conquest.CurrentTeamColor) ? conquestVFX.eastPrefabOnCapture : conquestVFX.westPrefabOnCapture);
 			if ((bool)transform)
 			{
