@@ -246,7 +246,7 @@ internal class EntitySpawner : MonoBehaviour, ITestable
 	{
 		var workerNum =
 			EntityManager.instance.GetEntitiesOfType(prefab.awakeTeam, EType.Worker)
-			.Select(entity => entity.Active).Count();
+			.Count(entity => entity.IsAlive);
 		// At most 2 workers per team.
 		if (workerNum >= 2)
 			return;
