@@ -149,7 +149,7 @@ public class FogOfWar : MonoBehaviour
 
         if (fowEffect == null)
         {
-            Camera.main.gameObject.AddComponent<FOWEffect>();
+            fowEffect = Camera.main.gameObject.AddComponent<FOWEffect>();
         }
 
         RenderRefresher.Create(1f);
