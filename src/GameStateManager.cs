@@ -17,7 +17,7 @@ public class GameStateManager : PersistentSingleton<GameStateManager>
     public static IGameState GoToState(GameStateType type, bool force = false)
     {
         if (instance.onStateChange != null)
-            instance.onStateChange(Current.Type, type);
+            instance.onStateChange(Current != null ? Current.Type : GameStateType.None, type);
         // Holds the target type while the old state exits and the new one enters, and is back to
         // None once both are done.
         incomingStateType = type;
