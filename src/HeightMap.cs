@@ -57,6 +57,10 @@ public class HeightMap
 		
 		int w = (int)((x - leftBot.x) / step);
 		int h = (int)((z - leftBot.y) / step);
+		if (w < 0 || h < 0 || w >= tabWidth || h >= tabHeight)
+		{
+			return 0f;
+		}
 		return heightMap[w, h];
 	}
 
