@@ -312,8 +312,8 @@ public partial class Hero : Mover, IAttackerControllable, IHeroControllable, IHe
 	{
         entityVisual = this.AddComponentIfMissing<HeroVisual>().Initialize(this, initValues);
 			heroVisual = (HeroVisual)entityVisual;
-		moverVisual = moverVisual;
-		attackerVisual = attackerVisual;
+		moverVisual = heroVisual;
+		attackerVisual = heroVisual;
 	}
 
     protected override void OnDestroy()
