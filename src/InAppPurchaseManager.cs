@@ -690,6 +690,12 @@ public class InAppPurchaseManager : PersistentSingleton<InAppPurchaseManager>
         if (obj == null)
         {
             Debug.LogError("Fatal error - Transaction is NULL!");
+            onTransactionEnded(null, LanguageManager.GetLocalizedString(LocalizationKey.ERROR_FINISHING_TRANSACTION));
+            if (Restoring.isRestoring)
+            {
+                onRestoreEnded(true, LanguageManager.GetLocalizedString(LocalizationKey.TRANSACTION_RECOVERY_FAILED));
+                Restoring.Stop();
+            }
             return;
         }
 
