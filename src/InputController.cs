@@ -578,6 +578,8 @@ public abstract class InputController : MonoBehaviour, IInputController
         }
 
         InputDispatcher.UseItem(SlotWithSkillItem.ItemId, SlotWithSkillItem.Id, skillParams);
+        SlotWithSkillItem = null;
+        CurrentTargetSkill = null;
     }
 
     /// <summary>
