@@ -173,7 +173,7 @@ public class InputManager : Singleton<InputManager>
         {
             // Polled every frame. A connected gamepad switches to Pad with joystick; once none
             // remain, input goes to Touch and Tap, even if Mouse was chosen before.
-            if (Input.GetJoystickNames().Length > 0)
+            if (AnyJoystickConnected())
             {
                 SwitchInputType(InputType.Pad);
                 SwitchMovementType(MovementType.Joystick);
@@ -181,12 +181,25 @@ public class InputManager : Singleton<InputManager>
         }
         else if (InputType == InputType.Pad)
         {
-            if (Input.GetJoystickNames().Length == 0)
+            if (!AnyJoystickConnected())
             {
                 SwitchInputType(InputType.Touch);
                 SwitchMovementType(MovementType.Tap);
             }
         }
+    }
+
+    private static bool AnyJoystickConnected()
+    {
+        string[] names = Input.GetJoystickNames();
+        for (int i = 0; i < names.Length; i++)
+        {
+            if (!string.IsNullOrEmpty(names[i]))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public static void RegisterCommands()
