@@ -92,7 +92,7 @@ internal abstract class MoverSlaveController : AttackerSlaveController {
             }
 
             // An equal time is a duplicate, so it is dropped and the entry already queued is kept.
-            if (current.Value.Key != time) {
+            if (current.Value.Key != time && (current.Previous == null || current.Previous.Value.Key != time)) {
                 if (PlayerManager.instance.LocalHero != null && Mover.Id == PlayerManager.instance.LocalHero.Id && DebugManager.options[DebugOption.pathlog]) {
                     DebugManager.Log("InsertPositionIntoQueue (out of order), time: " + time + ", position: " + position);
                 }
