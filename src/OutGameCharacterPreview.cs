@@ -83,7 +83,7 @@ public class OutGameCharacterPreview : MonoBehaviour
         Light.color = new Color(1f, 0.96862745f, 0.70980394f);
         
         SetNewsCameraRect();
-        DownloadSkins(hero, alterName, weaponName, true);
+        DownloadSkins(hero, alterName, weaponName, true, del);
     }
 
 
