@@ -9,6 +9,10 @@ public class ScaleOverTime: MonoBehaviour {
 
 	Vector3 localScale;
 
+	void Awake () {
+		localScale = transform.localScale;
+	}
+
 	// Use this for initialization
 	void Start () {
 		startTime = Time.time;
