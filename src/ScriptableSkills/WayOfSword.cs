@@ -306,7 +306,7 @@ namespace ScriptableSkills
             if (onFirstUse != null) onFirstUse(this);
 
             // Elixir state is read once at stage one and carried through stages two and three
-            // until FinishAction clears it.
+            // until FinishAction clears it after the last area hit has landed.
             hasElixir = GetScriptableSkill<WayOfAlchemy>(2).HasElixir();
 
             GetScriptableSkill<WayOfAlchemy>(2).TryRemoveElixir();
@@ -373,9 +373,15 @@ namespace ScriptableSkills
             // The full cooldown counts from now.
             skillParent.ActivationTime = Time.time;
 
-            hasElixir = false;
+            // Cleared once the delayed area hit of the last dash has landed.
+            skillParent.RunFunAfterTime(ClearElixir, HitDelay + Time.deltaTime);
 
             GameManager.instance.StartFunctionAfterTime(RefreshManaCost, 0.1f);
+        }
+
+        private void ClearElixir()
+        {
+            hasElixir = false;
         }
 
         void RefreshManaCost()
