@@ -206,14 +206,14 @@ public class SelectionManager : Singleton<SelectionManager>
 	{
         if(selectedEntity != null)
         {
-            if(selectedEntity.IsMover || selectedEntity.EntityType == EType.Vendor)
-                SilhouetteController.instance.RemoveSilhouette(selectedEntity.LocalEntity.MainRendererComponent);
+            SilhouetteController.instance.RemoveSilhouette(selectedEntity.LocalEntity.MainRendererComponent);
         }
 
         if(selectedEntity != null)
         {
             selectedEntity = null;
         }
+        selectedEntityFOWRenderers = null;
 
         if(selectionObject != null)
         {
