@@ -220,7 +220,7 @@ public class AttackingSpawn : Attacker, IAttackingSpawnControllable
     public override string SkillDataPackageName
     {
         // SpawnOwner must be set; skill data comes from the owner.
-        get { return SpawnOwner.LocalEntity.SkillDataPackageName; }
+        get { return SpawnOwner != null ? SpawnOwner.LocalEntity.SkillDataPackageName : null; }
     }
 
     public virtual SpawnSpecialisation SpecialistationOfSpawn

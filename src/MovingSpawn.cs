@@ -186,7 +186,7 @@ public class MovingSpawn : Mover, IAttackingSpawnControllable, IMovingSpawnContr
     public override string SkillDataPackageName
     {
         // SpawnOwner must be set; skill data comes from the owner.
-        get { return SpawnOwner.LocalEntity.SkillDataPackageName; }
+        get { return SpawnOwner != null ? SpawnOwner.LocalEntity.SkillDataPackageName : null; }
     }
 
     public virtual SpawnSpecialisation SpecialistationOfSpawn

@@ -105,7 +105,7 @@ public class SimpleSpawn : Entity, ISpawnControllable
 
    public override string SkillDataPackageName
    {
-       get { return SpawnOwner.LocalEntity.SkillDataPackageName; }
+       get { return SpawnOwner != null ? SpawnOwner.LocalEntity.SkillDataPackageName : null; }
    }
 
    public virtual SpawnSpecialisation SpecialistationOfSpawn
