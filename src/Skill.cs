@@ -737,7 +737,7 @@ public class Skill : MonoBehaviour {
 			Debug.LogWarning("Wrong changeLevel factor");
 			return;
 		}
-		if (lvl == MaxLvl) return;
+		if (factor > 0 && lvl == MaxLvl) return;
 
 		int oldLevel = lvl;
 
@@ -755,10 +755,10 @@ public class Skill : MonoBehaviour {
 			Activate();
 		}
 
-		// Stats move by AfterLevelUpgrade times factor only when the level being left is not 0, so
+		// Stats move by AfterLevelUpgrade times factor only when neither level of the step is 0, so
 		// level 1 uses the base data. For example, a base manaCost of 50 with an upgrade of 10
 		// gives 70 after stepping from 0 to 3.
-		if (oldLevel != 0) {
+		if (Math.Min(oldLevel, lvl) != 0) {
 			skillData.manaCost += AfterLevelUpgrade.manaCost * factor;
 			skillData.coolDown += AfterLevelUpgrade.coolDown * factor;
 			skillData.range += AfterLevelUpgrade.range * factor;
