@@ -125,6 +125,7 @@ public class SpawnManager : Singleton<SpawnManager>
 		if (spawn == null || creatingSkill == null)
 		{
 			Debug.LogError("Null spawn or creating skill! " + spawn + " " + creatingSkill);
+			return null;
 		}
 		// Each pass sets Exp to the next level's threshold, until the spawn's level reaches the
 		// skill's level.
