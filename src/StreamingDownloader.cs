@@ -181,7 +181,7 @@ public class StreamingDownloader : IDisposable
 
     public bool FileDownloadComplete
     {
-        get { return this.n == this.contentLength; }
+        get { return (this.Reader != null ? this.Reader.Read : this.n) == this.contentLength; }
     }
 
     public long AvailableBytes
