@@ -17,7 +17,10 @@ public class TextureManager : Singleton<TextureManager>
 	{
 		foreach (KeyValuePair<string, Texture2D> tex in textures)
 		{
-			Resources.UnloadAsset(tex.Value);
+			if (tex.Value != null)
+			{
+				Resources.UnloadAsset(tex.Value);
+			}
 		}
 		textures.Clear();
 	}
