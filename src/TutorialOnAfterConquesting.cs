@@ -26,10 +26,13 @@ public class TutorialOnAfterConquesting : Tutorial
         {
             base.messageType = TutorialMessageType.PermHide;
 
-            // Capture listening starts only after TutorialOnNearConquest finishes.
+            // Capture listening starts after TutorialOnNearConquest finishes, or at once if it is not active.
             Tutorial nearConquest = Singleton<TutorialManager>.instance.GetTutorial(typeof(TutorialOnNearConquest));
 
-            nearConquest.onTutorialFinish += OnNearConquestFinish;
+            if (nearConquest != null)
+                nearConquest.onTutorialFinish += OnNearConquestFinish;
+            else
+                OnNearConquestFinish(null, false);
 
             return true;
         }
