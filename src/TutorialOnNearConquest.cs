@@ -153,6 +153,8 @@ public class TutorialOnNearConquest : Tutorial
             GameObject.Destroy(this.cpSelectEffect.gameObject);
 
         GameManager.instance.onPerSecondUpdate -= CheckForHeroInConquestPointRange;
+        GameManager.instance.onPerSecondUpdate -= CheckForHeroInTriggerPopupDistance;
+        TerrainMap.onTerrainClick -= CheckForClickInConquestPointRange;
 
         // Re-enables the points disabled on unlock.
         ConquestPoint.EnableAll();
