@@ -88,7 +88,7 @@ public class TutorialOnTooltipPointsHide : Tutorial
     {
         TutorialParticlesContainer.instance.mapIndicator.gameObject.SetActive(false);
 
-        dfInputManager.AllowedForEventControls = null;
+        dfInputManager.AllowedForEventControls.Clear();
         ClickableObject.blockAllClicks = false;
         
         if (guiShadowSelection)
