@@ -289,8 +289,8 @@ public class UIMiniFriendsMenu : MonoBehaviour
 			}
 		}
 		SetupTabLabelDisplay(_currentTab);
-		// The start button stays hidden while nobody is in game.
-		if (InGameFriendsScrollPanel.Controls.Count <= 0)
+		// The start button stays hidden while nobody is in game or queued.
+		if (InGameFriendsScrollPanel.Controls.Count <= 0 && _friendsToInvite.Count <= 0)
 		{
 			HideStartGameButton();
 		}
