@@ -39,9 +39,10 @@ public class UIProfileMenuSectionNavigation : UISectionNavigation
         //If hero was not selected refresh and select first hero
         if (firstHero.selectedChild == null || !firstHero.selectedChild.GetComponent<dfControl>().IsVisible)
         {
-            // FirstOrDefault yields null when no card is visible, and the GetComponent call then
-            // throws.
-            firstHero.selectedChild = ProfileMenu.CharactersList.Controls.FirstOrDefault(a => a.GetComponent<dfControl>().IsVisible).GetComponent<UISectionControl>(); ;
+            // FirstOrDefault yields null when no card is visible, and the selection is then
+            // cleared.
+            var firstVisible = ProfileMenu.CharactersList.Controls.FirstOrDefault(a => a.GetComponent<dfControl>().IsVisible);
+            firstHero.selectedChild = firstVisible != null ? firstVisible.GetComponent<UISectionControl>() : null;
         }
 
         var characterControls =
@@ -160,7 +161,7 @@ public class UIProfileMenuSectionNavigation : UISectionNavigation
     {
         yield return new WaitForEndOfFrame ();
 
-        if (ProfileMenu.IsVisible)
+        if (ProfileMenu.IsVisible && ProfileMenu.CharactersList.GetComponent<UISection>().selectedChild != null)
             ProfileMenu.CharactersList.GetComponent<UISection>().selectedChild.Select();
     }
 
