@@ -71,7 +71,7 @@ public class UISettingsMenuSectionNavigation : UISectionNavigation
     IEnumerator SelectFirstSetting()
     {
         // Focus is set after this frame ends. If the menu is hidden by then, only currentSetting
-        // is reset.
+        // and selectedPanel are reset.
         yield return new WaitForEndOfFrame();
 
         if (SettingsMenu.IsVisible)
@@ -88,6 +88,7 @@ public class UISettingsMenuSectionNavigation : UISectionNavigation
                 startSetting = 0;
             }
         }
+        selectedPanel = SelectedPanel.LEFT;
         currentSetting = startSetting;
     }
 
