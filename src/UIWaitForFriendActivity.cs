@@ -39,7 +39,8 @@ public class UIWaitForFriendActivity : _GUI._Daikon.Core.UIElement
     {
         // Both state panels are hidden before the name is shown, so a reused panel starts neutral.
         ActiveControl.Hide();
-        RejectControl.Hide();
+        if(RejectControl != null)
+            RejectControl.Hide();
         _username = username;
         PlayerName.Text = _username;
     }
