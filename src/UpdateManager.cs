@@ -420,6 +420,8 @@ public partial class UpdateManager : MonoBehaviour {
 	bool IsAssetCached(string fileName)
 	{
 		var data = GetAssetVersionData(fileName);
+		if (data == null)
+			return false;
 		var url = GetFullUrl(fileName, data);
 		return Caching.IsVersionCached(url, data.assetVersion);
 	}
@@ -785,7 +787,9 @@ public partial class UpdateManager : MonoBehaviour {
 					{
 						var trimmedName = fileName.Trim();
 						filesToUpdateQueue.Enqueue(trimmedName);
-						updateSize += GetAssetVersionData(trimmedName).fileSize;
+						var trimmedData = GetAssetVersionData(trimmedName);
+						if (trimmedData != null)
+							updateSize += trimmedData.fileSize;
 					}
 				}
 			}
@@ -892,6 +896,7 @@ public partial class UpdateManager : MonoBehaviour {
 				catch (Exception e)
 				{
 					Debug.LogWarning("Unable to load/save file: " + fileName + "\nbecause:  " + e);
+					filesDownloading.Remove(fileName);
 				}
 
 				if (onFileSave != null)
