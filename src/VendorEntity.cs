@@ -99,7 +99,7 @@ public class VendorEntity : Entity, IVendorEntityControllable
 
         float receivedDamage = base.ReceiveHit(dmg, attacker, skill);
 
-        if (receivedDamage > 0f && isIntelHolder && EntityTeam != PlayerManager.instance.LocalHeroTeam)
+        if (receivedDamage > 0f && isIntelHolder && EntityTeam == PlayerManager.instance.LocalHeroTeam)
         {
             // Throttled: the warning shows only when 60 s have passed since the last damaging hit,
             // and every hit resets the timer. Hits at t=100, 130 and 200 warn at 100 and 200 only.
