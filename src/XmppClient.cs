@@ -331,7 +331,7 @@ public class XmppClient : PersistentSingleton<XmppClient>, IMessageClient
                     case XmppEventType.onSubscribe:
                     {
                         var data = jEvent.data as XmppContact;
-                        invitations.Add(data.Name, data);
+                        invitations[data.Name] = data;
                         CallEvent(OnXmppBecomeFriendInvitationReceived, data);
                         break;
                     }
