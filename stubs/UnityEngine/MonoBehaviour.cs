@@ -39,6 +39,11 @@ namespace UnityEngine
             Engine.StopCoroutines(this, c => c.routine == routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.StopCoroutines(this, c => c == routine);
+        }
+
         public void StopAllCoroutines()
         {
             Engine.StopCoroutines(this, c => true);

@@ -25,6 +25,7 @@ public class HUDSkillTooltip : HUDElement
 	public static HUDSkillTooltip instance;
 
 	private float scrollDelay = 2f;
+	private Coroutine scrollRoutine;
 	public float scrollSpeed = 200f;
 	public Color32 defaultColor = Color.white;
 	public Color32 whiteColor = Color.white;
@@ -52,7 +53,11 @@ public class HUDSkillTooltip : HUDElement
 
 	public override void Hide ()
 	{
-		StopCoroutine("Scroll");
+		if (scrollRoutine != null)
+		{
+			StopCoroutine(scrollRoutine);
+			scrollRoutine = null;
+		}
 		base.Hide ();
 
 		if (onHide != null)
@@ -94,7 +99,9 @@ public class HUDSkillTooltip : HUDElement
 		icon.Texture = skillIcon;
 		cooldownLabel.Text = cooldown.ToString();
 		Show();
-		StartCoroutine(Scroll());
+		if (scrollRoutine != null)
+			StopCoroutine(scrollRoutine);
+		scrollRoutine = StartCoroutine(Scroll());
 	}
 
 	public void Setup(string skillName, string skillDescription, float cooldown, float manaCost, Texture2D skillIcon)
