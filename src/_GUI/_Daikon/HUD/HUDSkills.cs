@@ -360,7 +360,7 @@ public class HUDSkills : HUDElement
 			return;
 
 		//get the skill
-		Skill skill = Skill.GetSkillForHero(index, selectedHero);
+		Skill skill = Skill.GetSkillForHero(index, hero);
 		if(skill == null || !skill.IsActivable)
 			return;
 
