@@ -55,6 +55,7 @@ namespace _GUI._Daikon.HUD
     IHeroControllable selectedHero;
     Statistics stats;
     HUDShopSlot shopSelectedSlot;
+    bool shopStatsShown;
 
     /// <summary>
     /// -1 makes the first comparison differ from the hero's value, so the first refresh writes
@@ -191,6 +192,7 @@ namespace _GUI._Daikon.HUD
       if (selectedHero.Inventory == null)
         return;
 
+      shopStatsShown = true;
       SetEnergyTypeLabels();
 
       // The equipped item it is compared with sits in the same category, at the slot index given
@@ -497,6 +499,13 @@ namespace _GUI._Daikon.HUD
     /// </summary>
     void RefreshWithoutShopStats()
     {
+      if (shopStatsShown)
+      {
+        shopStatsShown = false;
+        healthPoints = manaPoints = healthRegen = manaRegen = attackDamage = spellPower = -1;
+        attackRange = attackSpeed = vampirism = armor = resistance = movementSpeed = cooldownReduction = -1;
+      }
+
       if (healthPoints != (int)selectedHero.MaxLife)
       {
         healthPoints = (int)selectedHero.MaxLife;
