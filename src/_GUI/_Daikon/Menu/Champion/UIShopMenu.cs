@@ -148,14 +148,18 @@ namespace _GUI._Daikon.Menu.Champion
 				LoadChampions();
 			}
 				
-			// Show dereferences ForcedPanel and ForcedHero, so both must be set before navigating
+			// ForcedPanel and ForcedHero are used only when both were set before navigating
 			// here, as ForceOpenHero and ForceOpenSkin do.
-			CurrentSkinPanel = ForcedPanel;
-			CurrentSkinPanel.ShowPageAndRibbons(ForcedHero);
-			// Buttons are matched by entity name, the same name LoadChampions gives their game
-			// objects.
-			var button = ChampionScrollPanel.GetComponentsInChildren<UIShopButtonChampion>().FirstOrDefault(a => a.hero.GetEntityName() == ForcedHero.GetEntityName()); 
-			HandleSelection(button);
+			if (ForcedPanel != null && ForcedHero != null)
+			{
+				CurrentSkinPanel = ForcedPanel;
+				CurrentSkinPanel.ShowPageAndRibbons(ForcedHero);
+				// Buttons are matched by entity name, the same name LoadChampions gives their game
+				// objects.
+				var button = ChampionScrollPanel.GetComponentsInChildren<UIShopButtonChampion>().FirstOrDefault(a => a.hero.GetEntityName() == ForcedHero.GetEntityName());
+				if (button != null)
+					HandleSelection(button);
+			}
 
 			ChampionScrollPanel.Parent.Show();
 
