@@ -113,8 +113,9 @@ namespace _GUI._Daikon.Menu.Play
             Clear(roomsList);
 
             bool first = true;
-            // Every rebuild drops the selection and re-selects the first room, so a choice lasts
-            // only until the next refresh.
+            // Every rebuild keeps the previously selected room if it is still listed, otherwise
+            // it selects the first room.
+            Room previousRoom = currentRoom;
             currentRoom = null;
 
             List<Room> rooms = (NetworkManager.instance.Spectator) ? NetworkManager.instance.GetRoomGamesCollection() : NetworkManager.instance.GetRoomLobbyCollection();
@@ -131,6 +132,9 @@ namespace _GUI._Daikon.Menu.Play
                     first = false;
                     labelNoRooms.IsVisible = false;
                 }
+
+                if (previousRoom != null && Equals(room.idName, previousRoom.idName))
+                    onRoomListItemClick(room, control);
             }
 
             // No rooms leaves currentRoom null, which shows this label, and Update then disables
