@@ -623,7 +623,7 @@ namespace _GUI._Daikon.Menu.Profile {
 		}
 
 		public void ToggleHeroModel() {
-			if (_currentCharacterGameObject.activeInHierarchy) {
+			if (_currentCharacterGameObject != null && _currentCharacterGameObject.activeInHierarchy) {
 				OutGameCharacterPreview.instance.DisableCamera(false);
 				GradientTexture.Hide();
 			}
