@@ -170,6 +170,7 @@ namespace _GUI._Daikon.Menu
             else if (nextMenu == previousMenu)
             {
                 // We're back to a previous menu. Don't add anything.
+                previousMenu = null;
             }
             else if (menuStack.Contains(nextMenu))
             {
