@@ -75,11 +75,11 @@ namespace _GUI._Daikon.Popup
             {
                 vector.x = control.GetManager().GetScreenSize().x - control.Width / 2;
             }
-            if (control.RelativePosition.y < 0)
+            if (control.RelativePosition.y - control.Height / 2 < 0)
             {
                 vector.y = control.Height / 2;
             }
-            else if (control.RelativePosition.y + control.Height > control.GetManager().GetScreenSize().y)
+            else if (control.RelativePosition.y + control.Height / 2 > control.GetManager().GetScreenSize().y)
             {
                 vector.y = control.GetManager().GetScreenSize().y - control.Height / 2;
             }
@@ -254,7 +254,10 @@ namespace _GUI._Daikon.Popup
                 {
                     tutorialCloseDelegate(dontShow);
                 }
-                Hide();
+                if (fadingOut)
+                {
+                    Hide();
+                }
             }
         }
 
