@@ -20,6 +20,8 @@ namespace _GUI._Daikon.Popup
 
         private float currentPopupSizeMultipler = 0f;
 
+        private Coroutine closeTimer;
+
         protected override void Awake()
         {
             // Set before base.Awake so the static instance is already available while it runs.
@@ -127,10 +129,16 @@ namespace _GUI._Daikon.Popup
                 HidePopup();
             }
 
+            if (closeTimer != null)
+            {
+                StopCoroutine(closeTimer);
+                closeTimer = null;
+            }
+
             // Zero or negative time means the popup never closes by itself.
             if (time > 0)
             {
-                StartCoroutine(CountTimeToClose(time));
+                closeTimer = StartCoroutine(CountTimeToClose(time));
             }
 
             // Clamped to 0..1 and then scaled, e.g. (0.1, 0.7) on a 1920x1080 screen gives (192,
