@@ -82,7 +82,7 @@ namespace _GUI._Daikon.Screen
                         break;
                     case LoadingType.LoadingGame:
                         float aspectRatio = (float)UnityEngine.Screen.width / UnityEngine.Screen.height;
-                        if (aspectRatio > 1.5f)
+                        if (aspectRatio >= 1.5f)
                         {
                             gameLoadingScreen169.Show();    
                         }
