@@ -104,7 +104,7 @@ namespace Game.Tests
             var run = new InProcessRun();
             Server server = LogInWith(run, "Emil", "Carl", "Dora");
             server.ServerSends(Roster(IqType.result));
-            foreach (string name in new[] { "Carl", "Dora", "Emil" })
+            foreach (string name in new[] { "Carl", "Carl", "Dora", "Emil" })
                 server.ServerSends(Presence(name, Show.NONE, PresenceType.subscribe));
             string received = run.Play("wait 1", "click MiniFriendsMenu/ShowMiniFriendsButton", "click ShowFriendsMenuButton", "wait 1",
                 "click FriendsMenu/PendingInvitesCategoryButton", "wait 1", "screen");
@@ -121,6 +121,7 @@ namespace Game.Tests
             Assert.Contains("BecomeFriendInvitationListItemPrefab(Clone)/UsernameLabel dfLabel Carl", received);
             Assert.Contains("BecomeFriendInvitationListItemPrefab(Clone)#2/UsernameLabel dfLabel Dora", received);
             Assert.Contains("BecomeFriendInvitationListItemPrefab(Clone)#3/UsernameLabel dfLabel Emil", received);
+            Assert.DoesNotContain("BecomeFriendInvitationListItemPrefab(Clone)#4", received);
             Assert.DoesNotContain("BecomeFriendInvitationListItemPrefab", answered);
             Assert.DoesNotContain("MiniFriendsMenu/InvitationIcon", answered);
             Assert.Equal(new[] { "carl", "emil" }, Presences(server, PresenceType.subscribed));
@@ -128,6 +129,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Carl" }, Presences(server, PresenceType.subscribe));
             Assert.Contains("ContactsScrollPanel/FriendsActivityListPrefab(Clone)/NameLabel dfLabel carl", friends);
             Assert.DoesNotContain("dora", friends);
+            Assert.DoesNotContain("Exception", run.Log);
         }
 
         [Fact]
@@ -222,6 +224,24 @@ namespace Game.Tests
             Assert.Contains("FriendsConnectingDialog/SearchCancelledPanel/SearchCancelledText dfLabel The party was canceled.", screen);
             Assert.DoesNotContain("FriendsConnectingDialog/ProgressPanel", screen);
             Assert.False(global::XmppClient.instance.HasFriendsInPartyLocal);
+        }
+
+        [Fact]
+        public void AQueuedFriendKeepsTheStartButtonWhenAnotherFriendGoesOffline()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            Server server = OnlineWithAnnaAndBruno(run);
+            run.Play("wait 1", "click MiniFriendsMenu/ShowMiniFriendsButton", "wait 1", "click OnlineFriendsScrollPanel/MiniFriendStatusPrefab(Clone)", "wait 1");
+            server.ServerSends(Presence("Bruno", Show.NONE, PresenceType.unavailable));
+            string queued = run.Play("wait 1", "screen");
+
+            Assert.Contains("MiniFriendsMenu/FriendsCount dfLabel 1", queued);
+            Assert.Contains("MiniFriendsMenuContainer/StartGameButton", queued);
+            run.Play("click MiniFriendsMenu/MiniFriendsMenuContainer/StartGameButton", "wait 1");
+            Assert.StartsWith("<matchmaking>Invitation{", MessagesTo(server, "Anna").Single());
+            Assert.DoesNotContain("Exception", run.Log);
         }
 
         // ---- rules ----
