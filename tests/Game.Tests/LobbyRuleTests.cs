@@ -66,12 +66,15 @@ namespace Game.Tests
             int untilStart = RoomLobbyLogic.instance.MilisecondsToStartGame;
             PhotonGame other = Joined(run, NetworkManager.instance.CurrentRoom.idName);
             PlayerInfo gerald = On("Gerald");
+            float geraldLevelSeen = other.GetPlayer(NetworkManager.instance.LocalPlayer.ID).Level;
             Team seatedTeam = On("Other").Team;
             int seatedSlot = On("Other").SlotNumber;
             int otherHero = On("Other").HeroID;
 
             Team otherTeam = gerald.Team == Team.West ? Team.East : Team.West;
+            other.LocalPlayer.Level = 0.5f;
             Command(run, other, new Hashtable { { Codes.SELECT_SLOT, gerald.SlotNumber }, { Codes.SELECT_TEAM, gerald.Team } });
+            float otherLevel = On("Other").Level;
             bool takenSlotRefused = On("Other").Team == seatedTeam && On("Other").SlotNumber == seatedSlot;
             int freeSlot = Enumerable.Range(0, 3).First(slot => slot != gerald.SlotNumber);
             Command(run, other, new Hashtable { { Codes.SELECT_SLOT, freeSlot }, { Codes.SELECT_TEAM, gerald.Team } });
@@ -99,6 +102,9 @@ namespace Game.Tests
             Assert.Equal(string.Empty, heroOfTeammate ?? string.Empty);
             Assert.Equal("Geralt", heroOfOpponent);
             Assert.Equal(GameStateType.RoomLobby, oneReady);
+            Assert.Equal(gerald.Level, geraldLevelSeen);
+            Assert.Equal(0.5f, otherLevel);
+            Assert.DoesNotContain("Exception", run.Log);
         }
 
         [Fact]
