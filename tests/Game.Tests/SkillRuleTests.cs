@@ -71,6 +71,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelTakenBackToZeroOrFromTheTopUndoesOnlyItsOwnStep()
+        {
+            Skill skill = skills[0];
+            skill.Level = 1;
+            skill.Level = 0;
+            skill.Level = 1;
+            Assert.Equal(40f, skill.ManaCost);
+
+            skill.Level = 4;
+            bool lowered = System.Threading.Tasks.Task.Run(() => skill.Level = 3).Wait(5000);
+            Assert.True(lowered);
+            Assert.Equal(50f, skill.ManaCost);
+        }
+
+        [Fact]
         public void ACastChargesTheHerosEnergyOrLifeAndTheUltimateStopsAtLevelTwo()
         {
             skills[0].Level = 1;
