@@ -21,6 +21,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBackButtonFromTheFriendsMenuShowsTheShopAgain()
+        {
+            string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "click MiniFriendsMenu/ShowMiniFriendsButton", "click ShowFriendsMenuButton", "wait 1",
+                "click Navigation/BackButton", "wait 2", "screen"));
+
+            Assert.Contains("ShopMenu/TabStrip/HeroesTab dfButton", output);
+            Assert.DoesNotContain("MainMenu/FriendsMenu dfPanel", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void BuyingAHeroForReagentsTakesTheReagentsOnTheServerAndUnlocksTheHero()
         {
             string output = GameRun.Play(GameRun.After(LogInAndOpenTheShop, "click Succubus/AvatarButon", "wait 1", "screen",
