@@ -309,9 +309,18 @@ namespace Game.Tests
             Assert.DoesNotContain(me.AllCollectedBoosts, boost => boost.name == "Enemy intel");
             chest.Controller.HandleHit(chest.MaxLife * 10f, me, null);
             Assert.Contains(me.AllCollectedBoosts, boost => boost.name == "Enemy intel");
+            run.Play("wait 10"); // the warning waits out the program's first minute
             vendor.Controller.HandleHit(vendor.MaxLife * 10f, me, null);
+            string theirsHit = run.Play("frames 1", "screen");
             Assert.Equal(EntityState.Dead, vendor.State);
             Assert.Equal(2, me.AllCollectedBoosts.Count(boost => boost.name == "Enemy intel"));
+
+            // Only the team whose intel vendor is hit is warned.
+            VendorEntity ours = All<VendorEntity>().First(v => v.EntityTeam == me.EntityTeam && v.isIntelHolder);
+            ours.Controller.HandleHit(ours.MaxLife * 0.1f, duel[1], null);
+            string oursHit = run.Play("frames 1", "screen");
+            Assert.DoesNotContain("Your intel is attacked", theirsHit);
+            Assert.Contains("Your intel is attacked by " + duel[1].EntityName, oursHit);
         }
 
         [Fact]
