@@ -134,13 +134,13 @@ public class BreakableBridge : MonoBehaviour, ITestable {
 			// Entities inside the graph update polygon lose armor, take a 1000000 hit credited to
 			// the last killer, and move by fallDownVector (9 units down) over 1.
 			List<Entity> entitesToFallDown = QuadTreeFinder.FindInPoly(updateGraphObject.points2D);
-			foreach (Entity ment in entitesToFallDown)
+			foreach (Entity fallingEntity in entitesToFallDown)
             {
-				if (ment.IsTargetable)
+				if (fallingEntity.IsTargetable)
                 {
-					ment.Controller.HandleEntityBoost(antyResist);   //znizenie armoru
-					ment.Controller.HandleHit(1000000, entity.ComputeLastKiller());   //zasahy
-					ment.gameObject.AddComponent<TimedTransformMove>().Init(fallDownVector,1);   //pad
+					fallingEntity.Controller.HandleEntityBoost(antyResist);   //znizenie armoru
+					fallingEntity.Controller.HandleHit(1000000, entity.ComputeLastKiller());   //zasahy
+					fallingEntity.gameObject.AddComponent<TimedTransformMove>().Init(fallDownVector,1);   //pad
 				}
 			}
 			

@@ -19,18 +19,18 @@ public class PoolForEnTities:PersistentSingleton<PoolForEnTities>,IPoolsEntity
       // pool only when both names equal the registered key.
       if (pools.TryGetValue(prefab.name, out p))
       {
-         var pug=p.TakeOne(prefab);
+         var pooled=p.TakeOne(prefab);
          // A pooled instance is switched to active only when the prefab itself is active.
          if (prefab.gameObject.activeSelf)
          {
-            if (!pug.Active || !pug.gameObject.activeSelf)
+            if (!pooled.Active || !pooled.gameObject.activeSelf)
             {
-               pug.Active = true;
+               pooled.Active = true;
                
             }
          }
-         pug.transform.parent = null;
-         return pug;
+         pooled.transform.parent = null;
+         return pooled;
       }
       return Instantiate(prefab) as BasicEntity.Entity;
    }

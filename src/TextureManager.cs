@@ -117,9 +117,9 @@ public class TextureManager : Singleton<TextureManager>
 		RemoveEndUnloadTexture(pack.portait);
 		if (pack.neededTextures != null)
 		{
-			foreach (Texture2D texMyDaddy in pack.neededTextures)
+			foreach (Texture2D texture in pack.neededTextures)
 			{
-				RemoveEndUnloadTexture(texMyDaddy);
+				RemoveEndUnloadTexture(texture);
 			}
 		}
 	}

@@ -101,7 +101,7 @@ namespace Assets._Network.Tools
                 int mean = _totalLagInLastSession / _measurementsCountInLastSession;
                 // Sum of squared deviations. Jitter is the population standard deviation. For
                 // example, samples 40 and 60 give mean 50, sum 200 and jitter sqrt(200/2) = 10.
-                int sqDef = _measurementsInLastSession.Select((int i) => i - mean).Select((int verg) => verg * verg).Sum();
+                int sqDef = _measurementsInLastSession.Select((int i) => i - mean).Select((int deviation) => deviation * deviation).Sum();
                 Lag = mean;
                 Jitter = (int)Mathf.Sqrt((float)sqDef / _measurementsCountInLastSession);
                 // Thresholds are in milliseconds: over 60000 Disconnected, over 2000 Interrupted,

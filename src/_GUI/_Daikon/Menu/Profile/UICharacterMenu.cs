@@ -345,10 +345,10 @@ namespace _GUI._Daikon.Menu.Profile {
 				.FirstOrDefault(heros => heros.HeroDefId == hero.HeroInitDataValues.entityName);
 			if (heroFromData != null) {
 				var armor = heroFromData.EquippedItems
-					.FirstOrDefault(itemek => itemek.ItemType == EquipmentItemType.Armor);
+					.FirstOrDefault(item => item.ItemType == EquipmentItemType.Armor);
 				LastLoadedSkinArmor = armor != null ? armor.SkinName : String.Empty;
 				var weapon = heroFromData.EquippedItems
-					.FirstOrDefault(itemek => itemek.ItemType == EquipmentItemType.Weapon);
+					.FirstOrDefault(item => item.ItemType == EquipmentItemType.Weapon);
 				LastLoadedSkinWeapon = weapon != null ? weapon.SkinName : String.Empty;
 			}
 
