@@ -128,10 +128,9 @@ public class BulletEffect : MonoBehaviour
 	{
 		if (sender == null)
 			return;
-		float range = hitRange;
 		Vector2 a = new Vector2(from.x, from.z);
 		Vector2 b = new Vector2(to.x, to.z);
-		List<Entity> near = a == b ? QuadTreeFinder.FindCircle(a, range) : QuadTreeFinder.FindInLine(a, b, range);
+		List<Entity> near = a == b ? QuadTreeFinder.FindCircle(a, hitRange) : QuadTreeFinder.FindInLine(a, b, hitRange);
 		foreach (Entity entity in near)
 		{
 			if (!hitIds.Contains(entity.Id) && entity.IsAlive && entity.IsTargetable && sender.IsEnemy(entity))

@@ -610,8 +610,7 @@ public class InitDataManager : PersistentSingleton<InitDataManager>
     /// </summary>
     public HeroInitValues[] GetAviableHeroes()
     {
-        var avaibleHeroes = Heroes;
-        return avaibleHeroes;
+        return Heroes;
     }
 
     public bool DataLoaded

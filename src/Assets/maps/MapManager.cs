@@ -202,8 +202,7 @@ namespace Assets.maps
             // "a_x:b_x:a_y" with level "x" gives a_x and b_x.
             if (!dependencyMapInfo.ContainsKey(levelName))
             {
-                string f11 = levelName;
-                dependencyMapInfo[f11] = UpdateManager.instance.dependencyInfo.Split(MatchMakingMapsSeparator[0]).Where(s => s.Contains(f11)).ToList();
+                dependencyMapInfo[levelName] = UpdateManager.instance.dependencyInfo.Split(MatchMakingMapsSeparator[0]).Where(s => s.Contains(levelName)).ToList();
             }
 
             List<string> baseMapMaps;
