@@ -743,7 +743,7 @@ public partial class Hero : Mover, IAttackerControllable, IHeroControllable, IHe
 			var teamGivenCash = victim.GetGivenGold(RewardKillState.Team);
 			var teamGivenExp = victim.GetGivenExp(RewardKillState.Team);
 
-			if (attacker.Equals (this as IAttackerControllable))
+			if (attacker.Equals (this))
 			{
 				switch (victim.EntityType)
 				{
@@ -935,7 +935,7 @@ public partial class Hero : Mover, IAttackerControllable, IHeroControllable, IHe
 			lastKillTime = Time.time;
 			lastVictim = victim;
 
-			if (attacker.Equals (this as IAttackerControllable))
+			if (attacker.Equals (this))
 			{
 				switch (victim.EntityType)
 				{

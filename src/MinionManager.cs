@@ -54,12 +54,12 @@ public class MinionManager : Singleton<MinionManager>
 
 		IEntityController controller = isMaster ?
 			(IEntityController)minion.GetComponentInChildren<MinionMasterController>() :
-			(IEntityController)minion.GetComponentInChildren<MinionSlaveController>();
+			minion.GetComponentInChildren<MinionSlaveController>();
 		if (controller == null && isMaster)
 			controller = minion.gameObject.AddComponent<MinionMasterController>();
 
 		bool ranged = prefab.SkinType == SkinType.MinionRangeWest || prefab.SkinType == SkinType.MinionRangeEast;
-		EntityInitValues initValues = ranged ? (EntityInitValues)InitDataManager.instance.MinionRange : InitDataManager.instance.MinionMelee;
+		EntityInitValues initValues = ranged ? InitDataManager.instance.MinionRange : InitDataManager.instance.MinionMelee;
 
 		minion.Initialize(controller, initValues, team, id < 0 ? nextMinionId++ : id);
 		minion.MinionLane = lane;

@@ -409,7 +409,7 @@ public class NetworkManager : Singleton<NetworkManager>
     /// </summary>
     public void SetRoomProperty(RoomState state, string key)
     {
-        SetRoomProperty((object)(byte)state, key);
+        SetRoomProperty((byte)state, key);
     }
 
     /// <summary>

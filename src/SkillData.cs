@@ -117,7 +117,7 @@ public class SkillData
 	/// </summary>
 	public string ToString(OutGameDisplayType displayType, Galmetec.ServerEngine.Client.Model.EquipmentItemType itemType)
 	{
-		return ToString(displayType, (AbilityCalculator.InterpretationData)null);
+		return ToString(displayType, null);
 	}
 
 	public override string ToString()

@@ -398,7 +398,7 @@ public class dfControl : MonoBehaviour
 
     public dfControl AddPrefab(GameObject prefab)
     {
-        var go = (GameObject)Instantiate(prefab);
+        var go = Instantiate(prefab);
         go.transform.parent = transform;
         return go.GetComponent<dfControl>();
     }

@@ -60,7 +60,7 @@ namespace Assets._OutGame
                 {
                     upgrades[skill][row] = DefaultUpgradeValue;
                     if (hero.SkillUpgrades != null && skill < hero.SkillUpgrades.Count() && row < hero.SkillUpgrades[skill].Values.Count())
-                        upgrades[skill][row] = (int)hero.SkillUpgrades[skill].Values[row];
+                        upgrades[skill][row] = hero.SkillUpgrades[skill].Values[row];
                 }
             }
 

@@ -53,7 +53,7 @@ namespace Assets._Inventory.New
 
         private IAttackerControllable Buyer
         {
-            get { return _owner as IAttackerControllable; }
+            get { return _owner; }
         }
 
         /// <summary>

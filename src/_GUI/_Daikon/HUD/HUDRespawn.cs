@@ -48,7 +48,7 @@ namespace _GUI._Daikon.HUD
                 SetupTime(timeInSeconds);
                 
                 // The resurrect sound plays at 1 s left, unless it is already playing.
-                if (Mathf.FloorToInt((float)timeInSeconds) == 1 &&
+                if (Mathf.FloorToInt(timeInSeconds) == 1 &&
                     Singleton<AudioManager>.instance.IsGUIPlaying(GUIAudioEventCode.HERO_RESURRECT) == false)
                 {
                     Singleton<AudioManager>.instance.PlayGUI(GUIAudioEventCode.HERO_RESURRECT);
