@@ -83,7 +83,7 @@ namespace Assets._Network.Photon
                 playerinfo.IsReady = value;
                 // This is sent only for the local player in a joined room (see SetProperty).
                 // Otherwise only the local copy changes.
-                SetProperty(249, playerinfo.IsReady);
+                SetProperty(global::Codes.IS_READY_KEY, playerinfo.IsReady);
             }
         }
 
@@ -129,7 +129,7 @@ namespace Assets._Network.Photon
             set
             {
                 playerinfo.HeroID = value;
-                SetProperty(243, playerinfo.HeroID);
+                SetProperty(global::Codes.HERO_ID_KEY, playerinfo.HeroID);
             }
         }
 
@@ -142,7 +142,7 @@ namespace Assets._Network.Photon
             set
             {
                 playerinfo.Team = value;
-                SetProperty(254, playerinfo.Team);
+                SetProperty(global::Codes.TEAM_KEY, playerinfo.Team);
             }
         }
 
@@ -195,7 +195,7 @@ namespace Assets._Network.Photon
             set
             {
                 playerinfo.SlotNumber = value;
-                SetProperty(245, playerinfo.SlotNumber);
+                SetProperty(global::Codes.SLOT_NUMBER_KEY, playerinfo.SlotNumber);
             }
         }
 
@@ -338,15 +338,15 @@ namespace Assets._Network.Photon
             {
                 Hashtable allProperties = new Hashtable();
                 allProperties.Merge(CustomProperties);
-                allProperties[(byte)255] = this.Name;
-                allProperties[(byte)254] = this.Team;
+                allProperties[ActorProperties.PlayerName] = this.Name;
+                allProperties[global::Codes.TEAM_KEY] = this.Team;
                 allProperties[(byte)247] = this.playerinfo.FpsValue;
                 allProperties[(byte)248] = this.playerinfo.PingValue;
-                allProperties[(byte)245] = this.playerinfo.SlotNumber;
+                allProperties[global::Codes.SLOT_NUMBER_KEY] = this.playerinfo.SlotNumber;
                 allProperties[(byte)242] = this.playerinfo.Level;
                 allProperties[(byte)250] = this.playerinfo.CharacterName;
-                allProperties[(byte)243] = this.playerinfo.HeroID;
-                allProperties[(byte)249] = this.IsReady;
+                allProperties[global::Codes.HERO_ID_KEY] = this.playerinfo.HeroID;
+                allProperties[global::Codes.IS_READY_KEY] = this.IsReady;
                 allProperties[(byte)244] = this.LoadingProgress;
                 allProperties[(byte)240] = this.playerinfo.HeroParams;
                 allProperties[(byte)241] = this.playerinfo.UserDBID;
@@ -367,9 +367,9 @@ namespace Assets._Network.Photon
                 return;
             }
 
-            if (properties.ContainsKey((byte)255))
+            if (properties.ContainsKey(ActorProperties.PlayerName))
             {
-                string name = (string)properties[(byte)255];
+                string name = (string)properties[ActorProperties.PlayerName];
                 // For the local player this client's value wins. A differing server value is
                 // answered by re-sending the local one, not accepted. Remote players take the
                 // received value.
@@ -377,7 +377,7 @@ namespace Assets._Network.Photon
                 {
                     if (!name.Equals(playerinfo.Name))
                     {
-                        SetProperty(255, playerinfo.Name);
+                        SetProperty(ActorProperties.PlayerName, playerinfo.Name);
                     }
                 }
                 else
@@ -386,11 +386,11 @@ namespace Assets._Network.Photon
                 }
             }
 
-            if (properties.ContainsKey((byte)254))
+            if (properties.ContainsKey(global::Codes.TEAM_KEY))
             {
                 // The value must be a boxed byte. Unboxing it as any other type throws
                 // InvalidCastException.
-                Team team = (Team)(byte)properties[(byte)254];
+                Team team = (Team)(byte)properties[global::Codes.TEAM_KEY];
                 playerinfo.Team = team;
 
             }
@@ -411,11 +411,11 @@ namespace Assets._Network.Photon
                 }
             }
 
-            if (properties.ContainsKey((byte)245))
+            if (properties.ContainsKey(global::Codes.SLOT_NUMBER_KEY))
             {
                 // Slot, level, character name and hero ID are taken from the server even for the
                 // local player, with no local-wins check.
-                int slot = (int)properties[(byte)245];
+                int slot = (int)properties[global::Codes.SLOT_NUMBER_KEY];
                 playerinfo.SlotNumber = slot;
             }
 
@@ -463,21 +463,21 @@ namespace Assets._Network.Photon
                 playerinfo.CharacterName = characterName;
             }
 
-            if (properties.ContainsKey((byte)243))
+            if (properties.ContainsKey(global::Codes.HERO_ID_KEY))
             {
-                int heroID = (int)properties[(byte)243];
+                int heroID = (int)properties[global::Codes.HERO_ID_KEY];
                 playerinfo.HeroID = heroID;
             }
 
 
-            if (properties.ContainsKey((byte)249))
+            if (properties.ContainsKey(global::Codes.IS_READY_KEY))
             {
-                bool ready = (bool)properties[(byte)249];
+                bool ready = (bool)properties[global::Codes.IS_READY_KEY];
                 if (IsLocal)
                 {
                     if (!ready.Equals(playerinfo.IsReady))
                     {
-                        SetProperty(249, playerinfo.IsReady);
+                        SetProperty(global::Codes.IS_READY_KEY, playerinfo.IsReady);
                     }
                 }
                 else
