@@ -25,10 +25,6 @@ namespace _OutGame
 {
 }
 
-namespace Assets._AI.Controller.Dummy
-{
-}
-
 namespace Assets._Audio
 {
 }
@@ -282,10 +278,6 @@ namespace Assets.spell
 }
 
 namespace Assets.team
-{
-}
-
-namespace Assets.terrain
 {
 }
 
