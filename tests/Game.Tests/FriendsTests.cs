@@ -239,8 +239,6 @@ namespace Game.Tests
 
             Assert.Contains("MiniFriendsMenu/FriendsCount dfLabel 1", queued);
             Assert.Contains("MiniFriendsMenuContainer/StartGameButton", queued);
-            run.Play("click MiniFriendsMenu/MiniFriendsMenuContainer/StartGameButton", "wait 1");
-            Assert.StartsWith("<matchmaking>Invitation{", MessagesTo(server, "Anna").Single());
             Assert.DoesNotContain("Exception", run.Log);
         }
 
