@@ -54,10 +54,14 @@ namespace Game.Tests
         public void SpeedTakesTheStrongestBoostEachWayArmourStaysWithinNoneAndAllCooldownReductionStopsAtHalf()
         {
             var speed = new MSpeedPreference(5);
+            var heard = new System.Collections.Generic.List<float>();
+            speed.onPreferenceBoostRecalculated += preference => heard.Add(preference.BoostValue);
             speed.AddBoost(Boost(2, 5));
             speed.AddBoost(Boost(1, 5));
-            speed.AddBoost(Boost(-3, 5));
+            speed.AddBoost(Boost(-3, 5, StackingId));
             Assert.Equal(4, speed.FullValue);
+            speed.RemoveBoost(Boost(0, 0, StackingId));
+            Assert.Equal(new float[] { 2, 2, -1, 2 }, heard);
 
             var armor = new ArmorPreference(0.5f);
             armor.AddBoost(Boost(0.8f, 5));

@@ -60,6 +60,7 @@ namespace Assets._Controllable._EntityPreferences
             }
 
             boostValue = positiveValue + negativeValue;
+            RaiseBoostRecalculated();
         }
 
         /// <summary>
@@ -86,6 +87,7 @@ namespace Assets._Controllable._EntityPreferences
             }
 
             boostValue = positiveValue + negativeValue;
+            RaiseBoostRecalculated();
         }
 
         public override void ClearBoosts()

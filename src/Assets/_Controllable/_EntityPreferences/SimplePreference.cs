@@ -148,6 +148,17 @@ namespace Assets._Controllable._EntityPreferences
             }
         }
 
+        /// <summary>
+        /// Lets a subclass that works out boostValue itself tell the listeners.
+        /// </summary>
+        protected void RaiseBoostRecalculated()
+        {
+            if (onPreferenceBoostRecalculated != null)
+            {
+                onPreferenceBoostRecalculated(this);
+            }
+        }
+
         public void BoostCheck()
         {
             // The list is sorted, so only the front needs checking, stopping at the first live
