@@ -39,7 +39,7 @@ public class TutorialOnGameEnd : Tutorial
 
         // The non-pad text is a literal English string. Only the pad text comes from localization.
         string message = InputManager.InputType != InputType.Pad ? "Nice fight. This was your first combat experience. If you used your consumables, remember that you can refill them in certain points marked on the map. With that you just got everything covered to play the game. Good luck!"
-            : LanguageManager.GetLocalizedString(LocalizationKey.POPUP_WELCOME_PAD);
+            : LanguageManager.GetLocalizedString(LocalizationKey.POPUP_FIRST_EXPERIENCE_PAD);
 
         ShowMessageProportional(message, _GUI._Daikon.Popup.DialogSize.Small);
     }

@@ -46,6 +46,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithAPadTheTutorialMatchEndsWithTheFirstCombatsMessage()
+        {
+            if (InProcessRun.Elsewhere(this))
+                return;
+            var run = new InProcessRun();
+            run.Play(GameRun.After(LogIn, "click Tutorial/beginnerButton", "wait 8", "axis LEFTX 0", "wait 1"));
+            Assets.game.GameManager.instance.ShowWinner(Assets._Manager.PlayerManager.instance.LocalHeroTeam);
+            string end = run.Play("frames 1", "screen");
+
+            Assert.Contains("textMessage dfLabel The battle gave you experience.", end);
+            Assert.DoesNotContain("Welcome to the arena!", end);
+        }
+
+        [Fact]
         public void AHintClosedForGoodIsNotShownInTheNextGamesLobby()
         {
             string output = GameRun.Play(GameRun.After(LogIn, GameRun.After(GameRun.After(new[] { "click Tutorial/veteranButton", "wait 1" }, Practice),
