@@ -82,7 +82,7 @@ namespace Assets._GUI._Daikon.Menu.Shop.Page
             {
                 if (CurrentProduct.Size.x > CurrentProduct.Size.y)
                 {
-                    ItemTextureSprite.Size = new Vector2(maxItemSize, maxItemSize * aspect);
+                    ItemTextureSprite.Size = new Vector2(maxItemSize, maxItemSize / aspect);
                 }
                 else
                 {
