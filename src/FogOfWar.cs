@@ -185,11 +185,10 @@ public class FogOfWar : MonoBehaviour
 
         foreach (var basicEntity in allEntities)
         {
-            // This returns rather than continues, so entities after the first uninited one are not
-            // updated on this call.
+            // An uninited entity is skipped; the ones after it are still updated.
             if (!basicEntity.Inited)
             {
-                return;
+                continue;
             }
             if (basicEntity.EntityVisual != null)
             {
