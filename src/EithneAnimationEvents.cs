@@ -21,7 +21,7 @@ public class EithneAnimationEvents : HeroAnimationEvents
 
     /// <summary>
     /// A missing bone or bow child throws here. The error is logged and the component disabled, so
-    /// Update never runs.
+    /// Update never runs. Without a bow at all the component is disabled too.
     /// </summary>
     public override void Initialize(Entity entity) {
         base.Initialize(entity);
@@ -42,7 +42,10 @@ public class EithneAnimationEvents : HeroAnimationEvents
                     break;
                 }
             }
-            
+            if (bowString == null)
+            {
+                this.enabled = false;
+            }
         } catch (System.Exception ex) {
             Debug.LogError(ex);
             this.enabled = false;
